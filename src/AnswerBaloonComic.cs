@@ -1,0 +1,20 @@
+using Elrizo.Legends.Model.Game.Descriptors;
+using Elrizo.Legends.View.Game.Animations;
+using Elrizo.Legends.View.Game.Audio;
+using Elrizo.Legends.View.Game.Units;
+using UnityEngine;
+
+/// <summary>
+/// Chooses which comic answer balloon is shown; the default is No.
+/// </summary>
+public class AnswerBaloonComic : MonoBehaviour
+{
+    public enum AnswerBaloonType { Yes, YesBut, No };
+
+    public AnswerBaloonType type = AnswerBaloonType.No;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+    }
+}

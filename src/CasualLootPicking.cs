@@ -1,0 +1,15 @@
+using UnityEngine;
+using Elrizo.Legends.Model.Game.Units;
+using UnityEngine.Assertions;
+using Elrizo.Legends.Utils;
+using Elrizo.Legends.View.Game.Adventure;
+
+public class CasualLootPicking : MonoBehaviour
+{
+    ClickInteractiveComponent intComp;
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+}

@@ -1,0 +1,13 @@
+using TMPro;
+using UnityEngine;
+
+public class CombatLogWindow : MonoBehaviour
+{
+    public TextMeshProUGUI text;
+
+    public void Close()
+    {
+        Destroy(this.gameObject);
+    }
+
+}

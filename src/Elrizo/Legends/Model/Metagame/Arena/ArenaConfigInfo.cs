@@ -1,0 +1,9 @@
+namespace Elrizo.Legends.Model.Metagame.Arena
+{
+	/// <summary>
+	/// Holds no data.
+	/// </summary>
+	public class ArenaConfigInfo
+	{
+	}
+}

@@ -1,0 +1,13 @@
+using Elrizo.ExoSkeleton;
+using UIEffects;
+using UnityEngine;
+
+namespace Elrizo.Legends.View.Map.Visuals
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class MapCheatsComponent : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using Elrizo.Legends.Model.Web.Map;
+using UnityEngine;
+using Action = System.Action;
+
+namespace Elrizo.Legends.View.Map.Visuals
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class MapPartyCheat : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using DataProvider;
+using Elrizo.Legends.View;
+using Elrizo.Legends.View.Game.BoardGeneration;
+using Elrizo.Legends.View.Game.Ground;
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode as well as in play mode.
+/// </summary>
+[ExecuteInEditMode]
+public class FXTestbedBackgroundManager : MonoBehaviour
+{
+    public EncounterTemplate encounterPrefab;
+}

@@ -1,0 +1,9 @@
+using Elrizo.Legends.View.Map.Screens;
+
+public class HeroInfoContent:TooltipContent
+{
+	void Start ()
+	{
+
+	}
+}

@@ -1,0 +1,14 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.Serialization;
+using Elrizo.Legends.Model.Common.Paths;
+using Elrizo.Legends.Model.Game.Units;
+using Elrizo.Legends.Utils;
+using Elrizo.Legends.View.Game.Units;
+
+    /// <summary>
+    /// Reuses the selected-ring view unchanged for path targets.
+    /// </summary>
+    public class PathTargetRing : SelectedRingView
+    {
+    }
