@@ -97,6 +97,12 @@ namespace UnityEngine
             Running = true;
             Time.Advance(FrameLength);
             SceneManager.ProcessPending();
+            var due = s_NextFrame.ToArray();
+            s_NextFrame.Clear();
+            foreach (var a in due)
+            {
+                try { a(); } catch (Exception e) { Debug.LogException(e); }
+            }
             foreach (var b in LiveBehaviours())
                 if (b is MonoBehaviour mb && !mb.m_Started && mb.isActiveAndEnabled) mb.RunStart();
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
@@ -146,6 +152,9 @@ namespace UnityEngine
                     Debug.LogError($"Trying to Invoke method: {inv.Owner.GetType().Name}.{inv.Method} couldn't be called.");
             }
         }
+
+        static readonly List<Action> s_NextFrame = new List<Action>();
+        internal static void AtNextFrame(Action action) => s_NextFrame.Add(action);
 
         internal static void Enabled(Behaviour b)
         {
