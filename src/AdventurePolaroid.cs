@@ -6,7 +6,6 @@ using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Roster;
 using Elrizo.Legends.Utils;
 using Elrizo.Localization;
-using Sirenix.Utilities;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.View.Game.Order;
-using Tiled2Unity;
 using UnityEngine;
 using UnityEngine.Assertions;
 

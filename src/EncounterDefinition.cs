@@ -6,7 +6,6 @@ using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.CinematicIds;
 using Elrizo.Legends.View.Game.Units;
-using Tiled2Unity;
 using UnityEngine;
 
 /// <summary>

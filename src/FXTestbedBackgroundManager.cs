@@ -1,4 +1,3 @@
-using DataProvider;
 using Elrizo.Legends.View;
 using Elrizo.Legends.View.Game.BoardGeneration;
 using Elrizo.Legends.View.Game.Ground;

@@ -1,5 +1,4 @@
 using Elrizo.Legends.Utils;
-using TheLevel;
 using UnityEngine;
 using _LevelEditorStuff.Code;
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using RTLTMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

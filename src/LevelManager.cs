@@ -29,7 +29,6 @@ using Elrizo.Legends.View.Game.Order;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Paralax;
 using Elrizo.Legends.View.Screens.Transition;
-using LitJson;
 using DG.Tweening;
 using System;
 using System.Collections;

@@ -4,7 +4,6 @@ using System.Linq;
 using Elrizo.Legends.Utils;
 using Elrizo.Localization;
 using TMPro;
-using UIExtensions;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -19,7 +19,6 @@ using Elrizo.Legends.View.Metagame.Screens.Logic.MainMenu;
 using Elrizo.Legends.View.Utils;
 using Elrizo.Localization;
 using TMPro;
-using UIEffectHelper;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

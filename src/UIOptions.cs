@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
-using DataModel;
 using DG.Tweening;
 using Elrizo.Legends;
 using Elrizo.Legends.Model.Characters;

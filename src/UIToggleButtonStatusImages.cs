@@ -5,7 +5,6 @@ using Elrizo.Legends.Model.Game.Events;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;
-using Steamworks;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.View.Metagame.Screens.Achievements;
 using Elrizo.Legends.View.Metagame.Screens.Logic;
-using Sirenix.Utilities;
 
 /// <summary>
 /// Fills a UIAchievementItem with an achievement's definition, icon and current progress.

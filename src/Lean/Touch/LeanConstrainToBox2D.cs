@@ -1,4 +1,3 @@
-using Lean.Common;
 using UnityEngine;
 
 namespace Lean.Touch

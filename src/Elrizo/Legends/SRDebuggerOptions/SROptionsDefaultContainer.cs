@@ -21,7 +21,6 @@ using Elrizo.Legends.Utils;
 using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.View.Map;
 using Elrizo.Legends.Model.Metagame.Map.Quests;
-using SRDebugger.UI;
 using JetBrains.Annotations;
 
 namespace Elrizo.Legends.SRDebuggerOptions

@@ -1,6 +1,3 @@
-using Animancer;
-using Battlechest.Tilemaps;
-using HighlightPlus;
 using Elrizo.Battlechest.Common.Game.AI;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;
@@ -16,7 +13,6 @@ using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Game.Utils;
 using Elrizo.Legends.View.Hud;
 using Lean.Touch;
-using RoboRyanTron.Unite2017.Variables;
 using SmartFormat.Extensions;
 using System;
 using System.Collections;

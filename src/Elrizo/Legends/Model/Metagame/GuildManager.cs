@@ -1,5 +1,4 @@
 using System;
-using Common.Logging;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Legends.Model.Metagame.Items;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Logging;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Screens.Transition;
 using Elrizo.Legends.View.Screens.WorldMap;

@@ -12,8 +12,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 
-using UI.Dialogs;
-using UI.Windows;
 
 namespace Elrizo.Legends.Services.UserReports
 {

@@ -7,7 +7,6 @@ using UnityEngine;
 using Elrizo.Communication.Objects;
 using Elrizo.TileMap.UI.Tools;
 using Elrizo.Legends.Model.Metagame.Map;
-using FoE.Core.Persistence;
 using Elrizo.Legends.Model.Map;
 using Elrizo.Legends.Model.Metagame.GuildTransition;
 using Elrizo.Legends.Model.Metagame.Map.Assigners;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using God;
 using Elrizo.AssetBundles;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;

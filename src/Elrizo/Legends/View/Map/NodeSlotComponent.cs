@@ -11,7 +11,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Metagame.Campaign;
-using I2.Loc;
 
 namespace Elrizo.Legends.View.Map
 {

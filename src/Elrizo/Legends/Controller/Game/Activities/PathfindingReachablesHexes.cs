@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Battlechest.Grid;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Model.Game;
@@ -10,7 +9,6 @@ using Elrizo.Legends.View.Game.Skills;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Game.Utils;
 using Elrizo.Legends.View.Hud;
-using RTLTMPro;
 using UnityEngine;
 
 namespace Elrizo.Legends.Controller.Game.Activities

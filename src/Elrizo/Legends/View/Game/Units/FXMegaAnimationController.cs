@@ -1,4 +1,3 @@
-using FXMaker;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.Utils.Collections;
 using Elrizo.Legends.View.Game.Action;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Metagame.Screens.Metagame.Season;
 using Elrizo.Legends.Model.Metagame.Season;
-using PlayFab.EconomyModels;
 using UnityEngine.UI;
 using CurrencyPair = Elrizo.Legends.Utils.Pair<string,int>;
 using DarkTonic.MasterAudio;

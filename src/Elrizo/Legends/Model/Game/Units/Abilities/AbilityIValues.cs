@@ -3,7 +3,6 @@ using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Units.Abilities.Actions;
 using Elrizo.Legends.Units.Abilities.Actions.Attack;
 using Elrizo.Legends.Utils;
-using RTLTMPro;
 using UnityEngine;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities

@@ -1,4 +1,3 @@
-using DataImport;
 using UnityEngine;
 
 namespace Elrizo.Legends.View.Map.Screens.Store

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DataImport;
 using Elrizo.Legends.Model.Metagame.Stats;
 using UnityEngine;
 using UnityEngine.Serialization;

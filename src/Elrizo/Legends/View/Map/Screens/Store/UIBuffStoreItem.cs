@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using DataImport;
 using DG.Tweening;
 using ExoSkeleton.Code;
 using Elrizo.ExoSkeleton;
@@ -10,7 +9,6 @@ using Elrizo.Legends.Model.Metagame.Inventory;
 using Elrizo.Legends.Model.Metagame.Stats;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map.Screens.Store;
-using Sirenix.Utilities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
