@@ -4,12 +4,14 @@ using System.Collections.Generic;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace DG.Tweening
 {
     public static partial class DOTween
     {
         static readonly List<Tween> tweens = new List<Tween>();
+        static DOTweenDriver driver;
 
         // Advances every playing tween; the engine's frame loop calls it once a frame.
         public static void ManualUpdate(float deltaTime, float unscaledDeltaTime)
@@ -17,6 +19,7 @@ namespace DG.Tweening
             foreach (var t in tweens.ToArray())
             {
                 if (!t.active || !t.playing || t.sequenceParent != null) continue;
+                if (t.target is Object o && o == null) { Kill(t); continue; }
                 var step = (t.isIndependentUpdate ? unscaledDeltaTime : deltaTime) * t.timeScale;
                 t.Goto(t.position + step);
                 if (t.complete && t.autoKill) Kill(t);
@@ -92,6 +95,12 @@ namespace DG.Tweening
 
         internal static T Register<T>(T tween) where T : Tween
         {
+            if (driver == null)
+            {
+                var go = new GameObject("[DOTween]") { hideFlags = HideFlags.HideAndDontSave };
+                Object.DontDestroyOnLoad(go);
+                driver = go.AddComponent<DOTweenDriver>();
+            }
             tweens.Add(tween);
             return tween;
         }
@@ -111,6 +120,15 @@ namespace DG.Tweening
         static bool Matches(Tween t, object targetOrId)
         {
             return ReferenceEquals(t, targetOrId) || Equals(t.target, targetOrId) || Equals(t.id, targetOrId);
+        }
+    }
+
+    // Hidden behaviour that the engine's frame loop updates; it advances the tweens by the frame's time.
+    internal sealed class DOTweenDriver : MonoBehaviour
+    {
+        void Update()
+        {
+            DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
         }
     }
 }
