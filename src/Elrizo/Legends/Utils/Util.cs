@@ -13,7 +13,6 @@ using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.View.Game.FX;
 using Elrizo.Legends.Services.Platform;
 using System.Linq;
-using Elrizo.Legends.Utils.KeyValues;
 
 namespace Elrizo.Legends.Utils
 {

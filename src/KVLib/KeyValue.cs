@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Text;
+using Elrizo.Legends.Model.Game.Units.Abilities;
 
-namespace Elrizo.Legends.Utils.KeyValues
+namespace KVLib
 {
     public class IntValueData : IValue
     {
@@ -164,6 +168,10 @@ namespace Elrizo.Legends.Utils.KeyValues
         {
             // Copies the sequence, replacing any earlier children.
             this.children = new List<KeyValue>(children);
+            foreach (var child in this.children)
+            {
+                child.Parent = this;
+            }
             return this;
         }
 
@@ -174,6 +182,7 @@ namespace Elrizo.Legends.Utils.KeyValues
                 children = new List<KeyValue>();
             }
             children.Add(kv);
+            kv.Parent = this;
             return this;
         }
 
@@ -194,6 +203,72 @@ namespace Elrizo.Legends.Utils.KeyValues
             {
                 return key;
             }
+        }
+
+        /// <summary>
+        /// The node that holds this one as a child; null for a root.
+        /// </summary>
+        public KeyValue Parent { get; private set; }
+
+        /// <summary>
+        /// Never null: a node without children gives an empty sequence.
+        /// </summary>
+        public IEnumerable<KeyValue> Children
+        {
+            get
+            {
+                return children ?? Enumerable.Empty<KeyValue>();
+            }
+        }
+
+        /// <summary>
+        /// The first child with this exact key, or null when there is none.
+        /// </summary>
+        public KeyValue this[string childKey]
+        {
+            get
+            {
+                return children == null ? null : children.FirstOrDefault(child => child.key == childKey);
+            }
+        }
+
+        /// <summary>
+        /// The value as text (numbers in the invariant culture); null for a key-only node. Setting
+        /// it stores the text as the node's value.
+        /// </summary>
+        public string Value
+        {
+            get
+            {
+                if (value == null || value.ObjectValue == null)
+                {
+                    return null;
+                }
+                return Convert.ToString(value.ObjectValue, CultureInfo.InvariantCulture);
+            }
+            set
+            {
+                this.value = new ObjectValueData(value);
+            }
+        }
+
+        public string GetString()
+        {
+            return Value;
+        }
+
+        /// <summary>
+        /// Text is read in the invariant culture, so "0.5" means a half on every machine; text that
+        /// is not a number throws.
+        /// </summary>
+        public float GetFloat()
+        {
+            return float.Parse(Value, NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        public int GetInt()
+        {
+            return int.Parse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture);
         }
         public int IntValue
         {
