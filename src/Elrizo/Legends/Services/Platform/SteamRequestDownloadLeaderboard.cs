@@ -56,7 +56,7 @@ namespace Elrizo.Legends.Services.Platform {
             // TotalEntries counts the whole board, not just the requested range.
             totalEntries = SteamUserStats.GetLeaderboardEntryCount(hSteamLeaderboard);
 
-            ELeaderboardDataRequest eLeaderboardDataRequest = requestType;
+            ELeaderboardDataRequest eLeaderboardDataRequest = (ELeaderboardDataRequest)requestType;
             SteamAPICall_t hSteamAPICall = SteamUserStats.DownloadLeaderboardEntries(hSteamLeaderboard, eLeaderboardDataRequest, rangeStart, rangeEnd);
             if (hSteamAPICall != SteamAPICall_t.Invalid) {
                 leaderboardScoresDownloadedCallResult = CallResult<LeaderboardScoresDownloaded_t>.Create(OnLeaderboardScoresDownloaded);
