@@ -8,7 +8,6 @@
     using Elrizo.Legends.Model.Game.Units.Abilities;
     using Elrizo.Legends.Model.Metagame.Adventures;
     using Elrizo.Legends.Model.Metagame.Heroes;
-    using NewRandomWrapper = Elrizo.Legends.View.Utils.Random.NewRandomWrapper;
 
     namespace Elrizo.Legends.Model.Metagame
     {
