@@ -18,6 +18,7 @@ using UnityEngine.UI;
 using Elrizo.Utils;
 using Elrizo.Legends.Plugins.Narrator;
 using Elrizo.AssetBundles;
+using Events = Elrizo.Legends.Events;
 
 /// <summary>
 /// Shows the fighting units as portraits in turn order, keeping initiativePositions[0] as the
