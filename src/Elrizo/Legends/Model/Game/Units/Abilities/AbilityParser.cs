@@ -21,7 +21,7 @@ using Debug = UnityEngine.Debug;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {
-    public class AbilityParser : BaseLogicParser
+    public partial class AbilityParser : BaseLogicParser
     {
         public string actionContextId;
         public Dictionary<string, ParseConfig> aiConsiderationSources;

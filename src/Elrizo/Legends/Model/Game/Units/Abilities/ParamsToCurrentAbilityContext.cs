@@ -21,7 +21,9 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
             FIELD_FLOAT,
             FIELD_INTEGER,
             FIELD_EXPRESSION,
-            FIELD_OBJECT
+            FIELD_OBJECT,
+            FIELD_STRING,
+            FIELD_INT = FIELD_INTEGER
         }
     }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Elrizo.Legends.Model.Common.Parsers;
 using UnityEngine;
-using static ParamTypesDefinitions;
+using static Elrizo.Legends.Model.Game.Units.Abilities.ParamTypesDefinitions;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {
