@@ -239,7 +239,7 @@ public class FullMetagameSessionData : MonoBehaviour
             SROptions.Current.DefaultContainer.QuestAssignmentStrategy = "questAssigner-roguelike";
         }
 
-        MetagameManager.instance.Player.AdventureManager.CreateNewAdventure(adventureId, isNewSave: true);
+        MetagameManager.instance.Player.AdventureManager.CreateNewAdventure(adventureId, triggerSave: true);
         StartGame();
     }
 

@@ -48,7 +48,7 @@ namespace Elrizo.Legends.Model.Metagame.Adventures
         /// Out-of-range saved values fall back to the default instead of casting to an undefined
         /// enum.
         /// </summary>
-        public static AdventureDifficulty SafeConvert(int value, AdventureDifficulty defaultValue)
+        public static AdventureDifficulty SafeConvert(this int value, AdventureDifficulty defaultValue)
         {
             if (Enum.IsDefined(typeof(AdventureDifficulty), value))
             {

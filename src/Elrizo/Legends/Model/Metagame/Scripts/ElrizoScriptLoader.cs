@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Elrizo.Legends.Model.Metagame.Scripts
 {
-    public class ElrizoScriptLoader : ScriptLoaderBase
+    public partial class ElrizoScriptLoader : ScriptLoaderBase
     {
         private Dictionary<string, TextAsset> loadedScripts = new Dictionary<string, TextAsset>();
         private List<string> loadedFolders = new List<string>();
