@@ -63,24 +63,26 @@ namespace Elrizo.Legends.Model.Metagame.Map.Quests.Lua
             scriptManager.LoadScripts("Balance/Items");
             scriptManager.LoadScripts("Balance/QuestsCustomFunctions");
 
-            // NoReflectionAllowed makes each registration require a prebuilt descriptor instead of
-            // runtime reflection, so every type passed here needs one.
-            UserData.RegisterType<Helper>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<MapQuestDefinition>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<QuestCondition>(InteropAccessMode.NoReflectionAllowed);
+            // The types are registered in the default mode. NoReflectionAllowed needs a prebuilt
+            // descriptor for each type and none is built here, so MoonSharp refused every such
+            // registration ("Can't create a StandardUserDataDescriptor under a NoReflectionAllowed
+            // access mode") and the metagame could not start.
+            UserData.RegisterType<Helper>(InteropAccessMode.Default);
+            UserData.RegisterType<MapQuestDefinition>(InteropAccessMode.Default);
+            UserData.RegisterType<QuestCondition>(InteropAccessMode.Default);
 
-            UserData.RegisterType<MapQuestType>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<MapQuestStatus>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<MapQuestType>(InteropAccessMode.Default);
+            UserData.RegisterType<MapQuestStatus>(InteropAccessMode.Default);
 
-            UserData.RegisterType<Cinematic>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<CinematicItem>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<CinematicMapHelper>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<Vector3>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<GameObject>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<AbilityContext>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<SerializableAbilityContext>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<Cinematic>(InteropAccessMode.Default);
+            UserData.RegisterType<CinematicItem>(InteropAccessMode.Default);
+            UserData.RegisterType<CinematicMapHelper>(InteropAccessMode.Default);
+            UserData.RegisterType<Vector3>(InteropAccessMode.Default);
+            UserData.RegisterType<GameObject>(InteropAccessMode.Default);
+            UserData.RegisterType<AbilityContext>(InteropAccessMode.Default);
+            UserData.RegisterType<SerializableAbilityContext>(InteropAccessMode.Default);
 
-            UserData.RegisterType<Color>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<Color>(InteropAccessMode.Default);
             // Each RegisterSimpleFunc or RegisterSimpleAction call sets up the conversion for one
             // delegate signature; a Lua closure assigned to a field of a signature not listed here
             // has no conversion set up in this method.
@@ -104,59 +106,59 @@ namespace Elrizo.Legends.Model.Metagame.Map.Quests.Lua
             ScriptHelper.RegisterSimpleAction<bool>();
 
             //DIALOGS
-            UserData.RegisterType<DialogLuaHelperLoader.Helper>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<Dialog>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<DialogNode>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<DialogNode.DialogNodeType>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<DialogLuaHelperLoader.Helper>(InteropAccessMode.Default);
+            UserData.RegisterType<Dialog>(InteropAccessMode.Default);
+            UserData.RegisterType<DialogNode>(InteropAccessMode.Default);
+            UserData.RegisterType<DialogNode.DialogNodeType>(InteropAccessMode.Default);
             ScriptHelper.RegisterSimpleFunc<Dialog, DialogNode, bool>();
             ScriptHelper.RegisterSimpleFunc<Dialog, DialogNode, string>();
             ScriptHelper.RegisterSimpleAction<Dialog>();
             ScriptHelper.RegisterSimpleAction<Dialog, DialogNode>();
 
-            UserData.RegisterType<IGuildManager>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<MapNodeDataComponent>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<MapNodeNeighbourComponent>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<MapNodeRuntimeComponent>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<IGuildManager>(InteropAccessMode.Default);
+            UserData.RegisterType<MapNodeDataComponent>(InteropAccessMode.Default);
+            UserData.RegisterType<MapNodeNeighbourComponent>(InteropAccessMode.Default);
+            UserData.RegisterType<MapNodeRuntimeComponent>(InteropAccessMode.Default);
 
             ScriptHelper.RegisterSimpleFunc<MapQuestStatus, bool>();
             ScriptHelper.RegisterSimpleFunc<MapNodeDataComponent, bool>();
-            UserData.RegisterType<List<MapNodeDataComponent>>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<List<MapNodeDataComponent>>(InteropAccessMode.Default);
 			
-            UserData.RegisterType<ResultProvider>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<ResultLuaHelper.LuaResultProvider>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<ResultProvider>(InteropAccessMode.Default);
+            UserData.RegisterType<ResultLuaHelper.LuaResultProvider>(InteropAccessMode.Default);
             ScriptHelper.RegisterSimpleFunc<ResultProvider>();
-            UserData.RegisterType<Result>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<List<Result>>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<Result>(InteropAccessMode.Default);
+            UserData.RegisterType<List<Result>>(InteropAccessMode.Default);
             ScriptHelper.RegisterDictionary<string, object>();
             ScriptHelper.RegisterSimpleFunc<Dictionary<string, object>>();
 
-            UserData.RegisterType<Hero>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<HeroDefinition>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<Elrizo.Legends.Model.Game.Units.UnitDefinition>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<List<Hero>>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<Hero>(InteropAccessMode.Default);
+            UserData.RegisterType<HeroDefinition>(InteropAccessMode.Default);
+            UserData.RegisterType<Elrizo.Legends.Model.Game.Units.UnitDefinition>(InteropAccessMode.Default);
+            UserData.RegisterType<List<Hero>>(InteropAccessMode.Default);
             ScriptHelper.RegisterSimpleAction<List<Hero>>();
 
-            UserData.RegisterType<Challenge>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<RandomChallenge>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<Challenge>(InteropAccessMode.Default);
+            UserData.RegisterType<RandomChallenge>(InteropAccessMode.Default);
 
-            UserData.RegisterType<StoreContent>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<StoreContent>(InteropAccessMode.Default);
             ScriptHelper.RegisterSimpleFunc<StoreContent>();
 
-            UserData.RegisterType<IStoreContentProvider>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<IStoreContentProvider>(InteropAccessMode.Default);
             ScriptHelper.RegisterSimpleFunc<IStoreContentProvider>();
 
-            UserData.RegisterType<PersistentStoreContentProvider>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<PersistentStoreContentProvider>(InteropAccessMode.Default);
 
-            UserData.RegisterType<MapNodeVisual>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<List<string>>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<List<MapQuestStatus>>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<MapNodeVisual>(InteropAccessMode.Default);
+            UserData.RegisterType<List<string>>(InteropAccessMode.Default);
+            UserData.RegisterType<List<MapQuestStatus>>(InteropAccessMode.Default);
             
             ScriptHelper.RegisterSimpleAction<object>();
             ScriptHelper.RegisterSimpleAction<System.Collections.IList>();
-            UserData.RegisterType<List<object>>(InteropAccessMode.NoReflectionAllowed);
-            UserData.RegisterType<System.Collections.IList>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<List<object>>(InteropAccessMode.Default);
+            UserData.RegisterType<System.Collections.IList>(InteropAccessMode.Default);
             
-            UserData.RegisterType<PriorityAndSlots>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<PriorityAndSlots>(InteropAccessMode.Default);
 
             ScriptHelper.RegisterSimpleFunc<PriorityAndSlots>();
             ScriptHelper.RegisterSimpleFunc<int[]>();
@@ -165,7 +167,7 @@ namespace Elrizo.Legends.Model.Metagame.Map.Quests.Lua
             ScriptHelper.RegisterSimpleFunc<float>();
             ScriptHelper.RegisterSimpleFunc<Table>();
             
-            UserData.RegisterType<DarknessBar>(InteropAccessMode.NoReflectionAllowed);
+            UserData.RegisterType<DarknessBar>(InteropAccessMode.Default);
 
             // These parser Init calls run after the shared registrations, so anything they
             // register is added to the set above.
