@@ -15,7 +15,7 @@ using SRF;
 using SRF.Service;
 using UnityEngine;
 using UnityEngine.Networking;
-using TurnActionController = Elrizo.Legends.Model.Game.TurnActionController;
+using TurnActionController = global::TurnActionController;
 using Unit = Elrizo.Legends.Model.Game.Units.Unit;
 using System.IO;
 using Elrizo.Legends.Model.Game;
