@@ -3,7 +3,7 @@ using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Path;
+using static Elrizo.Legends.Model.Game.Units.Path;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Encounters;
 using Elrizo.Legends.Model.Metagame.Heroes;

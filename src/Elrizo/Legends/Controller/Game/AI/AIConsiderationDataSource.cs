@@ -1,5 +1,4 @@
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Path;
 
 namespace Elrizo.Legends.Controller.Game.AI
 {

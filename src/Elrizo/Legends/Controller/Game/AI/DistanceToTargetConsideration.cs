@@ -6,7 +6,6 @@ using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Path;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

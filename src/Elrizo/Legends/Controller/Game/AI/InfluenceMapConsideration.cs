@@ -7,7 +7,6 @@ using Elrizo.Legends.HexaGrid.Common.InfluenceMaps;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Path;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Elrizo.Legends.HexaGrid.Common.InfluenceMaps;
 using Elrizo.Legends.Model.Game.Units;
-using Elrizo.Legends.Model.Game.Units.Path;
 using UnityEngine;
 
 namespace Elrizo.Legends.Controller.Game.AI

@@ -11,7 +11,7 @@ using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game.Search;
 using Elrizo.Legends.Model.Game.Units.Abilities.LuaParser;
 using Elrizo.Legends.Model.Metagame;
-using Elrizo.Legends.Model.Metagame.Encounters.EncounterHelper;
+using static Elrizo.Legends.Model.Metagame.Encounters.EncounterHelper;
 using Elrizo.Legends.Model.Metagame.Scripts;
 using Elrizo.Legends.Utils;
 using KVLib;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Elrizo.Legends.Model.Game.Units.States;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {

@@ -15,7 +15,7 @@ using Elrizo.Legends.Model.Metagame.Results;
 using Elrizo.Legends.Model.Metagame.Scripts;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map;
-using Elrizo.Legends.View.Map.EmergentEventManager;
+using PriorityAndSlots = Elrizo.Legends.View.Map.EmergentEventManager.PriorityAndSlots;
 using Elrizo.Legends.View.Map.Screens.Darkness;
 using Elrizo.Legends.View.Map.Visuals;
 using Elrizo.Legends.View.Map.Visuals.Elements;
