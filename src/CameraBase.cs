@@ -479,7 +479,7 @@ public class CameraBase : MonoSingleton<CameraBase> {
     /// adjusting components.
     /// </summary>
     public void FightEndedHandler(FightEnded theEvent) {
-        if (theEvent.group != FightEnded.Group.encounter) {
+        if (theEvent.group != Elrizo.Legends.Model.Game.Units.UnitGroup.BadSide) {
             checkEncounterLimits = false;
             cinematicCamera.CameraAdjust = false;
             gameplayCamera.CameraAdjust = false;

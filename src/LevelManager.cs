@@ -198,7 +198,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 
         // A Heroes result is a win. It moves to the next room if one remains; otherwise it runs
         // victory. Any other group goes to defeat.
-        if (theEvent.group == UnitGroup.Heroes)
+        if (theEvent.group == UnitGroup.GoodSide)
         {
             Stage.instance.ReviveHeroes();
             if (currEncounterIndex + 1 < encounters.Count)

@@ -72,7 +72,7 @@ public class NewHealthBarOverUnit : MonoBehaviour
     /// </summary>
     public void SetColor(UnitGroup unitUnitGroup) {
         
-        if (unitUnitGroup == UnitGroup.ALLY)
+        if (unitUnitGroup == UnitGroup.GoodSide)
         {
             var config = initiativeAsset.GetPortraitInitiativeConfig(PortraitInitiativeType.Ally);
             lifebar.SetColors(config.lifeColor,config.buffColor,config.debuffColor);

@@ -460,7 +460,7 @@ public class UIFightNavController : UINavController
 
 		// Focus goes back to the battlefield only on a human-controlled turn while the fight is
 		// running.
-		if ((Stage.instance.initiative.ActiveUnit.unitGroup == UnitGroup.TEAM_01
+		if ((Stage.instance.initiative.ActiveUnit.unitGroup == UnitGroup.GoodSide
 			|| Stage.TakeOverAICheat)
 			&& !Stage.instance.initiative.ActiveUnit.isAI
 			&& Stage.instance.isFighting)

@@ -113,18 +113,18 @@ namespace Elrizo.Legends.Utils
 
         public static bool MatchesTeam(UnitGroup source, UnitGroup target, TeamFilter filter)
         {
-            // Cinematic units never match any filter, not even TF_ANY.
+            // Cinematic units never match any filter, not even TEAM_ALL.
             if (source == UnitGroup.CinematicSide || target == UnitGroup.CinematicSide)
             {
                 return false;
             }
             switch (filter)
             {
-                case TeamFilter.TF_ANY:
+                case TeamFilter.TEAM_ALL:
                     return true;
-                case TeamFilter.TF_ENEMIES:
+                case TeamFilter.TEAM_ENEMY:
                     return source != target;
-                case TeamFilter.TF_FRIENDS:
+                case TeamFilter.TEAM_FRIENDLY:
                     return source == target;
             }
             // Unlisted filter values match nothing.

@@ -54,6 +54,17 @@
             INVALID_WALK_101000,
             INVALID_WALK_010100,
             INVALID_WALK_010001,
-            INVALID_WALK_001010
+            INVALID_WALK_001010,
+
+            /// <summary>
+            /// States of the targeting view, after the walk groups so the numbers above stay.
+            /// </summary>
+            TARGET,
+            ENEMY,
+            TARGET_CANDIDATE,
+            OUT_OF_RANGE,
+            ANIMATION,
+            ANIMATION_RED,
+            VERMELHO
         }
     }

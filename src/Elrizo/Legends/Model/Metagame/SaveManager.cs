@@ -31,7 +31,9 @@
             DELETED,
             HEADER,
             VALID,
-            FORCE_UPDATE
+            FORCE_UPDATE,
+            // The status of a slot that no read has set.
+            UNINITIALIZED = EMPTY
         };
 
         /// <summary>

@@ -382,7 +382,7 @@ namespace Elrizo.Legends.View.Hud {
 				// Buttons are shown only on a human-controlled turn during a fight: either the
 				// active unit is a hero, or the cheat is on, and in both cases the unit must not
 				// be AI.
-				if(Model.Game.Stage.instance.initiative.ActiveUnit.unitGroup == UnitGroup.Hero || Model.Game.Stage.TakeOverAICheat) {
+				if(Model.Game.Stage.instance.initiative.ActiveUnit.unitGroup == UnitGroup.GoodSide || Model.Game.Stage.TakeOverAICheat) {
 					if(!Model.Game.Stage.instance.initiative.ActiveUnit.isAI && Model.Game.Stage.instance.isFighting)
 						HighlightStuff();
 				}

@@ -662,7 +662,7 @@ namespace Elrizo.Legends.View.Hud
             if (cinematicManager != null && cinematicManager.isCinematicRunning) return;
             if (highlightStuff)
             {
-                if (Stage.instance.initiative.ActiveUnit.unitGroup == UnitGroup.PLAYER || Stage.TakeOverAICheat)
+                if (Stage.instance.initiative.ActiveUnit.unitGroup == UnitGroup.GoodSide || Stage.TakeOverAICheat)
                 {
                     if (!Stage.instance.initiative.ActiveUnit.isAI && Stage.instance.isFighting)
                     {

@@ -40,7 +40,11 @@
             Uncompleted = 0,
             Completed = 1,
             CompletedAndNotified = 2,
-            Ignore = 999
+            Ignore = 999,
+            // Names that the save code uses: not completed yet, and above every completed state.
+            Locked = Uncompleted,
+            Unlocked = Uncompleted,
+            Hidden = Ignore
         }
 
         /// <summary>

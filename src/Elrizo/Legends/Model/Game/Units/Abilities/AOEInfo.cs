@@ -8,7 +8,15 @@
         {
             RANGE_CIRCLE,
             RANGE_TUNNEL,
-            RANGE_CONE
+            RANGE_CONE,
+            RANGE_LINE,
+            CENTER,
+            // Names that the fight code and the ability data use for the same shapes: the hexes
+            // within range of the centre, and the hexes on the line from the source.
+            CIRCLE = RANGE_CIRCLE,
+            DIAMOND = RANGE_CIRCLE,
+            LINE = RANGE_LINE,
+            LINE_TOPOLOGY = RANGE_LINE
         }
 
         /// <summary>
