@@ -115,8 +115,8 @@ public class PlatformServicesTest : MonoBehaviour
     }
 
     public void CheckSlotSyncStatus(int idx) {
-        SaveGameMetadata localSlot = new SaveGameMetadata(SaveGameManager.GetSlotData(idx), isLocal: true);
-        SaveGameMetadata remoteSlot = new SaveGameMetadata(cloudSrv.GetCachedSlot(idx), isLocal: true);
+        SaveGameMetadata localSlot = new SaveGameMetadata(SaveGameManager.GetSlotData(idx), deserialize: true);
+        SaveGameMetadata remoteSlot = new SaveGameMetadata(cloudSrv.GetCachedSlot(idx), deserialize: true);
         
         // This only logs the status. Neither the local slot nor the remote slot is changed.
         SaveGameSyncStatus result = SaveGameMetadata.GetSyncStatus(localSlot, remoteSlot);
@@ -187,8 +187,8 @@ public class PlatformServicesTest : MonoBehaviour
         // Slots are numbered 1 to 3 here, and the same numbers are passed to both SaveGameManager
         // and the cloud service.
         for (int i = 1; i <= 3; ++i) {
-            SaveGameMetadata local = new SaveGameMetadata(SaveGameManager.GetSlotData(i), isLocal: true);
-            SaveGameMetadata remote = new SaveGameMetadata(cloudSrv.GetCachedSlot(i), isLocal: true);
+            SaveGameMetadata local = new SaveGameMetadata(SaveGameManager.GetSlotData(i), deserialize: true);
+            SaveGameMetadata remote = new SaveGameMetadata(cloudSrv.GetCachedSlot(i), deserialize: true);
             string eTag = cloudSrv.GetCachedETag(i);
             SaveGameSyncStatus syncRes = SaveGameMetadata.GetSyncStatus(local, remote);
             outCloud.text += string.Format("slot {0} sync status: {1} eTag: {2}\n", i, syncRes, eTag);

@@ -202,7 +202,7 @@ namespace Elrizo.Legends
             {
                 // Only DELETED and the two reconcile states add a badge. The other states leave it
                 // as set by the status check above.
-                var status = SaveGameMetadata.GetSyncStatus(local: loc, remote: rem);
+                var status = SaveGameMetadata.GetSyncStatus(loc, rem);
                 switch (status)
                 {
                     case SaveGameSyncStatus.UNKNOWN:

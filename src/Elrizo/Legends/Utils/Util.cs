@@ -68,7 +68,7 @@ namespace Elrizo.Legends.Utils
                 return 0f;
             }
         }
-        public static Color Color(int r, int g, int b, int a)
+        public static Color Color(int r, int g, int b, int a = 255)
         {
             // Maps each 0..255 channel to 0..1, so 128 gives about 0.502. Values are not clamped.
             float f = 255.0f;

@@ -425,7 +425,7 @@ namespace Elrizo.Legends.Model.Game {
             processingEndTurn = false;
         }
 
-        public void BroadcastEvent(String eventId, AbilityContext context, string[] debugKeys = null) {
+        public void BroadcastEvent(String eventId, AbilityContext context, params string[] debugKeys) {
 
             if(AbilityActionDebugHelper.printBreadcrumbsOnExecute) {
                 string breadcrums = debugKeys == null ? null : String.Join(", ", debugKeys.Select(s => String.Format("[{0}={1}]", s, context.GetObject(s))));

@@ -22,7 +22,7 @@ namespace Elrizo.Legends.HexaGrid.Common.InfluenceMaps
         /// <summary>
         /// The other map must be at least as long as this one. Example: 2 + 3 * 0.5 gives 3.5.
         /// </summary>
-        public InfluenceMap Add(InfluenceMap map, float factor)
+        public InfluenceMap Add(InfluenceMap map, float factor = 1f)
         {
             for (int i = 0; i < values.Length; ++i)
             {
@@ -36,7 +36,7 @@ namespace Elrizo.Legends.HexaGrid.Common.InfluenceMaps
             return this;
         }
 
-        public InfluenceMap Multiply(InfluenceMap map, float factor)
+        public InfluenceMap Multiply(InfluenceMap map, float factor = 1f)
         {
             for (int i = 0; i < values.Length; ++i)
             {

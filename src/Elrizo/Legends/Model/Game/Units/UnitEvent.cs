@@ -21,7 +21,7 @@ namespace Elrizo.Legends.Model.Game.Units
         public string activityId;
         public string castFXId;
 
-        public UnitStartedActivity(Unit unit, string activityId, string castFXId) : base(unit)
+        public UnitStartedActivity(Unit unit, string activityId, string castFXId = null) : base(unit)
         {
             this.activityId = activityId;
             this.castFXId = castFXId;

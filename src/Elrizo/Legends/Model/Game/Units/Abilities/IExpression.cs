@@ -8,7 +8,7 @@
         IExpression
         {
             public int GetInt(IAbilityContext context);
-            public float GetFloat(IAbilityContext context);
+            public float GetFloat(IAbilityContext context = null);
             public object GetObject(IAbilityContext context);
 
             /// <summary>
