@@ -67,7 +67,7 @@ namespace Elrizo.Legends.Utils
                 return 0f;
             }
         }
-        public static Color Color(int r, int g, int b, int a)
+        public static Color Color(int r, int g, int b, int a = 255)
         {
             // Maps each 0..255 channel to 0..1, so 128 gives about 0.502. Values are not clamped.
             float f = 255.0f;
@@ -112,18 +112,18 @@ namespace Elrizo.Legends.Utils
 
         public static bool MatchesTeam(UnitGroup source, UnitGroup target, TeamFilter filter)
         {
-            // Cinematic units never match any filter, not even TF_ANY.
+            // Cinematic units never match any filter, not even TEAM_ALL.
             if (source == UnitGroup.CinematicSide || target == UnitGroup.CinematicSide)
             {
                 return false;
             }
             switch (filter)
             {
-                case TeamFilter.TF_ANY:
+                case TeamFilter.TEAM_ALL:
                     return true;
-                case TeamFilter.TF_ENEMIES:
+                case TeamFilter.TEAM_ENEMY:
                     return source != target;
-                case TeamFilter.TF_FRIENDS:
+                case TeamFilter.TEAM_FRIENDLY:
                     return source == target;
             }
             // Unlisted filter values match nothing.

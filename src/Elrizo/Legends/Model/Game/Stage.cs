@@ -3,7 +3,7 @@ using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Path;
+using static Elrizo.Legends.Model.Game.Units.Path;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Encounters;
 using Elrizo.Legends.Model.Metagame.Heroes;
@@ -425,7 +425,7 @@ namespace Elrizo.Legends.Model.Game {
             processingEndTurn = false;
         }
 
-        public void BroadcastEvent(String eventId, AbilityContext context, string[] debugKeys = null) {
+        public void BroadcastEvent(String eventId, AbilityContext context, params string[] debugKeys) {
 
             if(AbilityActionDebugHelper.printBreadcrumbsOnExecute) {
                 string breadcrums = debugKeys == null ? null : String.Join(", ", debugKeys.Select(s => String.Format("[{0}={1}]", s, context.GetObject(s))));

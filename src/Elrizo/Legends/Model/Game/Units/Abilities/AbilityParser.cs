@@ -11,7 +11,7 @@ using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game.Search;
 using Elrizo.Legends.Model.Game.Units.Abilities.LuaParser;
 using Elrizo.Legends.Model.Metagame;
-using Elrizo.Legends.Model.Metagame.Encounters.EncounterHelper;
+using static Elrizo.Legends.Model.Metagame.Encounters.EncounterHelper;
 using Elrizo.Legends.Model.Metagame.Scripts;
 using Elrizo.Legends.Utils;
 using KVLib;
@@ -21,7 +21,7 @@ using Debug = UnityEngine.Debug;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {
-    public class AbilityParser : BaseLogicParser
+    public partial class AbilityParser : BaseLogicParser
     {
         public string actionContextId;
         public Dictionary<string, ParseConfig> aiConsiderationSources;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Elrizo.Legends.Model.Game.Units.States;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {
@@ -21,7 +20,9 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
             FIELD_FLOAT,
             FIELD_INTEGER,
             FIELD_EXPRESSION,
-            FIELD_OBJECT
+            FIELD_OBJECT,
+            FIELD_STRING,
+            FIELD_INT = FIELD_INTEGER
         }
     }
 
