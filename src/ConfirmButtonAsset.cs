@@ -5,13 +5,6 @@ using UnityEngine;
 /// <summary>
 /// Cost shown on a confirm button, with a frame, chance and mask sprite for each type.
 /// </summary>
-public enum ConfirmButtonCostType
-{
-    None,
-    ActionPoints,
-    ClownCopsChance,
-}
-
 [System.Serializable]
 public class ConfirmButtonCostConfig
 {
