@@ -17,25 +17,33 @@ namespace Elrizo.Legends.View.Map
 
         private Animator animator;
 
-        void Awake()
+        /// <summary>
+        /// Fetched on first use, since a banner that was never active has not run Awake.
+        /// </summary>
+        private Animator Animator
         {
-            animator = GetComponent<Animator>();
+            get
+            {
+                if (animator == null)
+                    animator = GetComponent<Animator>();
+                return animator;
+            }
         }
 
         public float PlayStartAnim()
         {
-            animator.Play(startState, 0, 0f);
+            Animator.Play(startState, 0, 0f);
             return startLength;
         }
 
         public void PlayIdleAnim()
         {
-            animator.Play(idleState, 0, 0f);
+            Animator.Play(idleState, 0, 0f);
         }
 
         public float PlayHideAnim()
         {
-            animator.Play(hideState, 0, 0f);
+            Animator.Play(hideState, 0, 0f);
             return hideLength;
         }
     }
