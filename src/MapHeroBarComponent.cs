@@ -33,7 +33,7 @@ public class MapHeroBarComponent : MonoBehaviour, IUIWindow
 
         // Registration's last flag is true only when no AdventureMetagameManager is in the scene.
         MonoSingleton<UIManager>.Instance.RegisterWindow("map_heroes_bar", this,
-            FindObjectOfType<AdventureMetagameManager>() == null);
+            FindObjectOfType<AdventureMetagameManager>() == null, false);
     }
 
     // Start is called before the first frame update

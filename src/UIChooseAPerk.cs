@@ -18,20 +18,20 @@ public class UIChooseAPerk : MonoBehaviour, IUIWindow
         var visiblitiyOnOpen = new UIManager.WindowsVisibilityMatrix();
         visiblitiyOnOpen.onShowWindow = new();
         // Opening this window hides these three map panels without closing every other window.
-        visiblitiyOnOpen.onShowWindow.Add(new("map_darkness_level",new(false, hideAllWindows:false) ));
-        visiblitiyOnOpen.onShowWindow.Add(new("map_heroes_bar",new(false, hideAllWindows:false) ));
-        visiblitiyOnOpen.onShowWindow.Add(new("map_inventory",new(false, hideAllWindows:false) ));
+        visiblitiyOnOpen.onShowWindow.Add(new("map_darkness_level",new(false, isInteractable:false) ));
+        visiblitiyOnOpen.onShowWindow.Add(new("map_heroes_bar",new(false, isInteractable:false) ));
+        visiblitiyOnOpen.onShowWindow.Add(new("map_inventory",new(false, isInteractable:false) ));
 
         // Only with an AdventureMetagameManager in the scene is the darkness level shown again
         // when this window hides.
         if(FindObjectOfType<AdventureMetagameManager>() != null)
         {
             visiblitiyOnOpen.onHideWindow = new();
-            visiblitiyOnOpen.onHideWindow.Add(new("map_darkness_level",new(true, hideAllWindows:true) ));
+            visiblitiyOnOpen.onHideWindow.Add(new("map_darkness_level",new(true, isInteractable:true) ));
         }
         // Registered under "camp_choose_a_perk" with priority 1000, closed by hide-all, and kept
         // open when components refresh.
-        uiManager.RegisterWindow("camp_choose_a_perk", this, closeOnHideAllWindows: true, keepOpenOnRefreshComponents: true,
+        uiManager.RegisterWindow("camp_choose_a_perk", this, isVisibleOnStart: false, mustBlockWorldInput: true,
             visiblitiyOnOpen, 1000);
 
     }

@@ -91,7 +91,7 @@ namespace Elrizo.Legends
 			{
 				new ("metagame_options", new UIManager.WindowsVisibilityMatrixDef(false))
 			};
-			UIManager.Instance.RegisterWindow("metagame_main_menu", this, autoClose: true, restorable: false, matrix, hideLevel: 0);
+			UIManager.Instance.RegisterWindow("metagame_main_menu", this, isVisibleOnStart: true, mustBlockWorldInput: false, matrix, executionOrder: 0);
 		}
 
 		void Start()

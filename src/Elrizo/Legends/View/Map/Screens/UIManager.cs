@@ -86,7 +86,7 @@ namespace Elrizo.Legends.View.Map.Screens
             public bool isVisible;
             public bool isInteractable;
 
-            public WindowsVisibilityMatrixDef(bool isVisible, bool isInteractable)
+            public WindowsVisibilityMatrixDef(bool isVisible, bool isInteractable = false)
             {
                 this.isVisible = isVisible;
                 this.isInteractable = isInteractable;
@@ -125,7 +125,7 @@ namespace Elrizo.Legends.View.Map.Screens
         /// Registering the same window again does nothing, so the first settings stay. A null
         /// matrix becomes a default one with both lists null.
         /// </summary>
-        public void RegisterWindow(string id, IUIWindow window, bool isVisibleOnStart, bool mustBlockWorldInput, WindowsVisibilityMatrix? visibilityMatrix, int executionOrder = 0)
+        public void RegisterWindow(string id, IUIWindow window, bool isVisibleOnStart = false, bool mustBlockWorldInput = true, WindowsVisibilityMatrix? visibilityMatrix = null, int executionOrder = 0)
         {
             if (!this.windows.ContainsKey(window))
             {

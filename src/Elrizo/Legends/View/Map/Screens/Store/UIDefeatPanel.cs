@@ -63,7 +63,7 @@ public class UIDefeatPanel : MonoBehaviour, IUIWindow
                         new UIManager.WindowsVisibilityMatrixDef(true, true))
                 }
             }
-            , UIManager.UIWindowLayer.LAYER_0);
+            , 0);
     }
 
     /// <summary>

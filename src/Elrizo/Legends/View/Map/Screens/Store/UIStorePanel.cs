@@ -81,7 +81,7 @@ namespace Elrizo.Legends.View.Map.Screens.Store
                 };
             }
             
-            uiManager.RegisterWindow("map_item_store", this, matrix:matrix);
+            uiManager.RegisterWindow("map_item_store", this, visibilityMatrix:matrix);
         }
 
         private void Start()

@@ -37,7 +37,7 @@ namespace Elrizo.Legends.View.Map.Screens.Store
                 new KeyValuePair<string, UIManager.WindowsVisibilityMatrixDef>("map_heroes_bar", new UIManager.WindowsVisibilityMatrixDef(false, false))
             };
             
-            uiManager.RegisterWindow("map_trait_store", this, matrix:matrix);
+            uiManager.RegisterWindow("map_trait_store", this, visibilityMatrix:matrix);
         }
 
         private void Start()

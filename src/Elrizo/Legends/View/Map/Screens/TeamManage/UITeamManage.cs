@@ -71,7 +71,7 @@ namespace Elrizo.Legends.View.Map.Screens.TeamManage
             // in the scene, hiding this window shows the heroes bar and inventory again. If there
             // is one, hiding leaves them as they are.
             MonoSingleton<UIManager>.Instance.RegisterWindow("map_team_manage",
-                this, closeAfterOpen: false, forceCloseOthers: true,
+                this, isVisibleOnStart: false, mustBlockWorldInput: true,
                 visibilityMatrix: new UIManager.WindowsVisibilityMatrix
                 {
                     onShowWindow = new List<KeyValuePair<string, UIManager.WindowsVisibilityMatrixDef>>

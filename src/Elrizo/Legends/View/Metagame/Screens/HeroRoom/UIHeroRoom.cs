@@ -60,17 +60,17 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom
 				onShowWindow = new List<KeyValuePair<string, UIManager.WindowsVisibilityMatrixDef>> () {
 					new KeyValuePair<string, UIManager.WindowsVisibilityMatrixDef> ("metagame_select_party",
 						new UIManager.WindowsVisibilityMatrixDef () {
-							hide = false,
-							stayHidden = false
+							isVisible = false,
+							isInteractable = false
 						}),
 					new KeyValuePair<string, UIManager.WindowsVisibilityMatrixDef> ("metagame_main_menu",
 						new UIManager.WindowsVisibilityMatrixDef () {
-							hide = false,
-							stayHidden = false
+							isVisible = false,
+							isInteractable = false
 						}),
 					new KeyValuePair<string, UIManager.WindowsVisibilityMatrixDef> ("metagame_arena", new UIManager.WindowsVisibilityMatrixDef () {
-						hide = false,
-						stayHidden = false
+						isVisible = false,
+						isInteractable = false
 					})
 				}
 			};
