@@ -31,6 +31,11 @@ namespace UnityEngine
                 info.CreateObject = () => Activator.CreateInstance(type, true);
             else if (!type.IsValueType)
                 info.CreateObject = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(type))
+            {
+                info.OnSerializing = o => ((ISerializationCallbackReceiver)o).OnBeforeSerialize();
+                info.OnDeserialized = o => ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
+            }
             foreach (var f in Fields(type))
             {
                 var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
@@ -83,6 +88,7 @@ namespace UnityEngine
             foreach (var prop in doc.RootElement.EnumerateObject())
                 if (fields.TryGetValue(prop.Name, out var f))
                     f.SetValue(objectToOverwrite, prop.Value.Deserialize(f.FieldType, s_Options));
+            (objectToOverwrite as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
     }
 }

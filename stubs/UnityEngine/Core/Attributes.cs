@@ -75,8 +75,3 @@ namespace UnityEngine.Serialization
         public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
     }
 }
-
-namespace UnityEngine.Scripting
-{
-    public sealed class PreserveAttribute : Attribute { }
-}

@@ -64,7 +64,12 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var root = CloneTree(sourceGo, map);
             foreach (var pair in map)
-                if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
+                if (pair.Key is Component)
+                {
+                    (pair.Key as ISerializationCallbackReceiver)?.OnBeforeSerialize();
+                    CopyFields(pair.Key, pair.Value, map);
+                    (pair.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+                }
             root.name = sourceGo.name + "(Clone)";
             var t = root.transform;
             if (parent != null) t.SetParent(parent, worldPositionStays);

@@ -55,7 +55,7 @@ namespace UnityEngine
             }
             set => this = Euler(value);
         }
-        static float Wrap(float a) { a %= 360f; return a < 0f ? a + 360f : a; }
+        static float Wrap(float a) { a %= 360f; return (a < 0f ? a + 360f : a) + 0f; }
 
         public static float Angle(Quaternion a, Quaternion b)
         {

@@ -38,7 +38,6 @@ namespace UnityEngine
         public bool ignoreListenerVolume { get; set; }
         public bool bypassEffects { get; set; }
         public AudioRolloffMode rolloffMode { get; set; }
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float time { get => m_Started < 0f ? 0f : Time.time - m_Started; set => m_Started = Time.time - value; }
         public int timeSamples { get => clip == null ? 0 : (int)(time * clip.frequency); set { if (clip != null) time = (float)value / clip.frequency; } }
         public bool isPlaying => m_Started >= 0f && !m_Paused && (loop || clip == null || clip.length <= 0f || Time.time - m_Started < clip.length / Math.Max(0.01f, Math.Abs(pitch)));
@@ -65,26 +64,6 @@ namespace UnityEngine
     {
         public static int outputSampleRate => 48000;
         public static double dspTime => Time.realtimeSinceStartupAsDouble;
-    }
-}
-
-namespace UnityEngine.Audio
-{
-    public class AudioMixer : Object
-    {
-        readonly System.Collections.Generic.Dictionary<string, float> m_Values = new System.Collections.Generic.Dictionary<string, float>();
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public bool SetFloat(string name, float value) { m_Values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => m_Values.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => m_Values.Remove(name);
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) => Array.Empty<AudioMixerGroup>();
-        public AudioMixerSnapshot FindSnapshot(string name) => new AudioMixerSnapshot { name = name, audioMixer = this };
-    }
-    public class AudioMixerGroup : Object { public AudioMixer audioMixer { get; set; } }
-    public class AudioMixerSnapshot : Object
-    {
-        public AudioMixer audioMixer { get; set; }
-        public void TransitionTo(float timeToReach) { }
     }
 }
 
