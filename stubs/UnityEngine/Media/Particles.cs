@@ -139,6 +139,17 @@ namespace UnityEngine
             public MinMaxCurve size { get => s.size; set => s.size = value; }
         }
 
+        public struct EmitParams
+        {
+            public Vector3 position { get; set; }
+            public Vector3 velocity { get; set; }
+            public float startSize { get; set; }
+            public float startLifetime { get; set; }
+            public Color32 startColor { get; set; }
+            public float rotation { get; set; }
+            public bool applyShapeToPosition { get; set; }
+        }
+
         bool m_Playing, m_Paused;
         float m_Time;
 
@@ -167,6 +178,7 @@ namespace UnityEngine
         public void Clear() => Clear(true);
         public void Clear(bool withChildren) { }
         public void Emit(int count) { }
+        public void Emit(EmitParams emitParams, int count) { }
         public void Simulate(float t) => Simulate(t, true, true);
         public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, true);
         public void Simulate(float t, bool withChildren, bool restart) { foreach (var p in Family(withChildren)) { p.m_Time = restart ? t : p.m_Time + t; p.m_Paused = true; p.m_Playing = true; } }

@@ -39,7 +39,8 @@ namespace UnityEngine
         public void AddForce(Vector3 force) { }
         public void AddForce(Vector3 force, ForceMode mode) { if (mode == ForceMode.VelocityChange) velocity += force; else if (mode == ForceMode.Impulse) velocity += force / mass; }
         public void AddTorque(Vector3 torque) { }
-        public void Sleep() { }
+        public bool IsSleeping() => velocity.sqrMagnitude < 1e-6f && angularVelocity.sqrMagnitude < 1e-6f;
+        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
         public void WakeUp() { }
     }
     public class Rigidbody2D : Component

@@ -47,6 +47,7 @@ namespace UnityEngine
         public virtual Vector3Int LocalToCell(Vector3 local) => new Vector3Int(Mathf.FloorToInt(local.x / (cellSize.x + cellGap.x)), Mathf.FloorToInt(local.y / (cellSize.y + cellGap.y)), cellSize.z + cellGap.z == 0 ? 0 : Mathf.FloorToInt(local.z / (cellSize.z + cellGap.z)));
         public Vector3 CellToWorld(Vector3Int cell) => transform.TransformPoint(CellToLocal(cell));
         public Vector3Int WorldToCell(Vector3 world) => LocalToCell(transform.InverseTransformPoint(world));
+        public Vector3 GetCellCenterLocal(Vector3Int cell) => CellToLocal(cell) + cellSize * 0.5f;
         public Vector3 GetCellCenterWorld(Vector3Int cell) => transform.TransformPoint(CellToLocal(cell) + cellSize * 0.5f);
     }
     public sealed class Grid : GridLayout { }
@@ -124,8 +125,8 @@ namespace UnityEngine.Tilemaps
         public Color color { get; set; } = Color.white;
         public Vector3 tileAnchor { get; set; } = new Vector3(0.5f, 0.5f, 0f);
         public Vector3 orientationMatrixOffset { get; set; }
-        public GridLayout layoutGrid => GetComponentInParent<GridLayout>(true) is Grid g ? g : GetComponentInParent<Grid>(true);
-        public override Vector3 cellSize { get => layoutGrid != null && !(layoutGrid is Tilemap) ? layoutGrid.cellSize : base.cellSize; set => base.cellSize = value; }
+        public Grid layoutGrid => GetComponentInParent<Grid>(true);
+        public override Vector3 cellSize { get => layoutGrid != null ? layoutGrid.cellSize : base.cellSize; set => base.cellSize = value; }
         public BoundsInt cellBounds
         {
             get

@@ -5,8 +5,8 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14, RGBAHalf = 17, RGBAFloat = 20 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9, ARGBFloat = 11, R8 = 16 }
+    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RGBAHalf = 17, RGBAFloat = 20, ETC2_RGB = 45, ETC2_RGBA8 = 47 }
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9, ARGBFloat = 11, R8 = 16, BGRA32 = 20 }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum SpriteMeshType { FullRect, Tight }
@@ -20,6 +20,7 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
         public int anisoLevel { get; set; } = 1;
+        public IntPtr GetNativeTexturePtr() => IntPtr.Zero;
         public Vector2 texelSize => new Vector2(width > 0 ? 1f / width : 0f, height > 0 ? 1f / height : 0f);
     }
 
@@ -208,6 +209,9 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => m_Props.SetTexture(name, value);
         public void SetTexture(int nameID, Texture value) => m_Props.SetTexture(nameID, value);
         public void SetMatrix(string name, Matrix4x4 value) => m_Props.SetMatrix(name, value);
+        public void SetTextureOffset(string name, Vector2 value) => m_Props.SetVector(name + "_ST_Offset", value);
+        public Vector2 GetTextureOffset(string name) => m_Props.GetVector(name + "_ST_Offset");
+        public void SetTextureScale(string name, Vector2 value) => m_Props.SetVector(name + "_ST_Scale", value);
         public void SetFloatArray(string name, float[] values) => m_Props.SetFloatArray(name, values);
         public float GetFloat(string name) => m_Props.GetFloat(name);
         public float GetFloat(int nameID) => m_Props.GetFloat(nameID);
