@@ -117,31 +117,37 @@ namespace UnityEngine
 
         static Object FromFile(string file, Type type)
         {
-            var ext = Path.GetExtension(file).ToLowerInvariant();
-            if (s_Skipped.Contains(ext)) return null;
             if (s_Loaded.TryGetValue((file, type), out var cached) && cached != null) return cached;
-            var name = Path.GetFileNameWithoutExtension(file);
-            Object asset = null;
-            if (s_Images.Contains(ext))
-            {
-                if (type.IsAssignableFrom(typeof(Texture2D)) || type == typeof(Sprite))
-                {
-                    var tex = Texture2D.FromFile(file);
-                    asset = type == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)) : tex;
-                    asset.name = name;
-                }
-            }
-            else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
-            {
-                var so = ScriptableObject.CreateInstance(type);
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
-                so.name = name;
-                asset = so;
-            }
-            else if (type.IsAssignableFrom(typeof(TextAsset)))
-                asset = new TextAsset(File.ReadAllBytes(file), name);
+            var asset = FromBytes(Path.GetFileName(file), () => File.ReadAllBytes(file), type);
             if (asset != null) s_Loaded[(file, type)] = asset;
             return asset;
+        }
+
+        // An asset of the asked type from a file's name and content: an image gives a texture or sprite, JSON gives a
+        // ScriptableObject, any other file a TextAsset.
+        internal static Object FromBytes(string fileName, Func<byte[]> read, Type type)
+        {
+            var ext = Path.GetExtension(fileName).ToLowerInvariant();
+            if (s_Skipped.Contains(ext)) return null;
+            var name = Path.GetFileNameWithoutExtension(fileName);
+            if (s_Images.Contains(ext))
+            {
+                if (!type.IsAssignableFrom(typeof(Texture2D)) && type != typeof(Sprite)) return null;
+                var tex = Texture2D.FromBytes(read(), name);
+                if (type != typeof(Sprite)) return tex;
+                var sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                sprite.name = name;
+                return sprite;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                var so = ScriptableObject.CreateInstance(type);
+                JsonUtility.FromJsonOverwrite(new UTF8Encoding(false).GetString(read()).TrimStart('\uFEFF'), so);
+                so.name = name;
+                return so;
+            }
+            if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(read(), name);
+            return null;
         }
     }
 }

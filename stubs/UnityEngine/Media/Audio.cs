@@ -13,6 +13,24 @@ namespace UnityEngine
         public int channels { get; set; } = 2;
         public int frequency { get; set; } = 44100;
         public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
+        float[] m_Data = Array.Empty<float>();
+        // Samples interleaved by channel, written from offsetSamples on.
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            int total = samples * channels;
+            if (m_Data.Length != total) Array.Resize(ref m_Data, total);
+            int start = offsetSamples * channels, n = Math.Min(data.Length, total - start);
+            if (n <= 0) return false;
+            Array.Copy(data, 0, m_Data, start, n);
+            return true;
+        }
+        public bool GetData(float[] data, int offsetSamples)
+        {
+            int start = offsetSamples * channels, n = Math.Min(data.Length, m_Data.Length - start);
+            if (n <= 0) return false;
+            Array.Copy(m_Data, start, data, 0, n);
+            return true;
+        }
         public bool LoadAudioData() { loadState = AudioDataLoadState.Loaded; return true; }
         public bool UnloadAudioData() { loadState = AudioDataLoadState.Unloaded; return true; }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };

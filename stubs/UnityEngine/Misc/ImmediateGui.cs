@@ -132,3 +132,64 @@ namespace UnityEngine
         public static GUILayoutOption ExpandHeight(bool expand) => new GUILayoutOption();
     }
 }
+
+namespace UnityEngine
+{
+    public enum CursorLockMode { None, Locked, Confined }
+
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
+    }
+    public enum CursorMode { Auto, ForceSoftware }
+
+    public class Display
+    {
+        public static Display[] displays { get; } = { new Display() };
+        public static Display main => displays[0];
+        public int systemWidth => Screen.currentResolution.width;
+        public int systemHeight => Screen.currentResolution.height;
+        public int renderingWidth => Screen.width;
+        public int renderingHeight => Screen.height;
+        public bool active { get; private set; } = true;
+        public void Activate() => active = true;
+    }
+
+    public static class GL
+    {
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
+    }
+
+    public static class GUIUtility
+    {
+        // GUI space is screen space here: the GUI matrix maps a GUI point to the screen.
+        public static Vector2 GUIToScreenPoint(Vector2 guiPoint) => GUI.matrix.MultiplyPoint3x4(guiPoint);
+        public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) => GUI.matrix.inverse.MultiplyPoint3x4(screenPoint);
+    }
+
+    public static class ScreenCapture
+    {
+        // Nothing is drawn, so the capture is the blank screen, written as a PNG of the screen's size times superSize.
+        public static void CaptureScreenshot(string filename) => CaptureScreenshot(filename, 1);
+        public static void CaptureScreenshot(string filename, int superSize)
+        {
+            var tex = CaptureScreenshotAsTexture(superSize);
+            var dir = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filename));
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllBytes(filename, tex.EncodeToPNG());
+        }
+        public static Texture2D CaptureScreenshotAsTexture() => CaptureScreenshotAsTexture(1);
+        public static Texture2D CaptureScreenshotAsTexture(int superSize)
+        {
+            int s = Math.Max(1, superSize);
+            var tex = new Texture2D(Screen.width * s, Screen.height * s, TextureFormat.RGBA32, false);
+            var black = new Color[tex.width * tex.height];
+            Array.Fill(black, Color.black);
+            tex.SetPixels(black);
+            return tex;
+        }
+    }
+}

@@ -43,7 +43,7 @@ namespace UnityEngine
     public sealed class AssetBundleRequest : ResourceRequest
     {
         // A request for an asset that is already at hand: done at once.
-        public AssetBundleRequest(Object asset) { this.asset = asset; allAssets = asset != null ? new[] { asset } : Array.Empty<Object>(); Complete(); }
+        internal AssetBundleRequest(Object asset) { this.asset = asset; allAssets = asset != null ? new[] { asset } : Array.Empty<Object>(); Complete(); }
         public Object[] allAssets { get; }
     }
 

@@ -2,11 +2,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Buffers.Binary;
+using System.Linq;
 
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14, RGBAHalf = 17, RGBAFloat = 20, ETC2_RGB = 45, ETC2_RGBA8 = 47 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9, ARGBFloat = 11, R8 = 16, BGRA32 = 20 }
+    public enum RenderTextureReadWrite { Default, Linear, sRGB }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum SpriteMeshType { FullRect, Tight }
@@ -38,20 +41,11 @@ namespace UnityEngine
         public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); Array.Fill(t.m_Pixels, Color.black); return t; } }
 
         // The size from a PNG or JPEG header; the pixels are not decoded.
-        internal static Texture2D FromFile(string file)
+        internal static Texture2D FromBytes(byte[] b, string name)
         {
-            int w = 0, h = 0;
-            var b = File.ReadAllBytes(file);
-            if (b.Length > 24 && b[0] == 0x89 && b[1] == (byte)'P') { w = b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19]; h = b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]; }
-            else
-                for (int i = 2; i + 9 < b.Length;)
-                {
-                    if (b[i] != 0xFF) break;
-                    int marker = b[i + 1], len = b[i + 2] << 8 | b[i + 3];
-                    if (marker >= 0xC0 && marker <= 0xC3) { h = b[i + 5] << 8 | b[i + 6]; w = b[i + 7] << 8 | b[i + 8]; break; }
-                    i += 2 + len;
-                }
-            return new Texture2D(w, h) { name = Path.GetFileNameWithoutExtension(file) };
+            var t = new Texture2D(0, 0) { name = name };
+            if (!t.LoadImage(b)) t.Reinitialize(0, 0);
+            return t;
         }
 
         public Color GetPixel(int x, int y) => m_Pixels.Length == 0 ? Color.clear : m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
@@ -78,22 +72,67 @@ namespace UnityEngine
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public bool Reinitialize(int width, int height) { this.width = width; this.height = height; m_Pixels = new Color[width * height]; return true; }
         public bool Resize(int width, int height) => Reinitialize(width, height);
+        // A real PNG (8-bit RGBA, rows from the top) of the pixels held.
         public byte[] EncodeToPNG()
         {
-            var bytes = new List<byte>();
-            foreach (Color32 c in GetPixels32()) { bytes.Add(c.r); bytes.Add(c.g); bytes.Add(c.b); bytes.Add(c.a); }
-            return bytes.ToArray();
+            var raw = new MemoryStream();
+            for (int y = height - 1; y >= 0; y--)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < width; x++) { Color32 c = m_Pixels[y * width + x]; raw.WriteByte(c.r); raw.WriteByte(c.g); raw.WriteByte(c.b); raw.WriteByte(c.a); }
+            }
+            var z = new MemoryStream();
+            using (var zs = new System.IO.Compression.ZLibStream(z, System.IO.Compression.CompressionLevel.Optimal, true)) raw.WriteTo(zs);
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            var ihdr = new byte[13];
+            BinaryPrimitives.WriteInt32BigEndian(ihdr, width);
+            BinaryPrimitives.WriteInt32BigEndian(ihdr.AsSpan(4), height);
+            ihdr[8] = 8; ihdr[9] = 6;
+            Chunk(png, "IHDR", ihdr);
+            Chunk(png, "IDAT", z.ToArray());
+            Chunk(png, "IEND", Array.Empty<byte>());
+            return png.ToArray();
         }
+        static void Chunk(Stream s, string type, byte[] data)
+        {
+            var head = new byte[8];
+            BinaryPrimitives.WriteInt32BigEndian(head, data.Length);
+            for (int i = 0; i < 4; i++) head[4 + i] = (byte)type[i];
+            s.Write(head);
+            s.Write(data);
+            uint crc = 0xFFFFFFFF;
+            foreach (var b in head.AsSpan(4).ToArray().Concat(data))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            var tail = new byte[4];
+            BinaryPrimitives.WriteUInt32BigEndian(tail, crc ^ 0xFFFFFFFF);
+            s.Write(tail);
+        }
+        // Reads the size from a PNG or JPEG header; the pixels are not decoded and stay clear.
         public bool LoadImage(byte[] data)
         {
-            if (data.Length > 24 && data[0] == 0x89 && data[1] == (byte)'P') return Reinitialize(data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19], data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23]);
-            return false;
+            int w = 0, h = 0;
+            if (data.Length > 24 && data[0] == 0x89 && data[1] == (byte)'P') { w = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(16)); h = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(20)); }
+            else if (data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8)
+                for (int i = 2; i + 9 < data.Length;)
+                {
+                    if (data[i] != 0xFF) break;
+                    int marker = data[i + 1], len = data[i + 2] << 8 | data[i + 3];
+                    if (marker >= 0xC0 && marker <= 0xC3) { h = data[i + 5] << 8 | data[i + 6]; w = data[i + 7] << 8 | data[i + 8]; break; }
+                    i += 2 + len;
+                }
+            else return false;
+            return Reinitialize(w, h);
         }
     }
 
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
