@@ -20,8 +20,6 @@ namespace UnityEngine
             this.name = name;
         }
         public string text => m_Text;
-        public byte[] bytes => m_Bytes;
-        public long dataSize => m_Bytes.Length;
         public override string ToString() => m_Text;
     }
 
@@ -35,8 +33,6 @@ namespace UnityEngine
         static readonly Dictionary<(string, Type), Object> s_Loaded = new Dictionary<(string, Type), Object>();
         static readonly string[] s_Images = { ".png", ".jpg", ".jpeg" };
         static readonly string[] s_Skipped = { ".meta", ".cs", ".prefab", ".unity", ".mat", ".anim", ".controller", ".wav", ".ogg", ".mp3", ".mp4", ".mov", ".ttf", ".otf" };
-
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -47,16 +43,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var request = new ResourceRequest { asset = Load(path, type) };
-            request.Complete();
-            return request;
-        }
-
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
@@ -80,12 +66,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfTypeAll(Type type) => Object.Find(type, true).Concat(s_Loaded.Values.Where(type.IsInstanceOfType)).Distinct().ToArray();
         public static Object GetBuiltinResource(Type type, string path) => type == typeof(Font) ? new Font(Path.GetFileNameWithoutExtension(path)) : null;
-        public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-            foreach (var key in s_Loaded.Where(p => p.Value == assetToUnload).Select(p => p.Key).ToList()) s_Loaded.Remove(key);
-        }
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();

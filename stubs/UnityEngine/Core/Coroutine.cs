@@ -58,7 +58,6 @@ namespace UnityEngine
         bool m_Done;
         public bool isDone => m_Done;
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 

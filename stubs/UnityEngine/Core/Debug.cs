@@ -11,7 +11,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static bool isDebugBuild => true;
-        public static bool developerConsoleVisible { get; set; }
 
         internal static void Write(LogType type, string message, Object context)
         {
@@ -22,35 +21,19 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, Str(message), null);
-        public static void Log(object message, Object context) => Write(LogType.Log, Str(message), context);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
-        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args), context);
         public static void LogWarning(object message) => Write(LogType.Warning, Str(message), null);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, Str(message), context);
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
-        public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), context);
         public static void LogError(object message) => Write(LogType.Error, Str(message), null);
         public static void LogError(object message, Object context) => Write(LogType.Error, Str(message), context);
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
-        public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args), context);
         public static void LogException(Exception exception) => LogException(exception, null);
         public static void LogException(Exception exception, Object context)
         {
             Console.Error.WriteLine(exception);
             Application.Raise($"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "", LogType.Exception);
         }
-        public static void LogAssertion(object message) => Write(LogType.Assert, Str(message), null);
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message), null); }
-        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message, null); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args), null); }
         public static void Break() { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 
         static string Str(object message) => message == null ? "Null" : message is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : message.ToString();
     }
@@ -69,8 +52,6 @@ namespace UnityEngine
         PortuguesePortugal = 44
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -82,27 +63,15 @@ namespace UnityEngine
         public static event LogCallback logMessageReceivedThreaded;
         public static event Action quitting;
         public static event Func<bool> wantsToQuit;
-        public static event Action<bool> focusChanged;
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static bool IsPlaying(Object obj) => true;
-        public static bool isMobilePlatform => false;
-        public static bool isConsolePlatform => false;
-        public static bool isFocused => true;
-        public static bool isBatchMode => true;
-        public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static string companyName { get; set; } = "DefaultCompany";
         public static string productName { get; set; } = "Legends";
         public static string identifier { get; set; } = "com.DefaultCompany.Legends";
-        public static string version { get; set; } = "1.0";
-        public static string unityVersion => "2021.3.0f1";
-        public static string buildGUID => "";
-        public static bool genuine => true;
-        public static bool genuineCheckAvailable => false;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
         public static SystemLanguage systemLanguage
         {
             get
@@ -129,7 +98,6 @@ namespace UnityEngine
             }
         }
         public static string temporaryCachePath { get { var p = Path.Combine(Path.GetTempPath(), companyName, productName); Directory.CreateDirectory(p); return p; } }
-        public static string consoleLogPath => "";
 
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode)
@@ -140,7 +108,6 @@ namespace UnityEngine
         }
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
         public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) { }
-        public static StackTraceLogType GetStackTraceLogType(LogType logType) => StackTraceLogType.ScriptOnly;
 
         internal static void Raise(string condition, string stack, LogType type)
         {

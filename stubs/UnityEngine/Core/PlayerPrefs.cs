@@ -7,8 +7,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception { public PlayerPrefsException(string error) : base(error) { } }
-
     public static class PlayerPrefs
     {
         static Dictionary<string, JsonElement> s_Values;
@@ -54,20 +52,12 @@ namespace UnityEngine
     }
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-
-    public struct RefreshRate
-    {
-        public uint numerator, denominator;
-        public double value => denominator == 0 ? 0 : (double)numerator / denominator;
-    }
 
     public struct Resolution
     {
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-        public RefreshRate refreshRateRatio { get => new RefreshRate { numerator = (uint)refreshRate, denominator = 1 }; set => refreshRate = (int)Math.Round(value.value); }
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0} x {1} @ {2}Hz", width, height, refreshRate);
     }
 
@@ -76,7 +66,6 @@ namespace UnityEngine
         static Resolution s_Current = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
         public static int width => s_Current.width;
         public static int height => s_Current.height;
-        public static float dpi => 96f;
         public static Resolution currentResolution => s_Current;
         public static Resolution[] resolutions => new[]
         {
@@ -86,13 +75,7 @@ namespace UnityEngine
         };
         public static bool fullScreen { get; set; } = true;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static Rect safeArea => new Rect(0, 0, width, height);
-        public static int sleepTimeout { get; set; }
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
 
         public static void SetResolution(int width, int height, bool fullscreen) => SetResolution(width, height, fullscreen, 0);
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)

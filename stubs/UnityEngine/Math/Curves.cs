@@ -26,18 +26,7 @@ namespace UnityEngine
         public WrapMode postWrapMode { get; set; }
         public Keyframe[] keys { get => m_Keys.ToArray(); set { m_Keys = new List<Keyframe>(value); Sort(); } }
         public int length => m_Keys.Count;
-        public Keyframe this[int index] => m_Keys[index];
         void Sort() => m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key)
-        {
-            if (m_Keys.Any(k => k.time == key.time)) return -1;
-            m_Keys.Add(key); Sort();
-            return m_Keys.IndexOf(key);
-        }
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-        public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); return AddKey(key); }
 
         // Cubic Hermite between neighbouring keys with their tangents; outside the keys the wrap mode applies.
         public float Evaluate(float time)
@@ -68,7 +57,6 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
         }
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
     }
 
     [Serializable]
@@ -94,13 +82,6 @@ namespace UnityEngine
         public GradientColorKey[] colorKeys { get => m_Color; set => m_Color = value.OrderBy(k => k.time).ToArray(); }
         public GradientAlphaKey[] alphaKeys { get => m_Alpha; set => m_Alpha = value.OrderBy(k => k.time).ToArray(); }
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
-
-        public Color Evaluate(float time)
-        {
-            var c = Sample(m_Color, k => k.time, k => (Vector4)k.color, time);
-            var a = Sample(m_Alpha, k => k.time, k => new Vector4(k.alpha, 0, 0, 0), time);
-            return new Color(c.x, c.y, c.z, a.x);
-        }
         Vector4 Sample<T>(T[] keys, Func<T, float> at, Func<T, Vector4> val, float time)
         {
             if (keys.Length == 0) return Vector4.one;

@@ -10,10 +10,8 @@ namespace UnityEngine
     {
         public Vector3Int position, size;
         public BoundsInt(Vector3Int position, Vector3Int size) { this.position = position; this.size = size; }
-        public BoundsInt(int xMin, int yMin, int zMin, int sizeX, int sizeY, int sizeZ) : this(new Vector3Int(xMin, yMin, zMin), new Vector3Int(sizeX, sizeY, sizeZ)) { }
         public int x => position.x;
         public int y => position.y;
-        public int z => position.z;
         public int xMin => position.x;
         public int yMin => position.y;
         public int zMin => position.z;
@@ -21,9 +19,6 @@ namespace UnityEngine
         public int yMax => position.y + size.y;
         public int zMax => position.z + size.z;
         public Vector3Int min => position;
-        public Vector3Int max => position + size;
-        public Vector3 center => new Vector3(position.x + size.x / 2f, position.y + size.y / 2f, position.z + size.z / 2f);
-        public bool Contains(Vector3Int p) => p.x >= xMin && p.y >= yMin && p.z >= zMin && p.x < xMax && p.y < yMax && p.z < zMax;
         public IEnumerable<Vector3Int> allPositionsWithin
         {
             get
@@ -36,19 +31,11 @@ namespace UnityEngine
 
     public abstract class GridLayout : Behaviour
     {
-        public enum CellLayout { Rectangle, Hexagon, Isometric, IsometricZAsY }
-        public enum CellSwizzle { XYZ, XZY, YXZ, YZX, ZXY, ZYX }
         public virtual Vector3 cellSize { get; set; } = Vector3.one;
         public virtual Vector3 cellGap { get; set; }
-        public virtual CellLayout cellLayout { get; set; }
-        public virtual CellSwizzle cellSwizzle { get; set; }
         // Rectangle cells: cell origin at (cell + gap) * index, in the grid's own space.
         public virtual Vector3 CellToLocal(Vector3Int cell) => new Vector3(cell.x * (cellSize.x + cellGap.x), cell.y * (cellSize.y + cellGap.y), cell.z * (cellSize.z + cellGap.z));
-        public virtual Vector3Int LocalToCell(Vector3 local) => new Vector3Int(Mathf.FloorToInt(local.x / (cellSize.x + cellGap.x)), Mathf.FloorToInt(local.y / (cellSize.y + cellGap.y)), cellSize.z + cellGap.z == 0 ? 0 : Mathf.FloorToInt(local.z / (cellSize.z + cellGap.z)));
-        public Vector3 CellToWorld(Vector3Int cell) => transform.TransformPoint(CellToLocal(cell));
-        public Vector3Int WorldToCell(Vector3 world) => LocalToCell(transform.InverseTransformPoint(world));
         public Vector3 GetCellCenterLocal(Vector3Int cell) => CellToLocal(cell) + cellSize * 0.5f;
-        public Vector3 GetCellCenterWorld(Vector3Int cell) => transform.TransformPoint(CellToLocal(cell) + cellSize * 0.5f);
     }
     public sealed class Grid : GridLayout { }
 }
@@ -71,7 +58,6 @@ namespace UnityEngine.Tilemaps
     {
         public virtual void RefreshTile(Vector3Int position, ITilemap tilemap) => tilemap.RefreshTile(position);
         public virtual void GetTileData(Vector3Int position, ITilemap tilemap, ref TileData tileData) { }
-        public virtual bool StartUp(Vector3Int position, ITilemap tilemap, GameObject go) => true;
     }
 
     public class Tile : TileBase
@@ -95,24 +81,14 @@ namespace UnityEngine.Tilemaps
     {
         internal readonly Tilemap m_Tilemap;
         internal ITilemap(Tilemap tilemap) { m_Tilemap = tilemap; }
-        public Vector3Int origin => m_Tilemap.origin;
-        public Vector3Int size => m_Tilemap.size;
-        public BoundsInt cellBounds => m_Tilemap.cellBounds;
         public TileBase GetTile(Vector3Int position) => m_Tilemap.GetTile(position);
-        public T GetTile<T>(Vector3Int position) where T : TileBase => m_Tilemap.GetTile<T>(position);
-        public Sprite GetSprite(Vector3Int position) => m_Tilemap.GetSprite(position);
         public Color GetColor(Vector3Int position) => m_Tilemap.GetColor(position);
-        public Matrix4x4 GetTransformMatrix(Vector3Int position) => m_Tilemap.GetTransformMatrix(position);
         public void RefreshTile(Vector3Int position) => m_Tilemap.RefreshTile(position);
         public T GetComponent<T>() => m_Tilemap.GetComponent<T>();
     }
 
     public sealed class TilemapRenderer : Renderer
     {
-        public enum SortOrder { BottomLeft, BottomRight, TopLeft, TopRight }
-        public enum Mode { Chunk, Individual }
-        public SortOrder sortOrder { get; set; }
-        public Mode mode { get; set; }
     }
 
     public sealed class Tilemap : GridLayout
@@ -123,8 +99,6 @@ namespace UnityEngine.Tilemaps
         ITilemap Facade => m_ITilemap ??= new ITilemap(this);
 
         public Color color { get; set; } = Color.white;
-        public Vector3 tileAnchor { get; set; } = new Vector3(0.5f, 0.5f, 0f);
-        public Vector3 orientationMatrixOffset { get; set; }
         public Grid layoutGrid => GetComponentInParent<Grid>(true);
         public override Vector3 cellSize { get => layoutGrid != null ? layoutGrid.cellSize : base.cellSize; set => base.cellSize = value; }
         public BoundsInt cellBounds
@@ -138,9 +112,6 @@ namespace UnityEngine.Tilemaps
                 return new BoundsInt(min, max - min + Vector3Int.one);
             }
         }
-        public Vector3Int origin => cellBounds.position;
-        public Vector3Int size => cellBounds.size;
-        public int GetUsedTilesCount() => m_Cells.Values.Where(c => c.tile != null).Select(c => c.tile).Distinct().Count();
 
         Cell At(Vector3Int p) { if (!m_Cells.TryGetValue(p, out var c)) m_Cells[p] = c = new Cell(); return c; }
         public void SetTile(Vector3Int position, TileBase tile)
@@ -150,11 +121,7 @@ namespace UnityEngine.Tilemaps
             if (tile != null) tile.RefreshTile(position, Facade); else RefreshTile(position);
             if (old != null && old != tile) old.RefreshTile(position, Facade);
         }
-        public void SetTiles(Vector3Int[] positions, TileBase[] tiles) { for (int i = 0; i < positions.Length; i++) SetTile(positions[i], tiles[i]); }
         public TileBase GetTile(Vector3Int position) => m_Cells.TryGetValue(position, out var c) ? c.tile : null;
-        public T GetTile<T>(Vector3Int position) where T : TileBase => GetTile(position) as T;
-        public bool HasTile(Vector3Int position) => GetTile(position) != null;
-        public void ClearAllTiles() => m_Cells.Clear();
 
         // Takes the tile's data for the cell; the cell's own colour and transform win unless the tile locks them.
         public void RefreshTile(Vector3Int position)
@@ -171,11 +138,5 @@ namespace UnityEngine.Tilemaps
         public Sprite GetSprite(Vector3Int position) => m_Cells.TryGetValue(position, out var c) && c.tile != null ? c.data.sprite : null;
         public Color GetColor(Vector3Int position) => m_Cells.TryGetValue(position, out var c) ? c.color : Color.white;
         public void SetColor(Vector3Int position, Color color) { var c = At(position); if ((c.flags & TileFlags.LockColor) == 0) c.color = color; }
-        public Matrix4x4 GetTransformMatrix(Vector3Int position) => m_Cells.TryGetValue(position, out var c) ? c.transform : Matrix4x4.identity;
-        public void SetTransformMatrix(Vector3Int position, Matrix4x4 transform) { var c = At(position); if ((c.flags & TileFlags.LockTransform) == 0) c.transform = transform; }
-        public TileFlags GetTileFlags(Vector3Int position) => m_Cells.TryGetValue(position, out var c) ? c.flags : TileFlags.None;
-        public void SetTileFlags(Vector3Int position, TileFlags flags) => At(position).flags = flags;
-        public void RemoveTileFlags(Vector3Int position, TileFlags flags) => At(position).flags &= ~flags;
-        public void CompressBounds() { foreach (var p in m_Cells.Where(c => c.Value.tile == null).Select(c => c.Key).ToList()) m_Cells.Remove(p); }
     }
 }

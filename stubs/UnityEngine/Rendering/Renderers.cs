@@ -12,19 +12,10 @@ namespace UnityEngine
         readonly MaterialPropertyBlock m_Block = new MaterialPropertyBlock();
 
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public int rendererPriority { get; set; }
-        public uint renderingLayerMask { get; set; } = 1;
-        public bool receiveShadows { get; set; }
-        public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-        public Bounds localBounds => new Bounds(Vector3.zero, bounds.size);
 
         public Material sharedMaterial { get => m_Shared.Length > 0 ? m_Shared[0] : null; set { m_Shared = new[] { value }; m_Instanced = false; } }
-        public Material[] sharedMaterials { get => (Material[])m_Shared.Clone(); set { m_Shared = (Material[])value.Clone(); m_Instanced = false; } }
         // The renderer's own copy of its materials, made on first use.
         public Material material { get => materials.FirstOrDefault(); set => sharedMaterial = value; }
         public Material[] materials
@@ -38,18 +29,12 @@ namespace UnityEngine
         }
         public void GetPropertyBlock(MaterialPropertyBlock properties) { properties.Clear(); foreach (var p in m_Block.m_Values) properties.m_Values[p.Key] = p.Value; }
         public void SetPropertyBlock(MaterialPropertyBlock properties) { m_Block.Clear(); if (properties != null) foreach (var p in properties.m_Values) m_Block.m_Values[p.Key] = p.Value; }
-        public bool HasPropertyBlock() => !m_Block.isEmpty;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
-        public Vector2 size { get; set; } = Vector2.one;
-        public SpriteMaskInteraction maskInteraction { get; set; }
         public override Bounds bounds
         {
             get
@@ -106,64 +91,33 @@ namespace UnityEngine
         public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
-        public AnimationCurve widthCurve { get; set; } = new AnimationCurve();
         public Gradient colorGradient { get; set; } = new Gradient();
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
         public void SetPositions(Vector3[] positions) { m_Positions = (Vector3[])positions.Clone(); }
-        public int GetPositions(Vector3[] positions) { Array.Copy(m_Positions, positions, Math.Min(positions.Length, m_Positions.Length)); return m_Positions.Length; }
     }
-
-    public class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
-        public void Clear() { }
-    }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
     public enum TransparencySortMode { Default, Perspective, Orthographic, CustomAxis }
 
     public class Camera : Behaviour
     {
-        public enum MonoOrStereoscopicEye { Left, Right, Mono }
-
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
-        public static Camera current => main;
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
-        public static int allCamerasCount => allCameras.Length;
 
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public TransparencySortMode transparencySortMode { get; set; }
         public Vector3 transparencySortAxis { get; set; } = Vector3.forward;
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
         public Rect pixelRect { get => new Rect(rect.x * ScreenWidth, rect.y * ScreenHeight, rect.width * ScreenWidth, rect.height * ScreenHeight); set => rect = new Rect(value.x / ScreenWidth, value.y / ScreenHeight, value.width / ScreenWidth, value.height / ScreenHeight); }
         public int pixelWidth => (int)pixelRect.width;
         public int pixelHeight => (int)pixelRect.height;
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
         public float aspect { get => m_Aspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f); set => m_Aspect = value; }
         float? m_Aspect;
-        public void ResetAspect() => m_Aspect = null;
         int ScreenWidth => targetTexture != null ? targetTexture.width : Screen.width;
         int ScreenHeight => targetTexture != null ? targetTexture.height : Screen.height;
-
-        public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1, 1, -1)) * transform.worldToLocalMatrix;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         // Viewport (0..1, z = distance along the view) from world, and back, for an orthographic or a perspective camera.
         public Vector3 WorldToViewportPoint(Vector3 position)
@@ -181,7 +135,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 WorldToScreenPoint(Vector3 position, MonoOrStereoscopicEye eye) => WorldToScreenPoint(position);
         public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
         public Vector3 ScreenToViewportPoint(Vector3 position) { var r = pixelRect; return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z); }
         public Vector3 ViewportToScreenPoint(Vector3 position) { var r = pixelRect; return new Vector3(position.x * r.width + r.x, position.y * r.height + r.y, position.z); }
@@ -198,14 +151,8 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum BlendMode { Zero, One, DstColor, SrcColor, OneMinusDstColor, SrcAlpha, OneMinusSrcColor, DstAlpha, OneMinusDstAlpha, SrcAlphaSaturate, OneMinusSrcAlpha }
-    public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
-
     public sealed class SortingGroup : Behaviour
     {
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public int sortingOrder { get; set; }
     }
 }

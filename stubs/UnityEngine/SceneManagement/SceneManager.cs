@@ -12,16 +12,8 @@ namespace UnityEngine.SceneManagement
         internal int m_Handle;
         internal Scene(int handle) { m_Handle = handle; }
         SceneManager.SceneData Data => SceneManager.Data(m_Handle);
-
-        public int handle => m_Handle;
         public string name => Data?.Name;
-        public string path => Data == null ? null : "Assets/Scenes/" + Data.Name + ".unity";
-        public int buildIndex => Data?.BuildIndex ?? -1;
-        public bool isLoaded => Data != null && Data.Loaded;
-        public bool IsValid() => Data != null;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects() { int h = m_Handle; return GameObject.Roots().Where(g => g.m_Scene.m_Handle == h).ToArray(); }
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
 
         public bool Equals(Scene other) => m_Handle == other.m_Handle;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
@@ -43,7 +35,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         internal static SceneData Data(int handle) => s_Scenes.TryGetValue(handle, out var d) ? d : null;
         static Scene NewScene(string name, int buildIndex)
@@ -63,7 +54,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => s_Loaded.Count;
-        public static int sceneCountInBuildSettings => Engine.Scenes.Count;
 
         public static Scene GetActiveScene()
         {
@@ -75,38 +65,17 @@ namespace UnityEngine.SceneManagement
             }
             return new Scene(s_Active);
         }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            s_Active = scene.m_Handle;
-            activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
         public static Scene GetSceneAt(int index) => new Scene(s_Loaded[index]);
-        public static Scene GetSceneByName(string name) => s_Loaded.Select(h => new Scene(h)).FirstOrDefault(s => s.name == name);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode, null);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
             return Queue(sceneName, mode, op) ? op : null;
         }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (!scene.isLoaded) return null;
-            var op = new AsyncOperation();
-            Unload(scene);
-            op.Complete();
-            return op;
-        }
 
-        static string NameOf(int index) => index >= 0 && index < Engine.Scenes.Count ? Engine.Scenes[index].Key : "#" + index;
         static int IndexOf(string name) => Engine.Scenes.FindIndex(p => p.Key == name || p.Key.EndsWith("/" + name));
 
         static bool Queue(string name, LoadSceneMode mode, AsyncOperation op)

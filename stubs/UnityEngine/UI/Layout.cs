@@ -1,4 +1,4 @@
-// Stand-in for the engine's UI layout: layout groups, LayoutElement, ContentSizeFitter and LayoutRebuilder, which places children along an axis or in a grid; and ScrollRect.
+// Stand-in for the engine's UI layout: LayoutElement, the horizontal layout group and LayoutRebuilder, which places children along the axis; ScrollRect, CanvasScaler and GraphicRaycaster.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,18 +56,12 @@ namespace UnityEngine.UI
         public static float GetPreferredWidth(RectTransform rect) => Get(rect, e => e.preferredWidth, 0);
         public static float GetPreferredHeight(RectTransform rect) => Get(rect, e => e.preferredHeight, 1);
         public static float GetPreferredSize(RectTransform rect, int axis) => axis == 0 ? GetPreferredWidth(rect) : GetPreferredHeight(rect);
-        public static float GetMinWidth(RectTransform rect) => Math.Max(0f, Get(rect, e => e.minWidth, 0));
-        public static float GetMinHeight(RectTransform rect) => Math.Max(0f, Get(rect, e => e.minHeight, 1));
-        public static float GetFlexibleWidth(RectTransform rect) => rect.GetComponents<ILayoutElement>().Select(e => e.flexibleWidth).DefaultIfEmpty(0f).Max();
-        public static float GetFlexibleHeight(RectTransform rect) => rect.GetComponents<ILayoutElement>().Select(e => e.flexibleHeight).DefaultIfEmpty(0f).Max();
     }
 
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
-        public TextAnchor childAlignment { get => m_ChildAlignment; set => m_ChildAlignment = value; }
         protected RectTransform rectTransform => transform as RectTransform;
         protected List<RectTransform> rectChildren => transform.Children.OfType<RectTransform>()
             .Where(c => c.gameObject.activeInHierarchy && !c.GetComponents<ILayoutIgnorer>().Any(i => i.ignoreLayout)).ToList();
@@ -95,7 +89,6 @@ namespace UnityEngine.UI
             ap[axis] = axis == 0 ? pos + size * child.pivot.x : -pos - size * (1f - child.pivot.y);
             child.anchoredPosition = ap;
         }
-        protected void SetChildAlongAxis(RectTransform child, int axis, float pos) => SetChildAlongAxis(child, axis, pos, child.rect.size[axis]);
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -105,8 +98,6 @@ namespace UnityEngine.UI
         public bool childForceExpandHeight { get; set; } = true;
         public bool childControlWidth { get; set; } = true;
         public bool childControlHeight { get; set; } = true;
-        public bool childScaleWidth { get; set; }
-        public bool childScaleHeight { get; set; }
         public bool reverseArrangement { get; set; }
         protected abstract int Axis { get; }
 
@@ -151,74 +142,6 @@ namespace UnityEngine.UI
         }
     }
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected override int Axis => 0; }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { protected override int Axis => 1; }
-
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public Corner startCorner { get; set; }
-        public Axis startAxis { get; set; }
-        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-        public Vector2 spacing { get; set; }
-        public Constraint constraint { get; set; }
-        public int constraintCount { get; set; } = 2;
-
-        int Columns(int count)
-        {
-            if (constraint == Constraint.FixedColumnCount) return Math.Max(1, constraintCount);
-            if (constraint == Constraint.FixedRowCount) return Math.Max(1, (count + constraintCount - 1) / Math.Max(1, constraintCount));
-            float w = rectTransform.rect.width - padding.horizontal + spacing.x;
-            return Math.Max(1, (int)Math.Floor(w / (cellSize.x + spacing.x) + 0.001f));
-        }
-        public override void CalculateLayoutInputHorizontal() => Measure();
-        public override void CalculateLayoutInputVertical() => Measure();
-        void Measure()
-        {
-            int n = rectChildren.Count, cols = Math.Min(Columns(n), Math.Max(1, n)), rows = (n + cols - 1) / cols;
-            m_Preferred = new Vector2(padding.horizontal + cols * cellSize.x + Math.Max(0, cols - 1) * spacing.x, padding.vertical + rows * cellSize.y + Math.Max(0, rows - 1) * spacing.y);
-        }
-        public override void SetLayoutHorizontal() => Arrange();
-        public override void SetLayoutVertical() => Arrange();
-        void Arrange()
-        {
-            var kids = rectChildren;
-            int cols = Columns(kids.Count);
-            for (int i = 0; i < kids.Count; i++)
-            {
-                int x = startAxis == Axis.Horizontal ? i % cols : i / Math.Max(1, (kids.Count + cols - 1) / cols);
-                int y = startAxis == Axis.Horizontal ? i / cols : i % Math.Max(1, (kids.Count + cols - 1) / cols);
-                SetChildAlongAxis(kids[i], 0, padding.left + x * (cellSize.x + spacing.x), cellSize.x);
-                SetChildAlongAxis(kids[i], 1, padding.top + y * (cellSize.y + spacing.y), cellSize.y);
-            }
-        }
-    }
-
-    public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit { get; set; }
-        public FitMode verticalFit { get; set; }
-        void Fit(int axis, FitMode mode)
-        {
-            if (mode == FitMode.Unconstrained) return;
-            var rt = (RectTransform)transform;
-            float size = mode == FitMode.MinSize ? (axis == 0 ? LayoutUtility.GetMinWidth(rt) : LayoutUtility.GetMinHeight(rt)) : LayoutUtility.GetPreferredSize(rt, axis);
-            rt.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, size);
-        }
-        public virtual void SetLayoutHorizontal() => Fit(0, horizontalFit);
-        public virtual void SetLayoutVertical() => Fit(1, verticalFit);
-    }
-
-    public class AspectRatioFitter : UIBehaviour, ILayoutSelfController
-    {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
-        public AspectMode aspectMode { get; set; }
-        public float aspectRatio { get; set; } = 1f;
-        public virtual void SetLayoutHorizontal() { }
-        public virtual void SetLayoutVertical() { }
-    }
 
     public static class LayoutRebuilder
     {
@@ -234,13 +157,11 @@ namespace UnityEngine.UI
             foreach (var c in controllers.OfType<ILayoutSelfController>()) c.SetLayoutVertical();
             foreach (var c in controllers.OfType<ILayoutGroup>()) c.SetLayoutVertical();
         }
-        public static void MarkLayoutForRebuild(RectTransform rect) => ForceRebuildLayoutImmediate(rect);
     }
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler, IInitializePotentialDragHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content { get; set; }
@@ -248,14 +169,7 @@ namespace UnityEngine.UI
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
         public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
-        public Scrollbar horizontalScrollbar { get; set; }
-        public Scrollbar verticalScrollbar { get; set; }
-        public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-        public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         protected RectTransform viewRect => viewport != null ? viewport : (RectTransform)transform;
@@ -289,32 +203,17 @@ namespace UnityEngine.UI
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
         public virtual void OnScroll(PointerEventData eventData) { }
-        public virtual void Rebuild(CanvasUpdate executing) { }
     }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-        public enum Unit { Centimeters, Millimeters, Inches, Points, Picas }
-        public ScaleMode uiScaleMode { get; set; }
-        public float referencePixelsPerUnit { get; set; } = 100f;
-        public float scaleFactor { get; set; } = 1f;
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-        public ScreenMatchMode screenMatchMode { get; set; }
         public float matchWidthOrHeight { get; set; }
-        public Unit physicalUnit { get; set; } = Unit.Points;
-        public float fallbackScreenDPI { get; set; } = 96f;
-        public float defaultSpriteDPI { get; set; } = 96f;
-        public float dynamicPixelsPerUnit { get; set; } = 1f;
     }
 
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None, TwoD, ThreeD, All }
-        public bool ignoreReversedGraphics { get; set; } = true;
-        public BlockingObjects blockingObjects { get; set; }
         public override Camera eventCamera { get { var c = GetComponent<Canvas>(); return c == null || c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera; } }
         // No pointer is here to hit anything.
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }

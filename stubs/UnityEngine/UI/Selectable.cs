@@ -1,4 +1,4 @@
-// Stand-in for the engine's selectable UI controls: Selectable with navigation and transitions, Button, Toggle, Slider, Scrollbar, Dropdown and InputField holding their values.
+// Stand-in for the engine's selectable UI controls: Selectable with navigation and transitions, Button, Toggle, Slider, Dropdown and InputField holding their values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,10 +12,8 @@ namespace UnityEngine.UI
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         [SerializeField] Mode m_Mode;
-        [SerializeField] bool m_WrapAround;
         [SerializeField] Selectable m_SelectOnUp, m_SelectOnDown, m_SelectOnLeft, m_SelectOnRight;
         public Mode mode { get => m_Mode; set => m_Mode = value; }
-        public bool wrapAround { get => m_WrapAround; set => m_WrapAround = value; }
         public Selectable selectOnUp { get => m_SelectOnUp; set => m_SelectOnUp = value; }
         public Selectable selectOnDown { get => m_SelectOnDown; set => m_SelectOnDown = value; }
         public Selectable selectOnLeft { get => m_SelectOnLeft; set => m_SelectOnLeft = value; }
@@ -68,8 +66,6 @@ namespace UnityEngine.UI
         protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
 
         static readonly List<Selectable> s_Selectables = new List<Selectable>();
-        public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-        public static int allSelectableCount => s_Selectables.Count;
 
         [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] Transition m_Transition = Transition.ColorTint;
@@ -84,7 +80,6 @@ namespace UnityEngine.UI
         public Transition transition { get => m_Transition; set => m_Transition = value; }
         public ColorBlock colors { get => m_Colors; set { m_Colors = value; OnSetProperty(); } }
         public SpriteState spriteState { get => m_SpriteState; set { m_SpriteState = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get => m_AnimationTriggers; set => m_AnimationTriggers = value; }
         public Graphic targetGraphic { get => m_TargetGraphic; set { m_TargetGraphic = value; OnSetProperty(); } }
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
         public Animator animator => GetComponent<Animator>();
@@ -114,8 +109,6 @@ namespace UnityEngine.UI
         }
 
         protected SelectionState currentSelectionState => !IsInteractable() ? SelectionState.Disabled : m_Pressed && m_Pointer ? SelectionState.Pressed : m_Selected ? SelectionState.Selected : m_Pointer ? SelectionState.Highlighted : SelectionState.Normal;
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && m_Pointer && !m_Pressed;
-        protected bool IsPressed() => IsActive() && IsInteractable() && m_Pressed && m_Pointer;
 
         protected override void Awake() { base.Awake(); if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
         protected override void OnEnable()
@@ -222,73 +215,25 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler, ICanvasElement
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] bool m_IsOn;
-        [SerializeField] ToggleGroup m_Group;
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set { m_Group?.UnregisterToggle(this); m_Group = value; if (value != null && IsActive()) { value.RegisterToggle(this); if (m_IsOn) value.NotifyToggleOn(this); } }
-        }
 
         void Set(bool value, bool sendCallback)
         {
             if (m_IsOn == value) return;
-            // In a group that must keep one toggle on, the last one on stays on.
-            if (!value && m_Group != null && m_Group.isActiveAndEnabled && !m_Group.allowSwitchOff && !m_Group.ActiveToggles().Any(t => t != this)) return;
             m_IsOn = value;
-            if (value && m_Group != null && m_Group.isActiveAndEnabled) m_Group.NotifyToggleOn(this, sendCallback);
             if (graphic != null) graphic.canvasRenderer.SetAlpha(m_IsOn ? 1f : 0f);
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
-        protected override void OnEnable() { base.OnEnable(); if (m_Group != null) m_Group.RegisterToggle(this); }
-        protected override void OnDisable() { m_Group?.UnregisterToggle(this); base.OnDisable(); }
         void InternalToggle() { if (IsActive() && IsInteractable()) isOn = !isOn; }
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) InternalToggle(); }
         public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
         public virtual void Rebuild(CanvasUpdate executing) { }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        readonly List<Toggle> m_Toggles = new List<Toggle>();
-        [SerializeField] bool m_AllowSwitchOff;
-        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
-        public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
-        public void UnregisterToggle(Toggle toggle) => m_Toggles.Remove(toggle);
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
-        {
-            foreach (var t in m_Toggles.ToArray())
-                if (t != toggle)
-                {
-                    bool keep = m_AllowSwitchOff;
-                    m_AllowSwitchOff = true;
-                    if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-                    m_AllowSwitchOff = keep;
-                }
-        }
-        public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
-        public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool keep = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in m_Toggles.ToArray()) if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            m_AllowSwitchOff = keep;
-        }
-        public void EnsureValidState()
-        {
-            if (!m_AllowSwitchOff && !AnyTogglesOn() && m_Toggles.Count > 0) m_Toggles[0].isOn = true;
-        }
     }
 
     public class Slider : Selectable, ICanvasElement
@@ -297,27 +242,20 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
         public Direction direction { get; set; }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
-        public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
-        public float normalizedValue { get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
+        public virtual float value { get => m_Value; set => Set(value, true); }
         protected virtual void Set(float input, bool sendCallback = true)
         {
             float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) m_OnValueChanged.Invoke(v);
         }
-        float Step => m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+        float Step => (m_MaxValue - m_MinValue) * 0.1f;
         public override void OnMove(AxisEventData eventData)
         {
             bool horizontal = direction == Direction.LeftToRight || direction == Direction.RightToLeft;
@@ -332,31 +270,6 @@ namespace UnityEngine.UI
         public virtual void Rebuild(CanvasUpdate executing) { }
     }
 
-    public class Scrollbar : Selectable
-    {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        float m_Value, m_Size = 0.2f;
-        public RectTransform handleRect { get; set; }
-        public Direction direction { get; set; }
-        public int numberOfSteps { get; set; }
-        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public float value
-        {
-            get => numberOfSteps > 1 ? Mathf.Round(m_Value * (numberOfSteps - 1)) / (numberOfSteps - 1) : m_Value;
-            set => Set(value, true);
-        }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-        void Set(float input, bool sendCallback)
-        {
-            float v = Mathf.Clamp01(input);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (sendCallback) onValueChanged.Invoke(value);
-        }
-    }
-
     public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
     {
         [Serializable]
@@ -365,9 +278,6 @@ namespace UnityEngine.UI
             [SerializeField] string m_Text;
             [SerializeField] Sprite m_Image;
             public OptionData() { }
-            public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get => m_Text; set => m_Text = value; }
             public Sprite image { get => m_Image; set => m_Image = value; }
         }
@@ -382,19 +292,11 @@ namespace UnityEngine.UI
         [SerializeField] OptionDataList m_Options = new OptionDataList();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-        bool m_Expanded;
-
-        public RectTransform template { get; set; }
         public Text captionText { get; set; }
         public Image captionImage { get; set; }
-        public Text itemText { get; set; }
-        public Image itemImage { get; set; }
-        public float alphaFadeSpeed { get; set; } = 0.15f;
         public List<OptionData> options { get => m_Options.options; set { m_Options.options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value, true); }
-        public bool IsExpanded => m_Expanded;
-        public void SetValueWithoutNotify(int input) => Set(input, false);
         void Set(int input, bool sendCallback)
         {
             if (m_Value == input || options.Count == 0) return;
@@ -408,12 +310,8 @@ namespace UnityEngine.UI
             if (captionText != null) captionText.text = data.text ?? "";
             if (captionImage != null) { captionImage.sprite = data.image; captionImage.enabled = data.image != null; }
         }
-        public void AddOptions(List<OptionData> options) { this.options.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) { this.options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { this.options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
-        public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
-        public void Show() { if (IsActive() && IsInteractable()) m_Expanded = true; }
-        public void Hide() => m_Expanded = false;
+        public void Show() { }
+        public void Hide() { }
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
         public virtual void OnSubmit(BaseEventData eventData) => Show();
         public virtual void OnCancel(BaseEventData eventData) => Hide();
@@ -421,8 +319,6 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable, ISubmitHandler, IPointerClickHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
@@ -432,20 +328,13 @@ namespace UnityEngine.UI
         bool m_Focused;
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
-        public ContentType contentType { get; set; }
-        public LineType lineType { get; set; }
         public int characterLimit { get; set; }
-        public bool readOnly { get; set; }
         public CharacterValidation characterValidation { get; set; }
         public OnValidateInput onValidateInput { get; set; }
-        public int caretPosition { get; set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
-        public bool isFocused => m_Focused;
-        public bool multiLine => lineType != LineType.SingleLine;
         public string text { get => m_Text; set => Set(value, true); }
-        public void SetTextWithoutNotify(string input) => Set(input, false);
         void Set(string value, bool sendCallback)
         {
             value ??= "";
