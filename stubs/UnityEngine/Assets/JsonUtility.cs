@@ -59,12 +59,12 @@ namespace UnityEngine
 
         static bool Serializable(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
             if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract && !t.IsArray) return false;
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>)) return false;
-            return t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == typeof(Object).Assembly && t.IsValueType;
+            if (t.IsGenericType || t.Assembly == typeof(object).Assembly) return false;
+            return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         public static string ToJson(object obj) => ToJson(obj, false);

@@ -136,15 +136,16 @@ namespace UnityEngine
                 }
                 return list;
             }
+            // The stand-in's own types copy all their state; of the others only [Serializable] ones of the game, as the engine does.
+            bool own = type.Assembly == s_Own;
+            if (own && !type.IsValueType && !type.IsDefined(typeof(SerializableAttribute), false)) return v;
+            if (!own && (type.Assembly == typeof(object).Assembly || type.IsGenericType || !type.IsDefined(typeof(SerializableAttribute), false))) return Skip;
             if (type.IsValueType)
             {
-                if (type.Assembly == s_Own || type.IsPrimitive) return v;
                 object boxed = Activator.CreateInstance(type);
                 CopyFields(v, boxed, map, depth + 1);
                 return boxed;
             }
-            if (!type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != s_Own) return Skip;
-            if (type.Assembly == s_Own && !type.IsDefined(typeof(SerializableAttribute), false)) return v;
             object instance;
             try { instance = Activator.CreateInstance(type, true); }
             catch (MissingMethodException) { instance = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type); }

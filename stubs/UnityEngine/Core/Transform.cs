@@ -83,7 +83,7 @@ namespace UnityEngine
             }
             if (old != null) old.ChildrenChanged();
             parent?.ChildrenChanged();
-            foreach (var mb in gameObject.GetComponents<MonoBehaviour>()) mb.Message("OnTransformParentChanged");
+            foreach (var mb in gameObject.GetComponents<MonoBehaviour>()) if (mb.m_Awoken) mb.Message("OnTransformParentChanged");
             bool isActive = gameObject.activeInHierarchy;
             if (wasActive && !isActive) gameObject.DeactivateTree();
             else if (!wasActive && isActive) gameObject.ActivateTree();
@@ -98,7 +98,7 @@ namespace UnityEngine
         void ChildrenChanged()
         {
             if (!m_Destroyed && gameObject.activeInHierarchy)
-                foreach (var mb in gameObject.GetComponents<MonoBehaviour>()) mb.Message("OnTransformChildrenChanged");
+                foreach (var mb in gameObject.GetComponents<MonoBehaviour>()) if (mb.m_Awoken) mb.Message("OnTransformChildrenChanged");
         }
 
         public int GetSiblingIndex() => m_Parent != null ? m_Parent.Children.IndexOf(this) : Siblings().IndexOf(this);
