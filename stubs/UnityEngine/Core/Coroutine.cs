@@ -59,7 +59,13 @@ namespace UnityEngine
         public bool isDone => m_Done;
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
+        Action<AsyncOperation> m_Completed;
+        // A handler added once the operation is done is called at once.
+        public event Action<AsyncOperation> completed
+        {
+            add { if (m_Done) value?.Invoke(this); else m_Completed += value; }
+            remove => m_Completed -= value;
+        }
 
         internal void Complete()
         {
@@ -67,7 +73,7 @@ namespace UnityEngine
             m_Finish?.Invoke();
             progress = 1f;
             m_Done = true;
-            completed?.Invoke(this);
+            m_Completed?.Invoke(this);
         }
     }
 

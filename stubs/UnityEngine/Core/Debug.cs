@@ -60,9 +60,6 @@ namespace UnityEngine
         static string s_Persistent;
 
         public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
-        public static event Action quitting;
-        public static event Func<bool> wantsToQuit;
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
@@ -102,7 +99,6 @@ namespace UnityEngine
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode)
         {
-            if (wantsToQuit != null) foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
             Engine.QuitRequested = true;
             Engine.ExitCode = exitCode;
         }
@@ -112,8 +108,6 @@ namespace UnityEngine
         internal static void Raise(string condition, string stack, LogType type)
         {
             logMessageReceived?.Invoke(condition, stack, type);
-            logMessageReceivedThreaded?.Invoke(condition, stack, type);
         }
-        internal static void RaiseQuitting() => quitting?.Invoke();
     }
 }

@@ -201,7 +201,6 @@ namespace UnityEngine
         {
             foreach (var b in s_Live.ToArray())
                 if (b is MonoBehaviour mb && !mb.m_Destroyed) mb.Message("OnApplicationQuit");
-            Application.RaiseQuitting();
             foreach (var go in GameObject.Roots().ToArray()) go.DestroyNow();
             foreach (var so in AllScriptableObjects.ToArray()) so.DestroyNow();
             PlayerPrefs.Save();

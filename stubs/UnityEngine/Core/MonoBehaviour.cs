@@ -12,8 +12,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_Started;
         [NonSerialized] readonly Dictionary<string, Action> m_Calls = new Dictionary<string, Action>();
 
-        public bool useGUILayout { get; set; } = true;
-
         internal static MethodInfo FindMethod(Type type, string name, int parameters = 0)
         {
             lock (s_Messages)
@@ -43,6 +41,7 @@ namespace UnityEngine
             }
             if (call == null) return false;
             try { call(); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, this); }
             catch (Exception e) { Debug.LogException(e, this); }
             return true;
         }
@@ -119,7 +118,5 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) => Engine.Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName);
         public bool IsInvoking() => Engine.Invokes.Exists(i => i.Owner == this);
         public bool IsInvoking(string methodName) => Engine.Invokes.Exists(i => i.Owner == this && i.Method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

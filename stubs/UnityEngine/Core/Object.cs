@@ -51,8 +51,16 @@ namespace UnityEngine
             GameObject sourceGo = original is GameObject g ? g : original is Component c ? c.gameObject : null;
             if (sourceGo == null)
             {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, new Dictionary<Object, Object>());
+                // An asset with a copy constructor (a material) copies itself; others copy their serialized fields.
+                var type = original.GetType();
+                var copyCtor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { type }, null);
+                Object copy;
+                if (copyCtor != null) copy = (Object)copyCtor.Invoke(new object[] { original });
+                else
+                {
+                    copy = (Object)Activator.CreateInstance(type, true);
+                    CopyFields(original, copy, new Dictionary<Object, Object>());
+                }
                 copy.name = original.name + "(Clone)";
                 if (copy is ScriptableObject so) so.Created();
                 return copy;
@@ -190,7 +198,7 @@ namespace UnityEngine
                 if (IsNull(go) || !(includeInactive || go.activeInHierarchy)) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.ComponentList.ToArray())
-                    if (type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) yield return c;
+                    if (type.IsInstanceOfType(c) && !c.m_Destroyed) yield return c;
             }
             foreach (var so in Engine.AllScriptableObjects.ToArray())
                 if (!IsNull(so) && type.IsInstanceOfType(so)) yield return so;
