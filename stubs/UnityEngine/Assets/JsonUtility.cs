@@ -75,19 +75,24 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json)) return null;
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            return JsonSerializer.Deserialize(json, type, s_Options);
+            try { return JsonSerializer.Deserialize(json, type, s_Options); }
+            catch (Exception e) when (e is JsonException || e is InvalidOperationException) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
 
         // Sets only the fields that the JSON names; the others keep their values.
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
             var fields = new Dictionary<string, FieldInfo>();
             foreach (var f in Fields(objectToOverwrite.GetType())) fields[f.Name] = f;
-            foreach (var prop in doc.RootElement.EnumerateObject())
-                if (fields.TryGetValue(prop.Name, out var f))
-                    f.SetValue(objectToOverwrite, prop.Value.Deserialize(f.FieldType, s_Options));
+            try
+            {
+                using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+                foreach (var prop in doc.RootElement.EnumerateObject())
+                    if (fields.TryGetValue(prop.Name, out var f))
+                        f.SetValue(objectToOverwrite, prop.Value.Deserialize(f.FieldType, s_Options));
+            }
+            catch (Exception e) when (e is JsonException || e is InvalidOperationException) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
             (objectToOverwrite as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
     }

@@ -122,7 +122,8 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 var so = ScriptableObject.CreateInstance(type);
-                JsonUtility.FromJsonOverwrite(new UTF8Encoding(false).GetString(read()).TrimStart('\uFEFF'), so);
+                try { JsonUtility.FromJsonOverwrite(new UTF8Encoding(false).GetString(read()).TrimStart('\uFEFF'), so); }
+                catch (ArgumentException e) { Debug.LogError($"{fileName} is not the JSON of a {type.Name}: {e.Message}"); return null; }
                 so.name = name;
                 return so;
             }
