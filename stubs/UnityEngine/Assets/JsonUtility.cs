@@ -31,19 +31,30 @@ namespace UnityEngine
                 info.CreateObject = () => Activator.CreateInstance(type, true);
             else if (!type.IsValueType)
                 info.CreateObject = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-            if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(type))
-            {
-                info.OnSerializing = o => ((ISerializationCallbackReceiver)o).OnBeforeSerialize();
-                info.OnDeserialized = o => ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
-            }
+            bool receiver = typeof(ISerializationCallbackReceiver).IsAssignableFrom(type);
+            info.OnSerializing = o => { s_Depth++; if (receiver) ((ISerializationCallbackReceiver)o).OnBeforeSerialize(); };
+            info.OnSerialized = o => s_Depth--;
+            if (receiver) info.OnDeserialized = o => ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
             foreach (var f in Fields(type))
             {
                 var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
                 var field = f;
-                p.Get = o => field.GetValue(o);
+                p.Get = o => field.GetValue(o) ?? (s_Depth < MaxDepth ? Empty(field.FieldType) : null);
                 p.Set = (o, v) => field.SetValue(o, v);
                 info.Properties.Add(p);
             }
+        }
+
+        // The engine writes no null: a null string, object, list or array is written empty (objects to a depth of 7).
+        const int MaxDepth = 7;
+        [ThreadStatic] static int s_Depth;
+        static object Empty(Type t)
+        {
+            if (t == typeof(string)) return "";
+            if (t.IsValueType) return null;
+            if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+            try { return Activator.CreateInstance(t, true); }
+            catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
         }
 
         static IEnumerable<FieldInfo> Fields(Type type)
@@ -68,7 +79,12 @@ namespace UnityEngine
         }
 
         public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? s_Pretty : s_Options);
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            s_Depth = 0;
+            return JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? s_Pretty : s_Options);
+        }
 
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type)
