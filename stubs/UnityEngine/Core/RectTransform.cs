@@ -62,5 +62,16 @@ namespace UnityEngine
             set { var d = value - offsetMax; m_SizeDelta += d; anchoredPosition += Vector2.Scale(d, m_Pivot); }
         }
         public void ForceUpdateRectTransforms() { }
+
+        // The rectangle's corners in world space: bottom left, top left, top right, bottom right.
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            var r = rect;
+            var m = localToWorldMatrix;
+            fourCornersArray[0] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMin));
+            fourCornersArray[1] = m.MultiplyPoint3x4(new Vector3(r.xMin, r.yMax));
+            fourCornersArray[2] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMax));
+            fourCornersArray[3] = m.MultiplyPoint3x4(new Vector3(r.xMax, r.yMin));
+        }
     }
 }
