@@ -37,8 +37,9 @@ namespace UnityEngine
         public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
     }
 
+    // A class, as in the engine: a layout group's padding is changed in place.
     [Serializable]
-    public struct RectOffset
+    public class RectOffset
     {
         public int left, right, top, bottom;
         public int horizontal => left + right;
