@@ -32,7 +32,8 @@ namespace UnityEngine
     {
         static readonly Dictionary<(string, Type), Object> s_Loaded = new Dictionary<(string, Type), Object>();
         static readonly string[] s_Images = { ".png", ".jpg", ".jpeg" };
-        static readonly string[] s_Skipped = { ".meta", ".cs", ".prefab", ".unity", ".mat", ".anim", ".controller", ".wav", ".ogg", ".mp3", ".mp4", ".mov", ".ttf", ".otf" };
+        static readonly string[] s_Videos = { ".mp4", ".mov", ".m4v", ".webm" };
+        static readonly string[] s_Skipped = { ".meta", ".cs", ".prefab", ".unity", ".mat", ".anim", ".controller", ".wav", ".ogg", ".mp3", ".ttf", ".otf" };
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -103,13 +104,15 @@ namespace UnityEngine
             return asset;
         }
 
-        // An asset of the asked type from a file's name and content: an image gives a texture or sprite, JSON gives a
-        // ScriptableObject, any other file a TextAsset.
+        // An asset of the asked type from a file's name and content: a video gives a clip, an image a texture or sprite,
+        // JSON a ScriptableObject, any other file a TextAsset.
         internal static Object FromBytes(string fileName, Func<byte[]> read, Type type)
         {
             var ext = Path.GetExtension(fileName).ToLowerInvariant();
             if (s_Skipped.Contains(ext)) return null;
             var name = Path.GetFileNameWithoutExtension(fileName);
+            // A video is not decoded: its clip knows its name and file.
+            if (s_Videos.Contains(ext)) return type.IsAssignableFrom(typeof(Video.VideoClip)) ? new Video.VideoClip { name = name, originalPath = fileName } : null;
             if (s_Images.Contains(ext))
             {
                 if (!type.IsAssignableFrom(typeof(Texture2D)) && type != typeof(Sprite)) return null;
