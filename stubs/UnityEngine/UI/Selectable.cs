@@ -34,8 +34,8 @@ namespace UnityEngine.UI
         public float fadeDuration { get; set; }
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
-            selectedColor = new Color(0.96f, 0.96f, 0.96f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f,
+            normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.gray,
+            selectedColor = Color.white, disabledColor = new Color(0.5f, 0.5f, 0.5f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f,
         };
         public bool Equals(ColorBlock o) => normalColor == o.normalColor && highlightedColor == o.highlightedColor && pressedColor == o.pressedColor && selectedColor == o.selectedColor && disabledColor == o.disabledColor && colorMultiplier == o.colorMultiplier && fadeDuration == o.fadeDuration;
     }
