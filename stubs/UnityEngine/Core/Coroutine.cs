@@ -102,6 +102,14 @@ namespace UnityEngine
 
         internal void Stop() { m_Done = true; Engine.Coroutines.Remove(this); }
 
+        // A coroutine that ends lets the ones waiting for it go on at once, in the same frame.
+        void Finish()
+        {
+            Stop();
+            foreach (var waiter in Engine.Coroutines.ToArray())
+                if (waiter.m_Wait == Wait.Other && waiter.m_Inner == this && !waiter.m_Done) waiter.Step();
+        }
+
         // Resumes the coroutine in the given phase of the frame when what it waits for has come.
         internal void Resume(int phase)
         {
@@ -135,7 +143,7 @@ namespace UnityEngine
                 if (!moved)
                 {
                     m_Stack.Pop();
-                    if (m_Stack.Count == 0) { Stop(); return; }
+                    if (m_Stack.Count == 0) { Finish(); return; }
                     continue;
                 }
                 m_Frame = Time.frameCount;

@@ -82,7 +82,11 @@ namespace UnityEngine
             foreach (Transform child in transform.Children.ToArray())
                 if (child.gameObject.m_Active) child.gameObject.DeactivateTree();
             foreach (var c in ComponentList.ToArray())
+            {
                 if (c is Behaviour b) b.OnDeactivated();
+                // Deactivating the GameObject stops its coroutines; disabling a behaviour does not.
+                if (c is MonoBehaviour mb) mb.StopAllCoroutines();
+            }
         }
 
         internal void MoveToScene(Scene scene)

@@ -65,7 +65,7 @@ namespace UnityEngine.UI
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set { if (m_Sprite != value) { m_Sprite = value; SetAllDirty(); } } }
-        public Sprite overrideSprite { get => m_Override ?? m_Sprite; set => m_Override = value; }
+        public Sprite overrideSprite { get => m_Override != null ? m_Override : m_Sprite; set => m_Override = value; }
         Sprite m_Override;
         public Sprite activeSprite => overrideSprite;
         public Type type { get; set; }
