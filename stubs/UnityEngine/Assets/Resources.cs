@@ -20,8 +20,6 @@ namespace UnityEngine
             this.name = name;
         }
         public string text => m_Text;
-        public byte[] bytes => m_Bytes;
-        public long dataSize => m_Bytes.Length;
         public override string ToString() => m_Text;
     }
 
@@ -34,9 +32,8 @@ namespace UnityEngine
     {
         static readonly Dictionary<(string, Type), Object> s_Loaded = new Dictionary<(string, Type), Object>();
         static readonly string[] s_Images = { ".png", ".jpg", ".jpeg" };
-        static readonly string[] s_Skipped = { ".meta", ".cs", ".prefab", ".unity", ".mat", ".anim", ".controller", ".wav", ".ogg", ".mp3", ".mp4", ".mov", ".ttf", ".otf" };
-
-        public static Object Load(string path) => Load(path, typeof(Object));
+        static readonly string[] s_Videos = { ".mp4", ".mov", ".m4v", ".webm" };
+        static readonly string[] s_Skipped = { ".meta", ".cs", ".prefab", ".unity", ".mat", ".anim", ".controller", ".wav", ".ogg", ".mp3", ".ttf", ".otf" };
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -47,16 +44,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var request = new ResourceRequest { asset = Load(path, type) };
-            request.Complete();
-            return request;
-        }
-
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
@@ -80,12 +67,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfTypeAll(Type type) => Object.Find(type, true).Concat(s_Loaded.Values.Where(type.IsInstanceOfType)).Distinct().ToArray();
         public static Object GetBuiltinResource(Type type, string path) => type == typeof(Font) ? new Font(Path.GetFileNameWithoutExtension(path)) : null;
-        public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-            foreach (var key in s_Loaded.Where(p => p.Value == assetToUnload).Select(p => p.Key).ToList()) s_Loaded.Remove(key);
-        }
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();
@@ -117,31 +98,40 @@ namespace UnityEngine
 
         static Object FromFile(string file, Type type)
         {
-            var ext = Path.GetExtension(file).ToLowerInvariant();
-            if (s_Skipped.Contains(ext)) return null;
             if (s_Loaded.TryGetValue((file, type), out var cached) && cached != null) return cached;
-            var name = Path.GetFileNameWithoutExtension(file);
-            Object asset = null;
-            if (s_Images.Contains(ext))
-            {
-                if (type.IsAssignableFrom(typeof(Texture2D)) || type == typeof(Sprite))
-                {
-                    var tex = Texture2D.FromFile(file);
-                    asset = type == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)) : tex;
-                    asset.name = name;
-                }
-            }
-            else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
-            {
-                var so = ScriptableObject.CreateInstance(type);
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
-                so.name = name;
-                asset = so;
-            }
-            else if (type.IsAssignableFrom(typeof(TextAsset)))
-                asset = new TextAsset(File.ReadAllBytes(file), name);
+            var asset = FromBytes(Path.GetFileName(file), () => File.ReadAllBytes(file), type);
             if (asset != null) s_Loaded[(file, type)] = asset;
             return asset;
+        }
+
+        // An asset of the asked type from a file's name and content: a video gives a clip, an image a texture or sprite,
+        // JSON a ScriptableObject, any other file a TextAsset.
+        internal static Object FromBytes(string fileName, Func<byte[]> read, Type type)
+        {
+            var ext = Path.GetExtension(fileName).ToLowerInvariant();
+            if (s_Skipped.Contains(ext)) return null;
+            var name = Path.GetFileNameWithoutExtension(fileName);
+            // A video is not decoded: its clip knows its name and file.
+            if (s_Videos.Contains(ext)) return type.IsAssignableFrom(typeof(Video.VideoClip)) ? new Video.VideoClip { name = name, originalPath = fileName } : null;
+            if (s_Images.Contains(ext))
+            {
+                if (!type.IsAssignableFrom(typeof(Texture2D)) && type != typeof(Sprite)) return null;
+                var tex = Texture2D.FromBytes(read(), name);
+                if (type != typeof(Sprite)) return tex;
+                var sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                sprite.name = name;
+                return sprite;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                var so = ScriptableObject.CreateInstance(type);
+                try { JsonUtility.FromJsonOverwrite(new UTF8Encoding(false).GetString(read()).TrimStart('\uFEFF'), so); }
+                catch (ArgumentException e) { Debug.LogError($"{fileName} is not the JSON of a {type.Name}: {e.Message}"); return null; }
+                so.name = name;
+                return so;
+            }
+            if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(read(), name);
+            return null;
         }
     }
 }

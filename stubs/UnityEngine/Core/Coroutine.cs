@@ -58,9 +58,14 @@ namespace UnityEngine
         bool m_Done;
         public bool isDone => m_Done;
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
+        Action<AsyncOperation> m_Completed;
+        // A handler added once the operation is done is called at once.
+        public event Action<AsyncOperation> completed
+        {
+            add { if (m_Done) value?.Invoke(this); else m_Completed += value; }
+            remove => m_Completed -= value;
+        }
 
         internal void Complete()
         {
@@ -68,7 +73,7 @@ namespace UnityEngine
             m_Finish?.Invoke();
             progress = 1f;
             m_Done = true;
-            completed?.Invoke(this);
+            m_Completed?.Invoke(this);
         }
     }
 
@@ -96,6 +101,14 @@ namespace UnityEngine
         }
 
         internal void Stop() { m_Done = true; Engine.Coroutines.Remove(this); }
+
+        // A coroutine that ends lets the ones waiting for it go on at once, in the same frame.
+        void Finish()
+        {
+            Stop();
+            foreach (var waiter in Engine.Coroutines.ToArray())
+                if (waiter.m_Wait == Wait.Other && waiter.m_Inner == this && !waiter.m_Done) waiter.Step();
+        }
 
         // Resumes the coroutine in the given phase of the frame when what it waits for has come.
         internal void Resume(int phase)
@@ -130,7 +143,7 @@ namespace UnityEngine
                 if (!moved)
                 {
                     m_Stack.Pop();
-                    if (m_Stack.Count == 0) { Stop(); return; }
+                    if (m_Stack.Count == 0) { Finish(); return; }
                     continue;
                 }
                 m_Frame = Time.frameCount;
