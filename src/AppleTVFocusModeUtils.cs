@@ -153,7 +153,7 @@ public class AppleTVFocusModeUtils : MonoBehaviour
 
         return DOTween.ToAlpha(() => img.color, x => img.color = x, 0.6f, 0.4f)
               .SetLoops(-1, LoopType.Yoyo)
-              .SetUpdate(UpdateType.Normal, ignoreTimeScale: true);
+              .SetUpdate(UpdateType.Normal, isIndependentUpdate: true);
     }
 
     public static TweenerCore<Color, Color, ColorOptions> HeartbeatSelectable(Selectable sel)
@@ -180,6 +180,6 @@ public class AppleTVFocusModeUtils : MonoBehaviour
 
         return DOTween.ToAlpha(() => s.color, x => s.color = x, 0.6f, 0.4f)
               .SetLoops(-1, LoopType.Yoyo)
-              .SetUpdate(UpdateType.Normal, ignoreTimeScale: true);
+              .SetUpdate(UpdateType.Normal, isIndependentUpdate: true);
     }
 }

@@ -10,7 +10,6 @@ using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Services.Saving;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;
-using SRF;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.Serialization;

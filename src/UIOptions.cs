@@ -18,7 +18,6 @@ using Elrizo.LegendsDump.Model.Metagame;
 using Elrizo.Localization;
 using Lean.Touch;
 using TMPro;
-using UIEffects;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;

@@ -15,7 +15,6 @@ using Button = UnityEngine.UI.Button;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends;
 using Elrizo.Legends.Services.Platform;
-using SRF;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Services.Sharing;
 using Image = UnityEngine.UI.Image;

@@ -273,6 +273,11 @@ namespace DG.Tweening
             return C(target, () => target.color, x => target.color = x, endValue, duration);
         }
 
+        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Material target, float endValue, float duration)
+        {
+            return Alpha(target, () => target.color, x => target.color = x, endValue, duration);
+        }
+
         public static Tweener DOColor(this LineRenderer target, Color2 startValue, Color2 endValue, float duration)
         {
             var tween = DOTween.To(() => 0f, x => { target.startColor = LerpColor(startValue.ca, endValue.ca, x); target.endColor = LerpColor(startValue.cb, endValue.cb, x); }, 1f, duration).On(target);

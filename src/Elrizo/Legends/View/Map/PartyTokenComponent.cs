@@ -5,7 +5,6 @@ using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Utils;
-using UIEffects;
 using UnityEngine;
 
 namespace Elrizo.Legends.View.Map

@@ -1,5 +1,4 @@
 using Elrizo.ExoSkeleton;
-using UIEffects;
 using UnityEngine;
 
 namespace Elrizo.Legends.View.Map.Visuals

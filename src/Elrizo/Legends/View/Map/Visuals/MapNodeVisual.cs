@@ -1,5 +1,4 @@
 using System;
-using UIEffects;
 using UnityEngine;
 
 namespace Elrizo.Legends.View.Map.Visuals

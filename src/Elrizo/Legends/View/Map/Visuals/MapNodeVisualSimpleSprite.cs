@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using UIEffects;
 using UnityEngine;
 using UnityEngine.Events;
 
