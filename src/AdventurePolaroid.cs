@@ -1,5 +1,4 @@
 using DarkTonic.MasterAudio;
-using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using Elrizo.Legends.Builds;
 using Elrizo.Legends.Model.Metagame;

@@ -8,7 +8,6 @@ using Elrizo.Utils;
 using Elrizo.Utils.Serializable;
 using Elrizo.Utils.Services.Localization;
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.UI;
 
 public class EndTurnClassIcon : MonoBehaviour

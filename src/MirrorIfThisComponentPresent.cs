@@ -1,6 +1,4 @@
 using UnityEngine;
-using SmartFormat;
-using TMPro;
 using Elrizo.Legends;
 using Elrizo.Localization;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DG.Tweening;
 /// <summary>
 /// Base for effects that play a start, a moving middle and an end between two HUD points; every
 /// step is empty here.

@@ -1,7 +1,6 @@
 using Elrizo.Legends.Utils;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Model.Game.Units;
@@ -10,7 +9,6 @@ using Elrizo.Legends.View.Map;
 using Elrizo.Legends.View.ProgressBar;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;

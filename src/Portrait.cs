@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using DG.Tweening;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.Model.Common;
 using Elrizo.Legends.View;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DG.Tweening;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;

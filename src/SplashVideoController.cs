@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using ExoSkeleton.Code;
 using Elrizo.ExoSkeleton;

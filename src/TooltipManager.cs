@@ -1,5 +1,3 @@
-using Antlr4.Runtime.Atn;
-using DG.Tweening;
 using Elrizo.AssetBundles;
 using Elrizo.Legends.Utils;
 using SRF;

@@ -10,7 +10,6 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.View;
 using Elrizo.Legends.View.Game.Order;
 using Elrizo.Legends.View.Hud;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Elrizo.Legends.View.TV;
 using Lean.Touch;
 using UnityEngine;

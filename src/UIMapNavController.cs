@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using Elrizo.Legends.View.Game;
 using Elrizo.Legends.View.Game.Dialogs;
 using Elrizo.Legends.View.Map.Screens.Inventory;

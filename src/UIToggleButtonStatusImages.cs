@@ -1,5 +1,3 @@
-using DG.Tweening;
-using DarkTonic.MasterAudio;
 using Elrizo.Legends.HID.Events;
 using Elrizo.Legends.Model.Game.Events;
 using Elrizo.Legends.Model.Metagame;
@@ -9,7 +7,6 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using TMPro;
 using UnityEngine.UIElements;
 using Button = UnityEngine.UI.Button;
 using Elrizo.Legends.Model.Game.Units;

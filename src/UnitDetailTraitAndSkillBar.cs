@@ -4,7 +4,6 @@ using System.Linq;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Localization;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Model.Providers;
 using Elrizo.Localization;

@@ -9,7 +9,6 @@ using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.View.Map.Screens;
 using Elrizo.Legends.View.TV;
 using Elrizo.Localization;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Battlechest.Common.Tools.Color;
-using SmartFormat;
 using Elrizo.Legends.Controller.GameSystems.Environment;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using Elrizo.AssetBundles;
 using Elrizo.Legends.Model.Metagame;
 using UnityEngine;
-using TMPro;
 
 namespace Elrizo.Legends.View {
     /// <summary>

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Controller.Game.AI;
 using Elrizo.Legends.Controller.Game.Activities;

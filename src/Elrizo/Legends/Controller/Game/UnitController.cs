@@ -13,7 +13,6 @@ using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Game.Utils;
 using Elrizo.Legends.View.Hud;
 using Lean.Touch;
-using SmartFormat.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;

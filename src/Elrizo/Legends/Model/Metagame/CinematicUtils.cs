@@ -7,7 +7,6 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Legends.Utils;
-using DG.Tweening;
 
 namespace Elrizo.Legends.Model.Metagame {
     /// <summary>

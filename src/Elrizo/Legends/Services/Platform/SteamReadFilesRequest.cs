@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Steamworks;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Metagame.Screens.Achievements;
-using TMPro;
 using UnityEngine;
 
 namespace Elrizo.Legends.View.Achievements

@@ -15,7 +15,6 @@ using Elrizo.Legends.View.Game.Order;
 using Elrizo.Legends.View.Game.Units;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using Lean.Touch;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;

@@ -5,7 +5,6 @@ using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.View.Utils;
 using Elrizo.Localization;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 

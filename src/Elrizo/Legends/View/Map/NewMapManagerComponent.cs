@@ -23,7 +23,6 @@ using Elrizo.Legends.View.SpineExtension;
 using Elrizo.Legends.View.UIElements;
 using Elrizo.Legends.View.Screens.Transition;
 using Elrizo.Legends.Tutorial;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;

@@ -9,7 +9,6 @@ using Elrizo.Legends.Model.Metagame.Arena;
 using Elrizo.Legends.Model.Metagame.Game;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.Utils;
-using SmartFormat.Utilities;
 using UnityEngine;
 
 namespace Elrizo.Legends.Model.Metagame.Adventures

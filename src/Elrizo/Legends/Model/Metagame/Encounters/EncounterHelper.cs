@@ -9,7 +9,6 @@ using Elrizo.Legends.View.Game.Core.Encounter2D;
 using MoonSharp.Interpreter;
 using System.Collections.Generic;
 using Elrizo.Core;
-using MoonSharp.Interpreter.Serialization.Json;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.Abilities.LuaParser;

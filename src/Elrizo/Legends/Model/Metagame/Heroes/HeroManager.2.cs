@@ -3,7 +3,6 @@
     using Elrizo.Legends.Model.Game.Controller.SkillFactory;
     using Elrizo.Legends.Model.Game.Units;
     using Elrizo.Legends.View.Map;
-    using TMPro;
     using UnityEngine;
     using VariableComponentManager = Elrizo.ExoSkeleton.VariableComponentManager;
 

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.CinematicIds;
 using Elrizo.Legends.View.Game.Dialogs;

@@ -1,11 +1,8 @@
-using DG.Tweening;
-using DarkTonic.MasterAudio;
 using Elrizo.Legends.Model.Game.CinematicIds;
 using Elrizo.Legends.Model.Metagame.Dialogs.Challenges;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.CinematicIds;
 using System;
-using TMPro;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using DarkTonic.MasterAudio;
 using Elrizo.Legends.Model.Game.CinematicIds;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Dialogs;
@@ -8,7 +7,6 @@ using Elrizo.Legends.View.Game.CinematicIds;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -3,7 +3,6 @@ using Elrizo.Legends.Model.Game.Units;
 using System.Collections.Generic;
 using DG.Tweening;
 using Elrizo.Legends.Utils;
-using TMPro;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.View.Game.FX;
 using Elrizo.Legends.View.Game.Order;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Order;
 

@@ -5,7 +5,6 @@ using Elrizo.Legends.View.Metagame.Screens.Metagame.Season;
 using Elrizo.Legends.Model.Metagame.Season;
 using UnityEngine.UI;
 using CurrencyPair = Elrizo.Legends.Utils.Pair<string,int>;
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 
 namespace Elrizo.Legends.View.Hud.VictoryWindow

@@ -23,7 +23,6 @@ using Elrizo.Legends.View.Map.Minigames.Crafting;
 using Elrizo.Legends.View.Map.Minigames.Lootroulette;
 using Elrizo.Legends.View.Map.Screens.Heroes;
 using Elrizo.Legends.View.Map.Screens.TeamManage;
-using TMPro;
 using UnityEngine;
 
 namespace Elrizo.Legends.View.Map.DebugStuff {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Antlr4.Runtime;
-using Antlr4.Runtime.Tree;
-using Antlr4.Runtime.Atn;
 using UnityEngine;
 using System.Reflection;
 using Elrizo.Legends.Model.Common.Parsers;

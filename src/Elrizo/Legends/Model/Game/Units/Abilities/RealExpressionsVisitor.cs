@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Antlr4.Runtime;
-using Antlr4.Runtime.Misc;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using System.Runtime.ExceptionServices;
 using UnityEngine;

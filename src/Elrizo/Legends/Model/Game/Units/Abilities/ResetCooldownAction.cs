@@ -1,4 +1,3 @@
-using Antlr4.Runtime.Misc;
 using Elrizo.Legends.Model.Common;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game.Units;

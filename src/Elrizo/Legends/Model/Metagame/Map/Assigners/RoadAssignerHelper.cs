@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map;
-using MoonSharp.Interpreter;
 using UnityEngine;
 
 namespace Elrizo.Legends.Model.Metagame.Map.Assigners {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map;
-using MoonSharp.Interpreter;
 using UnityEngine;
 
 namespace Elrizo.Legends.Model.Metagame.Map.Assigners {

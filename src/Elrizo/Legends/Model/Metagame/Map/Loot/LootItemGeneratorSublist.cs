@@ -1,5 +1,4 @@
 using System;
-using MoonSharp.Interpreter;
 
 namespace Elrizo.Legends.Model.Metagame.Map.Loot {
     /// <summary>

@@ -6,8 +6,6 @@
     using Elrizo.Legends.Model.Metagame.Map.Loot;
     using Elrizo.Legends.Model.Metagame.Scripts;
     using Elrizo.Legends.View.Utils.String;
-    using SmartFormat;
-    using SmartFormat.Core.Extensions;
     using UnityEngine;
     using UnityEngine.Events;
     using Elrizo.Legends.Controller.Logging;

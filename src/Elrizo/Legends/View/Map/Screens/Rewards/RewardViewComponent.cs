@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using DarkTonic.MasterAudio;
-using DG.Tweening;
 using ExoSkeleton.Code;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Model.Metagame;

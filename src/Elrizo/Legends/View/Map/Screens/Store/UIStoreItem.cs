@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.Legends.Model.CleanModel.CleanServices;
 using Elrizo.Legends.Model.GameData;

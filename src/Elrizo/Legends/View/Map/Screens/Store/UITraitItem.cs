@@ -1,11 +1,9 @@
-using DG.Tweening;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Map;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Elrizo.Legends.View.Utils;
-using DG.Tweening.Core;
 
 namespace Elrizo.Legends.View.Map.Screens.Store
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using DG.Tweening.Core;
 using Elrizo.ExoSkeleton;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -4,7 +4,6 @@ using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame.Arena;
 using Elrizo.Legends.Utils;
 using Elrizo.Localization;
-using SmartFormat;
 using UnityEngine;
 using UnityEngine.UI;
 using UNIT = Elrizo.Legends.Model.Game.Units;

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Elrizo.Legends.Builds;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Adventures;

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Elrizo.Legends.Builds;
 using Elrizo.Legends.Services.Analytics.Enums;
 using Elrizo.Legends.Services.Analytics;

@@ -1,5 +1,4 @@
 using Coffee.UIEffects;
-using DG.Tweening;
 using Elrizo.Legends.Builds;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Adventures;

@@ -2,7 +2,6 @@ using Elrizo.Legends.Builds;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Accounts;
 using Elrizo.Legends.Utils;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
