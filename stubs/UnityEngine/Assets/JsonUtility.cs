@@ -31,6 +31,11 @@ namespace UnityEngine
                 info.CreateObject = () => Activator.CreateInstance(type, true);
             else if (!type.IsValueType)
                 info.CreateObject = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(type))
+            {
+                info.OnSerializing = o => ((ISerializationCallbackReceiver)o).OnBeforeSerialize();
+                info.OnDeserialized = o => ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
+            }
             foreach (var f in Fields(type))
             {
                 var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
@@ -48,18 +53,18 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType) chain.Insert(0, t);
             foreach (var t in chain)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType) && seen.Add(f.Name))
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType) && seen.Add(f.Name))
                         yield return f;
         }
 
         static bool Serializable(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
             if (typeof(Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract && !t.IsArray) return false;
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>)) return false;
-            return t.IsSerializable || t.Assembly == typeof(Object).Assembly && t.IsValueType;
+            if (t.IsGenericType || t.Assembly == typeof(object).Assembly) return false;
+            return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         public static string ToJson(object obj) => ToJson(obj, false);
@@ -83,6 +88,7 @@ namespace UnityEngine
             foreach (var prop in doc.RootElement.EnumerateObject())
                 if (fields.TryGetValue(prop.Name, out var f))
                     f.SetValue(objectToOverwrite, prop.Value.Deserialize(f.FieldType, s_Options));
+            (objectToOverwrite as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
     }
 }

@@ -44,10 +44,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, false, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, position, rotation);
         public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Clone(original, parent, worldPositionStays, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, false, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, true, position, rotation);
 
         static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
         {
@@ -55,8 +51,16 @@ namespace UnityEngine
             GameObject sourceGo = original is GameObject g ? g : original is Component c ? c.gameObject : null;
             if (sourceGo == null)
             {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, new Dictionary<Object, Object>());
+                // An asset with a copy constructor (a material) copies itself; others copy their serialized fields.
+                var type = original.GetType();
+                var copyCtor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { type }, null);
+                Object copy;
+                if (copyCtor != null) copy = (Object)copyCtor.Invoke(new object[] { original });
+                else
+                {
+                    copy = (Object)Activator.CreateInstance(type, true);
+                    CopyFields(original, copy, new Dictionary<Object, Object>());
+                }
                 copy.name = original.name + "(Clone)";
                 if (copy is ScriptableObject so) so.Created();
                 return copy;
@@ -64,7 +68,12 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var root = CloneTree(sourceGo, map);
             foreach (var pair in map)
-                if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
+                if (pair.Key is Component)
+                {
+                    (pair.Key as ISerializationCallbackReceiver)?.OnBeforeSerialize();
+                    CopyFields(pair.Key, pair.Value, map);
+                    (pair.Value as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+                }
             root.name = sourceGo.name + "(Clone)";
             var t = root.transform;
             if (parent != null) t.SetParent(parent, worldPositionStays);
@@ -103,7 +112,7 @@ namespace UnityEngine
 
         internal static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsNotSerialized || f.IsInitOnly || f.IsLiteral) return false;
+            if (f.IsStatic || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || f.IsLiteral) return false;
             if (f.DeclaringType.Assembly == s_Own) return !typeof(Delegate).IsAssignableFrom(f.FieldType);
             return (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType);
         }
@@ -135,15 +144,16 @@ namespace UnityEngine
                 }
                 return list;
             }
+            // The stand-in's own types copy all their state; of the others only [Serializable] ones of the game, as the engine does.
+            bool own = type.Assembly == s_Own;
+            if (own && !type.IsValueType && !type.IsDefined(typeof(SerializableAttribute), false)) return v;
+            if (!own && (type.Assembly == typeof(object).Assembly || type.IsGenericType || !type.IsDefined(typeof(SerializableAttribute), false))) return Skip;
             if (type.IsValueType)
             {
-                if (type.Assembly == s_Own || type.IsPrimitive) return v;
                 object boxed = Activator.CreateInstance(type);
                 CopyFields(v, boxed, map, depth + 1);
                 return boxed;
             }
-            if (!type.IsSerializable && type.Assembly != s_Own) return Skip;
-            if (type.Assembly == s_Own && !type.IsSerializable) return v;
             object instance;
             try { instance = Activator.CreateInstance(type, true); }
             catch (MissingMethodException) { instance = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type); }
@@ -180,9 +190,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
         public static Object FindObjectOfType(Type type, bool includeInactive) => Find(type, includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T), false).Cast<T>().ToArray();
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Find(typeof(T), includeInactive).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Find(type, false).ToArray();
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Find(type, includeInactive).ToArray();
 
         internal static IEnumerable<Object> Find(Type type, bool includeInactive)
         {
@@ -191,7 +198,7 @@ namespace UnityEngine
                 if (IsNull(go) || !(includeInactive || go.activeInHierarchy)) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.ComponentList.ToArray())
-                    if (type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) yield return c;
+                    if (type.IsInstanceOfType(c) && !c.m_Destroyed) yield return c;
             }
             foreach (var so in Engine.AllScriptableObjects.ToArray())
                 if (!IsNull(so) && type.IsInstanceOfType(so)) yield return so;
