@@ -6,9 +6,10 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum HorizontalAlignmentOptions { Left = 1, Center = 2, Right = 4 }
+    public enum HorizontalAlignmentOptions { Left = 1, Right = 4 }
 
-    public enum TextAlignmentOptions { Left = 257, Center = 514, Right = 260 }
+    // Low byte: horizontal (1 left, 2 centre, 4 right); high byte: vertical.
+    public enum TextAlignmentOptions { Center = 514 }
 
     public class TMP_TextInfo
     {
@@ -39,7 +40,7 @@ namespace TMPro
         public Vector4 margin { get; set; }
         public Color outlineColor { get; set; } = Color.black;
 
-        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.Left;
+        public TextAlignmentOptions alignment { get; set; } = (TextAlignmentOptions)0x101;
 
         public HorizontalAlignmentOptions horizontalAlignment
         {
