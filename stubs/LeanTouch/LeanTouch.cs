@@ -59,7 +59,7 @@ namespace Lean.Touch
             get
             {
                 foreach (var finger in Fingers)
-                    if (finger.StartedOverGui) return true;
+                    if (finger.StartedOverGui || finger.IsOverGui) return true;
                 return false;
             }
         }
@@ -105,7 +105,9 @@ namespace Lean.Touch
             }
             if (down.Count == 0 && Input.GetMouseButton(0)) down[-1] = Input.mousePosition;
 
-            foreach (var finger in Fingers.ToArray())
+            // A lifted finger stays in Fingers while its up and tap events run, and is removed after.
+            var lifted = new List<LeanFinger>();
+            foreach (var finger in Fingers)
             {
                 if (down.TryGetValue(finger.Index, out var position))
                 {
@@ -113,12 +115,15 @@ namespace Lean.Touch
                     finger.ScreenPosition = position;
                     finger.Age += Time.unscaledDeltaTime;
                     down.Remove(finger.Index);
-                    continue;
                 }
-                Fingers.Remove(finger);
+                else lifted.Add(finger);
+            }
+            foreach (var finger in lifted)
+            {
                 finger.Set = false;
                 OnFingerUp?.Invoke(finger);
                 if (finger.Age <= TapThreshold && finger.SwipeScaledDelta.magnitude <= SwipeThreshold) OnFingerTap?.Invoke(finger);
+                Fingers.Remove(finger);
             }
 
             foreach (var pair in down)
