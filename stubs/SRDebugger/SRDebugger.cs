@@ -114,7 +114,7 @@ namespace SRDebugger.Services
         }
     }
 
-    // Keeps every message the engine's Debug logs from the moment it is made (at start-up).
+    // Keeps every message the engine's Debug logs.
     public sealed class ConsoleService : IConsoleService
     {
         readonly List<ConsoleEntry> entries = new List<ConsoleEntry>();
@@ -127,11 +127,14 @@ namespace SRDebugger.Services
 
         public IReadOnlyList<ConsoleEntry> AllEntries => entries;
 
-        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
-        static void StartListening()
+        // Runs when the stand-ins' assembly loads, so the log is complete from the program's start.
+#pragma warning disable CA2255
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void StartListening()
         {
             SRServiceManager.GetService<IConsoleService>();
         }
+#pragma warning restore CA2255
     }
 }
 
