@@ -51,10 +51,6 @@ public class ExpressionsParser : Parser {
 
 	public override string SerializedAtn { get { return _serializedATN; } }
 
-	public override string[] TokenNames { get { return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, _SymbolicNames.Length), DefaultVocabulary.GetDisplayName)); } }
-
-	private ITokenStream TokenStream { get { return (ITokenStream)InputStream; } }
-
 	public ExpressionsParser(ITokenStream input)
 		: base(input)
 	{
@@ -130,7 +126,7 @@ public class ExpressionsParser : Parser {
 			State = 25;
 			atom();
 			}
-			Context.stop = TokenStream.Lt(-1);
+			Context.Stop = TokenStream.Lt(-1);
 			State = 44;
 			ErrorHandler.Sync(this);
 			_alt = Interpreter.AdaptivePredict(TokenStream, 1, Context);
