@@ -49,14 +49,14 @@ namespace Elrizo.Legends.Utils
             return (57.29578f * Vector2Extensions.CCPToAngle(tmp)) + 90;
         }
 
-        public static bool FloatToBool(float value)
+        public static bool FloatToBool(this float value)
         {
             // Only values strictly above 0.5 count as true, so 0.5 itself reads as false. Output
             // from BoolToFloat round-trips.
             return value > 0.5f;
         }
 
-        public static float BoolToFloat(bool value)
+        public static float BoolToFloat(this bool value)
         {
             if (value)
             {
@@ -275,7 +275,7 @@ namespace Elrizo.Legends.Utils
         //This Regex should be used when comments for scripts are in place.
 
         static string pattern = @"(@(?:""[^""]*"")+|""(?:[^""\n\\]+|\\.)*""|'(?:[^'\n\\]+|\\.)*')|//.*|/\*(?s:.*?)\*/";
-        public static string StripComments(string code)
+        public static string StripComments(this string code)
         {
             // Group 1 captures verbatim strings, regular strings and char literals, and "$1" puts
             // them back. Comment markers inside literals survive, while matched comments are

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 
+using Elrizo.Legends.Utils;
 using UnityEngine;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities

@@ -1,6 +1,7 @@
 using System;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Battlechest.Common.Game.Gameboard;
+using Elrizo.Legends.Utils;
 using UnityEngine;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities

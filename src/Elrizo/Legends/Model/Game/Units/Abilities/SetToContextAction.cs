@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Elrizo.Legends.Model.Common.Parsers;
+using Elrizo.Legends.Utils;
 using UnityEngine;
 using static ParamTypesDefinitions;
 

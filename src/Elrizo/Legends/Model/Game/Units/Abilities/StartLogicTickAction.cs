@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Elrizo.Legends.Model.Common.Parsers;
+using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Scene;
 using System.Reflection;
 using UnityEngine;
