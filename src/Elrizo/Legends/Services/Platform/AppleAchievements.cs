@@ -460,6 +460,18 @@ namespace Elrizo.Legends.Services.Platform
             return request;
         }
 
+        /// <summary>
+        /// The native wrapper has no call that lists a board's entries (boards are shown with
+        /// ShowLeaderboard), so this answers at once with a failed request and no entries.
+        /// </summary>
+        public IRequest DownloadLeaderboard(string boardId, int offset, bool global, int count, Action<IRequest, List<LeaderboardEntry>, int> f = null)
+        {
+            IRequest request = new Request(-1, serviceType, "DownloadLeaderboard", null);
+            request.UpdateStatus(RequestError.KREQ_ERR_SERVICE_UNAVAILABLE);
+            f?.Invoke(request, null, 0);
+            return request;
+        }
+
         public string GetLeaderboardDailyId()
         {
             return BuildFlavors.config.quickPlayArena.leaderboardDailyId;

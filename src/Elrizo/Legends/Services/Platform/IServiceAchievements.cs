@@ -37,7 +37,7 @@ namespace Elrizo.Legends.Services.Platform
         IRequest LoadDailyConfigInfo(Action<IRequest, DailyConfigInfo> f = null);
         IRequest LoadLeaderboardInfo(List<string> boardIds, Action<IRequest, LeaderboardInfoContainer> f = null);
         IRequest LoadLeaderboardScore(string boardId, Action<IRequest, LeaderboardScore> f = null);
-        IRequest DownloadLeaderboard(string boardId, int context, bool global, int globalCount,
+        IRequest DownloadLeaderboard(string boardId, int offset, bool global, int count,
             Action<IRequest, List<LeaderboardEntry>, int> f = null);
         string GetLeaderboardDailyId();
         string GetLeaderboardWeeklyId();
