@@ -11,7 +11,7 @@ namespace Elrizo.Legends.Utils
     /// or creates, a new one. A second component that wakes while a live one is registered is
     /// destroyed with its game object, so the kept one stays alone. IsInstanceValid tells whether
     /// one exists, without creating it. Subclasses that hide Awake are registered on first use;
-    /// the others put their own start-up in OnAwake.
+    /// the others put their own start-up in OnAwake. Clean-up goes in DoOnDestroy.
     /// </summary>
     public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
     {
@@ -63,12 +63,17 @@ namespace Elrizo.Legends.Utils
         {
         }
 
-        protected virtual void OnDestroy()
+        protected void OnDestroy()
         {
             if (instance == this)
             {
                 instance = null;
             }
+            DoOnDestroy();
+        }
+
+        protected virtual void DoOnDestroy()
+        {
         }
     }
 }
