@@ -114,6 +114,38 @@ namespace Elrizo.Legends.Utils
         }
 
         /// <summary>
+        /// Removes and returns the item at index by moving the last item into its place, which is
+        /// quick but does not keep the order.
+        /// </summary>
+        public static T RemoveAsBagWithIndex<T>(this List<T> list, int index)
+        {
+            T item = list[index];
+            int last = list.Count - 1;
+            list[index] = list[last];
+            list.RemoveAt(last);
+            return item;
+        }
+
+        /// <summary>
+        /// A copy of length items from index on.
+        /// </summary>
+        public static T[] SubArray<T>(this T[] array, int index, int length)
+        {
+            var result = new T[length];
+            Array.Copy(array, index, result, 0, length);
+            return result;
+        }
+
+        /// <summary>
+        /// The value under key, or null when the key is absent.
+        /// </summary>
+        public static TValue? GetNullableValue<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key) where TValue : struct
+        {
+            TValue value;
+            return dictionary.TryGetValue(key, out value) ? value : (TValue?)null;
+        }
+
+        /// <summary>
         /// The item with the smallest key; the first such item on a tie, default when empty.
         /// </summary>
         public static T MinBy<T>(this IEnumerable<T> items, Func<T, float> key)
