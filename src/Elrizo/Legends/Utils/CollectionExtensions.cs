@@ -146,6 +146,45 @@ namespace Elrizo.Legends.Utils
         }
 
         /// <summary>
+        /// True when both hold the same items as many times each, in any order.
+        /// </summary>
+        public static bool ScrambledEquals<T>(this IEnumerable<T> items, IEnumerable<T> other)
+        {
+            var counts = new Dictionary<T, int>();
+            int nulls = 0;
+            foreach (T item in items)
+            {
+                if (item == null) { nulls++; continue; }
+                counts[item] = counts.GetValueOrDefault(item) + 1;
+            }
+            foreach (T item in other)
+            {
+                if (item == null) { nulls--; continue; }
+                int count;
+                if (!counts.TryGetValue(item, out count) || count == 0)
+                {
+                    return false;
+                }
+                counts[item] = count - 1;
+            }
+            return nulls == 0 && counts.Values.All(count => count == 0);
+        }
+
+        /// <summary>
+        /// A list of count items that repeats the list from its start, e.g. a, b to five items
+        /// gives a, b, a, b, a. Empty when the list is.
+        /// </summary>
+        public static List<T> ExtendRepeating<T>(this List<T> list, int count)
+        {
+            var result = new List<T>(count);
+            for (int i = 0; i < count && list.Count > 0; i++)
+            {
+                result.Add(list[i % list.Count]);
+            }
+            return result;
+        }
+
+        /// <summary>
         /// The item with the smallest key; the first such item on a tie, default when empty.
         /// </summary>
         public static T MinBy<T>(this IEnumerable<T> items, Func<T, float> key)
