@@ -40,6 +40,19 @@ namespace Elrizo.Battlechest.Common.Hexes {
         };
 
         /// <summary>
+        /// The direction numbers by name, in the order of directions.
+        /// </summary>
+        public static class HexMapDirection
+        {
+            public const int EAST = 0;
+            public const int NORTH_EAST = 1;
+            public const int NORTH_WEST = 2;
+            public const int WEST = 3;
+            public const int SOUTH_WEST = 4;
+            public const int SOUTH_EAST = 5;
+        }
+
+        /// <summary>
         /// the diagonal directions. start going from the east going for 2 then increase for each subsequent direction
         /// </summary>
         public static List<HexCoord> diagonals = new List<HexCoord>

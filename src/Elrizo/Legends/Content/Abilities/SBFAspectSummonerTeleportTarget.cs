@@ -114,7 +114,7 @@ namespace Elrizo.Legends.Content.Abilities
                     // Fallback: among hexes near heroes that score above 0.1, take those farthest
                     // from MainHexa. Groups are keyed by distance and sorted descending, so index
                     // 0 holds the farthest ring. With no candidates, index 0 throws.
-                    var farthestHexas = result.GroupBy(i => Stage.instance.board.HexGrid.mapData[i].coord.Distance(mainHexa.coord)).OrderByDescending(hexas => hexas.Key).ToList()[0];
+                    var farthestHexas = result.GroupBy(i => HexCoord.Distance(Stage.instance.board.HexGrid.mapData[i].coord, mainHexa.coord)).OrderByDescending(hexas => hexas.Key).ToList()[0];
                     var idx = farthestHexas.Random();
                     target = Stage.instance.board.HexGrid.mapData[idx];
 

@@ -86,7 +86,7 @@ namespace Elrizo.Legends.Content.Abilities
 
                     // Fallback picks randomly among the candidate hexes at the greatest distance
                     // from MainHexa; an empty candidate list makes index 0 throw.
-                    var farthestHexas = result.GroupBy(i => Stage.instance.board.HexGrid.mapData[i].coord.Distance(mainHexa.coord)).OrderByDescending(hexas => hexas.Key).ToList()[0];
+                    var farthestHexas = result.GroupBy(i => HexCoord.Distance(Stage.instance.board.HexGrid.mapData[i].coord, mainHexa.coord)).OrderByDescending(hexas => hexas.Key).ToList()[0];
                     var idx = farthestHexas.Random();
 
                     target = Stage.instance.board.HexGrid.mapData[idx];

@@ -51,7 +51,7 @@ namespace Elrizo.Legends.HexaGrid.Common.InfluenceMaps
                                  InfluenceMap                       influenceMap, 
                                  float                              influence, 
                                  int                                range,
-                                 int                                startRange
+                                 int                                startRange = 0
                                 )
         {
             foreach (var other in grid.GetHexsInRangeFlat(hex, range, (item) => item.isActive))
