@@ -354,7 +354,7 @@ public class UIAdventureBrief : MonoBehaviour, IUIWindow
 			// Waits for the popup callback; the adventure then starts in the same coroutine.
 			yield return new WaitUntil(() => isDone.data);
 
-			MetagameManager.instance.Player.AchievementManager.IncrementProgress("seen_progression_popup");
+			MetagameManager.instance.Player.AchievementManager.IncrementProgress("seen_progression_popup", 1);
 		}
 		
 		fullMetagameSessionData.AdventureStartNew(adventureId);

@@ -357,7 +357,7 @@ namespace Elrizo.Localization
         private static TextAsset GetModdedLocalizations(TextAsset localizationAsset)
         {
             string modFolderPath = ModManager.GetModFolderPath();
-            string localizationPath = Path.Combine(modFolderPath, localizationFolder);
+            string localizationPath = System.IO.Path.Combine(modFolderPath, localizationFolder);
 
 
             if (Directory.Exists(localizationPath))

@@ -110,7 +110,7 @@ namespace Elrizo.Legends.Utils
             return (point - p).sqrMagnitude < d2;
         }
 
-        public static bool MatchesTeam(UnitGroup source, UnitGroup target, TeamFilter filter)
+        public static bool MatchesTeam(this UnitGroup source, UnitGroup target, TeamFilter filter)
         {
             // Cinematic units never match any filter, not even TEAM_ALL.
             if (source == UnitGroup.CinematicSide || target == UnitGroup.CinematicSide)

@@ -176,7 +176,7 @@ namespace Elrizo.Legends.Model.Game {
                     var cin = encounterLogic.GetCinematic(encounterLogic.queueCinematic);
                     encounterLogic.queueCinematic = null;
                     if (cin != null) {
-                        LevelManager.Instance.StartCoroutine(LevelManager.Instance.RunCinematicCoroutine(cin, usingCam: false, spriteGroup: false));
+                        LevelManager.Instance.StartCoroutine(LevelManager.Instance.RunCinematicCoroutine(cin, false, false));
                         return;
                     }
                 }

@@ -45,7 +45,7 @@ namespace Elrizo.Legends.Model.Metagame
             // The built-in roster config is the default; a mod file replaces it only when it holds
             // more than 10 characters.
             TextAsset heroRosterConfigAsset = ResourcesWrapper.Load<TextAsset>("Balance/HeroRoster/HeroRoster");
-            string modHeroRosterPath = Path.Combine(ModManager.GetModFolderPath(), "RLHeroes", "heroes_roster.txt");
+            string modHeroRosterPath = System.IO.Path.Combine(ModManager.GetModFolderPath(), "RLHeroes", "heroes_roster.txt");
             if (File.Exists(modHeroRosterPath))
             {
                 TextAsset modHeroRoster = new TextAsset(File.ReadAllText(modHeroRosterPath));

@@ -45,7 +45,7 @@ namespace Elrizo.Legends.Controller.Game.AI {
             aiActivityController.SetInterface(aiActivityIface);
 
             // get all other units from stage
-            IList<Unit> units = Stage.instance.units;
+            List<Unit> units = Stage.instance.units;
         
             // Range is ignored so that units beyond reach still produce approach paths.
             IList<Unit> reachableTargets = aiActivityIface.GetValidTargetsIgnoringRange(units);

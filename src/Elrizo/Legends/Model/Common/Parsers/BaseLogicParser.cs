@@ -242,7 +242,7 @@ namespace Elrizo.Legends.Model.Common.Parsers {
             throw new Exception("Could not parse action: " + kv.Key);
         }
 
-        public object ParseGenericExpression(KeyValue kv, ParseConfig parseConfig, List<object> extraParameters) {
+        public object ParseGenericExpression(KeyValue kv, ParseConfig parseConfig = null, List<object> extraParameters = null) {
             var kvValue = kv.Value;
             var inputStream = new AntlrInputStream(new System.IO.StringReader(kvValue));
             var lexer = new ExpressionsLexer(inputStream);

@@ -61,7 +61,7 @@ namespace Elrizo.Legends.Model.Metagame.Arena
 			}
 
 			// Hero spawns grouped by variant form the party variants, one party per variant.
-			var heroPieces = validPieces.Where(pieceInfo => pieceInfo.finalConfig.GetBool("isHeroSpawn"));
+			var heroPieces = validPieces.Where(pieceInfo => pieceInfo.finalConfig.GetBool("isHeroSpawn", null, false));
 			
 			info.partyVariants = heroPieces.GroupBy(pieceInfo => pieceInfo.finalConfig.GetConfig("variant-quest-context")).
 				Select(infos =>
@@ -70,7 +70,7 @@ namespace Elrizo.Legends.Model.Metagame.Arena
 				var party = new List<ArenaDefinitionInfo.ArenaDefinitionInfoHero>();
 				foreach (var pieceInfo in infos)
 				{
-					var isLegendSpawn = pieceInfo.finalConfig.GetBool("isLegendSpawn");
+					var isLegendSpawn = pieceInfo.finalConfig.GetBool("isLegendSpawn", null, false);
 					// Pieces without arenaLevel default to level 1.
 					var arenaLevel = pieceInfo.finalConfig.GetInt("arenaLevel", null, 1);
 					
@@ -88,7 +88,7 @@ namespace Elrizo.Legends.Model.Metagame.Arena
 				};
 			}).ToList();
 
-			var variantPieces = validPieces.Where(pieceInfo => !pieceInfo.finalConfig.GetBool("isHeroSpawn"));
+			var variantPieces = validPieces.Where(pieceInfo => !pieceInfo.finalConfig.GetBool("isHeroSpawn", null, false));
 
 			// Non-hero spawns contribute only their distinct variant keys.
 			info.variants = variantPieces.GroupBy(pieceInfo => pieceInfo.finalConfig.GetConfig("variant-quest-context"))

@@ -54,7 +54,7 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
         {
             // Reads every .txt file from the mod's NewAbilities folder as raw text and appends it
             // to the list; a missing folder adds nothing.
-            string modAbilitiesFolder = Path.Combine(ModManager.GetModFolderPath(), "NewAbilities");
+            string modAbilitiesFolder = System.IO.Path.Combine(ModManager.GetModFolderPath(), "NewAbilities");
             if (Directory.Exists(modAbilitiesFolder))
             {
                 string[] abilityFiles = Directory.GetFiles(modAbilitiesFolder, "*.txt");

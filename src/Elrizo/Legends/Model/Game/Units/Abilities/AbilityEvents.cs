@@ -9,6 +9,15 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
     /// </summary>
     public class AbilityEventExecution : IAbilityEventExecution
     {
+        /// <summary>
+        /// How the actions of an event run: all of them, in order, in one call. The parser passes
+        /// it as the result code.
+        /// </summary>
+        public enum EventLogicType
+        {
+            PARALLEL
+        }
+
         private int resultValue;
         private List<AbilityAction> actions;
 

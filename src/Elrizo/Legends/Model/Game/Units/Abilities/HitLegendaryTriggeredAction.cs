@@ -27,12 +27,12 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
             // yields.
             MonoSingleton<PopupManager>.Instance.RaiseEpicPopup(unit);
 
-            MetagameManager.instance.Player.AchievementManager.IncrementProgress("epic_count");
+            MetagameManager.instance.Player.AchievementManager.IncrementProgress("epic_count", 1);
 
             // Each call increments two summary counters, the general one and the arena one, every
             // time it fires.
-            MetagameManager.instance.EncounterManager.AdventureSummaryIncrement("summary.epics_triggered");
-            MetagameManager.instance.EncounterManager.AdventureSummaryIncrement("summary.epics_triggered_arena");
+            MetagameManager.instance.EncounterManager.AdventureSummaryIncrement("summary.epics_triggered", 1);
+            MetagameManager.instance.EncounterManager.AdventureSummaryIncrement("summary.epics_triggered_arena", 1);
 
         }
 
