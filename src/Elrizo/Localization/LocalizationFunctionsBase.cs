@@ -56,5 +56,26 @@ namespace Elrizo.Localization {
         return null;
       }
     }
+
+    /// <summary>
+    /// The text to show for a string made by LocalizeGeneric: its translation in the current
+    /// language, or its reference text. Any other string is returned as it is. The debug flags mark
+    /// a string used in another context than expected and a string without translation.
+    /// </summary>
+    public static string CleanLocalizedString(string theString, string expectedContext) {
+      var parts = ParseComplexString(theString);
+      if (parts == null) {
+        return theString;
+      }
+
+      var (text, found) = LocalizationManager.instance.LocalizeQuestString(parts.Value.key, parts.Value.referenceString);
+      if (LocalizationManager.DEBUG_VALIDATE_PROPER_CONTEXT && parts.Value.stringContext != expectedContext) {
+        text = "[" + parts.Value.stringContext + "] " + text;
+      }
+      if (LocalizationManager.DEBUG_HIGHLIGHT_MISSING && !found) {
+        text = "<color=red>" + text + "</color>";
+      }
+      return text;
+    }
   }
 }

@@ -104,17 +104,17 @@ namespace Elrizo.Localization
             
             // OutputErrorInResult places format errors inside the returned text instead of
             // throwing.
-            abilityTextsFormatter = new SmartFormatter(ErrorAction.OutputErrorInResult);
+            abilityTextsFormatter = new SmartFormatter(new SmartSettings { Formatter = { ErrorAction = FormatErrorAction.OutputErrorInResult } });
             abilityTextsFormatter.AddExtensions(new AbilitiesIFormatter());
             abilityTextsFormatter.AddExtensions(new EmbeddedIconFormatter());
             abilityTextsFormatter.AddExtensions(new DefaultFormatter());
             
             defaultFormatter = new SmartFormatter();
-            // Creating the list formatter is enough to register it with defaultFormatter.
-            new ListFormatter(defaultFormatter);
+            // The list formatter is registered both as a source and as a formatter.
+            var listFormatter = new ListFormatter(); defaultFormatter.AddExtensions((ISource) listFormatter).AddExtensions((IFormatter) listFormatter);
             // The dictionary source comes before the default source, so dictionary arguments are
             // resolved by key before other kinds of argument.
-            defaultFormatter.AddExtensions(new DictionarySource(defaultFormatter), new DefaultSource(defaultFormatter));
+            defaultFormatter.AddExtensions(new DictionarySource(), new DefaultSource());
             defaultFormatter.AddExtensions(new DefaultFormatter());
         }
 

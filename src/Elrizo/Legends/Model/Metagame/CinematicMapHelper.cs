@@ -852,7 +852,7 @@ namespace Elrizo.Legends.Model.Metagame
             return new CinematicItemWithDelegate((manager,  item) =>
             {
                 var storeList = AssetBundleManager.LoadAsset<BuffStoreAssetList>("scenario", "BuffStoreAssetList");
-                var asset = storeList.Find(kind);
+                var asset = storeList.Find(kind, null);
                 MonoSingleton<NewMapManagerComponent>.Instance.blockAllInputCanvas.SetActive(false);
                 var mapCamera = FindObjectOfType<NewMapCamera>();
                 if (mapCamera != null)
@@ -1290,7 +1290,7 @@ namespace Elrizo.Legends.Model.Metagame
 
         public MapQuestStatus EnqueueEphemeralQuest(string questName)
         {
-            var status = MapQuestStatus.Create(questName);
+            var status = MapQuestStatus.Create(questName, null);
             MetagameManager.instance.MapManager.AddQuestStatus(status);
             MetagameManager.instance.MapManager.EnqueueEphemeralQuest(status);
             return status;

@@ -304,7 +304,7 @@ namespace Elrizo.Legends.Model.Metagame
                 AchievementDefinition achievementDefinition = am.GetDefinition(achievementDataState.id);
                 if (achievementDefinition != null)
                 {
-                    if (achievementDefinition.scope == AchievementScope.Profile)
+                    if (achievementDefinition.scope == AchievementScope.Slot)
                     {
                         UpdateState(achievementDataState, achievementDataState, achievementDefinition);
                     }

@@ -1311,7 +1311,7 @@ namespace Elrizo.Legends.Model.Game.Units
             UseActivity(knockbackActivity, knockbackParams);
         }
 
-        public void PlaySimpleAnimationActivity(string animation, Action<Unit, string> eventHandler, bool interruptible = false)
+        public void PlaySimpleAnimationActivity(string animation, Action<Unit, string> eventHandler = null, bool interruptible = false)
         {
             SimpleAnimationActivityOptions simpleAnimationActivityOptions = new SimpleAnimationActivityOptions();
             simpleAnimationActivityOptions.animation = animation;

@@ -499,7 +499,7 @@ namespace Elrizo.Legends.Model.Metagame.Arena
                 // Each skill variant is one level-up, stopping once the hero reaches top level. A
                 // blank variant, or a skill the hero already has by definition, levels up without
                 // choosing a skill.
-                for (var i = 0; heroInfo.skillVariants != null && i < heroInfo.skillVariants.Length; i++)
+                for (var i = 0; heroInfo.skillVariants != null && i < heroInfo.skillVariants.Count; i++)
                 {
                     if (!hero.CheckReachedTopLevel())
                     {

@@ -17,7 +17,7 @@ namespace Elrizo.Legends.View.Game.Units
         public abstract EvaluateCurve GetAnimationCurve();
 
         public virtual bool CanPlay => true;
-        public virtual void StartAnimation(AnimationExtraData? extraData)
+        public virtual void StartAnimation(AnimationExtraData? extraData = null)
         {
         }
 
