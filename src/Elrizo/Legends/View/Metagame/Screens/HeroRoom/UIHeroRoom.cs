@@ -410,9 +410,9 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom
 				MetagameManager.instance.SaveGameManager.Save ();
 			}
 
-			// Main returns to the main menu; any other value is reset to None and goes to the
-			// adventure briefing, whose party view is rebuilt first.
-			if (this.fullMetagameSessionData.unitSelecting == FullMetagameSessionData.PartyUnitSelecting.Main)
+			// None (opened from the main menu) returns to the main menu; any other value is reset to
+			// None and goes to the adventure briefing, whose party view is rebuilt first.
+			if (this.fullMetagameSessionData.unitSelecting == FullMetagameSessionData.PartyUnitSelecting.None)
 			{
 				FindObjectOfType<UIMainMenu> ().OpenWindow ();
 			}
