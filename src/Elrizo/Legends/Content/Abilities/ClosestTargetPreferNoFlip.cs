@@ -2,14 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.Model.Game.Stages;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Modifiers;
-using Elrizo.Legends.Model.Game.Units.PowerRatings;
-using Elrizo.Legends.Model.Game.Units.PowerRatings.Adventure;
-using Elrizo.Legends.Model.Game.Units.PowerRatings.Arena;
-using Elrizo.Legends.Model.Game.Units.PowerRatings.PowerRatingContexts;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

@@ -7,7 +7,6 @@ using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.HexaGrid.Common.InfluenceMaps;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.Model.Game.FSM.Messages;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Utils;

@@ -8,7 +8,6 @@ using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Abilities.Actions;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

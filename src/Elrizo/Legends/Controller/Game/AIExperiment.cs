@@ -3,8 +3,6 @@ using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Controller.Game.AI;
 using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.Model.Game.Authoring.Scriptables.Game;
-using Elrizo.Legends.Model.Game.Authoring.Scriptables.Game.Abilities;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.Activities;

@@ -1,7 +1,6 @@
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
-using Elrizo.Legends.Model.Game.Units.Behaviours;
 using UnityEngine;
 using UnityEngine.Rendering;
 

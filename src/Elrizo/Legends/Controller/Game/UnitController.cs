@@ -1,4 +1,3 @@
-using Elrizo.Battlechest.Common.Game.AI;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Controller.Game.Activities;

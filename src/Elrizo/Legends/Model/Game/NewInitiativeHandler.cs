@@ -1,5 +1,4 @@
 using Elrizo.Legends.Model.Game.Units;
-using Elrizo.Legends.Model.Game.Units.Enemies;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.View;
 using Elrizo.Legends.View.Utils.Random;

@@ -1,14 +1,9 @@
     using Elrizo.Legends.Controller;
-    using Elrizo.Legends.Controller.Input;
     using Elrizo.Legends.Model.Metagame.Encounters;
     using Elrizo.Legends.Model.Metagame.Map;
     using Elrizo.Legends.Services.Platform;
-    using Elrizo.Legends.View.Hud.Settings;
     using Elrizo.Legends.View.Metagame.Screens;
     using Elrizo.Legends.View.Screens;
-    using Elrizo.Legends.View.Utils.Updates;
-    using Elrizo.Rpg.Formats;
-    using Elrizo.Rpg.Utils;
 
     namespace Elrizo.Legends.Model.Metagame
     {

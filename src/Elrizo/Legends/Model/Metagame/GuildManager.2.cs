@@ -1,10 +1,5 @@
     using System;
-    using Elrizo.Battlechest.Client.Model;
-    using Elrizo.Battlechest.Client.Model.Heroes;
-    using Elrizo.Battlechest.Client.Model.Party;
     using Elrizo.Battlechest.Client.Utils;
-    using Elrizo.Battlechest.Client.Utils.Observables;
-    using Elrizo.Legends.Meta.Metagame.Guilds;
     using Elrizo.Legends.Model.Game.Units.Abilities;
     using Elrizo.Legends.Model.Metagame.Adventures;
     using Elrizo.Legends.Model.Metagame.Heroes;

@@ -1,7 +1,6 @@
 using System;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame.Adventures;
-using Elrizo.Legends.Model.Metagame.Items;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using UnityEngine;
 

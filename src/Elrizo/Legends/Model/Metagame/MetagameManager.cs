@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Screens.Transition;
-using Elrizo.Legends.View.Screens.WorldMap;
 using Elrizo.Legends.Model.Metagame.Arena;
 using Elrizo.Legends.Model.Metagame.Inventory;
 using Elrizo.Legends.Model.Metagame.Heroes;
@@ -16,7 +15,6 @@ using Elrizo.Legends.Model.Metagame.Map;
 using Elrizo.Legends.Model.Metagame.Game;
 using Elrizo.Legends.Model.Metagame.Map.Quests;
 using Elrizo.Legends.Model.Metagame.Map.Quests.Lua;
-using Elrizo.Legends.Model.Metagame.Map.Quests.Serialization;
 using Elrizo.Legends.Model.Metagame.Achievements;
 using UnityEngine;
 

@@ -1,21 +1,16 @@
     using Elrizo.Battlechest.Client;
-    using Elrizo.Battlechest.Client.Model;
     using Elrizo.Battlechest.Client.Utils;
     using Elrizo.Battlechest.Client.View;
     using UnityEngine;
     using Elrizo.Legends.Model.Game.Units;
     using Elrizo.Legends.Model.Metagame.Encounters;
     using System.Collections.Generic;
-    using Elrizo.Legends.Meta.Metagame.Loadouts;
-    using Elrizo.Legends.Model.Game.Bundles.Metadata;
     using Elrizo.Legends.Model.Metagame.Adventures;
     using Elrizo.Legends.Model.Metagame.Arena;
     using Elrizo.Legends.Model.Metagame.Achievements;
     using Elrizo.Legends.Model.Metagame.Scripts;
     using Elrizo.Legends.View.Utils;
     using Elrizo.Legends.View.Utils.Random;
-    using Elrizo.Legends.Meta.Metagame.Inventory;
-    using Elrizo.Legends.Model.Game.Units.AI;
 
     namespace Elrizo.Legends.Model.Metagame
     {

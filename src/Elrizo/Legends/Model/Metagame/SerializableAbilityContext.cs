@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Elrizo.Legends.Model.Game.Deck;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using UnityEngine;
 

@@ -1,15 +1,11 @@
-    using Elrizo.Legends.Model.Game.Bundles.Metadata;
     using UnityEngine;
     using System.Collections.Generic;
     using Elrizo.Legends.Model.Game.Units.Abilities;
     using Elrizo.Legends.View.Utils;
-    using Elrizo.Rpg.Utils;
     using Elrizo.Legends.Model.Game.Units;
     using Elrizo.Legends.View.Utils.Random;
-    using Elrizo.Legends.Model.Game.Bundles;
     using Elrizo.Legends.Model.Metagame.Encounters;
     using Elrizo.Legends.Model.Metagame.Arena;
-    using Elrizo.ExoSkeleton.Loaders;
     using Elrizo.Battlechest.Client.Utils;
 
     namespace Elrizo.Legends.Model.Metagame

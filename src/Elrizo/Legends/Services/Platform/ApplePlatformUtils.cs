@@ -1,5 +1,4 @@
 using System;
-using Elrizo.Legends.Plugins;
 using UnityEngine;
 
 namespace Elrizo.Legends.Services.Platform

@@ -1,11 +1,9 @@
 using System;
 using Elrizo.Legends.Builds;
 using Elrizo.Legends.View.Utils.Random;
-using Elrizo.Legends.Services.DRM;
 using UnityEngine;
 using Elrizo.Legends.Utils;
 using System.Collections.Generic;
-using Elrizo.Legends.Builds.Models;
 
 namespace Elrizo.Legends.Services.Platform
 {

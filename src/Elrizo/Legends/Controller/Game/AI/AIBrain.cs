@@ -1,8 +1,6 @@
 using Elrizo.Battlechest.Common.Hexes;
-using Elrizo.Legends.Model.Game.Template;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.ActivityInterfaces;
-using Elrizo.Legends.Utils.Logging;
 using UnityEngine;
 
 namespace Elrizo.Legends.Controller.Game.AI

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Controller.Game.Activities;
-using Elrizo.Legends.Controller.Game.Units.Abilities;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.ActivityInterfaces;
-using Elrizo.Legends.Model.Game.Units.Effects;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.ActivityInterfaces;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Controller.Game.Activities;
-using Elrizo.Legends.Model.Game.AI;
 using Elrizo.Legends.Utils;
 
 namespace Elrizo.Legends.Controller.Game.AI

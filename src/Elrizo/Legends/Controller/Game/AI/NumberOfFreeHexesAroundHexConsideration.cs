@@ -5,7 +5,6 @@ using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Utils;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Battlechest.Common.Game.Gameboard;
-using Elrizo.Legends.Model.Game.Entities;
 using Elrizo.Legends.Model.Game;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.ActivityInterfaces;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.AI;
 using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.Utils;
 

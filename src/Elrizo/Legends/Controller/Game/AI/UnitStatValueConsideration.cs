@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Elrizo.Battlechest.Common.Attributes;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Elrizo.Battlechest.Common.Gameboard;
 using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Elrizo.Battlechest.Common.Attributes;
-using Elrizo.Battlechest.Common.Gameboard;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;

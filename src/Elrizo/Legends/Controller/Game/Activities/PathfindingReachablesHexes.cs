@@ -4,8 +4,6 @@ using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.ActivityInterfaces;
-using Elrizo.Legends.Plugins;
-using Elrizo.Legends.View.Game.Skills;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Game.Utils;
 using Elrizo.Legends.View.Hud;

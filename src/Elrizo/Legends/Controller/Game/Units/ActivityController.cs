@@ -7,7 +7,6 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.ActivityInterfaces;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Controller.Game.Activities;
-using Elrizo.Legends.Controller.Skills.SkillActions;
 
 namespace Elrizo.Legends.Controller.Game.Units
 {

@@ -1,5 +1,4 @@
     using Elrizo.Legends.Model.Game.Units.Abilities;
-    using Elrizo.Legends.View.Input.Brains;
     using EntryName = System.String;
 
     namespace Elrizo.Legends.Model.Game.Units

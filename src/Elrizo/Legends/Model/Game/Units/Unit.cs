@@ -5,7 +5,6 @@ using System.Linq;
 using DarkTonic.MasterAudio;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;
-using Elrizo.Battlechest.Common.Utils;
 using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.Model.Game.Units.Abilities;
@@ -16,7 +15,6 @@ using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.FX;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Utils.Random;
-using Elrizo.Legends.View.Utils.Shared;
 using Elrizo.Localization;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
     using System.Collections.Generic;
     using Elrizo.Legends.View.Utils;
-    using Elrizo.Rpg.Utils;
     using UnityEngine;
-    using Elrizo.ExoSkeleton.Loaders;
 
     namespace Elrizo.Legends.Model.Metagame.Achievements
     {

@@ -1,16 +1,11 @@
     using System.Collections.Generic;
     using Elrizo.Battlechest.Client.Utils;
-    using Elrizo.Legends.Meta.Metagame.Adventures;
-    using Elrizo.Legends.Meta.Metagame.Guilds;
-    using Elrizo.Legends.Model.Metagame.Guild;
     using Elrizo.Legends.Model.Metagame.Heroes;
     using UnityEngine;
     using Elrizo.Legends.Model.Metagame.Game;
     using Elrizo.Legends.View.Map;
     using Elrizo.Legends.Model.Metagame.Map;
-    using Elrizo.Legends.View.Utils.String;
     using Elrizo.Legends.Model.Metagame.Arena;
-    using Elrizo.ExoSkeleton.Loaders;
 
     namespace Elrizo.Legends.Model.Metagame.Adventures
     {

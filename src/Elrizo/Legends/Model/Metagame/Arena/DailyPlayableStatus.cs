@@ -1,9 +1,7 @@
     using System.Collections.Generic;
-    using Elrizo.Legends.Meta.Metagame.Loadouts;
     using Elrizo.Legends.Model.Game.Units;
     using Elrizo.Legends.Model.Game.Units.Abilities;
     using Elrizo.Legends.Model.Metagame.Adventures;
-    using Elrizo.Legends.Model.Metagame.Guild;
     using Elrizo.Legends.Model.Metagame.Heroes;
     using Elrizo.Legends.Model.Metagame.Map;
     using Elrizo.Legends.Model.Metagame.Map.Quests;
@@ -13,16 +11,10 @@
     using Elrizo.Legends.View.Utils.Random;
     using UnityEngine;
     using Elrizo.Legends.Services;
-    using Elrizo.Legends.Model.Metagame.Heroes.Diversifiers;
     using Elrizo.Legends.Services.Platform;
-    using Elrizo.Legends.Services.Platform.Unity3d.GameCenter;
-    using Elrizo.Rpg.Utils;
-    using Elrizo.ExoSkeleton.Loaders;
     using Elrizo.Battlechest.Client.View;
     using Elrizo.Legends.Model.Metagame.Achievements;
-    using Elrizo.Legends.Controller.Logging;
     using Elrizo.ExoSkeleton;
-    using Elrizo.Libraries.UnityOpenUrl;
 
     namespace Elrizo.Legends.Model.Metagame.Arena
     {

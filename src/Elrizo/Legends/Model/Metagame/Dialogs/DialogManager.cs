@@ -1,16 +1,13 @@
     using System.Collections.Generic;
-    using Elrizo.Legends.Controller.Logging;
     using Elrizo.Legends.Model.Metagame.Encounters;
     using Elrizo.Legends.Model.Metagame.Heroes;
     using Elrizo.Legends.Services;
     using Elrizo.Legends.View.Map;
     using Elrizo.Legends.View.Utils.Random;
-    using Elrizo.Rpg.Utils;
     using UnityEngine;
     using Elrizo.Legends.View.Utils;
     using Elrizo.Legends.Model.Metagame.Game;
     using Elrizo.Legends.Model.Metagame.Arena;
-    using Elrizo.ExoSkeleton.Loaders;
 
     namespace Elrizo.Legends.Model.Metagame.Dialogs
     {

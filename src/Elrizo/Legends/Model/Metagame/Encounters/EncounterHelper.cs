@@ -1,27 +1,16 @@
 using UnityEngine;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.View.Game.Core;
 using Elrizo.Legends.View.Game.Units;
-using Elrizo.Legends.View.Game.Factories.Encounter2D;
 using Elrizo.Legends.Model.Metagame.Scripts;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Game.Core.Encounter2D;
 using MoonSharp.Interpreter;
 using System.Collections.Generic;
-using Elrizo.Core;
 using MoonSharp.Interpreter.Serialization.Json;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.Abilities.LuaParser;
-using Elrizo.Legends.Model.Game.Gameboard;
-using Elrizo.Legends.Model.Game.Scripting;
-using Elrizo.Legends.Model.Game.Voice;
 using Elrizo.Legends.Model.Metagame.Heroes;
-using Elrizo.Legends.View.Common.Geometry;
 using Elrizo.Legends.View.Game.CinematicIds;
-using Elrizo.Legends.View.Game.Core.Encounter2D.HelperFX;
-using Elrizo.Legends.View.Game.Core.Encounter2D.Pathing;
-using Elrizo.Legends.View.Game.Encounter2D.Managers;
 using Elrizo.Legends.View.Game.FX;
 using Object = UnityEngine.Object;
 

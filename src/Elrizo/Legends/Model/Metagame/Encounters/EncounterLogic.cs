@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Behaviours;
 using Elrizo.Legends.Model.Metagame.Dialogs;
 using Elrizo.Legends.Model.Metagame.Scripts;
 using Elrizo.Legends.Utils;

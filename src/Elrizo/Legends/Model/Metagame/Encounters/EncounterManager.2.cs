@@ -1,36 +1,25 @@
     using Elrizo.Battlechest.Client;
-    using Elrizo.Battlechest.Client.Model;
-    using Elrizo.Battlechest.Client.Model.Units.EntrySkills;
     using Elrizo.Battlechest.Client.Utils;
     using Elrizo.Battlechest.Client.View;
     using UnityEngine;
     using Elrizo.Legends.Model.Game.Units;
-    using Elrizo.Legends.Model.Metagame.Guild;
     using Elrizo.Legends.Model.Metagame.Heroes;
     using Elrizo.Legends.Model.Metagame.Map;
-    using Elrizo.Legends.Model.Game.Battle;
     using System;
     using Elrizo.Legends.Model.Game.Units.Abilities;
     using System.Collections.Generic;
     using Elrizo.Legends.Model.Metagame.Game;
     using Elrizo.Legends.Model.Metagame.Adventures;
-    using Elrizo.Legends.Model.Game.Battle.Task.Scripts;
     using Elrizo.Legends.Model.Metagame.Map.Quests;
     using Elrizo.Legends.View.Map;
     using Elrizo.Legends.View.Hud.VictoryWindow.HeroProgress;
     using Elrizo.Legends.View.Utils.Random;
-    using Elrizo.Legends.Model.Game.Bundles.Metadata;
-    using Elrizo.Rpg.Utils;
-    using Elrizo.Legends.Model.Input.Brains;
-    using Elrizo.Legends.Model.Metagame.Heroes.Diversifiers;
     using Elrizo.Legends.Model.Metagame.Arena;
     using Elrizo.Legends.Model.Metagame.Achievements;
     using System.Diagnostics;
     using Elrizo.Legends.Model.Metagame.Dialogs;
     using Stopwatch = Elrizo.Legends.Model.Game.Battle.Stopwatch;
     using Elrizo.Legends.Model.Metagame.Scripts;
-    using Elrizo.ExoSkeleton.Loaders;
-    using Elrizo.Legends.View.Metagame.Encounters;
 
     namespace Elrizo.Legends.Model.Metagame.Encounters
     {

@@ -1,14 +1,9 @@
-    using Elrizo.Battlechest.Client.Utils.Observables;
     using UnityEngine;
-    using Elrizo.Legends.Controller.Logging;
-    using Elrizo.Legends.Model.Game.Bundles.Metadata;
-    using Elrizo.Legends.Model.Game.Controller.SkillFactory;
     using Elrizo.Legends.Model.Metagame.Achievements;
     using Elrizo.Legends.Model.Metagame.Adventures;
     using Elrizo.Legends.Model.Metagame.Encounters;
     using Elrizo.Legends.Model.Metagame.Heroes;
     using Elrizo.Legends.Model.Metagame.Cheats;
-    using Elrizo.Legends.Model.Metagame.Logs;
     using Elrizo.Legends.Model.Metagame.Map;
     using Elrizo.Legends.Model.Metagame.Map.Loot;
     using Elrizo.Legends.Model.Metagame.Map.Quests;
@@ -16,14 +11,9 @@
     using Elrizo.Legends.Services;
     using Elrizo.Legends.Services.Platform;
     using Elrizo.Legends.View.Utils.Random;
-    using Elrizo.Legends.Model.Metagame.Metadata;
     using Elrizo.Legends.View.Map;
     using Elrizo.Legends.View.Utils;
-    using Elrizo.Legends.Model.Metagame.Guild;
-    using Elrizo.Legends.Meta.Metagame.Guilds;
     using Elrizo.Legends.Model.Metagame.Arena;
-    using Elrizo.Rpg.Utils;
-    using Elrizo.ExoSkeleton.Loaders;
 
     namespace Elrizo.Legends.Model.Metagame.Game
     {

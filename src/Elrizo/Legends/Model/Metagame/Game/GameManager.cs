@@ -1,11 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using Elrizo.Legends.Persistence;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Common.Player;
 using Elrizo.Legends.View.Map;
-using Elrizo.Legends.View.Map.Nodes;
 
 namespace Elrizo.Legends.Model.Metagame.Game {
     public class GameManager : IGameManager {

@@ -1,6 +1,4 @@
     using System.Collections.Generic;
-    using Elrizo.ExoSkeleton.Loaders;
-    using Elrizo.Legends.Model.Game.Controller.SkillFactory;
     using Elrizo.Legends.Model.Game.Units;
     using Elrizo.Legends.View.Map;
     using TMPro;

@@ -2,7 +2,6 @@
     using Elrizo.Battlechest.Client;
     using Elrizo.Legends.Model.Game.Units.Abilities;
     using Elrizo.Legends.Model.Metagame.Encounters;
-    using Elrizo.Legends.Model.Metagame.Guild;
     using Elrizo.Legends.Model.Metagame.Heroes;
     using Elrizo.Legends.Model.Metagame.Map.Loot;
     using Elrizo.Legends.Model.Metagame.Map.Quests;
@@ -19,11 +18,7 @@
     using Elrizo.Legends.Services;
     using Elrizo.Legends.Services.Platform;
     using Elrizo.Legends.Model.Metagame.Arena;
-    using Elrizo.Legends.Model.Game.Bundles.Metadata;
-    using Elrizo.Rpg.Utils;
     using Elrizo.Legends.Model.Metagame.Achievements;
-    using Elrizo.Legends.View.Utils.String;
-    using Elrizo.ExoSkeleton.Loaders;
 
     namespace Elrizo.Legends.Model.Metagame.Map
     {

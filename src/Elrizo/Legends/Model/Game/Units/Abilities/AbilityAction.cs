@@ -10,17 +10,7 @@ using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Utils;
 
 using Elrizo.Battlechest.Common.Game;
-using Elrizo.Battlechest.Common.Spells;
-using Elrizo.Battlechest.Common.Gameboard;
-using Elrizo.Battlechest.Common.Entities;
-using Elrizo.Battlechest.Common.Modifiers;
-using Elrizo.Battlechest.Common.Units;
-using Elrizo.Battlechest.Common.Players;
-using Elrizo.Battlechest.Common.Actions;
-using Elrizo.Battlechest.Common.Expressions;
-using Elrizo.Battlechest.Common.ScriptingSystem.Values;
 using Elrizo.Battlechest.Common.Hexes;
-using Elrizo.Battlechest.Common.PassiveSkills;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Encounters;
 

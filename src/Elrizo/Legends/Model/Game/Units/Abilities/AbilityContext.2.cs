@@ -1,4 +1,3 @@
-    using Elrizo.Legends.Model.Game.Bundles.Metadata;
 
     namespace Elrizo.Legends.Model.Game.Units.Abilities
     {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Elrizo.Battlechest.Utils;
 using UnityEngine;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities

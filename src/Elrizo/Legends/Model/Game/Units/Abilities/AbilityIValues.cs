@@ -1,7 +1,5 @@
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Units.Abilities.Actions;
-using Elrizo.Legends.Units.Abilities.Actions.Attack;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

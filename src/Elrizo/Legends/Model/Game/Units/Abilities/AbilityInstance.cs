@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Elrizo.Battlechest.Common.Hexes;
-using Elrizo.Battlechest.Model;
-using Elrizo.Battlechest.Utils;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Utils;
 using UnityEngine;

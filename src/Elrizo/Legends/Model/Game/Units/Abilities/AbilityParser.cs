@@ -8,7 +8,6 @@ using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Controller.Game.AI;
 using Elrizo.Legends.Model.Common;
 using Elrizo.Legends.Model.Common.Parsers;
-using Elrizo.Legends.Model.Game.Search;
 using Elrizo.Legends.Model.Game.Units.Abilities.LuaParser;
 using Elrizo.Legends.Model.Metagame;
 using static Elrizo.Legends.Model.Metagame.Encounters.EncounterHelper;

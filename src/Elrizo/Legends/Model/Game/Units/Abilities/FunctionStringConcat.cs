@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Elrizo.Legends.Utils;
 using System.Linq;
-using Elrizo.Legends.Model.Game.Fights;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {

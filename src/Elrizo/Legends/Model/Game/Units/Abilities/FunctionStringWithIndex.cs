@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.Model.Game.Fights;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {

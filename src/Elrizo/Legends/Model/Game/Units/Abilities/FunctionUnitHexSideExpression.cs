@@ -2,7 +2,6 @@ using System;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using UnityEngine;
-using Elrizo.Battlechest.Common.PathFinding;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {

@@ -6,7 +6,6 @@ using UnityEngine;
 using Elrizo.Legends.Utils;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Battlechest.Common.Game.Gameboard;
-using Elrizo.Legends.View.Game.Unit;
 using Random = UnityEngine.Random;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities

@@ -4,7 +4,6 @@ using Elrizo.Legends.Model.Common.Parsers;
 using System.Reflection;
 using UnityEngine;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Game.Unit;
 using Random = UnityEngine.Random;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities

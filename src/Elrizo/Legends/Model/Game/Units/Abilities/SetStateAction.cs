@@ -3,7 +3,6 @@ using Elrizo.Legends.Model.Common.Parsers;
 using System.Reflection;
 using UnityEngine;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Game.Unit;
 
 namespace Elrizo.Legends.Model.Game.Units.Abilities
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Elrizo.Legends.Model.Common.Parsers;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Units.Abilities.Actions;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using DarkTonic.MasterAudio;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;
-using Elrizo.Legends.Animation;
 using Elrizo.Legends.Controller.Game.Units;
-using Elrizo.Legends.Model.Game.Fx;
 using Elrizo.Legends.Utils;
 using System;
 using UnityEngine;

@@ -4,8 +4,6 @@
     using Elrizo.Legends.View.Map;
     using Elrizo.Legends.View.Utils.Random;
     using Elrizo.Legends.View.Utils;
-    using Elrizo.Legends.Controller.Logging;
-    using Elrizo.ExoSkeleton.Loaders;
 
     namespace Elrizo.Legends.Model.Metagame.Map.Loot
     {

@@ -1,30 +1,22 @@
-    using Elrizo.Legends.Model.Game.Bundles.Metadata;
-    using Elrizo.Legends.Model.Metagame.Cheats.Mock;
     using Elrizo.Legends.Model.Metagame.Encounters;
     using Elrizo.Legends.Model.Metagame.Heroes;
     using Elrizo.Legends.Model.Metagame.Inventory;
     using Elrizo.Legends.Model.Metagame.Map.Loot;
     using Elrizo.Legends.Model.Metagame.Scripts;
-    using Elrizo.Legends.View.Utils.String;
     using SmartFormat;
     using SmartFormat.Core.Extensions;
     using UnityEngine;
     using UnityEngine.Events;
-    using Elrizo.Legends.Controller.Logging;
     using Elrizo.Battlechest.Client;
     using Elrizo.Battlechest.Client.Utils;
-    using Elrizo.Legends.View.Hud.Tutorial.Conditions;
     using Elrizo.Legends.Services.Platform;
     using Elrizo.Legends.View.Utils;
     using Elrizo.Legends.Model.Metagame.Game;
     using Elrizo.Legends.Model.Metagame.Adventures;
     using Elrizo.Legends.Model.Metagame.Arena;
     using Elrizo.Legends.View.Utils.Random;
-    using Elrizo.Legends.Model.Metagame.Progression;
-    using Elrizo.Rpg.Utils;
     using Elrizo.Legends.View.Metagame.Screens.Logic;
     using Elrizo.Legends.Model.Metagame.Achievements;
-    using Elrizo.ExoSkeleton.Loaders;
 
     namespace Elrizo.Legends.Model.Metagame.Map.Quests
     {

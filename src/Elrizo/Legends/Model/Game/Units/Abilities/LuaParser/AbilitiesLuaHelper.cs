@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Elrizo.Legends.Model.Common;
-using Elrizo.Legends.Model.Content;
 using MoonSharp.Interpreter;
 using UnityEngine;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Common;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
