@@ -18,7 +18,6 @@
     using Elrizo.Legends.Model.Metagame.Achievements;
     using System.Diagnostics;
     using Elrizo.Legends.Model.Metagame.Dialogs;
-    using Stopwatch = Elrizo.Legends.Model.Game.Battle.Stopwatch;
     using Elrizo.Legends.Model.Metagame.Scripts;
 
     namespace Elrizo.Legends.Model.Metagame.Encounters

@@ -3,7 +3,6 @@
     using Elrizo.Legends.View.Map;
     using TMPro;
     using UnityEngine;
-    using VariableComponentManager = Elrizo.ExoSkeleton.VariableComponentManager;
 
     namespace Elrizo.Legends.Model.Metagame.Heroes
     {
