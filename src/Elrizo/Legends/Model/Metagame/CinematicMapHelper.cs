@@ -29,6 +29,7 @@ using Elrizo.Legends.View.Map.Screens.TeamManage;
 using Elrizo.Legends.View.Screens.Transition;
 using MoonSharp.Interpreter;
 using UnityEngine;
+using static UnityEngine.Object;
 using CollectionExtensions = Elrizo.Legends.Utils.CollectionExtensions;
 
 namespace Elrizo.Legends.Model.Metagame
