@@ -13,6 +13,24 @@ namespace UnityEngine
         public int channels { get; set; } = 2;
         public int frequency { get; set; } = 44100;
         public AudioDataLoadState loadState { get; private set; } = AudioDataLoadState.Loaded;
+        float[] m_Data = Array.Empty<float>();
+        // Samples interleaved by channel, written from offsetSamples on.
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            int total = samples * channels;
+            if (m_Data.Length != total) Array.Resize(ref m_Data, total);
+            int start = offsetSamples * channels, n = Math.Min(data.Length, total - start);
+            if (n <= 0) return false;
+            Array.Copy(data, 0, m_Data, start, n);
+            return true;
+        }
+        public bool GetData(float[] data, int offsetSamples)
+        {
+            int start = offsetSamples * channels, n = Math.Min(data.Length, m_Data.Length - start);
+            if (n <= 0) return false;
+            Array.Copy(m_Data, start, data, 0, n);
+            return true;
+        }
         public bool LoadAudioData() { loadState = AudioDataLoadState.Loaded; return true; }
         public bool UnloadAudioData() { loadState = AudioDataLoadState.Unloaded; return true; }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
@@ -38,7 +56,6 @@ namespace UnityEngine
         public bool ignoreListenerVolume { get; set; }
         public bool bypassEffects { get; set; }
         public AudioRolloffMode rolloffMode { get; set; }
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float time { get => m_Started < 0f ? 0f : Time.time - m_Started; set => m_Started = Time.time - value; }
         public int timeSamples { get => clip == null ? 0 : (int)(time * clip.frequency); set { if (clip != null) time = (float)value / clip.frequency; } }
         public bool isPlaying => m_Started >= 0f && !m_Paused && (loop || clip == null || clip.length <= 0f || Time.time - m_Started < clip.length / Math.Max(0.01f, Math.Abs(pitch)));
@@ -65,26 +82,6 @@ namespace UnityEngine
     {
         public static int outputSampleRate => 48000;
         public static double dspTime => Time.realtimeSinceStartupAsDouble;
-    }
-}
-
-namespace UnityEngine.Audio
-{
-    public class AudioMixer : Object
-    {
-        readonly System.Collections.Generic.Dictionary<string, float> m_Values = new System.Collections.Generic.Dictionary<string, float>();
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public bool SetFloat(string name, float value) { m_Values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => m_Values.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => m_Values.Remove(name);
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) => Array.Empty<AudioMixerGroup>();
-        public AudioMixerSnapshot FindSnapshot(string name) => new AudioMixerSnapshot { name = name, audioMixer = this };
-    }
-    public class AudioMixerGroup : Object { public AudioMixer audioMixer { get; set; } }
-    public class AudioMixerSnapshot : Object
-    {
-        public AudioMixer audioMixer { get; set; }
-        public void TransitionTo(float timeToReach) { }
     }
 }
 
