@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;

@@ -92,7 +92,7 @@ namespace Elrizo.Legends.Model.Game.Units.ActivityInterfaces
         /// </summary>
         private  List<HexGridItem<GameHexGridItemData>> FindPathToFightSockestHex(Unit targetUnit, out bool willReachTarget)
         {
-            PathFinderUtil.Dijkstra<GameHexGridItemData> dijkstra = InterfaceDataRepository.instance.dijkstra;
+            Elrizo.Battlechest.Common.PathFinderUtil.Dijkstra<GameHexGridItemData> dijkstra = InterfaceDataRepository.instance.dijkstra;
             List<HexGridItem<GameHexGridItemData>> fightSockets = targetUnit.FightSockets;
 
             List<HexGridItem<GameHexGridItemData>> waypoints = dijkstra.GetPath(targetUnit.HexGridItem);

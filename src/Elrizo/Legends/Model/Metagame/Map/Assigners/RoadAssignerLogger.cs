@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map;
 using MoonSharp.Interpreter;
