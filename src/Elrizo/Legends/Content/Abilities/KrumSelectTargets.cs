@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using UnityEngine.Assertions;
 using Object = System.Object;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.Model.Common.Parsers;

@@ -19,7 +19,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Experimental.AI;
 
 namespace Elrizo.Legends.Controller.Game
 {

@@ -6,7 +6,6 @@ using Elrizo.Legends.Model.Metagame.Map.Logic;
 using Elrizo.Legends.Model.Metagame.Map.Quests;
 using Elrizo.Legends.Utils;
 using static Elrizo.Legends.Utils.CollectionExtensions;
-using UnityEngine.Assertions;
 
 using Elrizo.Legends.View.Map;
 using UnityEngine;
