@@ -1,4 +1,3 @@
-using Elrizo.Battlechest.Common.Game.AI;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Controller.Game.Activities;
@@ -19,7 +18,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Experimental.AI;
 
 namespace Elrizo.Legends.Controller.Game
 {

@@ -29,6 +29,7 @@ using Elrizo.Legends.View.Map.Screens.TeamManage;
 using Elrizo.Legends.View.Screens.Transition;
 using MoonSharp.Interpreter;
 using UnityEngine;
+using static UnityEngine.Object;
 using CollectionExtensions = Elrizo.Legends.Utils.CollectionExtensions;
 
 namespace Elrizo.Legends.Model.Metagame
@@ -852,7 +853,7 @@ namespace Elrizo.Legends.Model.Metagame
             return new CinematicItemWithDelegate((manager,  item) =>
             {
                 var storeList = AssetBundleManager.LoadAsset<BuffStoreAssetList>("scenario", "BuffStoreAssetList");
-                var asset = storeList.Find(kind);
+                var asset = storeList.Find(kind, null);
                 MonoSingleton<NewMapManagerComponent>.Instance.blockAllInputCanvas.SetActive(false);
                 var mapCamera = FindObjectOfType<NewMapCamera>();
                 if (mapCamera != null)
@@ -1290,7 +1291,7 @@ namespace Elrizo.Legends.Model.Metagame
 
         public MapQuestStatus EnqueueEphemeralQuest(string questName)
         {
-            var status = MapQuestStatus.Create(questName);
+            var status = MapQuestStatus.Create(questName, null);
             MetagameManager.instance.MapManager.AddQuestStatus(status);
             MetagameManager.instance.MapManager.EnqueueEphemeralQuest(status);
             return status;

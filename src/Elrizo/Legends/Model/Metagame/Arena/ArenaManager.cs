@@ -3,29 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;
-using Elrizo.Battlechest.Common.Tactical;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.Model.Game.Data;
-using Elrizo.Legends.Model.Game.Modifiers;
-using Elrizo.Legends.Model.Game.Skills;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Legends.Model.Metagame.Cheats;
-using Elrizo.Legends.Model.Metagame.EventHooks;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.Model.Metagame.Map;
-using Elrizo.Legends.Model.Metagame.Map.Encounters;
 using Elrizo.Legends.Model.Metagame.Map.Quests;
-using Elrizo.Legends.Model.Metagame.Map.SanctuaryTree.Data;
-using Elrizo.Legends.Model.Metagame.Metagame;
 using Elrizo.Legends.Services;
 using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Hud.SanctuaryHeroesPanel;
 using Elrizo.Legends.View.Hud.VictoryWindow.HeroProgress;
-using Elrizo.Legends.View.Modules;
 using Elrizo.Legends.View.Utils.Random;
 using UnityEngine;
 
@@ -499,7 +489,7 @@ namespace Elrizo.Legends.Model.Metagame.Arena
                 // Each skill variant is one level-up, stopping once the hero reaches top level. A
                 // blank variant, or a skill the hero already has by definition, levels up without
                 // choosing a skill.
-                for (var i = 0; heroInfo.skillVariants != null && i < heroInfo.skillVariants.Length; i++)
+                for (var i = 0; heroInfo.skillVariants != null && i < heroInfo.skillVariants.Count; i++)
                 {
                     if (!hero.CheckReachedTopLevel())
                     {
