@@ -50,7 +50,7 @@ public class TooltipContent : MonoBehaviour
         
     }
 
-    public void SetupTooltipContent(string title, string description, List<Tuple<Sprite, string>> tips, Tuple<Sprite, string> extraData, TooltipConfigAsset config = null)
+    public void SetupTooltipContent(string title, string description, List<Tuple<Sprite, string>> tips = null, Tuple<Sprite, string> extraData = null, TooltipConfigAsset config = null)
     {
         ContentTitle.SetFinalText(title);
         ContentDescription.SetFinalText(description);

@@ -34,7 +34,7 @@ public class TooltipContentAndVisibilityController : MonoBehaviour
     /// <summary>
     /// Only stores the data; nothing is shown until SetupTooltipContentVisual passes it on.
     /// </summary>
-    public void SetupTooltipContent(string title, string description, List<Tuple<Sprite, string>> tips, Tuple<Sprite, string> extraData, TooltipConfigAsset config = null)
+    public void SetupTooltipContent(string title, string description, List<Tuple<Sprite, string>> tips = null, Tuple<Sprite, string> extraData = null, TooltipConfigAsset config = null)
     {
         this.title = title;
         this.description = description;

@@ -143,7 +143,7 @@ public class UIHeroManageRightPanel : MonoBehaviour
                 skills[skillIndex].SetupCost(poiner.APCost);
                 skills[skillIndex].CreateAndSetupTooltip();
                 var cooldownData = new Tuple<Sprite, string>(null, LocalizationManager.instance.LocalizeString("skill_COOLDOWN", poiner));
-                skills[skillIndex].tooltip.SetupTooltipContent(skillName, skillDescription, cooldownInfo: cooldownData);
+                skills[skillIndex].tooltip.SetupTooltipContent(skillName, skillDescription, extraData: cooldownData);
 
 
                 // Skills the hero really owns lose their star rank and are shown in colour; the
