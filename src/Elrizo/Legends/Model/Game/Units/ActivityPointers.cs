@@ -35,7 +35,7 @@ namespace Elrizo.Legends.Model.Game.Units
 		public AbilityInstance abilityInstance;
 		private bool isInteractive;
 
-		public SkillActivityPointer(string skillId, Activity activity, AbilityInstance abilityInstance, bool isInteractive) :
+		public SkillActivityPointer(string skillId, Activity activity, AbilityInstance abilityInstance, bool isInteractive = false) :
 			base(skillId, activity)
 		{
 			this.abilityInstance = abilityInstance;

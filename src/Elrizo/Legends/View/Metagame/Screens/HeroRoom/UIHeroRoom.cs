@@ -240,7 +240,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom
 			if (!this.selectingTargetSlot)
 			{
 				this.ShowHeroDetail (true);
-				heroData.SetHero (heroId, inParty: true);
+				heroData.SetHero (heroId, showFlashOverPortraitImage: true);
 				this.SetEquippable ();
 
 				highlightingTargetPortraits.DOKill (false);

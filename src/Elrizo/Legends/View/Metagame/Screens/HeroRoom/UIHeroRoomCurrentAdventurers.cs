@@ -27,7 +27,7 @@ public class UIHeroRoomCurrentAdventurers : MonoBehaviour {
         }
     }
 
-    public void SetHero(int index, string heroId, Sprite image, bool withFlash = false, bool isLocked = false) {
+    public void SetHero(int index, string heroId, Sprite image, bool play = false, bool isLocked = false) {
         var portrait = portraits[index];
         // A null heroId hides the slot instead of showing an empty portrait.
         if(heroId == null) {
@@ -38,7 +38,7 @@ public class UIHeroRoomCurrentAdventurers : MonoBehaviour {
         }
         
 
-        if (withFlash) {
+        if (play) {
             portrait.Flash();
         }
     }

@@ -321,7 +321,7 @@ namespace  Elrizo.Legends.View.Metagame.Screens.HeroRoom
 						else
 						{
 							pointer = new SkillActivityPointer(ability.abilityId,null,
-								new AbilityInstance(ability,hero.dummyUnit),UnlockedInMetagame:true );
+								new AbilityInstance(ability,hero.dummyUnit),isInteractive:true );
 							
 							var icon = DataHelper.LoadSkillIcon(ability.Icon);
 							variant.icon.sprite = icon;
@@ -409,7 +409,7 @@ namespace  Elrizo.Legends.View.Metagame.Screens.HeroRoom
 				{
 					var pointer = new SkillActivityPointer(ability.abilityId, null,
 						new AbilityInstance(ability, hero.dummyUnit),
-						UnlockedInMetagame: true);
+						isInteractive: true);
 
 					var icon = DataHelper.LoadSkillIcon(ability.Icon);
 					traitSlot.icon.sprite = icon;
@@ -460,7 +460,7 @@ namespace  Elrizo.Legends.View.Metagame.Screens.HeroRoom
 						// definition makes variantAbility null and throws here.
 						var skillPointer = new SkillActivityPointer(variantAbility.abilityId, null,
 							new AbilityInstance(variantAbility, hero.dummyUnit),
-							UnlockedInMetagame: true);
+							isInteractive: true);
 						
 						// The slot index i is passed as the skill index, in the same way as in the
 						// skill rows above.
