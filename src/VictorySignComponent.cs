@@ -29,7 +29,7 @@ public class VictorySignComponent : MonoBehaviour
 	/// </summary>
 	private void Animator_animationFinishedEvent(string animationname, int animationid)
 	{
-		exoSkeletonAnimator.Play(idleAnimation, loop: true);
+		exoSkeletonAnimator.Play(idleAnimation, looping: true);
 		onIdle = true;
 	}
 
@@ -40,7 +40,7 @@ public class VictorySignComponent : MonoBehaviour
 		string text = (won ? "Victory" : "Defeat");
 		// Idle names are derived from the intro name, e.g. "Victory" becomes "VictoryIdle".
 		idleAnimation = text + "Idle";
-		exoSkeletonAnimator.Play(text, loop: false);
+		exoSkeletonAnimator.Play(text, looping: false);
 		LoadTextImage();
 		winParticlesVFX.SetActive(won);
 	}

@@ -42,7 +42,7 @@ namespace Elrizo.ExoSkeleton {
             }
         }
 
-        public void Play(string animationName, bool looping) {
+        public void Play(string animationName, bool looping = false) {
             Play(animationName, looping, 0);
         }
 
@@ -63,7 +63,7 @@ namespace Elrizo.ExoSkeleton {
         /// fraction of duration, not seconds: 0.5 on a 2s animation walks frames until 1s is used
         /// up.
         /// </summary>
-        public void Play(int animationId, bool looping, float startTime) {
+        public void Play(int animationId, bool looping = false, float startTime = 0) {
             playing = true;
             this.looping = looping;
             animationID = animationId;
