@@ -1,5 +1,4 @@
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Game.Action;
 using UnityEngine;
 
 namespace Elrizo.Legends.View.Game.Units

@@ -1,5 +1,4 @@
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Game.Action;
 using System;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.Utils.Collections;
-using Elrizo.Legends.View.Game.Action;
 using Elrizo.Legends.View.Game.FX;
 using System;
 using System.Collections.Generic;

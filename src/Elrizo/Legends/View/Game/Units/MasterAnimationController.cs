@@ -1,6 +1,5 @@
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.Utils.Collections;
-using Elrizo.Legends.View.Game.Action;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
