@@ -245,7 +245,7 @@ namespace Elrizo.Legends.Utils
             }
         }
 
-        public static Vector2 GetRelativeAttachPoint(AttachPointContainer attachPointContainer, string attachPoint)
+        public static Vector2 GetRelativeAttachPoint(this AttachPointContainer attachPointContainer, string attachPoint)
         {
             List<Vector2> attachPoints = new List<Vector2>();
             attachPointContainer.GetAttachPoints(attachPoint, attachPoints);

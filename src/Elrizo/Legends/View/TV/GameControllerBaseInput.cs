@@ -518,7 +518,7 @@ namespace Elrizo.Legends.View.TV{
 			return b;
 		}
 
-		public override Touch GetTouch (int index) {
+		public override UnityEngine.Touch GetTouch (int index) {
 			return Input.GetTouch(index);
 		}
 			
