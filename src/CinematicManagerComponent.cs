@@ -303,7 +303,7 @@ public class CinematicManagerComponent : MonoSingleton<CinematicManagerComponent
             {
                 Debug.Log($"SKIP{Time.frameCount}: FinishSkip - Skipped - DoFade");
                 waitingForSkipping = false;
-                AudioController.Instance.FadeInSounds();
+                AudioController.Instance.FadeInSounds(0.5f);
             }).SetUpdate(true);
         }
     }

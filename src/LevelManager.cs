@@ -570,7 +570,7 @@ public class LevelManager : MonoSingleton<LevelManager>
                 unitModel.HexGridItem = Stage.instance.board.PointToHexItem(unitModel.position);
             }
 
-            MonoSingleton<DynamicGridObstacle2D>.Instance.UpdateUnitObstacleStatus(unitView.GetUnit());
+            MonoSingleton<DynamicGridObstacle2D>.Instance.UpdateUnitObstacleStatus(unitView.GetUnit(), false);
         }
     }
 

@@ -308,7 +308,7 @@ public class LevelPieceConfig
     /// The fallback goes only one level deep: the parent is read with no parent of its own. Returns
     /// null when the key is absent in both.
     /// </summary>
-    public string GetConfig(string key, LevelPieceConfig parent)
+    public string GetConfig(string key, LevelPieceConfig parent = null)
     {
         LevelPieceConfigItem item = GetItem(key);
 

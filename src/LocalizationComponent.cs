@@ -57,7 +57,7 @@ public class LocalizationComponent : MonoBehaviour {
     /*
      * Note: Make sure you are not localizing the text multiple times
      */
-    public void SetLocalizableText(string key, object[] param)
+    public void SetLocalizableText(string key, object[] param = null)
     {
         // The key and parameters are kept so RefreshLocalization can localize again after a
         // language change.

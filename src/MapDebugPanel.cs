@@ -143,7 +143,7 @@ public class MapDebugPanel : MonoBehaviour
                 {
                     while (Mathf.RoundToInt(hero.stats.GetStatValue("level")) < minLevel && !hero.CheckReachedTopLevel())
                     {
-                        hero.SetLevelUP();
+                        hero.SetLevelUP(null);
                     }
                 }
 
@@ -322,7 +322,7 @@ public class MapDebugPanel : MonoBehaviour
                     var buff = dropdown.dropdown.options[dropdown.dropdown.value];
                     // The store model is sized to the current party size.
                     BuffStoreModelAdapter modelAdapter =
-                        new BuffStoreModelAdapter(buffAssetList.Find(buff), MetagameManager.instance.HeroManager.PartySize);
+                        new BuffStoreModelAdapter(buffAssetList.Find(buff.text, null), MetagameManager.instance.HeroManager.PartySize);
                     UIBuffStorePanel uiBuffStorePanel = GameObject.Find("BuffStoreManagePanel")
                         .GetComponentInChildren<UIBuffStorePanel>(true);
 
@@ -663,7 +663,7 @@ public class MapDebugPanel : MonoBehaviour
             tabMapDev.genericPanel.AddButton($"SROptions",
                 button => { SRDebug.Instance.ShowDebugPanel(); });
 
-            tabMapDev.AddToggableCustomView("UPGRADES", AtlasDebugPanel.UpgradeCheatProvider());
+            tabMapDev.AddToggableCustomView("UPGRADES", AtlasDebugPanel.UpgradeCheatProvider(true));
             
             var polishTab = debugPanel.AddTab("POLISH", false);
 

@@ -88,7 +88,7 @@ public class PortraitInitiative : Portrait
       var initiativeInst = InitiativeBar.initiativeInst;
       var units = new List<Unit>();
       units.Add(unit.GetUnit());
-      initiativeInst.Highlight(units);
+      initiativeInst.Highlight(units, true);
       InitiativeBar.initiativeInst.SelectUnit(unit);
 
     } else

@@ -16,7 +16,7 @@ public class SimpleExoSkeletonController : MonoBehaviour
     /// <summary>
     /// Loads the asset, loops the animation, and sets the flip through the x scale.
     /// </summary>
-    public void Init(ExoSkeletonDataAsset exoSkeletonDataAsset, string animationId, bool xFlip)
+    public void Init(ExoSkeletonDataAsset exoSkeletonDataAsset, string animationId, bool xFlip = false)
     {
         exoSkeletonData.UpdateAsset(exoSkeletonDataAsset);
         exoAnimator.Play(animationId, true);

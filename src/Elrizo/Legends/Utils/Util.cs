@@ -130,7 +130,7 @@ namespace Elrizo.Legends.Utils
             return false;
         }
 
-        public static GameObject DebugSphere(Vector3 position, float size, Color color, float duration)
+        public static GameObject DebugSphere(Vector3 position, float size, Color color, float duration = 0)
         {
             var sphere = GameObject.CreatePrimitive(PrimitiveType.Sphere);
             sphere.name = "DEBUG-SPHERE";

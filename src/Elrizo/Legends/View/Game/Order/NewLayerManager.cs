@@ -54,7 +54,7 @@ namespace Elrizo.Legends.View.Game.Order {
             }
         }
 
-        public static Vector3 GetLayeredPosition(Layer.LayerName layerName, Vector3 position, float yAdjust) {
+        public static Vector3 GetLayeredPosition(Layer.LayerName layerName, Vector3 position, float yAdjust = 0) {
             
             var layerConfig = layers[(int) layerName];
 

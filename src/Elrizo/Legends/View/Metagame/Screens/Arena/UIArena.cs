@@ -318,13 +318,13 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 				arena.genericPanel.AddButton("Show\nSkills", (DebugPanelButton button) =>
 				{
 					UIArena.SHOW_SKILLS = !UIArena.SHOW_SKILLS;
-					quickPlay.RefreshView(resetScroll: false);
+					quickPlay.RefreshView(withAnim: false);
 				});
 
 				arena.genericPanel.AddButton("Show\nLvl", (DebugPanelButton button) =>
 				{
 					UIArena.SHOW_LVL_BADGE = !UIArena.SHOW_LVL_BADGE;
-					quickPlay.RefreshView(resetScroll: false);
+					quickPlay.RefreshView(withAnim: false);
 				});
 
 				foreach (var category in ArenaDefinitionHelper.Categories)
@@ -348,7 +348,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 						{
 							var def = ArenaDefinitionHelper.LoadData(combats[unitDropdown.dropdown.value]);
 							MetagameManager.instance.ArenaManager.SetupArena(def);
-							quickPlay.RefreshView(resetScroll: false);
+							quickPlay.RefreshView(withAnim: false);
 						});
 
 						DebugPanelDataItemButton buttonRandom = DebugPanelHelper.Button();
@@ -360,7 +360,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 							var combat = combats.Random();
 							var def = ArenaDefinitionHelper.LoadData(combat);
 							MetagameManager.instance.ArenaManager.SetupArena(def);
-							quickPlay.RefreshView(resetScroll: false);
+							quickPlay.RefreshView(withAnim: false);
 						});
 						return container.gameObject;
 					});
@@ -522,7 +522,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 						// change, even when the getter returned the same list instance.
 						MetagameManager.instance.ArenaManager.ActiveDiversifiers = list;
 						
-						quickPlay.RefreshView(resetScroll: false);
+						quickPlay.RefreshView(withAnim: false);
 					});
 				}
 				// Each underscore in the id becomes a line break on the button, for example "a_b"

@@ -31,7 +31,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 			}
 		}
 
-		public void AddDiversifier(ArenaDiversifier diversifier, bool isActive, Action<ArenaDiversifier> clickAction, int position = 0, bool withAnim = false) 
+		public void AddDiversifier(ArenaDiversifier diversifier, bool isActive = true, Action<ArenaDiversifier> clickAction = null, int position = 0, bool withAnim = false) 
 		{
 			var item = Instantiate<UIArenaDiversifierItem>(prefab, container);
 			item.gameObject.SetActive(true);

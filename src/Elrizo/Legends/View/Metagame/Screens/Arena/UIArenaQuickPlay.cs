@@ -177,7 +177,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
         /// <summary>
         /// A null seed lets ArenaManager choose a new one; Randomize relies on this.
         /// </summary>
-        public void LoadData(int? seed, bool withAnim = false) {
+        public void LoadData(int? seed = null, bool withAnim = false) {
             MetagameManager.instance.ArenaManager.SetSeed(seed);
             MetagameManager.instance.ArenaManager.SetupArena(false);
             this.RefreshView(withAnim);

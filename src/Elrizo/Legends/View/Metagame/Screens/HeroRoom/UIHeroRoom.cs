@@ -110,7 +110,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom
 				Sprite avatar = DataHelper.LoadBigPortrait (heroId);
 				// Note that the companion flag is true for ids found in the legends list, so
 				// legends are added as companions and companions are not.
-				this.heroBar.AdHero (heroId, avatar, companion: this.legends.Contains(heroId));
+				this.heroBar.AdHero (heroId, avatar, isLegend: this.legends.Contains(heroId));
 			}
 			this.heroData.Init ();
 

@@ -28,7 +28,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom {
 		/// XP_BRACKETS[rank] gives that rank's min and width. For example, min 100, width 200 and
 		/// 150 XP gives a fill of 0.25. At max rank the full bar is shown instead.
 		/// </summary>
-		public void Show(string heroId, List<SkillActivityPointer> skillPointers) {
+		public void Show(string heroId, List<SkillActivityPointer> skillPointers = null) {
 			int   xp    = MetagameManager.instance.Player.HeroRosterManager.GetXP(heroId);
 			int rank  = MetagameManager.instance.Player.HeroRosterManager.GetHeroLevel(heroId);
 			int maxRank = MetagameManager.instance.Player.HeroRosterManager.GetHeroMaxLevel(heroId);
@@ -46,7 +46,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom {
 				full.localScale = full.localScale.WithX(0);
 			}
 
-			if (skillIcon != null) {
+			if (skillIcon != null && skillPointers != null) {
 				// Past the end of the list it falls back to the last pointer. An empty list throws
 				// here.
 				var current = skillPointers.GetValueOrDefault(rank, skillPointers.Last());
