@@ -159,7 +159,7 @@ public class FullMetagameSessionData : MonoBehaviour
 
         var unlockRewards = FindObjectOfType<UIUnlockReward>();
 
-        unlockRewards.OpenWindow(showBlinkNewOnFirstHero: false);
+        unlockRewards.OpenWindow(justOpenThisWindow: false);
         yield return new WaitUntil(() => !unlockRewards.IsShowing);
     }
 
@@ -239,7 +239,7 @@ public class FullMetagameSessionData : MonoBehaviour
             SROptions.Current.DefaultContainer.QuestAssignmentStrategy = "questAssigner-roguelike";
         }
 
-        MetagameManager.instance.Player.AdventureManager.CreateNewAdventure(adventureId, isNewSave: true);
+        MetagameManager.instance.Player.AdventureManager.CreateNewAdventure(adventureId, triggerSave: true);
         StartGame();
     }
 
@@ -252,7 +252,7 @@ public class FullMetagameSessionData : MonoBehaviour
     {
         if (MonoSingleton<FadeScreen>.Instance != null)
         {
-            MonoSingleton<FadeScreen>.Instance.ShowFadeOut(playMusicDown: true);
+            MonoSingleton<FadeScreen>.Instance.ShowFadeOut();
             HideStuffForTransition();
             yield return new WaitForSeconds(1.0f);
         }

@@ -74,7 +74,7 @@ public class UIReconciliationDialog : MonoBehaviour, ICancelHandler
         }
         if (PlatformManager.IsInstanceValid)
         {
-            ((IServiceCloudSave)PlatformManager.Instance.GetService(ServiceType.CLOUD_SAVE))?.PushSlot(slotIdx);
+            ((IServiceCloudSave)PlatformManager.Instance.GetService(ServiceType.CLOUD_SAVE))?.PushSlot(slotIdx, true);
         }
 
         StartCoroutine(CloseAndAction(() =>
@@ -102,7 +102,7 @@ public class UIReconciliationDialog : MonoBehaviour, ICancelHandler
             SaveGameManager.PutSlot(slotIdx, remoteSaveGameMetadata.parsedSaveGame);
             if (PlatformManager.IsInstanceValid)
             {
-                ((IServiceCloudSave)PlatformManager.Instance.GetService(ServiceType.CLOUD_SAVE))?.PushSlot(slotIdx);
+                ((IServiceCloudSave)PlatformManager.Instance.GetService(ServiceType.CLOUD_SAVE))?.PushSlot(slotIdx, true);
             }
         }
         else

@@ -94,7 +94,7 @@ namespace Elrizo.Legends
                 return Localization.LocalizationManager.instance.LocalizeDateTime(Util.UnixEpochToDateTime(epoch));
             };
             Action<TextMeshProUGUI, string> setLabelText = (label, text) => {
-                LocalizationComponent.SetFinalText(label, text, convertAllTags: false);
+                LocalizationComponent.SetFinalText(label, text, refreshStyle: false);
             };
             Func<SaveGameMetadata, string> getAdventureName = (d) => {
                 switch (d.status)
