@@ -398,7 +398,7 @@ public class LevelPieceConfig
         return null;
     }
 
-    public float? GetFloat(string key, LevelPieceConfig parent)
+    public float? GetFloat(string key, LevelPieceConfig parent = null)
     {
         string str = GetConfig(key, parent);
         if (str == null)
@@ -414,7 +414,7 @@ public class LevelPieceConfig
         return null;
     }
 
-    public bool? GetBool(string key, LevelPieceConfig parent)
+    public bool? GetBool(string key, LevelPieceConfig parent = null)
     {
         string str = GetConfig(key, parent);
         if (str == null)
@@ -430,7 +430,7 @@ public class LevelPieceConfig
         return null;
     }
 
-    public T? GetEnum<T>(string key, LevelPieceConfig parent) where T : struct, IConvertible
+    public T? GetEnum<T>(string key, LevelPieceConfig parent = null) where T : struct, IConvertible
     {
         string str = GetConfig(key, parent);
         if (str == null)
