@@ -63,7 +63,7 @@ public class UnitsDebugKillDestroy : MonoSingleton<UnitsDebugKillDestroy>
     }
 
 
-    public static HitExecution CheatHitExecution(Unit target, Unit source, int damage, DamageType damageType, List<string> tagOverrides)
+    public static HitExecution CheatHitExecution(Unit target, Unit source, int damage, DamageType damageType = DamageType.DAMAGE_PHYSICAL, List<string> tagOverrides = null)
     {
         var hitExecution = new HitExecution();
         hitExecution.hitData = new HitData();
