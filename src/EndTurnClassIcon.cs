@@ -1,6 +1,7 @@
 using System.Linq;
 using Elrizo.Legends;
 using Elrizo.Legends.Model.Game;
+using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Battle;
 using Elrizo.Legends.View.Utils;

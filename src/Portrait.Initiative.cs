@@ -7,6 +7,7 @@ using Elrizo.Legends.Utils;
 using Elrizo.Legends.View;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Map;
+using Elrizo.Legends.View.Map.Visuals;
 using Elrizo.Legends.View.ProgressBar;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +17,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 
-using UnitsDebugKillDestroy = Elrizo.Legends.Controller.Game.Units.UnitsDebugKillDestroy;
 using Stage = Elrizo.Legends.Model.Game.Stage;
 
 /// <summary>

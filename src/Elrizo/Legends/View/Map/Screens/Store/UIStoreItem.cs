@@ -16,6 +16,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
+using StoreItem = Elrizo.Legends.Model.Metagame.Map.StoreContent.StoreItem;
 
 namespace Elrizo.Legends.View.Map.Screens.Store
 {
