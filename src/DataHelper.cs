@@ -94,6 +94,20 @@ public class DataHelper
         return AssetBundleManager.LoadAsset<GameObject>("scenario", prefabName);
     }
 
+    /// <summary>
+    /// Every FX mega prefab of the scenario bundle, as named one per line by its "FXMegaList" text
+    /// asset; blank lines are skipped.
+    /// </summary>
+    public static System.Collections.Generic.List<GameObject> LoadAllFXMegaList()
+    {
+        var list = AssetBundleManager.LoadAsset<TextAsset>("scenario", "FXMegaList");
+        return list.text.Split('\n')
+            .Select(line => line.Trim())
+            .Where(line => line.Length > 0)
+            .Select(LoadFXMega)
+            .ToList();
+    }
+
     public static GameObject LoadProjectile(string prefabName)
     {
         return AssetBundleManager.LoadAsset<GameObject>("scenario", prefabName);

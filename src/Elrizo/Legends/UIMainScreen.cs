@@ -5,6 +5,7 @@ using DG.Tweening;
 using Elrizo.AssetBundles;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Model.Metagame;
+using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.View.Map.Screens;
 using Elrizo.Legends.View.TV;

@@ -539,7 +539,7 @@ namespace Elrizo.Legends.View.Game {
                 buff,
                 context
               ),
-              casterUnit: caster,
+              source: caster,
               0,
               "DEBUG"
             );

@@ -7,6 +7,7 @@ using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Inventory;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map.Screens.Heroes;
+using Elrizo.Legends.View.Map.Screens.Inventory;
 using Elrizo.Legends.View.Map.Screens.TeamManage;
 using UnityEngine;
 using Hero = Elrizo.Legends.Model.Metagame.Heroes.Hero;

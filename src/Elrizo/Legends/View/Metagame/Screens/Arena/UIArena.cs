@@ -96,7 +96,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 				// When the daily countdown reaches zero while waiting, the slots view is refreshed
 				// with new leaderboard info. A daily screen that is open is dropped back to the
 				// slots, because the challenge it shows has expired.
-				if (MetagameManager.instance.ArenaManager.DailyPlayableStatus == DailyPlayableStatus.WAITING && MetagameManager.instance.ArenaManager.TimeToNextDailyRaw() == 0)
+				if (MetagameManager.instance.ArenaManager.DailyPlayableStatus == DailyPlayableStatus.PLAYABLE && MetagameManager.instance.ArenaManager.TimeToNextDailyRaw() == 0)
 				{
 					if (!slots.IsUIActive)
 					{
