@@ -15,7 +15,7 @@ using Elrizo.Legends.View.Metagame.Screens.UnlockReward;
 using Elrizo.Legends.Services.Audio;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Metagame.Screens.Logic.HeroRosterConfig;
+using static Elrizo.Legends.View.Metagame.Screens.Logic.HeroRosterConfig;
 using Elrizo.Localization;
 using UnityEngine;
 using UnityEngine.Profiling;

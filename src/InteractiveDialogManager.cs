@@ -7,7 +7,7 @@ public class InteractiveDialogManager : MonoSingleton<InteractiveDialogManager>
     public DialogStateType dialogState = DialogStateType.WaitForDialogClose;
 
     public AnswerBaloonComic.AnswerBaloonType answerType = AnswerBaloonComic.AnswerBaloonType.No;
-    public DialogLine lastDialogLineUsed = null;
+    public DialogLine lastDialogLineUsed;
 
     void Start()
     {

@@ -15,7 +15,7 @@ using Elrizo.Legends.Model.Game.Loot;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.Entities;
-using Elrizo.Legends.Model.Game.Units.States;
+using static Elrizo.Legends.Model.Game.Units.States;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Model.Metagame.Encounters;

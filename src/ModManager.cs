@@ -143,7 +143,7 @@ public class ModManager : MonoBehaviour
                     // file is already a full path, so Combine returns it unchanged.
                     byte[] bytes = File.ReadAllBytes(Path.Combine(GetModFolderPath(), "Sounds", unitId, file));
                     audio.clip = OpenWavParser.ByteArrayToAudioClip(bytes, "", false);
-                    audio.volume = UserSettings.Get<float>("ElrizoUserSoundFXVolumeEditorPref", 1f);
+                    audio.volume = UserSettings.Get("ElrizoUserSoundFXVolumeEditorPref", 1f);
                 }
             }
         }
@@ -155,7 +155,7 @@ public class ModManager : MonoBehaviour
         public void Play()
         {
             int index = UnityEngine.Random.Range(0, sources.Count);
-            sources[index].volume = UserSettings.Get<float>("ElrizoUserSoundFXVolumeEditorPref", 1f);
+            sources[index].volume = UserSettings.Get("ElrizoUserSoundFXVolumeEditorPref", 1f);
             sources[index].Play();
             isPlaying = true;
         }

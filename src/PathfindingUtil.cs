@@ -105,7 +105,7 @@ public class PathfindingUtil
         {
             for (int i = 1; i < 10;++i)
             {
-                IList<HexGridItem<GameHexGridItemData>> ring = Stage.instance.board.HexGrid.GetHexsInRing(hexItem, i);
+                IEnumerable<HexGridItem<GameHexGridItemData>> ring = Stage.instance.board.HexGrid.GetHexsInRing(hexItem, i);
                 
                 foreach (HexGridItem<GameHexGridItemData> innerHexItems in ring)
                 {

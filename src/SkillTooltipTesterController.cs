@@ -22,6 +22,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Path = System.IO.Path;
 
 public class SkillTooltipTesterController : MonoBehaviour
 {

@@ -4,7 +4,7 @@ using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.Model.Metagame.Quests;
-using Elrizo.Legends.Model.Metagame.SerializableAbilityContext;
+using static Elrizo.Legends.Model.Metagame.SerializableAbilityContext;
 using Elrizo.Legends.Usecases;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.AdventureMetagame;

@@ -935,7 +935,7 @@ namespace Elrizo.Legends.View.Game {
             "SCORE",
             _ =>
             {
-              VictoryWindow.HeroProgress.AdventureSummaryTotal result = MetagameManager.instance.ArenaManager.CalculateScore();
+              Elrizo.Legends.View.Hud.VictoryWindow.HeroProgress.AdventureSummaryTotal result = MetagameManager.instance.ArenaManager.CalculateScore();
               Debug.Log($"SCORE: {result.total}");
             }
           );

@@ -1,14 +1,13 @@
 using Elrizo.Legends.Utils;
 using UnityEngine;
 using Tiled2Unity;
-using Rand = Elrizo.Legends.Utils.Rand;
 
 //Instantiates an encounter template (EncounterTemplate) by cloning it and then creates an EncounterTemplateDef based on it.
 //Initializes an encounter template. Takes the first encounter defs, applies wordGridPosOffset and enables them.
 //Finally gets the TestController and constrains the background map to its limits.
 namespace Elrizo.Legends.View.Utils {
-	public class EncounterUtils {
-		public static EncounterTemplate Instantiate(EncounterTemplate encounterTemplate, Transform parent){
+	public static class EncounterUtils {
+		public static EncounterTemplate Instantiate(this EncounterTemplate encounterTemplate, Transform parent){
 			var clonedEncounterTemplate = Object.Instantiate(encounterTemplate, parent);
 			var templateDefinition = GetTemplateDef(clonedEncounterTemplate);
 
@@ -21,7 +20,7 @@ namespace Elrizo.Legends.View.Utils {
 		/// Width is tile width times export scale times tile count, e.g. 32 × 0.01 × 40 = 12.8;
 		/// height is left at 0.
 		/// </summary>
-		public static EncounterTemplateDef GetTemplateDef(EncounterTemplate template) {
+		public static EncounterTemplateDef GetTemplateDef(this EncounterTemplate template) {
 			var tiledMap = template.GetComponent<TiledMap>();
 			var numTilesWide = tiledMap.NumTilesWide;
 			var tileWidth = tiledMap.TileWidth;
@@ -55,7 +54,7 @@ namespace Elrizo.Legends.View.Utils {
 			}
 		}
 
-		public static Bounds TemplateBounds(EncounterTemplate instantiatedTemplate) =>
+		public static Bounds TemplateBounds(this EncounterTemplate instantiatedTemplate) =>
 			instantiatedTemplate.selectedEncounterBkg.backgroundLimits.bounds;
 	}
 }

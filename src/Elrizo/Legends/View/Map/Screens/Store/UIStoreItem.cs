@@ -4,7 +4,7 @@ using Elrizo.Legends.Model.CleanModel.CleanServices;
 using Elrizo.Legends.Model.GameData;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Map;
-using Elrizo.Legends.Model.Metagame.Map.StoreContent;
+using static Elrizo.Legends.Model.Metagame.Map.StoreContent;
 using Elrizo.Legends.Model.Services;
 using Elrizo.Legends.Model.Services.Save;
 using Elrizo.Legends.Model.Services.Valuation;
@@ -16,7 +16,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
-using StoreItem = Elrizo.Legends.Model.Metagame.Map.StoreContent.StoreItem;
 
 namespace Elrizo.Legends.View.Map.Screens.Store
 {
