@@ -1,5 +1,6 @@
 using System.Collections;
 using DG.Tweening;
+using Elrizo.Legends;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Services.Platform;
 using UnityEngine;

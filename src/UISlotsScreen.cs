@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DG.Tweening;
+using Elrizo.Legends;
 using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.View;
 using Elrizo.Legends.View.Map.Screens;

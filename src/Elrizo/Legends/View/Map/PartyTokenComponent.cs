@@ -190,6 +190,39 @@ namespace Elrizo.Legends.View.Map
         }
 
         /// <summary>
+        /// Rebuilds the map units from the party: one copy of mapUnitTemplate per hero, in party
+        /// order, on its formation slot, idling. Each unit's banner vertices are kept so
+        /// SetFlagVisibility can show the banner again. Heroes beyond the formation slots get no
+        /// unit.
+        /// </summary>
+        public void UpdateHeroes()
+        {
+            foreach (var unitOnMap in unitsOnMap)
+            {
+                unitOnMap.DOKill();
+                Destroy(unitOnMap.gameObject);
+            }
+            unitsOnMap.Clear();
+            partVertices.Clear();
+
+            var heroes = Elrizo.Legends.Model.Metagame.MetagameManager.instance.HeroManager.GetAllHeroes();
+            for (int i = 0; i < heroes.Count && i < unitsPosition.Count; i++)
+            {
+                var unitOnMap = Instantiate(mapUnitTemplate, mapUnitTemplate.transform.parent).transform;
+                unitOnMap.gameObject.SetActive(true);
+                unitOnMap.position = unitsPosition[i].position;
+
+                var skeleton = unitOnMap.GetComponentInChildren<ExoSkeletonData>();
+                skeleton.UpdateAsset(heroes[i].exoSkeletonDataAsset);
+                var bannerIndex = skeleton.FindPartIndex("Asst_Party_Banner");
+                partVertices.Add(bannerIndex >= 0 ? (Vector2[]) skeleton.parts[bannerIndex].vertices.Clone() : new Vector2[0]);
+
+                unitOnMap.GetComponentInChildren<ExoSkeletonAnimator>().Play("PartyIdle", true);
+                unitsOnMap.Add(unitOnMap);
+            }
+        }
+
+        /// <summary>
         /// Only the first unit can show its banner. Visibility is toggled by zeroing the banner
         /// part's vertices or copying back the stored vertices.
         /// </summary>

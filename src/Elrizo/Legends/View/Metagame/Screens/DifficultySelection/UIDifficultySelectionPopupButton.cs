@@ -1,5 +1,4 @@
 using System;
-using Elrizo.Legends.Localization;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Localization;
 using TMPro;
@@ -38,8 +37,8 @@ namespace Elrizo.Legends.View.Metagame.Screens.DifficultySelection
             this.selectedAction = selectedAction;
             mainImage.sprite = config.sprite;
             
-            titleTMP.SetLocalizableText(config.difficulty.DifficultyTitle());
-            descTMP.SetLocalizableText(config.difficulty.DifficultyDescription());
+            titleTMP.SetLocalizableText(LocalizationHelper.DifficultyTitle(config.difficulty));
+            descTMP.SetLocalizableText(LocalizationHelper.DifficultyDescription(config.difficulty));
         }
 
         /// <summary>
