@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Model.Game.Units;
@@ -11,7 +10,6 @@ using Elrizo.Legends.View.Map.Visuals;
 using Elrizo.Legends.View.ProgressBar;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
