@@ -2,7 +2,6 @@ using DarkTonic.MasterAudio;
 using DG.Tweening.Plugins.Options;
 using Elrizo.Legends.Builds;
 using Elrizo.Legends.Model.Metagame;
-using Elrizo.Legends.Model.Metagame.Roster;
 using Elrizo.Legends.Utils;
 using Elrizo.Localization;
 using System;

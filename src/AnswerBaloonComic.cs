@@ -1,6 +1,3 @@
-using Elrizo.Legends.Model.Game.Descriptors;
-using Elrizo.Legends.View.Game.Animations;
-using Elrizo.Legends.View.Game.Audio;
 using Elrizo.Legends.View.Game.Units;
 using UnityEngine;
 

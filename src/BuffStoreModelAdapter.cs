@@ -1,6 +1,5 @@
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
-using Elrizo.Legends.Model.Metagame.MapManagement;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map.Screens.Store;
 using System;

@@ -7,11 +7,8 @@ using DG.Tweening.Plugins.Options;
 using Lean.Touch;
 using System.Collections.Generic;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.Controller.Game.Positions;
 using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.Model.Game.Statistics;
-using Elrizo.Legends.TweenSequencer;
 
 /// <summary>
 /// Battle camera singleton. It tweens position and orthographic size to frame units, keeps the view

@@ -1,6 +1,4 @@
 using DG.Tweening;
-using Elrizo.Legends.Monetization;
-using Elrizo.Legends.Services.Networking.Object;
 using Elrizo.Legends.View.Metagame.Screens.HeroRoom;
 using TMPro;
 using UnityEngine;

@@ -8,7 +8,6 @@ using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Hud;
 using Elrizo.Localization;
-using Elrizo.Vfx;
 using TMPro;
 
 /// <summary>

@@ -6,7 +6,6 @@ using Elrizo.Localization;
 using UnityEngine;
 using Elrizo;
 using Elrizo.Legends;
-using Elrizo.Legends.Data;
 using Elrizo.AssetBundles;
 
 public class DataHelper

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Elrizo.Legends.Model.Core;
 using Elrizo.Legends.Model.Metagame.Dialogs.Challenges;
 using Elrizo.Legends.Utils;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Elrizo.Legends.Controller.Game;
-using Elrizo.Legends.Data;
 using TMPro;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using Elrizo.Legends.Model.Game.Units;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Elrizo.Legends.View.Game.Battle;
 using Elrizo.Legends.Utils;
 using DarkTonic.MasterAudio;
 

@@ -3,11 +3,8 @@ using Elrizo.Legends;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Game.Battle;
 using Elrizo.Legends.View.Utils;
 using Elrizo.Utils;
-using Elrizo.Utils.Serializable;
-using Elrizo.Utils.Services.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 

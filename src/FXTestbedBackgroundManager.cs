@@ -1,6 +1,4 @@
 using Elrizo.Legends.View;
-using Elrizo.Legends.View.Game.BoardGeneration;
-using Elrizo.Legends.View.Game.Ground;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.ExoSkeleton;
-using Elrizo.Legends.CMS.Services;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.TV;

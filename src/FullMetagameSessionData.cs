@@ -12,7 +12,6 @@ using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Legends.View.Metagame.Screens.UnlockReward;
-using Elrizo.Legends.Services.Audio;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
 using static Elrizo.Legends.View.Metagame.Screens.Logic.HeroRosterConfig;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Elrizo.Legends.Common.Debug;
 using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.Model.Game;

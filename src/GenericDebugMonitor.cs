@@ -4,7 +4,6 @@ using Elrizo.Legends;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = Elrizo.Legends.Utils.Logger;
 using Object = UnityEngine.Object;
 
 public class GenericDebugMonitor : MonoSingleton<GenericDebugMonitor>

@@ -4,8 +4,6 @@ using DG.Tweening;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Localization;
-using Elrizo.Services;
-using Elrizo.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -3,7 +3,6 @@ using System.Linq;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.AdventureMetagame;
-using Elrizo.Legends.View.Map.Needs;
 using Elrizo.Legends.View.Map.Screens;
 using UnityEngine;
 using UnityEngine.UI;

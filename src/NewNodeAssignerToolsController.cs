@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Elrizo.AssetBundles;
-using Elrizo.Legends.Model.Map.Quests;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Map.Assigners;
 using Elrizo.Legends.Model.Metagame.Map.Quests;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Elrizo.AssetBundles;
-using Elrizo.Legends.Model.Map.Quests;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Map.Quests;
 using Elrizo.Legends.View.Map;

@@ -3,7 +3,6 @@ using Elrizo.Legends.Model.Metagame.Results;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map;
 using Elrizo.Legends.View.Map.Screens.Rewards;
-using Elrizo.Legends.View.Map.Screens.SkillTree.Nodes;
 using Elrizo.Legends.View.Utils;
 using System.Linq;
 using TMPro;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Elrizo.Legends.CMS.Services;
 
 public class ParticleEmitterControlAction : MonoBehaviour
 {

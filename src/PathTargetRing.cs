@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Serialization;
-using Elrizo.Legends.Model.Common.Paths;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;

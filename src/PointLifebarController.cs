@@ -1,11 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Elrizo.Legends.View.Boxes;
 using Elrizo.Legends.View;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
-using Elrizo.Legends.Model.Game.Cards;
 using Elrizo.Legends.View.Game;
 using Elrizo.Legends;
 using TMPro;

@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
-using Elrizo.Legends.Model.Metagame.Analytics;
-using Elrizo.Legends.Model.Metagame.Analytics.Collectors;
 using Elrizo.Legends.Services.Platform;
-using Elrizo.Legends.Services.Saving;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;
 using UnityEngine;
@@ -15,14 +12,11 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 using TMPro;
 using Elrizo.AssetBundles;
-using Elrizo.Legends.Model.Game.CombatSystem.Turns;
 using UnityEngine.Audio;
 using Elrizo.Legends;
 using DG.Tweening;
-using Elrizo.Legends.Cheats;
 using Elrizo.Legends.Model.Game;
 using System.Linq;
-using Elrizo.Core;
 
 /// <summary>
 /// Horizontal picker of preset teams; each entry comes from a JSON file, and the entry whose file

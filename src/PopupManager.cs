@@ -6,10 +6,8 @@ using Elrizo.Legends;
 using Elrizo.Legends.Model.Common;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
-using Elrizo.Legends.Plugins;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;
-using Elrizo.Legends.View.Presentation;
 using DarkTonic.MasterAudio;
 
 /// <summary>

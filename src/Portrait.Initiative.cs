@@ -7,7 +7,6 @@ using Elrizo.Legends.View;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Map;
 using Elrizo.Legends.View.Map.Visuals;
-using Elrizo.Legends.View.ProgressBar;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.View.Services.Providers;
 using Elrizo.Localization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using DG.Tweening;
 using Elrizo.AssetBundles;
 using Elrizo.Legends;
 using Elrizo.Legends.Model.Metagame;
-using Elrizo.Legends.Model.Metagame.Blackboards;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map;
 using Elrizo.Legends.View.Map.Screens;

@@ -13,8 +13,6 @@ using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Metagame.Screens.Logic;
-using Elrizo.Legends.View.Metagame.Logic.Achievements;
-using Elrizo.Legends.View.Metagame.Screens.Logic.MainMenu;
 using Elrizo.Legends.View.Utils;
 using Elrizo.Localization;
 using TMPro;

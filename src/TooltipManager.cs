@@ -9,11 +9,6 @@ using Button = UnityEngine.UI.Button;
 using Image = UnityEngine.UI.Image;
 using Vector2 = UnityEngine.Vector2;
 using Elrizo.Legends;
-using Elrizo.Legends.AssetBundles;
-using Elrizo.Legends.Plugins.Core.Common;
-using Elrizo.Legends.View.Map.Components;
-using Elrizo.Legends.View.Map.I2Localization;
-using Elrizo.Legends.View.Map.Managers;
 using Elrizo.Legends.View.Map.Screens;
 
 

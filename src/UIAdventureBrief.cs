@@ -1,10 +1,8 @@
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Legends.Model.Metagame.Heroes;
-using Elrizo.Legends.Model.Metagame.Saving;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map.Screens;
-using Elrizo.Legends.View.Metagame.Screens.Common.EventHandlers;
 using Elrizo.Legends.View.Metagame.Screens.DifficultySelection;
 using Elrizo.Legends.View.Metagame.Screens.HeroRoom;
 using Elrizo.Legends.View.Metagame.Screens.ProgressionHelp;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Elrizo.Legends.View.Common;
 using Elrizo.Legends.Utils;
 
 public class UIHeroManageBuffsDebuffs : MonoBehaviour

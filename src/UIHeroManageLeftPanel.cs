@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Elrizo.ExoSkeleton;
-using Elrizo.Legends.Game.Commands;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame;
@@ -10,7 +9,6 @@ using Elrizo.Legends.View.Map;
 using Elrizo.Legends.View.Metagame.Screens.Helpers;
 using Elrizo.Legends.View.Utils;
 using Elrizo.Localization;
-using Elrizo.Localization.ExtraElements;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -1,11 +1,9 @@
 using DG.Tweening;
-using Elrizo.Legends.Game.Commands;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
-using Elrizo.Legends.Model.Metagame.Players;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map;
 using Elrizo.Legends.View.Metagame.Screens;

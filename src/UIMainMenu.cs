@@ -11,7 +11,6 @@ using Elrizo.Legends.View.Metagame.Screens.Arena;
 using Elrizo.Legends.View.Metagame.Screens.HeroRoom;
 using Elrizo.Legends.View.Metagame.Screens.MainMenu;
 using Elrizo.Legends.View.Metagame.Screens.UnlockReward;
-using Elrizo.Legends.Visual.UI;
 using Elrizo.Legends.Builds;
 using UnityEngine;
 using UnityEngine.EventSystems;

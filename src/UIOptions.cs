@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.Legends;
-using Elrizo.Legends.Model.Characters;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View;
 using Elrizo.Legends.View.Map;
-using Elrizo.Legends.View.Map.Nodes;
 using Elrizo.Legends.View.Map.Screens;
-using Elrizo.Legends.View.Screens.Menu;
 using Elrizo.Legends.View.Screens.Transition;
 using Elrizo.Legends.View.TV;
-using Elrizo.LegendsDump.Model.Metagame;
 using Elrizo.Localization;
 using Lean.Touch;
 using TMPro;
@@ -23,9 +19,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Elrizo.Legends.View.Overworld;
 using UnityEngine.Serialization;
-using Elrizo.Legends.View.Fight.Heroes;
 
 public class UIOptions : MonoBehaviour, IUIWindow
 {

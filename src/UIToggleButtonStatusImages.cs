@@ -1,5 +1,3 @@
-using Elrizo.Legends.HID.Events;
-using Elrizo.Legends.Model.Game.Events;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;
@@ -13,12 +11,9 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.Services.Sharing;
 using Image = UnityEngine.UI.Image;
 using UnityEngine.Profiling;
 using Elrizo.Legends.Controller;
-using Elrizo.Legends.Scripts.Utils;
-using Elrizo.Legends.Model.Game.CombatSystem.Turns;
 using UnityEngine.Serialization;
 using UnityEngine.Rendering;
 

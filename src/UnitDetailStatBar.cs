@@ -2,7 +2,6 @@ using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Localization;
-using Elrizo.Legends.Model.Providers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using Elrizo.ExoSkeleton;
-using Elrizo.Legends.Model.Providers;
 using Elrizo.Localization;
 using UnityEngine;
 using UnityEngine.UI;

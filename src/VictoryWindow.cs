@@ -5,7 +5,6 @@ using System.Linq;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.Legends;
-using Elrizo.Legends.Framework.Steam;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Elrizo.AssetBundles;
-using Elrizo.Legends.Dialogs;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Adventures;
-using Elrizo.Legends.Model.Metagame.Upgrades;
 using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Metagame.Screens.Profile;
 using Elrizo.Legends.View.Metagame.Screens.UnlockReward;
 using Elrizo.Legends.View.Screens.Transition;
 

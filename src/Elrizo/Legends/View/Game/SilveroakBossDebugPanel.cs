@@ -6,7 +6,6 @@ using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.Activities;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.HexaGrid.Common.InfluenceMaps;
-using Elrizo.Legends.HexaGrid.Common.Maps;
 using Elrizo.Legends.Model.Game.Units;
 using UnitGroup = Elrizo.Legends.Model.Game.Units.UnitGroup;
 

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using Elrizo.AssetBundles;
 using Elrizo.Battlechest.Common.Game.Gameboard;
-using Elrizo.Battlechest.Common.Game.Interfaces;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Controller.Game.Activities;
-using Elrizo.Legends.Controller.Game.Controllers.Visuals;
-using Elrizo.Legends.Data;
-using Elrizo.Legends.Fights.Skills.TargetSelectors;
-using Elrizo.Legends.Fights.Skills.TargetSelectors.Effects;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Order;

@@ -14,7 +14,6 @@ using Elrizo.Legends.Model.Game.Units.Specs;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;
 using UnityEngine;
-using Elrizo.Battlechest.Client.Controller.Input;
 
 namespace Elrizo.Legends.View.Hud
 {

@@ -4,7 +4,6 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Map.Scripts.Windows.Map.MapAndBattle;
 using Elrizo.Legends.View.Utils;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using DG.Tweening;
 using Elrizo.AssetBundles;
 using Elrizo.Battlechest.Common.PathFinderUtil;
-using Elrizo.Legends.Model.AI;
-using Elrizo.Legends.Model.ClientServer;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Adventures;

@@ -2,7 +2,6 @@ using DG.Tweening;
 using DarkTonic.MasterAudio;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Inventory;
-using Elrizo.Legends.View.Assets;
 using Elrizo.Legends.View.Map.Screens;
 using Elrizo.Legends.View.Map.Screens.Inventory;
 using Elrizo.Legends.View.Utils;
@@ -10,7 +9,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Metagame.Campaign;
 
 namespace Elrizo.Legends.View.Map
 {

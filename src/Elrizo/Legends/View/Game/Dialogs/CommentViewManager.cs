@@ -1,4 +1,3 @@
-using Elrizo.Legends.Model.Game.CinematicIds;
 using Elrizo.Legends.Model.Metagame.Dialogs.Challenges;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.CinematicIds;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Elrizo.Legends.Model.Game.CinematicIds;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Dialogs;
 using Elrizo.Legends.Utils;

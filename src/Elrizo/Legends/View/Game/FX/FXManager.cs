@@ -8,7 +8,6 @@ using Elrizo.Legends.View.Game.Order;
 using Elrizo.Legends.View.Game.Units;
 using UnityEngine;
 using UnityEngine.Assertions;
-using static Elrizo.Legends.View.Game.Utils.Utils;
 
 namespace Elrizo.Legends.View.Game.FX
 {

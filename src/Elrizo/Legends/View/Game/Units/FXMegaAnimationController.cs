@@ -1,5 +1,4 @@
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.Utils.Collections;
 using Elrizo.Legends.View.Game.FX;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.Utils.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

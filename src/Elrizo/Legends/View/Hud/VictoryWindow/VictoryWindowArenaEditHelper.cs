@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using Elrizo.Legends.Model.Game.Board;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.View.Hud.VictoryWindow.HeroProgress;
 using UnityEngine;
-using Elrizo.Legends.Model.Game.Players;
 using Elrizo.Legends.Model.Metagame.Map;
 using Elrizo.Legends.Model.Metagame;
 #if UNITY_EDITOR

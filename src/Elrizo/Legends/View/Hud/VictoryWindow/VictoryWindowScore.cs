@@ -1,8 +1,6 @@
 using TMPro;
 using UnityEngine;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Metagame.Screens.Metagame.Season;
-using Elrizo.Legends.Model.Metagame.Season;
 using UnityEngine.UI;
 using CurrencyPair = Elrizo.Legends.Utils.Pair<string,int>;
 using DG.Tweening;

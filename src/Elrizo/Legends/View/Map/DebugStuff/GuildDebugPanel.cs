@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Elrizo.Legends.Model.Game.Parties;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Inventory;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Map.Screens.Heroes;
 using Elrizo.Legends.View.Map.Screens.Inventory;
 using Elrizo.Legends.View.Map.Screens.TeamManage;
 using UnityEngine;

@@ -1,6 +1,4 @@
 using Elrizo.Legends.Model.Metagame;
-using Elrizo.Legends.Model.Quests;
-using Elrizo.Legends.Model.Shop;
 using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.Utils;
 using Elrizo.Localization;

@@ -1,5 +1,3 @@
-using Elrizo.Common;
-using Elrizo.Legends.View.Overlay;
 using UnityEngine;
 
 namespace Elrizo.Legends.View.Map.DebugStuff

@@ -1,5 +1,4 @@
 using System;
-using Elrizo.Legends.Model.Web.Map;
 using UnityEngine;
 using Action = System.Action;
 

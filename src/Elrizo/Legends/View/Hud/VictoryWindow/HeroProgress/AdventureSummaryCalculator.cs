@@ -1,10 +1,7 @@
-using Elrizo.Legends.Model.Game.Players.Heroes;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using UnityEngine;
-using Elrizo.Legends.Model.Game.Board;
 using System.Linq;
-using Elrizo.Legends.Model.Game.Players;
 using System.Collections.Generic;
 using Elrizo.AssetBundles;
 using Elrizo.Legends.Utils;

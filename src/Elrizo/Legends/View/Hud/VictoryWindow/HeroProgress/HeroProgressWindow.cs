@@ -5,8 +5,6 @@ using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.AssetBundles;
 using Elrizo.ExoSkeleton;
-using Elrizo.Legends.Model.Game.Players;
-using Elrizo.Legends.Model.Game.Players.Heroes;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame;

@@ -9,12 +9,9 @@ using Elrizo.Legends.View.Utils;
 using Elrizo.Legends.Model.Metagame.Inventory;
 using Elrizo.Legends.Utils;
 using Elrizo.Localization;
-using Elrizo.Legends.Model.Metagame.Stores;
-using Elrizo.Legends.Model.Game.Units.Abilities.Definitions;
 using Elrizo.Legends.View.AdventureMetagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using DarkTonic.MasterAudio;
-using Elrizo.Legends.Model.Metagame.Managers;
 
 namespace Elrizo.Legends.View.Map.Screens.Inventory
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Elrizo.Legends.Model.Metagame.Stats;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Object = UnityEngine.Object;

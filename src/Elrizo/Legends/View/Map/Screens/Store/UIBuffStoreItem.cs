@@ -6,7 +6,6 @@ using Elrizo.ExoSkeleton;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.Model.Metagame.Inventory;
-using Elrizo.Legends.Model.Metagame.Stats;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map.Screens.Store;
 using TMPro;

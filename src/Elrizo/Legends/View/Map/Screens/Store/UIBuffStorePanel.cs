@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
-using Elrizo.Legends.Model.CleanModel.Utils;
-using Elrizo.Legends.Model.GameData;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Utils;
 using Elrizo.Localization;

@@ -1,12 +1,7 @@
 using DG.Tweening;
-using Elrizo.Legends.Model.CleanModel.CleanServices;
-using Elrizo.Legends.Model.GameData;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Map;
 using static Elrizo.Legends.Model.Metagame.Map.StoreContent;
-using Elrizo.Legends.Model.Services;
-using Elrizo.Legends.Model.Services.Save;
-using Elrizo.Legends.Model.Services.Valuation;
 using Elrizo.Legends.Utils;
 using Elrizo.Localization;
 using Elrizo.Legends.View.Utils;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Elrizo.Legends.Controller.Plugins;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Services.Platform;

@@ -1,9 +1,5 @@
 using Elrizo.Localization;
 using Elrizo.Legends.Model.Game.Units;
-using Elrizo.Legends.Model.Game.Units.Skill;
-using Elrizo.Legends.Model.Game.Units.Skill.AbilityInstances;
-using Elrizo.Legends.Model.Metagame.Skills;
-using Elrizo.Legends.Model.Metagame.Skills.SkillPassiveInstances;
 using Elrizo.Legends.Utils;
 using System;
 using System.Linq;

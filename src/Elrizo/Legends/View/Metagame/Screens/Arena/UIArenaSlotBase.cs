@@ -1,9 +1,6 @@
 using Elrizo.Legends.Builds;
-using Elrizo.Legends.Services.Analytics.Enums;
 using Elrizo.Legends.Services.Analytics;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Combat;
-using Elrizo.Legends.View.Combat.HUD;
 using Elrizo.Localization;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Legends.Model.Metagame.Arena;

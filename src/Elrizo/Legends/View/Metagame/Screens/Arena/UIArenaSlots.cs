@@ -1,6 +1,5 @@
 using Elrizo.Legends.Builds;
 using Elrizo.Legends.Model.Metagame;
-using Elrizo.Legends.Model.Metagame.Accounts;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map.Screens;
-using Elrizo.Legends.View.Metagame.Screens.Intro;
 using Elrizo.Legends.View.Metagame.Screens.ProgressionHelp;
 using System;
 using System.Collections;
