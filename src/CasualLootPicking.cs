@@ -1,6 +1,5 @@
 using UnityEngine;
 using Elrizo.Legends.Model.Game.Units;
-using UnityEngine.Assertions;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Adventure;
 

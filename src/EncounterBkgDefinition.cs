@@ -1,7 +1,6 @@
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.View.Game.Order;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 public class EncounterBkgDefinition : MonoBehaviour
 {

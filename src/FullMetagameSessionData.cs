@@ -17,7 +17,6 @@ using Elrizo.Legends.Utils;
 using static Elrizo.Legends.View.Metagame.Screens.Logic.HeroRosterConfig;
 using Elrizo.Localization;
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;

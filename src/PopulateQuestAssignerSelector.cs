@@ -12,7 +12,6 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 using TMPro;
 using Elrizo.AssetBundles;
-using UnityEngine.Audio;
 using Elrizo.Legends;
 using DG.Tweening;
 using Elrizo.Legends.Model.Game;

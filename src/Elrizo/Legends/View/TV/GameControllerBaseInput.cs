@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.U2D;
 
 using System.Diagnostics;
 using Elrizo.Legends.InputOverride;

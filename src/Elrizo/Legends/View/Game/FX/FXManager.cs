@@ -7,7 +7,6 @@ using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Order;
 using Elrizo.Legends.View.Game.Units;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace Elrizo.Legends.View.Game.FX
 {
