@@ -18,7 +18,6 @@ using Elrizo.Legends.View.Hud.VictoryWindow.HeroProgress;
 using Elrizo.Legends.View.Screens.Transition;
 using UnityEngine;
 using UnityEngine.UI;
-using Assert = UnityEngine.Assertions.Assert;
 
 /// <summary>
 /// Main end-of-run screen: records the result, splits experience by steps, deletes the run, then
