@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using Elrizo.Legends.Utils;
 using UnityEngine.UI;
-using CurrencyPair = Elrizo.Legends.Utils.Pair<string,int>;
 using DG.Tweening;
 
 namespace Elrizo.Legends.View.Hud.VictoryWindow
