@@ -321,7 +321,7 @@ namespace  Elrizo.Legends.View.Metagame.Screens.HeroRoom
 						else
 						{
 							pointer = new SkillActivityPointer(ability.abilityId,null,
-								new AbilityInstance(ability,hero.dummyUnit),isInteractive:true );
+								new AbilityInstance(ability,hero.dummyUnit),isInteractive: true );
 							
 							var icon = DataHelper.LoadSkillIcon(ability.Icon);
 							variant.icon.sprite = icon;
