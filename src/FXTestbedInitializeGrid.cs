@@ -1,4 +1,5 @@
 using Elrizo.Legends.Utils;
+using TheLevel;
 using UnityEngine;
 using _LevelEditorStuff.Code;
 

@@ -1,4 +1,3 @@
-using Elrizo.Legends.View.Input;
 using UnityEngine;
 
 /// <summary>

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using Elrizo.Legends;
 using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Model.Game;
+using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.View.Metagame.Screens.Arena;
 
 public class UIFightNavController : UINavController
