@@ -189,7 +189,7 @@ public class EndTurn : MonoBehaviour
         }
         if (frameSelected != null && frameSelected.enabled)
         {
-            _heartbeat = frameSelected.HeartbeatImage();
+            _heartbeat = AppleTVFocusModeUtils.HeartbeatImage(frameSelected);
         }
     }
     private void StopHeartbeat()
@@ -199,7 +199,7 @@ public class EndTurn : MonoBehaviour
             _heartbeat.Kill();
             _heartbeat = null;
         }
-        frameSelected.HeartbeatDisable();
+        AppleTVFocusModeUtils.HeartbeatDisable(frameSelected);
 
         // Losing focus also cancels a pending confirmation by showing the first icon again.
         if (!firstIcon.gameObject.activeSelf)

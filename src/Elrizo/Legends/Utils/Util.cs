@@ -228,7 +228,7 @@ namespace Elrizo.Legends.Utils
             return seconds - (seconds % 86400);
         }
 
-        public static void WrapIf(StringBuilder builder, string pre, string post, bool conditional, Action action)
+        public static void WrapIf(this StringBuilder builder, string pre, string post, bool conditional, Action action)
         {
             if (conditional)
             {
@@ -265,7 +265,7 @@ namespace Elrizo.Legends.Utils
             return attackOffset;
         }
         
-        public static string IntWithSign(int value)
+        public static string IntWithSign(this int value)
         {
             // Zero gets a plus sign ("+0"), and negatives already carry their minus ("-3").
             return (value >= 0 ? "+" : "")+value;
@@ -489,7 +489,7 @@ namespace Elrizo.Legends.Utils
             canvasGroup.interactable = active;
         }
 
-        public static System.Collections.IEnumerator DelaySelect(GameObject select)
+        public static System.Collections.IEnumerator DelaySelect(this GameObject select)
         {
             // Selection is deferred to the end of the current frame rather than made immediately.
             yield return new WaitForEndOfFrame();

@@ -720,7 +720,7 @@ namespace Elrizo.Legends.View.AdventureMetagame
             storeManageView.SetupStorePanel(new PersistentStoreContentProvider()
             {
                 generator = () => storeContent
-            }, Currency.CurrenciesId.warReady, () => { });
+            }, -1, () => { });
             storeManageView.OpenWindow(false);
 
         }

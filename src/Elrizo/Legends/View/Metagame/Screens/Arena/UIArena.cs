@@ -194,7 +194,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 			ClosePanel();
 			// currentSelectedGameObject is the selection captured in OpenWindow, so CloseWindow
 			// assumes OpenWindow ran first.
-			if (currentSelectedGameObject.ShouldRestoreSelection())
+			if (AppleTVFocusModeUtils.ShouldRestoreSelection(currentSelectedGameObject))
 			{
 				StartCoroutine(DelaySelect(currentSelectedGameObject));
 			}

@@ -163,8 +163,8 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 
                 // Replies arrive asynchronously; the board is drawn later by Update once both
                 // flags are set. A null list still counts as received and yields an empty board.
-                serviceAchievements.DownloadLeaderboard(dailyLeaderboardName, context: -1, global: true,
-                    globalCount: dataRowCount
+                serviceAchievements.DownloadLeaderboard(dailyLeaderboardName, offset: -1, global: true,
+                    count: dataRowCount
                     , (request, entryList, totalEntries) =>
                     {
                         boardData[(int) LeaderboardType.DailyGlobal].entries.Clear();
@@ -173,8 +173,8 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
                         boardData[(int) LeaderboardType.DailyGlobal].entriesReceived = true;
                     });
 
-                serviceAchievements.DownloadLeaderboard(dailyLeaderboardName, context: -1, global: false,
-                    globalCount: dataRowCount
+                serviceAchievements.DownloadLeaderboard(dailyLeaderboardName, offset: -1, global: false,
+                    count: dataRowCount
                     , (request, entryList, totalEntries) =>
                     {
                         boardData[(int) LeaderboardType.DailyFriends].entries.Clear();
@@ -183,8 +183,8 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
                         boardData[(int) LeaderboardType.DailyFriends].entriesReceived = true;
                     });
 
-                serviceAchievements.DownloadLeaderboard(weeklyLeaderboardName, context: -1, global: true,
-                    globalCount: dataRowCount,
+                serviceAchievements.DownloadLeaderboard(weeklyLeaderboardName, offset: -1, global: true,
+                    count: dataRowCount,
                     (request, entryList, totalEntries) =>
                     {
                         boardData[(int) LeaderboardType.WeeklyGlobal].entries.Clear();
@@ -193,8 +193,8 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
                         boardData[(int) LeaderboardType.WeeklyGlobal].entriesReceived = true;
                     });
 
-                serviceAchievements.DownloadLeaderboard(weeklyLeaderboardName, context: -1, global: false,
-                    globalCount: dataRowCount
+                serviceAchievements.DownloadLeaderboard(weeklyLeaderboardName, offset: -1, global: false,
+                    count: dataRowCount
                     , (request, entryList, totalEntries) =>
                     {
                         boardData[(int) LeaderboardType.WeeklyFriends].entries.Clear();
