@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils = Elrizo.Legends.Utils.Util;
+using Util = Elrizo.Legends.Utils.Util;
 
 /// <summary>
 /// Left panel of the hero management screen: name, portrait or animated model, banner, stat texts
@@ -171,7 +171,7 @@ public class UIHeroManageLeftPanel : MonoBehaviour
             baseValue = value - baseValue;
         }
 
-        var color = value == baseValue ? Color.white : value > baseValue ?  Utils.Color(193, 249, 35, 255): Utils.Color(249, 75, 35, 255);
+        var color = value == baseValue ? Color.white : value > baseValue ?  Util.Color(193, 249, 35, 255): Util.Color(249, 75, 35, 255);
         var oldValue = textGUI.text;
         var newValue = value.ToString();
 

@@ -289,7 +289,7 @@ namespace Elrizo.Legends.Utils
             return ((i % n) + n) % n;
         }
     
-        public static float CalculatePathDistance(Vector3[] path)
+        public static float CalculatePathDistance(this Vector3[] path)
         {
             float distance = 0;
             for (int i = 0; i < path.Length - 1; i++)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Elrizo.AssetBundles;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using Elrizo.Battlechest.Common.Hexes;
