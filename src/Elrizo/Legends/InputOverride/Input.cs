@@ -19,11 +19,11 @@ namespace Elrizo.Legends.InputOverride
       public static bool mousePresent => UnityEngine.Input.mousePresent;
       public static bool touchSupported => UnityEngine.Input.touchSupported;
       public static int touchCount => UnityEngine.Input.touchCount;
-      public static Touch[] touches => UnityEngine.Input.touches;
+      public static UnityEngine.Touch[] touches => UnityEngine.Input.touches;
       public static bool anyKey => UnityEngine.Input.anyKey;
       public static bool anyKeyDown => UnityEngine.Input.anyKeyDown;
 
-      public static Touch GetTouch(int index) => UnityEngine.Input.GetTouch(index);
+      public static UnityEngine.Touch GetTouch(int index) => UnityEngine.Input.GetTouch(index);
       public static bool GetKeyDown(KeyCode key) => UnityEngine.Input.GetKeyDown(key);
       public static bool GetButton(string buttonName) => UnityEngine.Input.GetButton(buttonName);
       public static bool GetButtonDown(string buttonName) => UnityEngine.Input.GetButtonDown(buttonName);
