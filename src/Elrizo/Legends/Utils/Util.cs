@@ -386,7 +386,7 @@ namespace Elrizo.Legends.Utils
         /// fade to end. On a fade out, the raycaster turns off at once and the canvas waits for the
         /// fade to end. blocksRaycasts and interactable change immediately either way.
         /// </summary>
-        public static void CanvasGroupActive(CanvasGroup canvasGroup, bool active, bool withFade = true)
+        public static void CanvasGroupActive(this CanvasGroup canvasGroup, bool active, bool withFade = true)
         {
             // Destroyed canvas groups compare equal to null in Unity. Their entries are gathered
             // first and removed afterwards, because a dictionary cannot change while it is being
