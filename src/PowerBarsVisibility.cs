@@ -38,7 +38,7 @@ public class PowerBarsVisibility : MonoSingleton<PowerBarsVisibility>
 
     public bool IsDoingStuff => barTweening || hidingHUD;
 
-    private void Awake()
+    protected override void OnAwake()
     {
         if (initiativeBar != null)
         {
