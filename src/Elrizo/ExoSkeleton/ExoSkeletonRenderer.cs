@@ -64,7 +64,8 @@ namespace Elrizo.ExoSkeleton {
             colors.Clear();
             triangles.Clear();
 
-            if (data.renderOrder != null && data.matrices != null) {
+            // Nothing is drawn until the parts are loaded and a pose is set.
+            if (data.renderOrder != null && data.matrices != null && data.parts.Count > 0) {
                 for (int i = 0; i < data.renderOrder.Length; i++) {
                     Part part = data.parts[data.renderOrder[i]];
                     MatrixFlash m = data.matrices[i];
