@@ -6,7 +6,6 @@ using Elrizo.Localization;
 using UnityEngine;
 using Elrizo;
 using Elrizo.Legends;
-using Elrizo.Legends.Data;
 using Elrizo.AssetBundles;
 
 public class DataHelper
@@ -92,6 +91,20 @@ public class DataHelper
     public static GameObject LoadFXMega(string prefabName)
     {
         return AssetBundleManager.LoadAsset<GameObject>("scenario", prefabName);
+    }
+
+    /// <summary>
+    /// Every FX mega prefab of the scenario bundle, as named one per line by its "FXMegaList" text
+    /// asset; blank lines are skipped.
+    /// </summary>
+    public static System.Collections.Generic.List<GameObject> LoadAllFXMegaList()
+    {
+        var list = AssetBundleManager.LoadAsset<TextAsset>("scenario", "FXMegaList");
+        return list.text.Split('\n')
+            .Select(line => line.Trim())
+            .Where(line => line.Length > 0)
+            .Select(LoadFXMega)
+            .ToList();
     }
 
     public static GameObject LoadProjectile(string prefabName)

@@ -12,13 +12,11 @@ using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Legends.View.Metagame.Screens.UnlockReward;
-using Elrizo.Legends.Services.Audio;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Metagame.Screens.Logic.HeroRosterConfig;
+using static Elrizo.Legends.View.Metagame.Screens.Logic.HeroRosterConfig;
 using Elrizo.Localization;
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
@@ -159,7 +157,7 @@ public class FullMetagameSessionData : MonoBehaviour
 
         var unlockRewards = FindObjectOfType<UIUnlockReward>();
 
-        unlockRewards.OpenWindow(showBlinkNewOnFirstHero: false);
+        unlockRewards.OpenWindow(justOpenThisWindow: false);
         yield return new WaitUntil(() => !unlockRewards.IsShowing);
     }
 
@@ -252,7 +250,7 @@ public class FullMetagameSessionData : MonoBehaviour
     {
         if (MonoSingleton<FadeScreen>.Instance != null)
         {
-            MonoSingleton<FadeScreen>.Instance.ShowFadeOut(playMusicDown: true);
+            MonoSingleton<FadeScreen>.Instance.ShowFadeOut();
             HideStuffForTransition();
             yield return new WaitForSeconds(1.0f);
         }

@@ -4,18 +4,14 @@ using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Battlechest.Common.Game.Gameboard;
 using DarkTonic.MasterAudio;
 using UnityEngine.Events;
-using Elrizo.Battlechest.Common.Game.Units.Stats;
 using Elrizo.Legends;
 using Elrizo.Legends.Controller;
 using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Model;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.Model.Game.DynamicGroups;
-using Elrizo.Legends.Model.Game.Loot;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
-using Elrizo.Legends.Model.Game.Units.Entities;
-using Elrizo.Legends.Model.Game.Units.States;
+using static Elrizo.Legends.Model.Game.Units.States;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Model.Metagame.Encounters;
@@ -35,11 +31,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Elrizo.Legends.Loots;
 using Elrizo.Legends.View.Metagame.Screens.Arena;
 using Elrizo.Legends.View.Achievements;
-using Elrizo.Legends.View.Metagame.Screens.ItemSelection;
-using Elrizo.Legends.View.Metagame.Screens.LootPools;
 using Stopwatch = System.Diagnostics.Stopwatch;
 
 public class LevelManager : MonoSingleton<LevelManager>
@@ -570,7 +563,7 @@ public class LevelManager : MonoSingleton<LevelManager>
                 unitModel.HexGridItem = Stage.instance.board.PointToHexItem(unitModel.position);
             }
 
-            MonoSingleton<DynamicGridObstacle2D>.Instance.UpdateUnitObstacleStatus(unitView.GetUnit());
+            MonoSingleton<DynamicGridObstacle2D>.Instance.UpdateUnitObstacleStatus(unitView.GetUnit(), false);
         }
     }
 

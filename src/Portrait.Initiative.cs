@@ -6,7 +6,7 @@ using Elrizo.Legends.Utils;
 using Elrizo.Legends.View;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Map;
-using Elrizo.Legends.View.ProgressBar;
+using Elrizo.Legends.View.Map.Visuals;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -14,7 +14,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 
-using UnitsDebugKillDestroy = Elrizo.Legends.Controller.Game.Units.UnitsDebugKillDestroy;
 using Stage = Elrizo.Legends.Model.Game.Stage;
 
 /// <summary>
@@ -86,7 +85,7 @@ public class PortraitInitiative : Portrait
       var initiativeInst = InitiativeBar.initiativeInst;
       var units = new List<Unit>();
       units.Add(unit.GetUnit());
-      initiativeInst.Highlight(units);
+      initiativeInst.Highlight(units, true);
       InitiativeBar.initiativeInst.SelectUnit(unit);
 
     } else

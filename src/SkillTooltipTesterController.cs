@@ -13,14 +13,13 @@ using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Metagame.Screens.Logic;
-using Elrizo.Legends.View.Metagame.Logic.Achievements;
-using Elrizo.Legends.View.Metagame.Screens.Logic.MainMenu;
 using Elrizo.Legends.View.Utils;
 using Elrizo.Localization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Path = System.IO.Path;
 
 public class SkillTooltipTesterController : MonoBehaviour
 {

@@ -1,11 +1,9 @@
 using DG.Tweening;
-using Elrizo.Legends.Game.Commands;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
-using Elrizo.Legends.Model.Metagame.Players;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map;
 using Elrizo.Legends.View.Metagame.Screens;
@@ -143,7 +141,7 @@ public class UIHeroManageRightPanel : MonoBehaviour
                 skills[skillIndex].SetupCost(poiner.APCost);
                 skills[skillIndex].CreateAndSetupTooltip();
                 var cooldownData = new Tuple<Sprite, string>(null, LocalizationManager.instance.LocalizeString("skill_COOLDOWN", poiner));
-                skills[skillIndex].tooltip.SetupTooltipContent(skillName, skillDescription, cooldownInfo: cooldownData);
+                skills[skillIndex].tooltip.SetupTooltipContent(skillName, skillDescription, extraData: cooldownData);
 
 
                 // Skills the hero really owns lose their star rank and are shown in colour; the

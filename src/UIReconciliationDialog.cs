@@ -1,5 +1,6 @@
 using System.Collections;
 using DG.Tweening;
+using Elrizo.Legends;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Services.Platform;
 using UnityEngine;
@@ -74,7 +75,7 @@ public class UIReconciliationDialog : MonoBehaviour, ICancelHandler
         }
         if (PlatformManager.IsInstanceValid)
         {
-            ((IServiceCloudSave)PlatformManager.Instance.GetService(ServiceType.CLOUD_SAVE))?.PushSlot(slotIdx);
+            ((IServiceCloudSave)PlatformManager.Instance.GetService(ServiceType.CLOUD_SAVE))?.PushSlot(slotIdx, true);
         }
 
         StartCoroutine(CloseAndAction(() =>
@@ -102,7 +103,7 @@ public class UIReconciliationDialog : MonoBehaviour, ICancelHandler
             SaveGameManager.PutSlot(slotIdx, remoteSaveGameMetadata.parsedSaveGame);
             if (PlatformManager.IsInstanceValid)
             {
-                ((IServiceCloudSave)PlatformManager.Instance.GetService(ServiceType.CLOUD_SAVE))?.PushSlot(slotIdx);
+                ((IServiceCloudSave)PlatformManager.Instance.GetService(ServiceType.CLOUD_SAVE))?.PushSlot(slotIdx, true);
             }
         }
         else

@@ -5,7 +5,6 @@ using System.Linq;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.Legends;
-using Elrizo.Legends.Framework.Steam;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;
@@ -19,7 +18,6 @@ using Elrizo.Legends.View.Hud.VictoryWindow.HeroProgress;
 using Elrizo.Legends.View.Screens.Transition;
 using UnityEngine;
 using UnityEngine.UI;
-using Assert = UnityEngine.Assertions.Assert;
 
 /// <summary>
 /// Main end-of-run screen: records the result, splits experience by steps, deletes the run, then

@@ -129,7 +129,7 @@ namespace Elrizo.Legends.Utils
             return false;
         }
 
-        public static GameObject DebugSphere(Vector3 position, float size, Color color, float duration)
+        public static GameObject DebugSphere(Vector3 position, float size, Color color, float duration = 0)
         {
             var sphere = GameObject.CreatePrimitive(PrimitiveType.Sphere);
             sphere.name = "DEBUG-SPHERE";
@@ -228,7 +228,7 @@ namespace Elrizo.Legends.Utils
             return seconds - (seconds % 86400);
         }
 
-        public static void WrapIf(StringBuilder builder, string pre, string post, bool conditional, Action action)
+        public static void WrapIf(this StringBuilder builder, string pre, string post, bool conditional, Action action)
         {
             if (conditional)
             {
@@ -244,7 +244,7 @@ namespace Elrizo.Legends.Utils
             }
         }
 
-        public static Vector2 GetRelativeAttachPoint(AttachPointContainer attachPointContainer, string attachPoint)
+        public static Vector2 GetRelativeAttachPoint(this AttachPointContainer attachPointContainer, string attachPoint)
         {
             List<Vector2> attachPoints = new List<Vector2>();
             attachPointContainer.GetAttachPoints(attachPoint, attachPoints);
@@ -265,7 +265,7 @@ namespace Elrizo.Legends.Utils
             return attackOffset;
         }
         
-        public static string IntWithSign(int value)
+        public static string IntWithSign(this int value)
         {
             // Zero gets a plus sign ("+0"), and negatives already carry their minus ("-3").
             return (value >= 0 ? "+" : "")+value;
@@ -289,7 +289,7 @@ namespace Elrizo.Legends.Utils
             return ((i % n) + n) % n;
         }
     
-        public static float CalculatePathDistance(Vector3[] path)
+        public static float CalculatePathDistance(this Vector3[] path)
         {
             float distance = 0;
             for (int i = 0; i < path.Length - 1; i++)
@@ -386,7 +386,7 @@ namespace Elrizo.Legends.Utils
         /// fade to end. On a fade out, the raycaster turns off at once and the canvas waits for the
         /// fade to end. blocksRaycasts and interactable change immediately either way.
         /// </summary>
-        public static void CanvasGroupActive(CanvasGroup canvasGroup, bool active, bool withFade = true)
+        public static void CanvasGroupActive(this CanvasGroup canvasGroup, bool active, bool withFade = true)
         {
             // Destroyed canvas groups compare equal to null in Unity. Their entries are gathered
             // first and removed afterwards, because a dictionary cannot change while it is being
@@ -489,7 +489,7 @@ namespace Elrizo.Legends.Utils
             canvasGroup.interactable = active;
         }
 
-        public static System.Collections.IEnumerator DelaySelect(GameObject select)
+        public static System.Collections.IEnumerator DelaySelect(this GameObject select)
         {
             // Selection is deferred to the end of the current frame rather than made immediately.
             yield return new WaitForEndOfFrame();

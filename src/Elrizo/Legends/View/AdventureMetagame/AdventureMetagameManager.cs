@@ -5,13 +5,11 @@ using DG.Tweening;
 using Elrizo.AssetBundles;
 using Elrizo.ExoSkeleton;
 using Elrizo.Legends.View.Game.Order;
-using Elrizo.Legends.Model.Game.GameMode;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.Model.Metagame.Map;
 using Elrizo.Legends.Model.Metagame.Map.Loot;
-using Elrizo.Legends.View.Common;
 using Elrizo.Legends.View.Map;
 using Elrizo.Legends.View.Game.Adventure;
 using Elrizo.Legends.View.Game.FX;
@@ -722,7 +720,7 @@ namespace Elrizo.Legends.View.AdventureMetagame
             storeManageView.SetupStorePanel(new PersistentStoreContentProvider()
             {
                 generator = () => storeContent
-            }, Currency.CurrenciesId.warReady, () => { });
+            }, -1, () => { });
             storeManageView.OpenWindow(false);
 
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.U2D;
 
 using System.Diagnostics;
 using Elrizo.Legends.InputOverride;
@@ -518,7 +517,7 @@ namespace Elrizo.Legends.View.TV{
 			return b;
 		}
 
-		public override Touch GetTouch (int index) {
+		public override UnityEngine.Touch GetTouch (int index) {
 			return Input.GetTouch(index);
 		}
 			

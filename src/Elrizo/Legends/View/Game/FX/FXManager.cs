@@ -7,8 +7,6 @@ using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.Order;
 using Elrizo.Legends.View.Game.Units;
 using UnityEngine;
-using UnityEngine.Assertions;
-using static Elrizo.Legends.View.Game.Utils.Utils;
 
 namespace Elrizo.Legends.View.Game.FX
 {

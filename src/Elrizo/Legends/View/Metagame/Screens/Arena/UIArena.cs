@@ -2,9 +2,7 @@ using DG.Tweening;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Arena;
 using Elrizo.Legends.Services.Platform;
-using Elrizo.Legends.Services.Platform.Social;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Map.Heroes;
 using Elrizo.Legends.View.Map.Screens;
 using Elrizo.Legends.View.Metagame.Screens.ProgressionHelp;
 using Elrizo.Legends.View.Screens.Transition;
@@ -96,7 +94,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 				// When the daily countdown reaches zero while waiting, the slots view is refreshed
 				// with new leaderboard info. A daily screen that is open is dropped back to the
 				// slots, because the challenge it shows has expired.
-				if (MetagameManager.instance.ArenaManager.DailyPlayableStatus == DailyPlayableStatus.WAITING && MetagameManager.instance.ArenaManager.TimeToNextDailyRaw() == 0)
+				if (MetagameManager.instance.ArenaManager.DailyPlayableStatus == DailyPlayableStatus.PLAYABLE && MetagameManager.instance.ArenaManager.TimeToNextDailyRaw() == 0)
 				{
 					if (!slots.IsUIActive)
 					{
@@ -196,7 +194,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 			ClosePanel();
 			// currentSelectedGameObject is the selection captured in OpenWindow, so CloseWindow
 			// assumes OpenWindow ran first.
-			if (currentSelectedGameObject.ShouldRestoreSelection())
+			if (AppleTVFocusModeUtils.ShouldRestoreSelection(currentSelectedGameObject))
 			{
 				StartCoroutine(DelaySelect(currentSelectedGameObject));
 			}
@@ -318,13 +316,13 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 				arena.genericPanel.AddButton("Show\nSkills", (DebugPanelButton button) =>
 				{
 					UIArena.SHOW_SKILLS = !UIArena.SHOW_SKILLS;
-					quickPlay.RefreshView(resetScroll: false);
+					quickPlay.RefreshView(withAnim: false);
 				});
 
 				arena.genericPanel.AddButton("Show\nLvl", (DebugPanelButton button) =>
 				{
 					UIArena.SHOW_LVL_BADGE = !UIArena.SHOW_LVL_BADGE;
-					quickPlay.RefreshView(resetScroll: false);
+					quickPlay.RefreshView(withAnim: false);
 				});
 
 				foreach (var category in ArenaDefinitionHelper.Categories)
@@ -348,7 +346,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 						{
 							var def = ArenaDefinitionHelper.LoadData(combats[unitDropdown.dropdown.value]);
 							MetagameManager.instance.ArenaManager.SetupArena(def);
-							quickPlay.RefreshView(resetScroll: false);
+							quickPlay.RefreshView(withAnim: false);
 						});
 
 						DebugPanelDataItemButton buttonRandom = DebugPanelHelper.Button();
@@ -360,7 +358,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 							var combat = combats.Random();
 							var def = ArenaDefinitionHelper.LoadData(combat);
 							MetagameManager.instance.ArenaManager.SetupArena(def);
-							quickPlay.RefreshView(resetScroll: false);
+							quickPlay.RefreshView(withAnim: false);
 						});
 						return container.gameObject;
 					});
@@ -522,7 +520,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
 						// change, even when the getter returned the same list instance.
 						MetagameManager.instance.ArenaManager.ActiveDiversifiers = list;
 						
-						quickPlay.RefreshView(resetScroll: false);
+						quickPlay.RefreshView(withAnim: false);
 					});
 				}
 				// Each underscore in the id becomes a line break on the button, for example "a_b"

@@ -3,11 +3,8 @@ using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Legends.Model.Metagame.Arena;
 using Elrizo.Legends.Model.Metagame.Heroes;
-using Elrizo.Legends.Network;
-using Elrizo.Legends.Services.Analytics.Enums;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
-using Elrizo.Legends.View.Metagame.HeroesLock;
 using Elrizo.Legends.View.Metagame.Screens.DifficultySelection;
 using Elrizo.Legends.View.Metagame.Screens.Helpers;
 using Elrizo.Legends.View.Metagame.Screens.ProgressionHelp;
@@ -176,7 +173,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
         /// <summary>
         /// A null seed lets ArenaManager choose a new one; Randomize relies on this.
         /// </summary>
-        public void LoadData(int? seed, bool withAnim = false) {
+        public void LoadData(int? seed = null, bool withAnim = false) {
             MetagameManager.instance.ArenaManager.SetSeed(seed);
             MetagameManager.instance.ArenaManager.SetupArena(false);
             this.RefreshView(withAnim);

@@ -4,7 +4,6 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Map.Screens;
-using Elrizo.Legends.View.Metagame.Screens.Intro;
 using Elrizo.Legends.View.Metagame.Screens.ProgressionHelp;
 using System;
 using System.Collections;
@@ -110,7 +109,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom
 				Sprite avatar = DataHelper.LoadBigPortrait (heroId);
 				// Note that the companion flag is true for ids found in the legends list, so
 				// legends are added as companions and companions are not.
-				this.heroBar.AdHero (heroId, avatar, companion: this.legends.Contains(heroId));
+				this.heroBar.AdHero (heroId, avatar, isLegend: this.legends.Contains(heroId));
 			}
 			this.heroData.Init ();
 
@@ -240,7 +239,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom
 			if (!this.selectingTargetSlot)
 			{
 				this.ShowHeroDetail (true);
-				heroData.SetHero (heroId, inParty: true);
+				heroData.SetHero (heroId, showFlashOverPortraitImage: true);
 				this.SetEquippable ();
 
 				highlightingTargetPortraits.DOKill (false);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Utils;
@@ -28,7 +29,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom {
 		/// XP_BRACKETS[rank] gives that rank's min and width. For example, min 100, width 200 and
 		/// 150 XP gives a fill of 0.25. At max rank the full bar is shown instead.
 		/// </summary>
-		public void Show(string heroId, List<SkillActivityPointer> skillPointers) {
+		public void Show(string heroId, List<SkillActivityPointer> skillPointers = null) {
 			int   xp    = MetagameManager.instance.Player.HeroRosterManager.GetXP(heroId);
 			int rank  = MetagameManager.instance.Player.HeroRosterManager.GetHeroLevel(heroId);
 			int maxRank = MetagameManager.instance.Player.HeroRosterManager.GetHeroMaxLevel(heroId);
@@ -46,7 +47,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom {
 				full.localScale = full.localScale.WithX(0);
 			}
 
-			if (skillIcon != null) {
+			if (skillIcon != null && skillPointers != null) {
 				// Past the end of the list it falls back to the last pointer. An empty list throws
 				// here.
 				var current = skillPointers.GetValueOrDefault(rank, skillPointers.Last());
