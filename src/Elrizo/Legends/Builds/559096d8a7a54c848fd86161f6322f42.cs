@@ -1,7 +1,5 @@
 using System;
 using Elrizo.Battlechest.Common.Hexes;
-using Elrizo.Battlechest.Common.Tools.Color;
-using Elrizo.Legends.Controller.GameSystems.Environment;
 using UnityEngine;
 
 namespace Elrizo.Legends.Builds

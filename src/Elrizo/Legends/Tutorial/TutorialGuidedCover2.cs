@@ -1,8 +1,6 @@
 using System;
 using DG.Tweening;
-using Elrizo.Battlechest.Common.Attributes;
 using Elrizo.Battlechest.Common.Hexes;
-using Elrizo.Battlechest.Common.Timer;
 using Elrizo.Legends.Controller.Game;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;

@@ -3,7 +3,6 @@ using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.ActivityInterfaces;
-using Elrizo.Legends.Model.Game.Units.Stats;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Elrizo.Legends.System.Services;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game.CinematicIds;
 using Elrizo.Legends.View.Game.Units;

@@ -1,11 +1,9 @@
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.Model.Game.Gameboard.Modifiers;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View.Game;
 using Elrizo.Legends.View.Game.CinematicIds;
-using Elrizo.Legends.View.Game.Image;
 using UnityEngine;
 
 namespace Scenes.TestScenes.FightTester.Scripts

@@ -1,5 +1,4 @@
 using Elrizo.Legends.Model.Game;
-using Elrizo.Legends.View.Game.Heroes;
 using UnityEngine;
 using UnityEngine.Events;
 
