@@ -45,13 +45,21 @@ public class DebugPanelTab : MonoBehaviour
     /// </summary>
     public void AddToggableCustomView(string title, Func<GameObject> viewProvider)
     {
+        AddToggableCustomView(title, title, viewProvider);
+    }
+
+    /// <summary>
+    /// As above, with the view kept under id as AddCustomView does.
+    /// </summary>
+    public void AddToggableCustomView(string title, string id, Func<GameObject> viewProvider)
+    {
         GameObject view = null;
         genericPanel.AddButton(title, button =>
         {
             if (view == null)
             {
                 view = viewProvider();
-                view.transform.SetParent(views, false);
+                AddCustomView(id, view);
                 view.SetActive(true);
             }
             else

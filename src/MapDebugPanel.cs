@@ -322,7 +322,7 @@ public class MapDebugPanel : MonoBehaviour
                     var buff = dropdown.dropdown.options[dropdown.dropdown.value];
                     // The store model is sized to the current party size.
                     BuffStoreModelAdapter modelAdapter =
-                        new BuffStoreModelAdapter(buffAssetList.Find(buff.text, null), MetagameManager.instance.HeroManager.PartySize);
+                        new BuffStoreModelAdapter(buffAssetList.Find(buff, null), MetagameManager.instance.HeroManager.PartySize);
                     UIBuffStorePanel uiBuffStorePanel = GameObject.Find("BuffStoreManagePanel")
                         .GetComponentInChildren<UIBuffStorePanel>(true);
 

@@ -150,7 +150,7 @@ namespace Elrizo.Legends.SRDebuggerOptions
                 {
                     if (!unit.states.IsOn("NON_TARGETABLE"))
                     {
-                        Stage.instance.DoHit(UnitsDebugKillDestroy.CheatHitExecution(unit, Stage.instance.initiative.ActiveUnit, 10000f, DamageType.DAMAGE_TRUE));
+                        Stage.instance.DoHit(UnitsDebugKillDestroy.CheatHitExecution(unit, Stage.instance.initiative.ActiveUnit, 10000, DamageType.DAMAGE_TRUE));
                     }
                 }
             }
@@ -162,7 +162,7 @@ namespace Elrizo.Legends.SRDebuggerOptions
             {
                 if (unit.unitGroup == UnitGroup.OwnSide)
                 {
-                    Stage.instance.DoHit(UnitsDebugKillDestroy.CheatHitExecution(unit, Stage.instance.initiative.ActiveUnit, 10000f, DamageType.DAMAGE_TRUE));
+                    Stage.instance.DoHit(UnitsDebugKillDestroy.CheatHitExecution(unit, Stage.instance.initiative.ActiveUnit, 10000, DamageType.DAMAGE_TRUE));
                 }
             }
         }

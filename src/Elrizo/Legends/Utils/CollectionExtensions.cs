@@ -12,6 +12,16 @@ namespace Elrizo.Legends.Utils
     public static class CollectionExtensions
     {
         /// <summary>
+        /// Exchanges the items at the two indices.
+        /// </summary>
+        public static void Swap<T>(this IList<T> list, int first, int second)
+        {
+            T tmp = list[first];
+            list[first] = list[second];
+            list[second] = tmp;
+        }
+
+        /// <summary>
         /// The value under key, or defaultValue when the key is absent.
         /// </summary>
         public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default(TValue))

@@ -514,6 +514,14 @@ namespace Elrizo.Legends.Utils
             return normalized * length;
         }
 
+        /// <summary>
+        /// True for a missing or destroyed engine object, which compares equal to null.
+        /// </summary>
+        public static bool IsNull(this UnityEngine.Object obj)
+        {
+            return obj == null;
+        }
+
         public static string ToStringDetailed(this Vector3 v)
         {
             // Doubled braces are literal, giving text such as "{1, 2, 3}".
