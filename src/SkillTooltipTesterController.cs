@@ -17,7 +17,6 @@ using Elrizo.Legends.View.Metagame.Logic.Achievements;
 using Elrizo.Legends.View.Metagame.Screens.Logic.MainMenu;
 using Elrizo.Legends.View.Utils;
 using Elrizo.Localization;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using SRF;
 using Elrizo.Legends.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
