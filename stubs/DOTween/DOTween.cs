@@ -20,7 +20,7 @@ namespace DG.Tweening
             {
                 if (!t.active || !t.playing || t.sequenceParent != null) continue;
                 if (t.target is Object o && o == null) { Kill(t); continue; }
-                var step = (t.isIndependentUpdate ? unscaledDeltaTime : deltaTime) * t.timeScale;
+                var step = t.isIndependentUpdate ? unscaledDeltaTime : deltaTime;
                 t.Goto(t.position + step);
                 if (t.complete && t.autoKill) Kill(t);
             }
@@ -119,7 +119,7 @@ namespace DG.Tweening
 
         static bool Matches(Tween t, object targetOrId)
         {
-            return ReferenceEquals(t, targetOrId) || Equals(t.target, targetOrId) || Equals(t.id, targetOrId);
+            return ReferenceEquals(t, targetOrId) || Equals(t.target, targetOrId);
         }
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for DOTween's enums: easing curves, loop kinds, update kinds and path kinds.
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, OutQuad, OutCubic, InOutQuint, InExpo, InElastic, OutElastic, InBack, OutBack, InBounce, OutBounce }
+    public enum Ease { Linear, InSine, OutSine, InOutSine, OutQuad, OutCubic, InOutQuint, InExpo, InElastic, OutElastic, InBack, OutBack, InBounce, OutBounce }
 
     public enum LoopType { Restart, Yoyo }
 
@@ -9,7 +9,7 @@ namespace DG.Tweening
 
     public enum PathType { Linear, CatmullRom }
 
-    public enum PathMode { Ignore, Full3D }
+    public enum PathMode { Full3D }
 }
 
 namespace DG.Tweening.Plugins.Options

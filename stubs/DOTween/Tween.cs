@@ -8,9 +8,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        public object id;
         public object target;
-        public float timeScale = 1f;
 
         internal float delay;
         internal float duration;
