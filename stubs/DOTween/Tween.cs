@@ -89,7 +89,6 @@ namespace DG.Tweening.Core
     {
         public T2 startValue;
         public T2 endValue;
-        public TPlugOptions plugOptions;
         public DOGetter<T1> getter;
         public DOSetter<T1> setter;
 

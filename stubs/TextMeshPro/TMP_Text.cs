@@ -25,7 +25,7 @@ namespace TMPro
         public virtual string text
         {
             get => m_Text;
-            set { m_Text = value ?? ""; havePropertiesChanged = true; SetVerticesDirty(); }
+            set { m_Text = value ?? ""; SetVerticesDirty(); }
         }
 
         public TMP_FontAsset font { get; set; }
@@ -36,7 +36,6 @@ namespace TMPro
         public bool enableAutoSizing { get; set; }
         public bool isRightToLeftText { get; set; }
         public int maxVisibleCharacters { get; set; } = 99999;
-        public bool havePropertiesChanged { get; set; }
         public Vector4 margin { get; set; }
         public Color outlineColor { get; set; } = Color.black;
 
@@ -69,7 +68,6 @@ namespace TMPro
             foreach (var c in visible)
                 if (!char.IsWhiteSpace(c)) count++;
             textInfo.characterCount = count;
-            havePropertiesChanged = false;
         }
     }
 
