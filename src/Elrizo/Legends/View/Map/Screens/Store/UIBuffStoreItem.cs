@@ -14,7 +14,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
-using T = DataImport.T_Stats;
 
 namespace Elrizo.Legends.View.Map.Screens.Store
 {
