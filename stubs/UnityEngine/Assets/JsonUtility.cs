@@ -31,19 +31,30 @@ namespace UnityEngine
                 info.CreateObject = () => Activator.CreateInstance(type, true);
             else if (!type.IsValueType)
                 info.CreateObject = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-            if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(type))
-            {
-                info.OnSerializing = o => ((ISerializationCallbackReceiver)o).OnBeforeSerialize();
-                info.OnDeserialized = o => ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
-            }
+            bool receiver = typeof(ISerializationCallbackReceiver).IsAssignableFrom(type);
+            info.OnSerializing = o => { s_Depth++; if (receiver) ((ISerializationCallbackReceiver)o).OnBeforeSerialize(); };
+            info.OnSerialized = o => s_Depth--;
+            if (receiver) info.OnDeserialized = o => ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
             foreach (var f in Fields(type))
             {
                 var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
                 var field = f;
-                p.Get = o => field.GetValue(o);
+                p.Get = o => field.GetValue(o) ?? (s_Depth < MaxDepth ? Empty(field.FieldType) : null);
                 p.Set = (o, v) => field.SetValue(o, v);
                 info.Properties.Add(p);
             }
+        }
+
+        // The engine writes no null: a null string, object, list or array is written empty (objects to a depth of 7).
+        const int MaxDepth = 7;
+        [ThreadStatic] static int s_Depth;
+        static object Empty(Type t)
+        {
+            if (t == typeof(string)) return "";
+            if (t.IsValueType) return null;
+            if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+            try { return Activator.CreateInstance(t, true); }
+            catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
         }
 
         static IEnumerable<FieldInfo> Fields(Type type)
@@ -68,26 +79,36 @@ namespace UnityEngine
         }
 
         public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? s_Pretty : s_Options);
+        public static string ToJson(object obj, bool prettyPrint)
+        {
+            if (obj == null) return "";
+            s_Depth = 0;
+            return JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? s_Pretty : s_Options);
+        }
 
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type)
         {
             if (string.IsNullOrEmpty(json)) return null;
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            return JsonSerializer.Deserialize(json, type, s_Options);
+            try { return JsonSerializer.Deserialize(json, type, s_Options); }
+            catch (Exception e) when (e is JsonException || e is InvalidOperationException) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
 
         // Sets only the fields that the JSON names; the others keep their values.
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
             var fields = new Dictionary<string, FieldInfo>();
             foreach (var f in Fields(objectToOverwrite.GetType())) fields[f.Name] = f;
-            foreach (var prop in doc.RootElement.EnumerateObject())
-                if (fields.TryGetValue(prop.Name, out var f))
-                    f.SetValue(objectToOverwrite, prop.Value.Deserialize(f.FieldType, s_Options));
+            try
+            {
+                using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+                foreach (var prop in doc.RootElement.EnumerateObject())
+                    if (fields.TryGetValue(prop.Name, out var f))
+                        f.SetValue(objectToOverwrite, prop.Value.Deserialize(f.FieldType, s_Options));
+            }
+            catch (Exception e) when (e is JsonException || e is InvalidOperationException) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
             (objectToOverwrite as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
     }
