@@ -15,7 +15,6 @@ using Elrizo.Legends.View.Game.Units;
 using Elrizo.Legends.View.Metagame.Screens.Logic;
 using Elrizo.Legends.View.Utils;
 using Elrizo.Localization;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -8,9 +8,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        public object id;
         public object target;
-        public float timeScale = 1f;
 
         internal float delay;
         internal float duration;
@@ -91,7 +89,6 @@ namespace DG.Tweening.Core
     {
         public T2 startValue;
         public T2 endValue;
-        public TPlugOptions plugOptions;
         public DOGetter<T1> getter;
         public DOSetter<T1> setter;
 
