@@ -106,6 +106,6 @@ namespace TMPro
 
     public static class TMP_Settings
     {
-        public static TMP_SpriteAsset defaultSpriteAsset { get; set; }
+        public static TMP_SpriteAsset defaultSpriteAsset { get; set; } = ScriptableObject.CreateInstance<TMP_SpriteAsset>();
     }
 }
