@@ -86,9 +86,15 @@ namespace UnityEngine
         {
             get
             {
+                // Engine.PersistentDataPath is read on every call, so a host that sets it later is honoured.
+                if (Engine.PersistentDataPath != null)
+                {
+                    Directory.CreateDirectory(Engine.PersistentDataPath);
+                    return Engine.PersistentDataPath;
+                }
                 if (s_Persistent == null)
                 {
-                    s_Persistent = Engine.PersistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), companyName, productName);
+                    s_Persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), companyName, productName);
                     Directory.CreateDirectory(s_Persistent);
                 }
                 return s_Persistent;
