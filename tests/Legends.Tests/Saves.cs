@@ -1,39 +1,74 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Adventures;
 using Elrizo.Legends.Services.Persistence;
+using Path = System.IO.Path;
 using Xunit;
 using Elrizo.Legends.Model.Metagame.Achievements;
 
 namespace Legends.Tests
 {
-    // Slots live under persistentDataPath and in Storage's static cache; both are global.
+    // Slots live under persistentDataPath and in Storage's static cache; the metagame and unit definitions are singletons.
     [Collection("Engine resources")]
     public class Saves
     {
-        // Runs the body with persistentDataPath on a fresh temp folder, then puts the folder, the cache and the slot back.
-        private static void WithPersistentData(Action<string> body)
+        // The smallest data the metagame managers load, as Resources path -> text.
+        private static readonly (string path, string text)[] gameData =
         {
-            var previous = UnityEngine.Engine.PersistentDataPath;
+            ("Balance/HeroRoster/HeroRoster.json", "{ \"legends\": [], \"companions\": [] }"),
+            ("Balance/Upgrades/UpgradesConfig.json", "{ \"categories\": [] }"),
+            ("Balance/Achievements/AchievementsConfig.json", "{ \"achievements\": [] }"),
+            ("Balance/Adventures/AdventuresConfig.json", "{ // the tutorial is required\n \"adventures\": [ { \"id\": \"tutorial\", \"isTutorial\": true } ] }"),
+            ("Balance/Arena/ArenaDiversifiers.json", "{ }"),
+            ("Balance/Configs/Config.txt", "return { }"),
+        };
+
+        // Runs the body on a fresh game: Resources and persistentDataPath in a temp folder, no metagame loaded yet;
+        // afterwards the folders, the singletons, the slot cache and the active slot are put back.
+        private static void WithGame(Action<string> body)
+        {
+            var previousRoot = UnityEngine.Engine.ResourcesRoot;
+            var previousData = UnityEngine.Engine.PersistentDataPath;
             var previousSlot = SaveGameManager.GetActiveSlot();
-            var folder = Path.Combine(Path.GetTempPath(), "legends-saves-" + Guid.NewGuid().ToString("N"));
-            UnityEngine.Engine.PersistentDataPath = folder;
-            Directory.CreateDirectory(folder);
+            var root = Path.Combine(Path.GetTempPath(), "legends-saves-" + Guid.NewGuid().ToString("N"));
+            foreach (var (path, text) in gameData)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, "Resources", path)));
+                File.WriteAllText(Path.Combine(root, "Resources", path), text);
+            }
+            var data = Path.Combine(root, "data");
+            Directory.CreateDirectory(data);
+            UnityEngine.Engine.ResourcesRoot = Path.Combine(root, "Resources");
+            UnityEngine.Engine.PersistentDataPath = data;
             Storage.InvalidateCache();
+            MetagameManager.instance = null;
+            UnityDefinitionsParser.instance = null;
             try
             {
-                body(folder);
+                body(data);
             }
             finally
             {
-                UnityEngine.Engine.PersistentDataPath = previous;
+                MetagameManager.instance = null;
+                UnityDefinitionsParser.instance = null;
+                UnityEngine.Engine.ResourcesRoot = previousRoot;
+                UnityEngine.Engine.PersistentDataPath = previousData;
                 Storage.InvalidateCache();
                 SaveGameManager.SetActiveSlot(previousSlot);
-                if (Directory.Exists(folder))
-                    Directory.Delete(folder, true);
+                Directory.Delete(root, true);
             }
+        }
+
+        // A new start of the program on the given slot: nothing cached, the metagame loads the slot as StartGame does.
+        private static ISaveGameManager Restart(int slot)
+        {
+            Storage.InvalidateCache();
+            MetagameManager.instance = null;
+            SaveGameManager.SetActiveSlot(slot);
+            return MetagameManager.instance.SaveGameManager;
         }
 
         private static SaveGame NewSave(long timestamp)
@@ -50,38 +85,42 @@ namespace Legends.Tests
         }
 
         [Fact]
-        public void SlotWrittenThroughTheManagerIsFoundAfterARestartAndDeleted()
+        public void SlotSavedByTheGameIsLoadedAgainAfterARestartAndDeleted()
         {
-            WithPersistentData(folder =>
+            WithGame(data =>
             {
-                SaveGameManager.SetActiveSlot(2);
-                var save = NewSave(1700000000);
-                save.heroRosterData.data.Add(new HeroRosterManager.HeroRosterItemSave { id = "Ranger", unlocked = true, xp = 40 });
-                Assert.True(SaveGameManager.PutSlot(2, save));
-                Assert.True(File.Exists(Path.Combine(folder, "slot_2_steam.json")));
+                var game = Restart(2);
+                Assert.False(SaveGameManager.HasSaveGameFile());
+                var guid = game.SaveGuid;
+                Assert.True(Guid.TryParse(guid, out _));
+                game.MarkRunAsActive();
+                game.Save();
+                Assert.True(File.Exists(Path.Combine(data, "slot_2_steam.json")));
 
-                // A new start of the game: nothing cached, the slot comes from the file.
-                Storage.InvalidateCache();
+                game = Restart(2);
+                Assert.Equal(guid, game.SaveGuid);
+                Assert.True(game.HasRunInProgress());
                 Assert.True(SaveGameManager.HasSaveGameFile());
                 Assert.False(SaveGameManager.HasSlot(1));
-                var header = new SaveGameMetadata(SaveGameManager.GetSlotData(2), false);
-                Assert.Equal(SaveGameStatus.HEADER, header.status);
-                Assert.Equal(save.saveGuid, header.saveGuid);
-                Assert.Equal(1700000000, header.timestamp);
-                var stored = UnityEngine.JsonUtility.FromJson<SaveGame>(SaveGameManager.GetSlotData(2));
-                Assert.Equal(40, stored.heroRosterData.data.Find(h => h.id == "Ranger").xp);
 
-                SaveGameManager.ClearSave();
-                Assert.False(File.Exists(Path.Combine(folder, "slot_2_steam.json")));
+                // The slots screen reads the same slot in full: a run to continue, with no cloud copy to weigh.
+                var local = new SaveGameMetadata(SaveGameManager.GetSlotData(2), true);
+                Assert.Equal(SaveGameStatus.VALID, local.status);
+                Assert.True(local.HasRun);
+                Assert.Equal(guid, SaveGameManager.GetSlot(2).saveGuid);
+                Assert.Equal(SaveGameSyncStatus.LOCAL_NEWER, SaveGameMetadata.GetSyncStatus(local, new SaveGameMetadata("")));
+
+                SaveGameManager.DeleteSlot(2, true);
+                Assert.False(File.Exists(Path.Combine(data, "slot_2_steam.json")));
                 Assert.False(SaveGameManager.HasSaveGameFile());
-                Assert.Null(SaveGameManager.GetSlot(2));
+                Assert.NotEqual(guid, Restart(2).SaveGuid);
             });
         }
 
         [Fact]
         public void MalformedDeletedOrNewerSlotsAreNotLoaded()
         {
-            WithPersistentData(folder =>
+            WithGame(folder =>
             {
                 var noGuids = "{ \"saveVersion\": -990, \"minVersion\": -990, \"saveGuid\": \"x\" }";
                 var tombstone = "{ \"deleted\": true, \"timestamp\": 1700000500 }";
@@ -89,7 +128,8 @@ namespace Legends.Tests
                 newer.saveVersion = -980;
                 newer.minVersion = -985;
 
-                foreach (var text in new[] { "{ \"saveGuid\": ", "[1, 2]", noGuids, tombstone })
+                var corrupt = "{ \"saveGuid\": ";
+                foreach (var text in new[] { tombstone, "[1, 2]", noGuids, corrupt })
                 {
                     File.WriteAllText(Path.Combine(folder, "slot_3_steam.json"), text);
                     Storage.InvalidateCache();
@@ -97,6 +137,12 @@ namespace Legends.Tests
                     Assert.Null(SaveGameManager.GetSlot(3));
                 }
                 Assert.Equal(SaveGameStatus.INVALID, new SaveGameMetadata(noGuids).status);
+
+                // The game started on a broken slot plays a fresh save and leaves the file alone until it saves.
+                var game = Restart(3);
+                Assert.True(Guid.TryParse(game.SaveGuid, out _));
+                Assert.False(game.HasRunInProgress());
+                Assert.Equal(corrupt, File.ReadAllText(Path.Combine(folder, "slot_3_steam.json")));
 
                 // A save from a newer build is there but cannot be loaded by this one.
                 SaveGameManager.PutSlot(3, newer);
