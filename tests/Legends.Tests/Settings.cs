@@ -95,8 +95,8 @@ namespace Legends.Tests
                     Assert.Equal(device, UserSettings.Language);
                 }
 
-                // The next write replaces the broken file with a readable object.
-                File.WriteAllText(file, "{ \"fps\": 30, ");
+                // The next write replaces a file that holds no settings object with one.
+                File.WriteAllText(file, "[30]");
                 Storage.InvalidateCache();
                 UserSettings.SplashScreenFirstWatch = false;
                 Storage.InvalidateCache();
