@@ -58,6 +58,7 @@ namespace UnityEngine
 
         static readonly CultureInfo s_StartCulture = CultureInfo.CurrentUICulture;
         static string s_Persistent;
+        static string s_PersistentSetting;
 
         public static event LogCallback logMessageReceived;
 
@@ -86,8 +87,10 @@ namespace UnityEngine
         {
             get
             {
-                if (s_Persistent == null)
+                // Follows Engine.PersistentDataPath when it is set or put back after a first read.
+                if (s_Persistent == null || s_PersistentSetting != Engine.PersistentDataPath)
                 {
+                    s_PersistentSetting = Engine.PersistentDataPath;
                     s_Persistent = Engine.PersistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), companyName, productName);
                     Directory.CreateDirectory(s_Persistent);
                 }
