@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Elrizo.Legends.Builds;
+using Elrizo.Legends.Model.Metagame;
+using Elrizo.Legends.Model.Metagame.Achievements;
+using Elrizo.Legends.Services.Platform;
+using Xunit;
+
+namespace Legends.Tests
+{
+    // The metagame, the build flavour and the platform services are process-wide.
+    [Collection("Engine resources")]
+    public class Achievements
+    {
+        // Scope 0 is Slot; notification location 0 is OnCompleted and 99 Hidden.
+        private const string config = @"{
+    // JSON with comments, as the balance files are written
+    ""achievements"": [
+        { ""id"": ""slayer"", ""totals"": [2, 1], ""scope"": 0, ""notificationLocation"": 0, ""worksInArena"": false,
+          ""parameters"": [ { ""id"": ""kills"", ""value"": 3 } ] },
+        { ""id"": ""secret"", ""totals"": [1], ""scope"": 0, ""notificationLocation"": 99, ""parameters"": [] }
+    ]
+}";
+
+        // The game's platform manager in the dummy services mode that LEGENDSKR_DEV_SERVICES_MODE selects, beside the
+        // metagame; the platform singleton, build flavour and variable are put back after.
+        private static void WithDummyPlatform(Action<IAchievementManager, List<string>> use)
+        {
+            var platformField = typeof(PlatformManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+            var flavorField = typeof(BuildFlavors).GetField("_config", BindingFlags.NonPublic | BindingFlags.Static);
+            var previousPlatform = platformField.GetValue(null);
+            var previousFlavor = flavorField.GetValue(null);
+            var previousMode = Environment.GetEnvironmentVariable("LEGENDSKR_DEV_SERVICES_MODE");
+            var logs = new List<string>();
+            UnityEngine.Application.LogCallback log = (text, stack, type) => logs.Add(text);
+            var files = new Dictionary<string, string>
+            {
+                ["Balance/Achievements/AchievementsConfig.json"] = config,
+                ["activeBuildFlavor.json"] = @"{ ""id"": ""test"", ""analytics"": { ""enabled"": false }, ""drm"": { ""afp"": false },
+                    ""cloud"": { ""container"": ""test"" } }",
+            };
+            TestMetagame.Run(files, () =>
+            {
+                Environment.SetEnvironmentVariable("LEGENDSKR_DEV_SERVICES_MODE", "dummy");
+                platformField.SetValue(null, null);
+                flavorField.SetValue(null, null);
+                UnityEngine.Application.logMessageReceived += log;
+                try
+                {
+                    // Not started with Init: the dummy cloud save would keep writing to the first save folder it saw.
+                    Assert.IsType<DummyAchievements>(PlatformManager.Instance.GetService(ServiceType.ACHIEVEMENTS));
+                    use(MetagameManager.instance.Player.AchievementManager, logs);
+                }
+                finally
+                {
+                    UnityEngine.Application.logMessageReceived -= log;
+                    platformField.SetValue(null, previousPlatform);
+                    flavorField.SetValue(null, previousFlavor);
+                    Environment.SetEnvironmentVariable("LEGENDSKR_DEV_SERVICES_MODE", previousMode);
+                }
+            });
+        }
+
+        [Fact]
+        public void IncrementsUnlockTheAchievementOnThePlatform()
+        {
+            WithDummyPlatform((achievements, logs) =>
+            {
+                Assert.Equal(3, achievements.GetDefinition("slayer").GetParameter("kills"));
+
+                // Each part is capped at its own total; a full part takes no more.
+                Assert.True(achievements.IncrementProgress("slayer", 0, 5));
+                Assert.False(achievements.IncrementProgress("slayer", 0, 1));
+                Assert.Equal(2, achievements.GetCurrent("slayer"));
+                Assert.False(achievements.IsCompleted("slayer"));
+                Assert.DoesNotContain("UnlockAchievement(slayer", logs);
+
+                // An index past the parts counts for the last one.
+                Assert.True(achievements.IncrementProgress("slayer", 7, 1));
+                Assert.True(achievements.IsCompleted("slayer"));
+                Assert.Contains("UnlockAchievement(slayer", logs);
+
+                var pending = new List<string>();
+                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending);
+                Assert.Equal(new[] { "slayer" }, pending);
+                Assert.Equal(new[] { "slayer" }, achievements.GetUnseen());
+                Assert.False(achievements.IncrementProgress("unknown", 1));
+            });
+        }
+
+        [Fact]
+        public void UnlockedAchievementIsNotUnlockedAgainAndHiddenOnesStayUnseen()
+        {
+            WithDummyPlatform((achievements, logs) =>
+            {
+                achievements.IncrementProgress("slayer", 0, 2);
+                achievements.IncrementProgress("slayer", 1, 1);
+                achievements.Notify("slayer");
+                achievements.MarkSeen("slayer");
+
+                Assert.False(achievements.IncrementProgress("slayer", 1, 1));
+                achievements.MarkComplete("slayer");
+                Assert.True(achievements.IsNotified("slayer"));
+                var pending = new List<string>();
+                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending, false);
+                Assert.Empty(pending);
+
+                // A completion kept in the slot save is not completed again after loading it.
+                MetagameManager.instance.SaveGameManager.Save();
+                MetagameManager.instance = null;
+                achievements = MetagameManager.instance.Player.AchievementManager;
+                Assert.True(achievements.IsNotified("slayer"));
+                Assert.False(achievements.HasUnseen());
+                Assert.False(achievements.IncrementProgress("slayer", 0, 1));
+
+                achievements.IncrementProgress("secret", 1);
+                Assert.True(achievements.IsCompleted("secret"));
+                Assert.False(achievements.HasUnseen());
+                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending, false);
+                Assert.Empty(pending);
+                achievements.CheckPendingNotification(AchievementNotificationLocation.Hidden, pending, false);
+                Assert.Equal(new[] { "secret" }, pending);
+            });
+        }
+    }
+}
