@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Legends.Tests
 {
+    [Collection("Engine resources")]
     public class PathFinding
     {
         // A 7 x 7 board with a wall in column 3 from row 0 to row 5; only row 6 is open.

@@ -42,16 +42,29 @@ namespace Elrizo.Legends.Model.Metagame.Dialogs.Challenges
         /// </summary>
         public Func<Func<string, bool>, bool> requirementFunc;
 
-        public List<Hero> heroesContributing = new List<Hero>();
+        private List<Hero> heroes = new List<Hero>();
         public List<DiceResult> diceResults = new List<DiceResult>();
+
+        /// <summary>
+        /// The heroes that throw; setting them prepares one hero die each (forcing a disabled
+        /// response sets every hero).
+        /// </summary>
+        public List<Hero> heroesContributing
+        {
+            get { return heroes; }
+            set
+            {
+                heroes = value;
+                diceResults = heroes
+                    .Select(hero => new DiceResult {kind = DiceResult.DiceKind.Hero, successFaces = HERO_SUCCESS_FACES})
+                    .ToList();
+            }
+        }
 
         public void PreCalc()
         {
             heroesContributing = MetagameManager.instance.HeroManager.GetAllHeroes()
                 .Where(hero => requirementFunc == null || requirementFunc(hero.MatchesTag))
-                .ToList();
-            diceResults = heroesContributing
-                .Select(hero => new DiceResult {kind = DiceResult.DiceKind.Hero, successFaces = HERO_SUCCESS_FACES})
                 .ToList();
             Result = null;
         }
