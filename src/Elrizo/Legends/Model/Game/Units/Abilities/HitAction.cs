@@ -49,11 +49,12 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
             };
             Unit target = (Unit)targetExpression.GetObject(context);
             Unit source = (Unit)sourceExpression.GetObject(context);
-            // A missing Tags list becomes an empty one so BACKSTAB can still be added below.
-            var tags = (List<string>)tagsExpression.GetObject(context) ?? new List<string>();
+            // Tags are optional: a missing Tags list becomes an empty one so BACKSTAB can still be
+            // added below.
+            var tags = (List<string>)tagsExpression?.GetObject(context) ?? new List<string>();
             // The action lists and effect name are optional, hence the null-conditional reads;
-            // Source, Target, Tags, Enqueue and Backstab always have an expression because of
-            // defaults or required parsing.
+            // Source, Target, Enqueue and Backstab always have an expression because of defaults
+            // or required parsing.
             var initActions = (List<AbilityAction>)initActionsExpression?.GetObject(context);
             var actions = (List<AbilityAction>)actionsExpression?.GetObject(context);
             var alwaysActions = (List<AbilityAction>)alwaysActionsExpression?.GetObject(context);
