@@ -118,5 +118,35 @@ namespace Legends.Tests
                 }
             });
         }
+        // Job D on the same hero lines: the hero screen's promote (UIHeroManage.OnPromoteSkillSelected)
+        // levels a hero of the run up with the chosen skill, and the save keeps it.
+        [Fact]
+        public void PromotedHeroSpendsStarsTakesTheChosenSkillAndIsSaved()
+        {
+            Metagame.Run(files, metagame =>
+            {
+                var hero = metagame.HeroManager.AddHero("paladin1");
+                hero.DoDamage(4);
+                Assert.Equal(6f, hero.stats.GetStatValue("health"));
+                var guild = metagame.GuildManager;
+                guild.Stars = 2;
+                Assert.Equal(1, guild.StarsNeededToLevelUpHero(hero));
+
+                guild.LevelUpHero(hero, "guard");
+                metagame.SaveGameManager.Save();
+                Assert.Equal(1, guild.Stars);
+                Assert.Equal("paladin2", hero.heroDefinition.archetype);
+                Assert.Equal(new[] {"jab", "guard"}, hero.heroDefinition.skills);
+                Assert.Equal(10f, hero.stats.GetStatValue("health"));
+                Assert.Equal(2, guild.StarsNeededToLevelUpHero(hero));
+
+                // The next start of the game loads the promoted hero from the slot.
+                MetagameManager.instance = null;
+                var saved = MetagameManager.instance.HeroManager.GetAllHeroes().Single();
+                Assert.Equal("paladin2", saved.heroDefinition.archetype);
+                Assert.Equal(new[] {"jab", "guard"}, saved.heroDefinition.skills);
+                Assert.Equal(1, MetagameManager.instance.GuildManager.Stars);
+            });
+        }
     }
 }

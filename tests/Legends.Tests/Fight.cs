@@ -8,6 +8,7 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.Activities;
 using Elrizo.Legends.Model.Metagame;
+using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Localization;
 using UnityEngine;
@@ -63,6 +64,7 @@ namespace Legends.Tests
             try
             {
                 Assert.StartsWith(root, ModManager.GetModFolderPath());
+                Assert.StartsWith(root, Application.persistentDataPath);
                 test(MetagameManager.instance);
             }
             finally
@@ -87,6 +89,8 @@ namespace Legends.Tests
             AbilitiesDefinitions.instance = null;
             StatsParser.instance = null;
             LocalizationManager.instance = null;
+            // The slots and settings are cached in memory apart from the data folder they came from.
+            Storage.InvalidateCache();
         }
     }
 

@@ -86,9 +86,15 @@ namespace UnityEngine
         {
             get
             {
+                // The entry's folder, when given, is read on every call, so setting it later still counts.
+                if (Engine.PersistentDataPath != null)
+                {
+                    Directory.CreateDirectory(Engine.PersistentDataPath);
+                    return Engine.PersistentDataPath;
+                }
                 if (s_Persistent == null)
                 {
-                    s_Persistent = Engine.PersistentDataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), companyName, productName);
+                    s_Persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), companyName, productName);
                     Directory.CreateDirectory(s_Persistent);
                 }
                 return s_Persistent;
