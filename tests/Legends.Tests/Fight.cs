@@ -174,11 +174,14 @@ namespace Legends.Tests
             attacker.UseSkill("strike", new ActivityOptionsAttack().AddUnit(target));
         }
 
-        // The end-turn coroutine's step between the two turns (its HUD steps need the fight scene).
+        // The model steps of Stage's end-turn coroutine, in its order (its HUD steps need the fight scene).
         private static void EndTurn(Stage stage)
         {
-            stage.initiative.ActiveUnit.TurnEnded();
+            var ending = stage.initiative.ActiveUnit;
+            ending.TurnEnded();
+            stage.TurnEnded(ending);
             stage.initiative.EndTurn();
+            stage.TurnStarted(stage.initiative.ActiveUnit);
             stage.initiative.ActiveUnit.TurnStarted();
         }
 
