@@ -79,10 +79,13 @@ namespace Legends.Tests
         private static T WithResources<T>(string file, string text, Func<T> load)
         {
             var previousRoot = UnityEngine.Engine.ResourcesRoot;
+            var previousData = UnityEngine.Engine.PersistentDataPath;
             var root = Path.Combine(Path.GetTempPath(), "legends-parsers-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, file)));
             File.WriteAllText(Path.Combine(root, file), text);
             UnityEngine.Engine.ResourcesRoot = root;
+            // The settings that the localization manager reads stay in the temp folder too.
+            UnityEngine.Engine.PersistentDataPath = Path.Combine(root, "data");
             try
             {
                 return load();
@@ -90,6 +93,7 @@ namespace Legends.Tests
             finally
             {
                 UnityEngine.Engine.ResourcesRoot = previousRoot;
+                UnityEngine.Engine.PersistentDataPath = previousData;
                 Directory.Delete(root, true);
             }
         }
