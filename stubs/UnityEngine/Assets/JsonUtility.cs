@@ -34,8 +34,14 @@ namespace UnityEngine
             bool receiver = typeof(ISerializationCallbackReceiver).IsAssignableFrom(type);
             info.OnSerializing = o => { s_Depth++; if (receiver) ((ISerializationCallbackReceiver)o).OnBeforeSerialize(); };
             info.OnSerialized = o => s_Depth--;
-            if (receiver) info.OnDeserialized = o => ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
-            foreach (var f in Fields(type))
+            var fields = new List<FieldInfo>(Fields(type));
+            // The engine holds no null either: a nested object, list or array that the JSON leaves out is read as an empty one.
+            info.OnDeserialized = o =>
+            {
+                FillEmpty(o, fields, 0);
+                if (receiver) ((ISerializationCallbackReceiver)o).OnAfterDeserialize();
+            };
+            foreach (var f in fields)
             {
                 var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
                 var field = f;
@@ -55,6 +61,18 @@ namespace UnityEngine
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
             try { return Activator.CreateInstance(t, true); }
             catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
+        }
+
+        static void FillEmpty(object o, IEnumerable<FieldInfo> fields, int depth)
+        {
+            if (depth >= MaxDepth) return;
+            foreach (var f in fields)
+            {
+                if (f.FieldType.IsValueType || f.FieldType == typeof(string) || f.GetValue(o) != null) continue;
+                var value = Empty(f.FieldType);
+                f.SetValue(o, value);
+                if (!(value is System.Collections.IEnumerable)) FillEmpty(value, Fields(f.FieldType), depth + 1);
+            }
         }
 
         static IEnumerable<FieldInfo> Fields(Type type)
