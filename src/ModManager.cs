@@ -58,8 +58,7 @@ public class ModManager : MonoBehaviour
             gameObject.AddComponent<ModManager>();
             instance = gameObject.GetComponent<ModManager>();
         }
-        // Throws FileNotFoundException when the file is absent, and the rest of this method then
-        // never runs.
+        // A player without the file has no mod properties.
         modProperties = LoadProperties(Path.Combine(GetModFolderPath(), "ModManager", "properties.txt"));
         // Each key must be present and read true or false, or this throws; an empty file keeps
         // earlier values.
@@ -95,7 +94,7 @@ public class ModManager : MonoBehaviour
 
         if (!File.Exists(filePath))
         {
-            throw new FileNotFoundException("File not found: " + filePath);
+            return null;
         }
 
         foreach (var line in File.ReadAllLines(filePath))

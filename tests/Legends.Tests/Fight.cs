@@ -20,7 +20,7 @@ namespace Legends.Tests
     // The metagame as the game builds it on first use, from the smallest Balance texts it needs, under
     // temp resources and save folders; the data singletons are dropped again afterwards. The home folder
     // is a temp one too, so the mod folder (Documents/My Games/LOKR) that the loaders read and write is
-    // never the user's; it is laid out as an installed one, with the RLHeroes folder.
+    // never the user's; the home holds a Documents folder and no mod folder, as for a player without mods.
     internal static class Metagame
     {
         private static readonly Dictionary<string, string> baseFiles = new Dictionary<string, string>
@@ -56,7 +56,7 @@ namespace Legends.Tests
                 File.WriteAllText(path, file.Value);
             }
             Directory.CreateDirectory(Path.Combine(root, "Data"));
-            Directory.CreateDirectory(Path.Combine(root, "Home", "Documents", "My Games", "LOKR", "RLHeroes"));
+            Directory.CreateDirectory(Path.Combine(root, "Home", "Documents"));
             Environment.SetEnvironmentVariable("HOME", Path.Combine(root, "Home"));
             UnityEngine.Engine.ResourcesRoot = Path.Combine(root, "Resources");
             UnityEngine.Engine.PersistentDataPath = Path.Combine(root, "Data");
@@ -133,7 +133,7 @@ namespace Legends.Tests
 }";
 
         // The fight scene's part before Stage.StartFight: the encounter's random source, the board,
-        // and each unit on its hex with a view, as the encounter's spawn does.
+        // the scene's obstacle keeper, and each unit on its hex with a view, as the encounter's spawn does.
         private static void WithFight(Action<Stage, Func<string, UnitGroup, int, Unit>> test)
         {
             var views = new List<GameObject>();
@@ -146,6 +146,9 @@ namespace Legends.Tests
                 metagame.EncounterManager.StartEncounters();
                 var stage = Stage.instance;
                 stage.CreateBoard(new Vector2(1f, 1f), Vector2.zero, 6, 4);
+                // The fight scene holds the grid's obstacle keeper.
+                views.Add(new GameObject("DynamicGridObstacle2D"));
+                views[0].AddComponent<DynamicGridObstacle2D>();
                 try
                 {
                     test(stage, (id, group, column) =>

@@ -21,6 +21,23 @@ namespace Elrizo.AssetBundles
         private static readonly Dictionary<string, string> variantFiles = new Dictionary<string, string>();
 
         /// <summary>
+        /// No scene holds the manager: the first use creates it, kept across scene loads.
+        /// </summary>
+        public new static AssetBundleManager Instance
+        {
+            get
+            {
+                if (!IsInstanceValid)
+                {
+                    var go = new GameObject(typeof(AssetBundleManager).Name);
+                    DontDestroyOnLoad(go);
+                    go.AddComponent<AssetBundleManager>();
+                }
+                return MonoSingleton<AssetBundleManager>.Instance;
+            }
+        }
+
+        /// <summary>
         /// Variants to use, in order of preference; set before Initialize.
         /// </summary>
         public static string[] ActiveVariants { get; set; } = new string[0];

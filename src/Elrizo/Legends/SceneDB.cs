@@ -5,8 +5,9 @@ namespace Elrizo.Legends
 {
     /// <summary>
     /// The game names its scenes by key ("map", "fight", ...) and loads them by the name this
-    /// table gives, so a scene file can be renamed in one place. An unknown key is an error in
-    /// the caller and throws.
+    /// table gives, so a scene file can be renamed in one place. A scene's own name (the active
+    /// scene's, to reload it) comes back as itself; an unknown key is an error in the caller and
+    /// throws.
     /// </summary>
     public static class SceneDB
     {
@@ -32,6 +33,10 @@ namespace Elrizo.Legends
         public static string GetScene(string key)
         {
             string scene;
+            if (key != null && scenes.ContainsValue(key))
+            {
+                return key;
+            }
             if (key == null || !scenes.TryGetValue(key, out scene))
             {
                 throw new ArgumentException("SceneDB: no scene for key '" + key + "'");

@@ -4,14 +4,13 @@ namespace Elrizo.Legends.Utils
 {
     /// <summary>
     /// Base of the components that exist once. Instance gives the registered one; when there is
-    /// none yet it takes the one in the loaded scenes, and when there is none there either it
-    /// creates one on a new game object of its own, which is kept across scene loads since no
-    /// scene owns it. A component placed in a scene lives and dies with that scene (unless it
-    /// calls DontDestroyOnLoad itself); once it is destroyed the next use of Instance looks for,
-    /// or creates, a new one. A second component that wakes while a live one is registered is
-    /// destroyed with its game object, so the kept one stays alone. IsInstanceValid tells whether
-    /// one exists, without creating it. Subclasses that hide Awake are registered on first use;
-    /// the others put their own start-up in OnAwake. Clean-up goes in DoOnDestroy.
+    /// none yet it takes the one in the loaded scenes, and when there is none there either it is
+    /// null, so that callers can instantiate their prefab. A component placed in a scene lives
+    /// and dies with that scene (unless it calls DontDestroyOnLoad itself); once it is destroyed
+    /// the next use of Instance looks for a new one. A second component that wakes while a live
+    /// one is registered is destroyed with its game object, so the kept one stays alone.
+    /// IsInstanceValid tells whether one exists. Subclasses that hide Awake are registered on
+    /// first use; the others put their own start-up in OnAwake. Clean-up goes in DoOnDestroy.
     /// </summary>
     public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
     {
@@ -24,12 +23,6 @@ namespace Elrizo.Legends.Utils
                 if (instance == null)
                 {
                     instance = FindObjectOfType<T>();
-                    if (instance == null)
-                    {
-                        var go = new GameObject(typeof(T).Name);
-                        DontDestroyOnLoad(go);
-                        instance = go.AddComponent<T>();
-                    }
                 }
                 return instance;
             }

@@ -594,6 +594,7 @@ namespace Elrizo.Legends.Model.Game.Units
                 // If no asset contains searchString, no file is written.
                 if (txtAsset.text.Contains(searchString))
                 {
+                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fullFilePath));
                     System.IO.File.WriteAllText(fullFilePath, txtAsset.text);
                     return;
                 }
