@@ -130,7 +130,7 @@ public class LevelManager : MonoSingleton<LevelManager>
         {
             // The turn number is written into the encounter context just before the scene runs, so
             // the scene can read the current count.
-            currentEncounter.encounterContext.SetInt("TurnNumber", turnCount);
+            currentEncounter.encounterContext.SetInt("turnNumber", turnCount);
             yield return StartCoroutine(RunCinematicCoroutine(onEndCinematic, true, true));
         }
     }

@@ -86,7 +86,8 @@ public class PowerBarsVisibility : MonoSingleton<PowerBarsVisibility>
         }
         hidingHUD = true;
         HidePowerBarButtons();
-        return MoveBars(false, hideInitiativeBar).OnComplete(() =>
+        // A callback on the sequence's own timeline, so a caller's OnComplete doesn't replace it.
+        return MoveBars(false, hideInitiativeBar).AppendCallback(() =>
         {
             hidingHUD = false;
             barTweening = false;
@@ -100,7 +101,7 @@ public class PowerBarsVisibility : MonoSingleton<PowerBarsVisibility>
             return DOTween.Sequence();
         }
         hidingHUD = false;
-        return MoveBars(true, true).OnComplete(() => barTweening = false);
+        return MoveBars(true, true).AppendCallback(() => barTweening = false);
     }
 
     /// <summary>

@@ -30,6 +30,11 @@ namespace DG.Tweening
             duration = Math.Max(duration, at + tween.FiniteLength);
         }
 
+        internal void AddCallback(float at, TweenCallback callback)
+        {
+            items.Add(new Item { at = at, callback = callback });
+        }
+
         internal float End => duration;
 
         internal float LastAppendAt => lastAppendAt;

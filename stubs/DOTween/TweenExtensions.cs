@@ -131,6 +131,12 @@ namespace DG.Tweening
             return s;
         }
 
+        public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
+        {
+            s.AddCallback(s.End, callback);
+            return s;
+        }
+
         public static Sequence Join(this Sequence s, Tween t)
         {
             s.Add(s.LastAppendAt, t, true);
