@@ -208,11 +208,18 @@ namespace Elrizo.Legends.Model.Metagame.Dialogs {
 		        // challenge is fetched without a default, so a missing challenge table leaves
 		        // challengeTable null before this lookup.
 		        var requirementsFunc = TableValue<Func<Func<string,bool>,bool>>(challengeTable, "requirements");
+		        // Success faces of each kind of die; the heroes' stats say how many dice they throw.
+		        var regularSides = TableValue<int>(challengeTable, "regularSides");
+		        var gloriousSides = TableValue<int>(challengeTable, "gloriousSides");
+		        var doomSides = TableValue<int>(challengeTable, "doomSides");
 		        // A new DiceChallenge is created on every entry, so the contributing heroes are
 		        // recomputed against the current state each time the option is shown.
 		        node.onEnter = (dialog, dialogNode) => {
 			        DiceChallenge challenge = new DiceChallenge() {
 				        requirementFunc = requirementsFunc,
+				        regularSides = regularSides,
+				        gloriousSides = gloriousSides,
+				        doomSides = doomSides,
 			        };
 			        dialogNode.challenge = challenge;
 			        challenge.PreCalc();

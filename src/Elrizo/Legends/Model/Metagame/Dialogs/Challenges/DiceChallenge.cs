@@ -1,12 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Metagame.Heroes;
+using UnityEngine;
 
 namespace Elrizo.Legends.Model.Metagame.Dialogs.Challenges
 {
     /// <summary>
-    /// A challenge thrown with dice: every hero that meets the requirement throws one die.
+    /// A challenge thrown with dice. Each hero that meets the requirement throws one Hero die and
+    /// mapDiceExtraRegular more, with the challenge's regularSides success faces and
+    /// mapDiceExtraSideRegular more; mapDiceGloriousDice Glorious dice with gloriousSides; and
+    /// mapDiceDoomDice Doom dice with doomSides. The sides come from the script's challenge table.
     /// PreCalc picks the heroes and prepares the dice, the dice scene writes each die's success,
     /// and Calc reads them: a Doom die that succeeds dooms one successful hero die, and the
     /// challenge succeeds when a successful die is left that is not doomed.
@@ -18,6 +23,7 @@ namespace Elrizo.Legends.Model.Metagame.Dialogs.Challenges
             public enum DiceKind
             {
                 Hero,
+                Glorious,
                 Doom
             }
 
@@ -33,9 +39,11 @@ namespace Elrizo.Legends.Model.Metagame.Dialogs.Challenges
         }
 
         /// <summary>
-        /// Default success faces of a hero's die.
+        /// Success faces of each kind of die, before the hero's extra sides.
         /// </summary>
-        public const int HERO_SUCCESS_FACES = 3;
+        public int regularSides;
+        public int gloriousSides;
+        public int doomSides;
 
         /// <summary>
         /// Called with a tag matcher for each hero; a null requirement lets every hero take part.
@@ -46,8 +54,8 @@ namespace Elrizo.Legends.Model.Metagame.Dialogs.Challenges
         public List<DiceResult> diceResults = new List<DiceResult>();
 
         /// <summary>
-        /// The heroes that throw; setting them prepares one hero die each (forcing a disabled
-        /// response sets every hero).
+        /// The heroes that throw; setting them prepares their dice (forcing a disabled response
+        /// sets every hero).
         /// </summary>
         public List<Hero> heroesContributing
         {
@@ -55,9 +63,20 @@ namespace Elrizo.Legends.Model.Metagame.Dialogs.Challenges
             set
             {
                 heroes = value;
-                diceResults = heroes
-                    .Select(hero => new DiceResult {kind = DiceResult.DiceKind.Hero, successFaces = HERO_SUCCESS_FACES})
-                    .ToList();
+                diceResults = heroes.SelectMany(hero =>
+                {
+                    int Stat(string stat) => Mathf.RoundToInt(hero.stats.GetStatValue(stat));
+                    return Enumerable.Repeat(DiceResult.DiceKind.Hero, 1 + Stat(Unit.MAP_DICE_EXTRA_REGULAR))
+                        .Concat(Enumerable.Repeat(DiceResult.DiceKind.Glorious, Stat(Unit.MAP_DICE_GLORIOUS_DICE)))
+                        .Concat(Enumerable.Repeat(DiceResult.DiceKind.Doom, Stat(Unit.MAP_DICE_DOOM_DICE)))
+                        .Select(kind => new DiceResult
+                        {
+                            kind = kind,
+                            successFaces = kind == DiceResult.DiceKind.Hero ? regularSides + Stat(Unit.MAP_DICE_EXTRA_SIDE_REGULAR)
+                                : kind == DiceResult.DiceKind.Glorious ? gloriousSides : doomSides,
+                        })
+                        .ToList();
+                }).ToList();
             }
         }
 
