@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Elrizo.Legends.Model.Metagame.Dialogs.Challenges;
+using Elrizo.Localization;
 
 namespace Elrizo.Legends.Model.Metagame.Dialogs
 {
@@ -142,13 +143,24 @@ namespace Elrizo.Legends.Model.Metagame.Dialogs
                 currentResponses.Add(child);
             }
 
+            // Texts made with __D and its kin are shown in the current language.
+            string Localized(Func<Dialog, DialogNode, string> text, DialogNode textNode)
+            {
+                var value = text?.Invoke(this, textNode);
+                return value == null ? null : LocalizationFunctionsBase.CleanLocalizedString(value, "D");
+            }
+
             info = new DialogDisplayInfo
             {
-                mainText = node.text?.Invoke(this, node),
+                mainText = Localized(node.text, node),
                 mainWhoId = node.who?.Invoke(this, node),
+                narrator = Localized(node.narrator, node),
+                mapText = Localized(node.mapText, node),
+                icon = node.icon?.Invoke(this, node),
+                anim = node.anim?.Invoke(this, node),
                 responses = currentResponses.Select(response => new DialogDisplayInfoResponse
                 {
-                    text = response.text?.Invoke(this, response),
+                    text = Localized(response.text, response),
                     whoId = response.who?.Invoke(this, response),
                     enabled = response.enabled == null || response.enabled(this, response),
                     challenge = response.challenge,

@@ -138,18 +138,20 @@ namespace Elrizo.Legends.View.Game.Dialogs {
         }
 
         /// <summary>
-        /// Splits mainText into pages on "||" and each page into lines on "##". For example,
-        /// "a##b||c" gives pages [a,b] and [c]. The return value is the page count.
+        /// Splits the map's text (mapText, else mainText) into pages on "||" and each page into
+        /// lines on "##". For example, "a##b||c" gives pages [a,b] and [c]. The return value is the
+        /// page count.
         /// </summary>
         protected int ParseTextWithMultiLines(Dialog dialog) {
-            string[] fullLines = dialog.info.mainText.Split(new string[] { "||" }, StringSplitOptions.None);
+            string text = dialog.info.mapText ?? dialog.info.mainText ?? "";
+            string[] fullLines = text.Split(new string[] { "||" }, StringSplitOptions.None);
             linesPerPages.Clear();
             for (int i = 0; i < fullLines.Length; i++) {
                 var ff = fullLines[i];
                 linesPerPages.Add(ff.Split(new string[] { "##" }, StringSplitOptions.None));
             }
             if (linesPerPages.Count == 0) {
-                linesPerPages.Add(dialog.info.mainText.Split(new string[] { "##" }, StringSplitOptions.None));
+                linesPerPages.Add(text.Split(new string[] { "##" }, StringSplitOptions.None));
             }
             return fullLines.Count();
         }

@@ -53,8 +53,19 @@ namespace Elrizo.Legends.View.Game.Dialogs
                 // the lookup found an object.
                 if (info.mainWhoId != null && unit != null)
                 {
-                    unit2 = unit.GetComponent<
-                        Elrizo.Legends.View.Game.Units.UnitViewComponent>().GetUnit();
+                    UnitViewComponent speaker = unit.GetComponent<
+                        Elrizo.Legends.View.Game.Units.UnitViewComponent>();
+                    unit2 = speaker.GetUnit();
+                    // The node's anim is played from its start by the speaker, as a cinematic's
+                    // PlayAnimation does.
+                    AnimationController animController = info.anim != null
+                        ? speaker.masterAnimationController.GetAnimationController(info.anim)
+                        : null;
+                    if (animController != null)
+                    {
+                        animController.StopAnimation();
+                        animController.StartAnimation();
+                    }
                 }
 
                 this.balloon.Show(

@@ -135,6 +135,117 @@ namespace Elrizo.Legends.View.Game.Dialogs
 
             this.mapConfig.ballons.Clear();
         }
+        /// <summary>
+        /// Rebuilds the book for the current node, in the shape of the in-game view: a description
+        /// balloon with the node's icon and narrator opens the balloon stack, the event description
+        /// types the lines of the page shown so far, and below come either one button per response
+        /// or one button that goes on through the pages. A response that is not enabled answers
+        /// only when forced; while the dice of a challenge roll, the continue button waits hidden
+        /// until the dice spawner shows it with the result.
+        /// </summary>
+        public override void RefreshText()
+        {
+            this.ClearResponses();
+            Dialog currentDialog =
+                Elrizo.Legends.Model.Metagame.MetagameManager
+                    .instance.DialogManager.CurrentDialog;
+            DialogDisplayInfo info = currentDialog.info;
+            this.ProcessChallengeCheat();
+
+            // Set after a choice and on a new page, so each of them starts a new stack.
+            if (this.mustClearBallonsStack)
+            {
+                this.ClearBallons();
+            }
+
+            if (this.linesPerPages.Count == 0)
+            {
+                this.ParseTextWithMultiLines(currentDialog);
+            }
+
+            if (this.mapConfig.ballons.Count == 0)
+            {
+                GameObject ballon = GameObject.Instantiate<GameObject>(this.descriptionBallon, this.mapDialogTexts);
+                ballon.SetActive(true);
+                // The node names an item's icon; a node without one shows the event's icon.
+                ballon.GetComponentInChildren<UnityEngine.UI.Image>().sprite =
+                    this.itemIconsDB.GetSpriteByName(info.icon, this.defaultEventIcon);
+                LocalizationComponent.SetFinalText(
+                    ballon.GetComponentInChildren<TMPro.TextMeshProUGUI>(), info.narrator ?? "");
+                this.mapConfig.ballons.Add(ballon);
+            }
+
+            LocalizationComponent.SetFinalText(
+                this.mapConfig.eventDescription.GetComponent<TMPro.TextMeshProUGUI>(),
+                string.Join("\n", this.linesPerPages[this.pageIndex].Take(this.lineIndex + 1)));
+            if (this.kRLTextConsoleSimulator != null)
+            {
+                this.kRLTextConsoleSimulator.Init();
+            }
+
+            if (info.responses.Count > 0)
+            {
+                this.mustClearBallonsStack = true;
+                for (int i = 0; i < info.responses.Count; i++)
+                {
+                    DialogDisplayInfoResponse responseInfo = info.responses[i];
+                    DialogViewResponseButton button = GameObject
+                        .Instantiate<DialogViewResponseButton>(
+                            this.responseButton, this.responseContainer)
+                        .GetComponent<DialogViewResponseButton>();
+
+                    button.gameObject.SetActive(true);
+                    button.index = i;
+                    button.callback = responseInfo.enabled
+                        ? (Action<int>)this.HandleResponse
+                        : this.HandleNotEnabledResponse;
+
+                    // A dice challenge is framed by its dice (doom before glorious), an item
+                    // challenge shows the item; other responses show no portrait.
+                    Sprite portrait = null;
+                    if (responseInfo.challenge is DiceChallenge diceChallenge)
+                    {
+                        if (diceChallenge.diceResults.Any(die => die.kind == DiceChallenge.DiceResult.DiceKind.Doom))
+                        {
+                            portrait = this.doomFrame;
+                        }
+                        else if (diceChallenge.diceResults.Any(die => die.kind == DiceChallenge.DiceResult.DiceKind.Glorious))
+                        {
+                            portrait = this.gloriousFrame;
+                        }
+                    }
+                    else if (responseInfo.challenge is RequiredItemChallenge itemChallenge)
+                    {
+                        portrait = this.itemIconsDB.GetSpriteByName(itemChallenge.itemId, this.defaultEventIcon);
+                    }
+
+                    button.whoPortrait.transform.parent.gameObject.SetActive(portrait != null);
+                    if (portrait != null)
+                    {
+                        button.SetPortrait(portrait);
+                    }
+
+                    button.SetText(responseInfo.text);
+                    this.responses.Add(button);
+                }
+
+                return;
+            }
+
+            this.mustClearBallonsStack = false;
+            DialogViewResponseButton continueButton = GameObject
+                .Instantiate<DialogViewResponseButton>(
+                    this.clickToContinue, this.responseContainer)
+                .GetComponent<DialogViewResponseButton>();
+
+            continueButton.gameObject.SetActive(
+                !(currentDialog.challenge is DiceChallenge rolling && rolling.Result == null));
+            // Index -1 marks the continue button, as in the in-game view.
+            continueButton.index = -1;
+            continueButton.callback = this.HandleContinueMultiLines;
+            this.responses.Add(continueButton);
+        }
+
         public void HideChallengeCheat()
         {
             Dialog currentDialog = 
