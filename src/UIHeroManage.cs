@@ -446,6 +446,29 @@ public class UIHeroManage : MonoBehaviour, IUIWindow, ICancelHandler, IEventSyst
 	}
 
 	/// <summary>
+	/// The promote button's handler: opens the skill chooser on the choices of the hero's next
+	/// level (the skill slot whose progression level follows the hero's) and keeps the button off
+	/// until the chooser answers through the promote callbacks. With the mod manager running, the
+	/// callbacks that play a mod's promote sound are used.
+	/// </summary>
+	public void OnPressPromote()
+	{
+		this.promoteButton.interactable = false;
+		if (ModManager.instance != null)
+		{
+			this.skillChooser.skillSelectedAction = this.OnPromoteSkillSelectedWithModSound;
+			this.skillChooser.closedAction = this.OnPromoteSkillChooserClosedWithModSound;
+		}
+		else
+		{
+			this.skillChooser.skillSelectedAction = this.OnPromoteSkillSelected;
+			this.skillChooser.closedAction = this.OnPromoteSkillChooserClosed;
+		}
+		int level = Mathf.RoundToInt(this.hero.stats.GetStatValue("level"));
+		this.skillChooser.Show(this.heroData.GetSkillConfigs(level + 1));
+	}
+
+	/// <summary>
 	/// Order matters: the level up is saved before the refresh, so the panels and the star check
 	/// read the promoted hero. The callbacks are cleared before Hide, so hiding does not fire
 	/// closedAction.
