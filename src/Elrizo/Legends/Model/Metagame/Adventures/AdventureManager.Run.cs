@@ -32,14 +32,23 @@ namespace Elrizo.Legends.Model.Metagame.Adventures
         }
 
         /// <summary>
-        /// Starts a run on the adventure: the previous run is dropped, the roster's party becomes
-        /// the run's starting heroes and the selected difficulty the run's difficulty.
+        /// Starts a run on the adventure: the previous run is dropped and the selected difficulty
+        /// becomes the run's difficulty. The run starts with the heroes that the caller has set (as
+        /// the debug slots do); when none are set, the tutorial starts with Gerald alone, as its
+        /// brief shows, and any other adventure with the roster's party.
         /// </summary>
         public void CreateNewAdventure(string adventureId, bool triggerSave = true)
         {
+            var startingHeroes = heroManager.StartingHeroes;
             saveGameManager.DeleteRun(false);
 
-            heroManager.StartingHeroes = heroRosterManager.Party.ToList();
+            if (startingHeroes == null || startingHeroes.Count == 0)
+            {
+                startingHeroes = adventureId == adventuresConfig.tutorial.id
+                    ? new List<string> { "Gerald" }
+                    : heroRosterManager.Party.ToList();
+            }
+            heroManager.StartingHeroes = startingHeroes;
             gameManager.CurrentAdventure = adventureId;
             guildManager.Difficulty = selectedAdventureDifficulty;
             saveGameManager.MarkRunAsActive();
