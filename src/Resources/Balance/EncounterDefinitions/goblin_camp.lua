@@ -1,0 +1,19 @@
+-- The fight against the goblin camp.
+local logic = encounterHelper:CreateEncounterLogic()
+
+logic:AddCinematic('OnStart', cinematicHelper:Cinematic({
+    cinematicHelper:CameraLooksAtAllUnits(),
+    cinematicHelper:Sleep(1),
+    cinematicHelper:ExitCinematic(),
+}))
+
+-- At the end of the second turn the HUD stays hidden for a moment, then comes back.
+logic:AddCinematic('OnEndTurn2', cinematicHelper:Cinematic({
+    cinematicHelper:SetIngameHudVisibility(false),
+    cinematicHelper:Sleep(1),
+    cinematicHelper:SetIngameHudVisibility(true),
+}))
+
+logic:AddCinematic('OnEnd', cinematicHelper:Cinematic({}))
+
+return logic

@@ -1,0 +1,4 @@
+-- Named loot tables; the merchant's store rolls 'store'.
+return {
+    { id = 'store', items = { { type = 'item', id = 'potion' } } },
+}
