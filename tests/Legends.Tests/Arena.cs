@@ -9,50 +9,19 @@ namespace Legends.Tests
     [Collection("Engine resources")]
     public class Arena
     {
-        private static string Skill(string id)
+        // The blocks rule in a second variant of the diversifiers: the shipped ones block nothing. Impact 0
+        // is never drawn; at most one pick per impact; haste and slow rule each other out (a pick excludes
+        // only the ids it lists, so both list the other).
+        private static readonly Dictionary<string, string> blockingDiversifiers = new Dictionary<string, string>
         {
-            return $@"""{id}"" {{ ""AbilityBehavior"" ""UNIT_TARGET"" ""AbilityTeamFilter"" ""TEAM_ENEMY"" ""AbilityCastRange"" ""1"" ""AbilityCooldown"" ""0"" ""AbilityAPCost"" ""1"" ""AnimationID"" ""NOANIMATION"" }}";
-        }
-
-        // A hero line of three levels; every level up offers two skills.
-        private static string Hero(string uniqueId)
-        {
-            return $@"
-    ""{uniqueId}1"" {{ ""InheritsFrom"" ""hero"" ""UniqueId"" ""{uniqueId}"" ""nextLevelArchetype"" ""{uniqueId}2"" ""stats"" {{ ""level"" ""1"" }}
-        ""skillProgression"" {{ ""2"" {{ ""1"" ""smite"" ""2"" ""guard"" }} ""3"" {{ ""1"" ""charge"" ""2"" ""rally"" }} }} }}
-    ""{uniqueId}2"" {{ ""InheritsFrom"" ""{uniqueId}1"" ""nextLevelArchetype"" ""{uniqueId}3"" ""stats"" {{ ""level"" ""2"" }} }}
-    ""{uniqueId}3"" {{ ""InheritsFrom"" ""{uniqueId}2"" ""stats"" {{ ""level"" ""3"" }} }}";
-        }
-
-        private static readonly string[] legends = {"paladin", "ranger", "witch"};
-        private static readonly string[] companions = {"squire", "archer", "monk", "thief"};
-
-        private static readonly Dictionary<string, string> files = new Dictionary<string, string>
-        {
-            {"Balance/AbilitiesScript/abilities.txt", "\"Abilities\" { " + string.Join(" ", new[] {"strike", "jab", "smite", "guard", "charge", "rally"}.Select(Skill)) + " }"},
-            {"Balance/UnitsDefinitions/heroes.txt", @"""Units"" {
-    ""hero"" { ""defaultSkill"" ""strike"" ""skills"" { ""1"" ""jab"" } ""stats"" { ""health_max"" ""10"" } }"
-                + string.Concat(legends.Concat(companions).Select(Hero)) + " }"},
-            {"Balance/HeroRoster/HeroRoster.txt", "{ \"legends\": [" + string.Join(",", legends.Select(id => $"{{ \"id\": \"{id}\" }}"))
-                + "], \"companions\": [" + string.Join(",", companions.Select(id => $"{{ \"id\": \"{id}\" }}")) + "] }"},
-            // Each combat asks for one level 3 legend and two companions of levels 2 and 1.
-            {"ArenaDefinitions.txt", "{ \"infos\": [" + string.Join(",", new[] {"Combats:bridge", "Combats:swamp", "Combats:keep", "Dev:sandbox"}.Select(entry =>
-            {
-                var parts = entry.Split(':');
-                return $@"{{ ""combatId"": ""{parts[1]}"", ""category"": ""{parts[0]}"", ""partyVariants"": [ {{ ""variantId"": ""1"", ""party"": [
-                    {{ ""level"": 3, ""legend"": true }}, {{ ""level"": 2, ""legend"": false }}, {{ ""level"": 1, ""legend"": false }} ] }} ] }}";
-            })) + "] }"},
-            // Impact 0 is never drawn; at most one pick per impact; haste and slow rule each other out (a pick
-            // excludes only the ids it lists, so both list the other).
-            {"Balance/Arena/ArenaDiversifiers.txt", @"{
-    // the arena's rule changers
+            {"Balance/Arena/ArenaDiversifiers.json", @"{
     ""diversifiers"": [
-        { ""id"": ""haste"", ""impact"": 1,  ""blocks"": [""slow""] },
-        { ""id"": ""vigor"", ""impact"": 1,  ""blocks"": [] },
-        { ""id"": ""slow"",  ""impact"": -1, ""blocks"": [""haste""] },
-        { ""id"": ""frail"", ""impact"": -1, ""blocks"": [] },
-        { ""id"": ""fog"",   ""impact"": 2,  ""blocks"": [] },
-        { ""id"": ""calm"",  ""impact"": 0,  ""blocks"": [] }
+        { ""id"": ""haste"", ""impact"": 1,  ""blocks"": [""slow""], ""mainSkill"": ""strike"" },
+        { ""id"": ""vigor"", ""impact"": 1,  ""blocks"": [], ""mainSkill"": ""strike"" },
+        { ""id"": ""slow"",  ""impact"": -1, ""blocks"": [""haste""], ""mainSkill"": ""strike"" },
+        { ""id"": ""frail"", ""impact"": -1, ""blocks"": [], ""mainSkill"": ""strike"" },
+        { ""id"": ""fog"",   ""impact"": 2,  ""blocks"": [], ""mainSkill"": ""strike"" },
+        { ""id"": ""calm"",  ""impact"": 0,  ""blocks"": [], ""mainSkill"": ""strike"" }
     ] }"},
         };
 
@@ -69,26 +38,24 @@ namespace Legends.Tests
         [Fact]
         public void QuickPlayArenaFollowsItsSeed()
         {
-            Metagame.Run(files, metagame =>
+            Metagame.Run(metagame =>
             {
                 var arena = metagame.ArenaManager;
                 var first = LoadQuickPlay(arena, 20261214);
 
-                Assert.Contains(arena.Combat, new[] {"bridge", "swamp", "keep"});
+                Assert.Equal("goblin_camp", arena.Combat);
                 var party = arena.GetParty();
-                Assert.Contains(party[0].archetype, legends);
-                Assert.All(party.Skip(1), hero => Assert.Contains(hero.archetype, companions));
-                Assert.NotEqual(party[1].archetype, party[2].archetype);
-                // Levels 3, 2 and 1: a skill choice for each level above the first.
-                Assert.Equal(new[] {2, 1, 0}, party.Select(hero => hero.skillVariants.Count));
-                Assert.Contains(party[0].skillVariants[0], new[] {"smite", "guard"});
-                Assert.Contains(party[0].skillVariants[1], new[] {"charge", "rally"});
+                Assert.Equal("Gerald", party[0].archetype);
+                Assert.Equal(new[] {"ArcaneMage", "Ranger"}, party.Skip(1).Select(hero => hero.archetype).OrderBy(id => id));
+                // Levels 2, 2 and 1: a skill choice for each level above the first, from the level-2 choices.
+                Assert.Equal(new[] {1, 1, 0}, party.Select(hero => hero.skillVariants.Count));
+                Assert.Contains(party[0].skillVariants[0], new[] {"lunge", "arrow", "spark"});
 
                 // The heroes are built and levelled with the chosen skills.
                 var heroes = arena.GetHeroes();
-                Assert.Equal(new[] {party[0].archetype + "3", party[1].archetype + "2", party[2].archetype + "1"},
+                Assert.Equal(new[] {"gerald2", party[1].archetype.ToLower() + "2", party[2].archetype.ToLower() + "1"},
                     heroes.Select(hero => hero.heroDefinition.archetype));
-                Assert.Equal(new[] {"jab"}.Concat(party[0].skillVariants), heroes[0].heroDefinition.skills);
+                Assert.Equal(new[] {"bash"}.Concat(party[0].skillVariants), heroes[0].heroDefinition.skills);
                 Assert.True(arena.IsInArena);
                 Assert.True(metagame.Player.AdventureManager.IsPlayingArena);
 
@@ -102,7 +69,7 @@ namespace Legends.Tests
         [Fact]
         public void DiversifiersAreDrawnByTheirImpactAndBlocks()
         {
-            Metagame.Run(files, metagame =>
+            Metagame.Run(blockingDiversifiers, metagame =>
             {
                 var arena = metagame.ArenaManager;
                 for (var i = 1; i <= 30; i++)
@@ -118,33 +85,34 @@ namespace Legends.Tests
                 }
             });
         }
-        // Job D on the same hero lines: the hero screen's promote (UIHeroManage.OnPromoteSkillSelected)
-        // levels a hero of the run up with the chosen skill, and the save keeps it.
+
+        // The hero screen's promote (UIHeroManage.OnPromoteSkillSelected) levels a hero of the run up
+        // with the chosen skill, and the save keeps it.
         [Fact]
         public void PromotedHeroSpendsStarsTakesTheChosenSkillAndIsSaved()
         {
-            Metagame.Run(files, metagame =>
+            Metagame.Run(metagame =>
             {
-                var hero = metagame.HeroManager.AddHero("paladin1");
+                var hero = metagame.HeroManager.AddHero("gerald1");
                 hero.DoDamage(4);
-                Assert.Equal(6f, hero.stats.GetStatValue("health"));
+                Assert.Equal(16f, hero.stats.GetStatValue("health"));
                 var guild = metagame.GuildManager;
                 guild.Stars = 2;
                 Assert.Equal(1, guild.StarsNeededToLevelUpHero(hero));
 
-                guild.LevelUpHero(hero, "guard");
+                guild.LevelUpHero(hero, "spark");
                 metagame.SaveGameManager.Save();
                 Assert.Equal(1, guild.Stars);
-                Assert.Equal("paladin2", hero.heroDefinition.archetype);
-                Assert.Equal(new[] {"jab", "guard"}, hero.heroDefinition.skills);
-                Assert.Equal(10f, hero.stats.GetStatValue("health"));
-                Assert.Equal(2, guild.StarsNeededToLevelUpHero(hero));
+                Assert.Equal("gerald2", hero.heroDefinition.archetype);
+                Assert.Equal(new[] {"bash", "spark"}, hero.heroDefinition.skills);
+                Assert.Equal(30f, hero.stats.GetStatValue("health"));
+                Assert.True(hero.CheckReachedTopLevel());
 
                 // The next start of the game loads the promoted hero from the slot.
                 MetagameManager.instance = null;
                 var saved = MetagameManager.instance.HeroManager.GetAllHeroes().Single();
-                Assert.Equal("paladin2", saved.heroDefinition.archetype);
-                Assert.Equal(new[] {"jab", "guard"}, saved.heroDefinition.skills);
+                Assert.Equal("gerald2", saved.heroDefinition.archetype);
+                Assert.Equal(new[] {"bash", "spark"}, saved.heroDefinition.skills);
                 Assert.Equal(1, MetagameManager.instance.GuildManager.Stars);
             });
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Elrizo.Legends;
 using Elrizo.Legends.Builds;
@@ -56,21 +57,46 @@ namespace Legends.Tests
             }
         }
 
+        // The metagame that the slots screen starts reads every shipped data file: balance, units,
+        // abilities, Lua quests, items, loot, encounters, arena and localization, without an error.
+        [Fact]
+        public void MetagameLoadsTheShippedDataWithoutAnError()
+        {
+            var errors = new List<string>();
+            Application.LogCallback record = (text, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception) errors.Add(text);
+            };
+            Application.logMessageReceived += record;
+            try
+            {
+                Metagame.Run(metagame =>
+                {
+                    Assert.Equal(new[] {"devLoseQuest", "goblins", "merchant", "shrine", "start"},
+                        metagame.MapManager.GetAllQuestDefinitionIds().OrderBy(id => id, StringComparer.Ordinal));
+                    Assert.Equal(20, metagame.InventoryManager.GetItemDefinition("potion").baseCost);
+                    Assert.Equal("Strike", Elrizo.Localization.LocalizationManager.instance.LocalizeString("SKILL_strike_NAME"));
+                });
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+            Assert.Empty(errors);
+        }
+
         // A player who never made a mod folder (Metagame.Run's home has none): the unit definitions
         // that the metagame loaded wrote the heroes' template into a new RLHeroes folder, and the
         // splash's mod start finds no properties.
         [Fact]
         public void PlayerWithoutModFolderStartsAndGetsTheHeroesTemplate()
         {
-            Metagame.Run(new Dictionary<string, string>
-            {
-                {"Balance/UnitsDefinitions/units.txt", @"""Units"" { ""hero"" { ""UniqueId"" ""Hero"" ""Name"" ""Hero"" } }"},
-            }, metagame =>
+            Metagame.Run(metagame =>
             {
                 ModManager.OnGameStart();
                 Assert.False(ModManager.isDebugMode);
 
-                Assert.Equal("hero", UnityDefinitionsParser.instance.DefinitionsByUnique["Hero"].id);
+                Assert.Equal("gerald1", UnityDefinitionsParser.instance.DefinitionsByUnique["Gerald"].id);
                 var template = Path.Combine(ModManager.GetModFolderPath(), "RLHeroes", "heroes_definitions.txt");
                 Assert.Contains("UniqueId", File.ReadAllText(template));
             });
