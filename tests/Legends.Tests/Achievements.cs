@@ -13,19 +13,22 @@ namespace Legends.Tests
     [Collection("Engine resources")]
     public class Achievements
     {
-        // Scope 0 is Slot; notification location 0 is OnCompleted and 99 Hidden.
-        private const string config = @"{
-    // JSON with comments, as the balance files are written
+        // A second variant of the config, for the rules the shipped achievements (one part each, no
+        // parameters) don't hold: an achievement in parts, each with its own total, and a parameter.
+        // Scope 0 is Slot; notification location 0 is OnCompleted.
+        private static readonly Dictionary<string, string> inParts = new Dictionary<string, string>
+        {
+            ["Balance/Achievements/AchievementsConfig.json"] = @"{
     ""achievements"": [
         { ""id"": ""slayer"", ""totals"": [2, 1], ""scope"": 0, ""notificationLocation"": 0, ""worksInArena"": false,
-          ""parameters"": [ { ""id"": ""kills"", ""value"": 3 } ] },
-        { ""id"": ""secret"", ""totals"": [1], ""scope"": 0, ""notificationLocation"": 99, ""parameters"": [] }
+          ""parameters"": [ { ""id"": ""kills"", ""value"": 3 } ] }
     ]
-}";
+}",
+        };
 
         // The game's platform manager in the dummy services mode that LEGENDSKR_DEV_SERVICES_MODE selects, beside the
         // metagame; the platform singleton, build flavour and variable are put back after.
-        private static void WithDummyPlatform(Action<IAchievementManager, List<string>> use)
+        private static void WithDummyPlatform(Dictionary<string, string> files, Action<IAchievementManager, List<string>> use)
         {
             var platformField = typeof(PlatformManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
             var flavorField = typeof(BuildFlavors).GetField("_config", BindingFlags.NonPublic | BindingFlags.Static);
@@ -34,13 +37,7 @@ namespace Legends.Tests
             var previousMode = Environment.GetEnvironmentVariable("LEGENDSKR_DEV_SERVICES_MODE");
             var logs = new List<string>();
             UnityEngine.Application.LogCallback log = (text, stack, type) => logs.Add(text);
-            var files = new Dictionary<string, string>
-            {
-                ["Balance/Achievements/AchievementsConfig.json"] = config,
-                ["activeBuildFlavor.json"] = @"{ ""id"": ""test"", ""analytics"": { ""enabled"": false }, ""drm"": { ""afp"": false },
-                    ""cloud"": { ""container"": ""test"" } }",
-            };
-            TestMetagame.Run(files, () =>
+            Metagame.Run(files, metagame =>
             {
                 Environment.SetEnvironmentVariable("LEGENDSKR_DEV_SERVICES_MODE", "dummy");
                 platformField.SetValue(null, null);
@@ -62,10 +59,52 @@ namespace Legends.Tests
             });
         }
 
+        // The shipped achievements: first_victory is notified when completed, after_tutorial is hidden.
         [Fact]
-        public void IncrementsUnlockTheAchievementOnThePlatform()
+        public void UnlockedAchievementReachesThePlatformOnceAndHiddenOnesStayUnseen()
         {
-            WithDummyPlatform((achievements, logs) =>
+            WithDummyPlatform(new Dictionary<string, string>(), (achievements, logs) =>
+            {
+                Assert.True(achievements.IncrementProgress("first_victory", 1));
+                Assert.True(achievements.IsCompleted("first_victory"));
+                Assert.Contains("UnlockAchievement(first_victory", logs);
+                var pending = new List<string>();
+                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending);
+                Assert.Equal(new[] { "first_victory" }, pending);
+                Assert.Equal(new[] { "first_victory" }, achievements.GetUnseen());
+                Assert.False(achievements.IncrementProgress("unknown", 1));
+
+                achievements.Notify("first_victory");
+                achievements.MarkSeen("first_victory");
+                Assert.False(achievements.IncrementProgress("first_victory", 1));
+                achievements.MarkComplete("first_victory");
+                Assert.True(achievements.IsNotified("first_victory"));
+                pending.Clear();
+                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending, false);
+                Assert.Empty(pending);
+
+                // A completion kept in the slot save is not completed again after loading it.
+                MetagameManager.instance.SaveGameManager.Save();
+                MetagameManager.instance = null;
+                achievements = MetagameManager.instance.Player.AchievementManager;
+                Assert.True(achievements.IsNotified("first_victory"));
+                Assert.False(achievements.HasUnseen());
+                Assert.False(achievements.IncrementProgress("first_victory", 1));
+
+                achievements.IncrementProgress("after_tutorial", 1);
+                Assert.True(achievements.IsCompleted("after_tutorial"));
+                Assert.False(achievements.HasUnseen());
+                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending, false);
+                Assert.Empty(pending);
+                achievements.CheckPendingNotification(AchievementNotificationLocation.Hidden, pending, false);
+                Assert.Equal(new[] { "after_tutorial" }, pending);
+            });
+        }
+
+        [Fact]
+        public void AchievementInPartsCountsEachPartToItsTotal()
+        {
+            WithDummyPlatform(inParts, (achievements, logs) =>
             {
                 Assert.Equal(3, achievements.GetDefinition("slayer").GetParameter("kills"));
 
@@ -80,47 +119,6 @@ namespace Legends.Tests
                 Assert.True(achievements.IncrementProgress("slayer", 7, 1));
                 Assert.True(achievements.IsCompleted("slayer"));
                 Assert.Contains("UnlockAchievement(slayer", logs);
-
-                var pending = new List<string>();
-                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending);
-                Assert.Equal(new[] { "slayer" }, pending);
-                Assert.Equal(new[] { "slayer" }, achievements.GetUnseen());
-                Assert.False(achievements.IncrementProgress("unknown", 1));
-            });
-        }
-
-        [Fact]
-        public void UnlockedAchievementIsNotUnlockedAgainAndHiddenOnesStayUnseen()
-        {
-            WithDummyPlatform((achievements, logs) =>
-            {
-                achievements.IncrementProgress("slayer", 0, 2);
-                achievements.IncrementProgress("slayer", 1, 1);
-                achievements.Notify("slayer");
-                achievements.MarkSeen("slayer");
-
-                Assert.False(achievements.IncrementProgress("slayer", 1, 1));
-                achievements.MarkComplete("slayer");
-                Assert.True(achievements.IsNotified("slayer"));
-                var pending = new List<string>();
-                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending, false);
-                Assert.Empty(pending);
-
-                // A completion kept in the slot save is not completed again after loading it.
-                MetagameManager.instance.SaveGameManager.Save();
-                MetagameManager.instance = null;
-                achievements = MetagameManager.instance.Player.AchievementManager;
-                Assert.True(achievements.IsNotified("slayer"));
-                Assert.False(achievements.HasUnseen());
-                Assert.False(achievements.IncrementProgress("slayer", 0, 1));
-
-                achievements.IncrementProgress("secret", 1);
-                Assert.True(achievements.IsCompleted("secret"));
-                Assert.False(achievements.HasUnseen());
-                achievements.CheckPendingNotification(AchievementNotificationLocation.OnCompleted, pending, false);
-                Assert.Empty(pending);
-                achievements.CheckPendingNotification(AchievementNotificationLocation.Hidden, pending, false);
-                Assert.Equal(new[] { "secret" }, pending);
             });
         }
     }

@@ -17,7 +17,7 @@ namespace Legends.Tests
     [Collection("Engine resources")]
     public class Dialogs
     {
-        // Writes the dialog set under a fresh resources root and loads it as MetagameManager wires the dialog manager:
+        // Writes a test's own dialog set under a fresh resources root and loads it as MetagameManager wires the dialog manager:
         // the quest loader and encounter helper register the types and callback shapes the dialog scripts use first.
         private static List<Dialog> LoadDialogSet(string setId, string text)
         {
@@ -49,6 +49,8 @@ namespace Legends.Tests
             }
         }
 
+        // A dialog set of its own, for the rules the shipped dialog doesn't use: a start callback, flags, a reply
+        // enabled by a flag, a condition, a jump and a response that is never offered.
         private const string gate = @"
 return {
   dialogs:CreateDialog('gate', function(d) dialogs:SetFlag(d, 'started') end, {

@@ -20,51 +20,12 @@ namespace Legends.Tests
     [Collection("Engine resources")]
     public class Fight
     {
-        // A strike that hits its target for 7 physical damage, resolved without an animation; its hit
-        // names no Tags, which are optional.
-        private const string abilities = @"
-""Abilities""
-{
-    ""strike""
-    {
-        ""AbilityBehavior""   ""UNIT_TARGET | MELEE""
-        ""AbilityTeamFilter"" ""TEAM_ENEMY""
-        ""AbilityCastRange""  ""1""
-        ""AbilityCooldown""   ""0""
-        ""AbilityAPCost""     ""1""
-        ""AnimationID""       ""NOANIMATION""
-        ""AbilitySpecial""    { ""damage"" ""7"" }
-        ""OnAbilityStart""
-        {
-            ""Hit""
-            {
-                ""Target""      ""%TARGET""
-                ""InitActions"" { ""AddDamage"" { ""Damage"" ""%damage"" } }
-            }
-        }
-    }
-}";
-
-        // Initiative has no random part, so the modifier alone sets the order.
-        private const string units = @"
-""Units""
-{
-    ""fighter"" { ""defaultSkill"" ""strike"" ""stats"" { ""actionsAvailableMax"" ""1"" ""initiativeRandomSize"" ""0"" } }
-    ""knight""  { ""InheritsFrom"" ""fighter"" ""Name"" ""Knight""  ""stats"" { ""health_max"" ""20"" ""armor_max"" ""2"" ""initiativeModifier"" ""1"" } }
-    ""goblin""  { ""InheritsFrom"" ""fighter"" ""Name"" ""Goblin""  ""stats"" { ""health_max"" ""9""  ""initiativeModifier"" ""2"" } }
-    ""shaman""  { ""InheritsFrom"" ""fighter"" ""Name"" ""Shaman""  ""stats"" { ""health_max"" ""30"" ""initiativeModifier"" ""3"" } }
-}";
-
         // The fight scene's part before Stage.StartFight: the encounter's random source, the board,
         // the scene's obstacle keeper, and each unit on its hex with a view, as the encounter's spawn does.
         private static void WithFight(Action<Stage, Func<string, UnitGroup, int, Unit>> test)
         {
             var views = new List<GameObject>();
-            Metagame.Run(new Dictionary<string, string>
-            {
-                {"Balance/AbilitiesScript/abilities.txt", abilities},
-                {"Balance/UnitsDefinitions/units.txt", units},
-            }, metagame =>
+            Metagame.Run(metagame =>
             {
                 metagame.EncounterManager.StartEncounters();
                 var stage = Stage.instance;
@@ -129,35 +90,36 @@ namespace Legends.Tests
             }
         }
 
+        // The shipped strike deals 3 damage; Gerald has 20 health and the goblin 10. Initiative has a
+        // random part, so each turn acts for whoever the initiative makes active.
         [Fact]
-        public void KnightStrikesInInitiativeOrderAndWinsWhenTheLastFoeFalls()
+        public void HeroStrikesInInitiativeOrderAndWinsWhenTheLastFoeFalls()
         {
             WithFight((stage, spawn) =>
             {
                 var goblin = spawn("goblin", UnitGroup.BadSide, 2);
-                var knight = spawn("knight", UnitGroup.GoodSide, 1);
-                Assert.Equal(20f, knight.stats.GetStatValue(Unit.HEALTH));
+                var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
+                Assert.Equal(20f, gerald.stats.GetStatValue(Unit.HEALTH));
 
                 stage.StartFight();
-                Assert.Same(knight, stage.initiative.ActiveUnit);
+                while (true)
+                {
+                    var active = stage.initiative.ActiveUnit;
+                    var target = active == gerald ? goblin : gerald;
+                    var health = target.stats.GetStatValue(Unit.HEALTH);
+                    Strike(active, target);
+                    Assert.Equal(Math.Max(0f, health - 3f), target.stats.GetStatValue(Unit.HEALTH));
+                    Assert.Equal(0f, active.stats.GetStatValue(Unit.ACTIONSAVAILABLE));
+                    if (goblin.states.IsOn(Unit.STATE_DEAD))
+                    {
+                        break;
+                    }
+                    Assert.Null(FightEnd(stage));
 
-                Strike(knight, goblin);
-                Assert.Equal(2f, goblin.stats.GetStatValue(Unit.HEALTH));
-                Assert.Equal(0f, knight.stats.GetStatValue(Unit.ACTIONSAVAILABLE));
-                Assert.Null(FightEnd(stage));
-
-                EndTurn(stage);
-                Assert.Same(goblin, stage.initiative.ActiveUnit);
-                Assert.Equal(1f, goblin.stats.GetStatValue(Unit.ACTIONSAVAILABLE));
-                // The armour takes the first 2 of the 7.
-                Strike(goblin, knight);
-                Assert.Equal(0f, knight.stats.GetStatValue(Unit.ARMOR));
-                Assert.Equal(15f, knight.stats.GetStatValue(Unit.HEALTH));
-
-                EndTurn(stage);
-                Assert.Same(knight, stage.initiative.ActiveUnit);
-                Strike(knight, goblin);
-                Assert.True(goblin.states.IsOn(Unit.STATE_DEAD));
+                    EndTurn(stage);
+                    Assert.Same(target, stage.initiative.ActiveUnit);
+                    Assert.Equal(1f, target.stats.GetStatValue(Unit.ACTIONSAVAILABLE));
+                }
                 Assert.Equal(UnitGroup.GoodSide, FightEnd(stage));
             });
         }
@@ -167,24 +129,28 @@ namespace Legends.Tests
         {
             WithFight((stage, spawn) =>
             {
-                var knight = spawn("knight", UnitGroup.GoodSide, 1);
+                var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
                 var goblin = spawn("goblin", UnitGroup.BadSide, 2);
-                var shaman = spawn("shaman", UnitGroup.BadSide, 3);
+                var second = spawn("goblin", UnitGroup.BadSide, 3);
                 stage.StartFight();
 
-                Strike(knight, goblin);
-                Strike(knight, goblin);
+                for (var i = 0; i < 4; i++)
+                {
+                    Strike(gerald, goblin);
+                }
                 Assert.True(goblin.states.IsOn(Unit.STATE_DEAD));
                 // One foe is still standing.
                 Assert.Null(FightEnd(stage));
 
-                EndTurn(stage);
-                Assert.Same(shaman, stage.initiative.ActiveUnit);
                 for (var i = 0; i < 4; i++)
                 {
-                    Strike(shaman, knight);
+                    EndTurn(stage);
+                    Assert.NotSame(goblin, stage.initiative.ActiveUnit);
                 }
-                Assert.True(knight.states.IsOn(Unit.STATE_DEAD));
+                while (!gerald.states.IsOn(Unit.STATE_DEAD))
+                {
+                    Strike(second, gerald);
+                }
                 Assert.Equal(UnitGroup.BadSide, FightEnd(stage));
             });
         }

@@ -12,100 +12,48 @@ using Path = System.IO.Path;
 
 namespace Legends.Tests
 {
-    // MetagameManager.instance as the game builds it: every manager, the script manager and the Lua loaders, on a
-    // temporary resources root with the least balance data the managers read plus the test's own files, and a
-    // temporary save folder. The instance, the roots and the storage cache are put back afterwards.
-    internal static class TestMetagame
-    {
-        private static readonly Dictionary<string, string> leastBalance = new Dictionary<string, string>
-        {
-            ["Balance/HeroRoster/HeroRoster.json"] = "{ \"legends\": [], \"companions\": [] }",
-            ["Balance/Upgrades/UpgradesConfig.json"] = "{ \"categories\": [] }",
-            ["Balance/Achievements/AchievementsConfig.json"] = "{ \"achievements\": [] }",
-            ["Balance/Adventures/AdventuresConfig.json"] = "{ \"adventures\": [ { \"id\": \"tutorial\" } ] }",
-            ["Balance/Arena/ArenaDiversifiers.json"] = "{ \"diversifiers\": [] }",
-            ["Balance/Configs/Config.lua"] = "return {}",
-        };
-
-        public static void Run(Dictionary<string, string> files, Action use)
-        {
-            var previousRoot = UnityEngine.Engine.ResourcesRoot;
-            var previousPersistent = UnityEngine.Engine.PersistentDataPath;
-            var folder = Path.Combine(Path.GetTempPath(), "legends-metagame-" + Guid.NewGuid().ToString("N"));
-            foreach (var file in leastBalance.Concat(files.Where(f => !leastBalance.ContainsKey(f.Key))))
-            {
-                var text = files.TryGetValue(file.Key, out var own) ? own : file.Value;
-                var path = Path.Combine(folder, "Resources", file.Key);
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllText(path, text);
-            }
-            Directory.CreateDirectory(Path.Combine(folder, "Saves"));
-            UnityEngine.Engine.ResourcesRoot = Path.Combine(folder, "Resources");
-            UnityEngine.Engine.PersistentDataPath = Path.Combine(folder, "Saves");
-            Storage.InvalidateCache();
-            MetagameManager.instance = null;
-            try
-            {
-                use();
-            }
-            finally
-            {
-                MetagameManager.instance = null;
-                Storage.InvalidateCache();
-                UnityEngine.Engine.ResourcesRoot = previousRoot;
-                UnityEngine.Engine.PersistentDataPath = previousPersistent;
-                Directory.Delete(folder, true);
-            }
-        }
-    }
-
     [Collection("Engine resources")]
     public class Inventory
     {
-        // Item scripts as the balance Lua registers them through the loader's "itemsHelper".
-        private const string items = @"
-itemsHelper.RegisterItem('potion', {
-    icon = 'potion', baseCost = 30, targetUnit = true, parameters = { heal = 5 },
-    mapUseHandler = function(item, hero) item.Consume() end,
-})
-itemsHelper.RegisterItem('bomb', { baseCost = 10, mapUseHandler = function(item, hero) item.Consume() end })
-itemsHelper.RegisterItem('gold', { baseCost = 0, autoConsume = true, mapUseHandler = function(item, hero) print('gold used') end })
-for i = 1, 12 do itemsHelper.RegisterItem('rock' .. i, { baseCost = 1 }) end
+        // Item scripts that hold the rules the shipped potion doesn't: a stack of other items to fill the bag
+        // and an item used at once when taken (autoConsume). Registered beside the shipped items.
+        private const string moreItems = @"
+itemsHelper:RegisterItem('gold', { baseCost = 0, autoConsume = true, mapUseHandler = function(item, hero) print('gold used') end })
+for i = 1, 12 do itemsHelper:RegisterItem('rock' .. i, { baseCost = 1 }) end
 ";
 
-        private static void WithItems(Dictionary<string, string> more, Action<IInventoryManager> use)
+        private static void WithItems(Dictionary<string, string> files, Action<IInventoryManager> use)
         {
-            var files = new Dictionary<string, string>(more) { ["Balance/Items/items.lua"] = items };
-            TestMetagame.Run(files, () => use(MetagameManager.instance.InventoryManager));
+            Metagame.Run(files, metagame => use(metagame.InventoryManager));
         }
 
+        // The shipped potion heals the hero it is used on by 10 and is used up.
         [Fact]
         public void ItemsFromLuaAreAddedUsedKeptInTheRunSaveAndTrashed()
         {
-            WithItems(new Dictionary<string, string>(), inventory =>
+            Metagame.Run(metagame =>
             {
+                var inventory = metagame.InventoryManager;
                 var potion = inventory.GetItemDefinition("potion");
-                Assert.Equal(30, potion.baseCost);
+                Assert.Equal(20, potion.baseCost);
                 Assert.True(potion.targetUnit);
-                Assert.Equal(5, potion.parameters["heal"]);
                 Assert.Empty(inventory.Inventory);
 
                 inventory.AddItem("potion");
                 inventory.AddItem("potion");
-                inventory.AddItem("bomb");
-                var held = Assert.Single(inventory.Inventory, item => item.itemDefinition.id == "potion");
+                var held = Assert.Single(inventory.Inventory);
                 Assert.Equal(2, held.quantity);
 
-                // Using, as UIInventoryItem.UseItem does: the item's own handler, then the consumed ones go.
-                var bomb = inventory.GetItem("bomb");
-                bomb.itemDefinition.mapUseHandler(bomb, null);
-                held.itemDefinition.mapUseHandler(held, null);
+                // Using, as UIInventoryItem.UseItem does: the item's own handler on its target, then the consumed ones go.
+                var hero = metagame.HeroManager.AddHero("gerald1");
+                hero.DoDamage(15);
+                held.itemDefinition.mapUseHandler(held, hero);
                 inventory.RemoveConsumedItems();
-                Assert.False(inventory.HasItemInInventory("bomb"));
+                Assert.Equal(15f, hero.stats.GetStatValue("health"));
                 Assert.Equal(1, Assert.Single(inventory.Inventory).quantity);
 
                 // The run save keeps the item, and a new metagame restores it onto its Lua definition.
-                MetagameManager.instance.SaveGameManager.Save();
+                metagame.SaveGameManager.Save();
                 MetagameManager.instance = null;
                 inventory = MetagameManager.instance.InventoryManager;
                 var restored = Assert.Single(inventory.Inventory);
@@ -123,7 +71,7 @@ for i = 1, 12 do itemsHelper.RegisterItem('rock' .. i, { baseCost = 1 }) end
         [Fact]
         public void FullInventoryTakesOnlyItemsItHoldsOrUsesAtOnce()
         {
-            WithItems(new Dictionary<string, string>(), inventory =>
+            WithItems(new Dictionary<string, string> { ["Balance/Items/more.lua"] = moreItems }, inventory =>
             {
                 for (int i = 1; i <= inventory.InventorySize; i++)
                 {
@@ -159,6 +107,8 @@ for i = 1, 12 do itemsHelper.RegisterItem('rock' .. i, { baseCost = 1 }) end
             });
         }
 
+        // Loot rules the shipped store table doesn't use: quantities, oneOf by slots, chance, a named list,
+        // with items of a second variant of the items.
         private const string lootTables = @"
 return {
     {
@@ -176,7 +126,11 @@ return {
         [Fact]
         public void LootTableFromLuaRollsItsRules()
         {
-            WithItems(new Dictionary<string, string> { ["Balance/LootTables/store.lua"] = lootTables }, inventory =>
+            WithItems(new Dictionary<string, string>
+            {
+                ["Balance/LootTables/loot.lua"] = lootTables,
+                ["Balance/Items/more.lua"] = moreItems + "itemsHelper:RegisterItem('bomb', { baseCost = 10 })",
+            }, inventory =>
             {
                 var table = inventory.GetLootTable("adventure-store-woods");
                 UnityEngine.Random.InitState(7);
@@ -198,24 +152,25 @@ return {
         [Fact]
         public void StoreSpendsLootAndKeepsItsStockUntilRerolled()
         {
-            WithItems(new Dictionary<string, string>(), inventory =>
+            Metagame.Run(metagame =>
             {
-                var guild = MetagameManager.instance.GuildManager;
+                var inventory = metagame.InventoryManager;
+                var guild = metagame.GuildManager;
                 guild.AddLoot(50);
-                var potion = inventory.GetItemDefinition("potion");
-                var bomb = inventory.GetItemDefinition("bomb");
-                // As the adventure's store is generated: each rolled item priced at its base cost.
+                // As the merchant's store is generated (CinematicMapHelper.StoreContentFromLootTable): the
+                // shipped 'store' table rolled, each item priced at its base cost.
                 int generated = 0;
                 Func<StoreContent> generator = () =>
                 {
                     generated++;
                     return new StoreContent
                     {
-                        content = new List<StoreContent.StoreItem>
+                        content = inventory.GetLootTable("store").Get().GetItems().Select(rolled => new StoreContent.StoreItem
                         {
-                            new StoreContent.StoreItem { item = potion, price = potion.baseCost, quantity = 2 },
-                            new StoreContent.StoreItem { item = bomb, price = bomb.baseCost, quantity = 1 },
-                        }
+                            item = inventory.GetItemDefinition(rolled.itemId),
+                            price = inventory.GetItemDefinition(rolled.itemId).baseCost,
+                            quantity = rolled.quantity,
+                        }).ToList()
                     };
                 };
                 var node = new AbilityContext();
@@ -223,24 +178,25 @@ return {
 
                 // Buying, as UIStorePanel.BuyItem does once its button is enabled.
                 var offer = store.GetContent().content[0];
+                Assert.Equal(1, offer.quantity);
                 inventory.AddItem(offer.item.id);
                 offer.Consume();
                 guild.AddLoot(-offer.price);
-                Assert.Equal(20, guild.GetLoot());
+                Assert.Equal(30, guild.GetLoot());
                 Assert.Equal(1, inventory.GetItem("potion").quantity);
 
-                // Leaving the node keeps the stock; coming back finds it, priced at the items' base cost.
+                // Leaving the node keeps the stock; coming back finds it bought out.
                 store.Done();
                 var back = new PersistentStoreContentProvider { key = "store", context = node, generator = generator };
                 var stock = back.GetContent().content;
                 Assert.Equal(1, generated);
-                Assert.Equal(new[] { "potion", "bomb" }, stock.Select(item => item.item.id));
-                Assert.Equal(new[] { 1, 1 }, stock.Select(item => item.quantity));
-                Assert.Equal(new[] { 30, 10 }, stock.Select(item => item.price));
+                Assert.Equal(new[] { "potion" }, stock.Select(item => item.item.id));
+                Assert.Equal(new[] { 0 }, stock.Select(item => item.quantity));
+                Assert.Equal(new[] { 20 }, stock.Select(item => item.price));
 
                 back.ReRoll();
                 Assert.Equal(2, generated);
-                Assert.Equal(2, back.GetContent().content[0].quantity);
+                Assert.Equal(1, back.GetContent().content[0].quantity);
             });
         }
     }

@@ -21,7 +21,7 @@ namespace Legends.Tests
     {
         private const string config = "return { darkness = { start = 2 }, name = 'test' }";
 
-        // Writes the Lua files under a fresh resources root and loads the quests as MetagameManager wires it:
+        // Writes a test's own Lua files under a fresh resources root and loads the quests as MetagameManager wires it:
         // ScriptManager.Init, the Lua loader's Init, then MapManager.Init.
         private static MapManager LoadQuests(params (string file, string text)[] files)
         {
@@ -62,6 +62,24 @@ namespace Legends.Tests
             }
         }
 
+        // The shipped quests, as the metagame loads them: the fight quest names its encounter, and the
+        // map's config gives the store's reroll price.
+        [Fact]
+        public void ShippedQuestsAreDefinitionsTheMapRuns()
+        {
+            Metagame.Run(metagame =>
+            {
+                var map = metagame.MapManager;
+                var goblins = map.GetMapQuestDefinition("goblins");
+                Assert.Equal(new[] { "goblin_camp" }, goblins.encounters);
+                Assert.True(goblins.shouldRun(MapQuestStatus.Create("goblins", "camp")));
+                Assert.Equal(10, map.Config.GetConfig<Func<int>>("stores.reRollPrice")());
+                Assert.NotNull(map.GetMapQuestDefinition("devLoseQuest"));
+            });
+        }
+
+        // A quest script of its own, for the rules the shipped quests don't use: a clone, a limit from the
+        // config, a custom function, a reentry rule and a logic event.
         [Fact]
         public void QuestScriptBecomesADefinitionTheMapRuns()
         {

@@ -75,7 +75,7 @@ namespace Legends.Tests
             Assert.Null(ParseAbility(strikeFields.Replace("\"AnimationID\"", "\"Animation\"")));
         }
 
-        // Writes the text file under a fresh resources root, runs the loader and puts the root back.
+        // Writes a test's own text file under a fresh resources root, runs the loader and puts the root back.
         private static T WithResources<T>(string file, string text, Func<T> load)
         {
             var previousRoot = UnityEngine.Engine.ResourcesRoot;
@@ -114,46 +114,29 @@ namespace Legends.Tests
             });
         }
 
+        // The shipped heroes: gerald2 inherits from gerald1, which is read after it, and that from hero_base
+        // and unit_base.
         [Fact]
         public void UnitInheritsItsParentsDefinition()
         {
-            var units = LoadUnits(@"
-""Units""
-{
-    ""veteran""  { ""InheritsFrom"" ""captain""  ""stats"" { ""hp"" ""12"" } }
-    ""soldier""
-    {
-        ""Name""          ""Soldier""
-        ""stats""         { ""hp"" ""10""  ""atk"" ""3"" }
-        ""skills""        { ""1"" ""slash"" }
-        ""cinematicTags"" ""melee""
-    }
-    ""captain""
-    {
-        ""InheritsFrom""  ""soldier""
-        ""Name""          ""Captain""
-        ""stats""         { ""atk"" ""5"" }
-        ""cinematicTags"" ""melee | leader""
-    }
-}");
+            Metagame.Run(metagame =>
+            {
+                var gerald = UnityDefinitionsParser.instance.GetDefinition("gerald2");
+                Assert.Null(gerald.inheritsFrom);
+                Assert.Equal("Gerald", gerald.name);
+                Assert.Equal(30f, gerald.stats["health_max"]);
+                Assert.Equal(2f, gerald.stats["level"]);
+                Assert.Equal(3f, gerald.stats["walkSpeed"]);
+                Assert.Equal(new[] { "Legend" }, gerald.cinematicTags);
+                Assert.Equal("strike", gerald.defaultSkill);
 
-            var captain = units.GetDefinition("captain");
-            Assert.Null(captain.inheritsFrom);
-            Assert.Equal("Captain", captain.name);
-            Assert.Equal(10f, captain.stats["hp"]);
-            Assert.Equal(5f, captain.stats["atk"]);
-            Assert.Equal(new[] { "slash" }, captain.skills);
-            Assert.Equal(new[] { "melee", "leader" }, captain.cinematicTags);
-
-            var veteran = units.GetDefinition("veteran");
-            Assert.Equal("veteran", veteran.id);
-            Assert.Equal("Captain", veteran.name);
-            Assert.Equal(12f, veteran.stats["hp"]);
-            Assert.Equal(5f, veteran.stats["atk"]);
-
-            Assert.Equal(3f, units.GetDefinition("soldier").stats["atk"]);
+                Assert.Equal(20f, UnityDefinitionsParser.instance.GetDefinition("gerald1").stats["health_max"]);
+                Assert.Equal(1f, UnityDefinitionsParser.instance.GetDefinition("gerald1").stats["level"]);
+            });
         }
 
+        // The unit files of their own below and the ability and localization texts above and below check
+        // the parsers' rules and error paths, which the shipped data doesn't hold.
         [Fact]
         public void MalformedUnitDefinitions()
         {

@@ -15,21 +15,17 @@ namespace Legends.Tests
     {
         private const string ModeVariable = "LEGENDSKR_DEV_SERVICES_MODE";
 
-        // Starts the platform services as the engine does before the splash screen, in the given dev mode, on temp
-        // folders; afterwards the previous manager, mode, folders and slot cache are put back.
+        // Starts the platform services as the engine does before the splash screen, in the given dev mode, on the
+        // shipped flavour and a temp save folder; afterwards the previous manager, mode, folders and slot cache are put back.
         private static void WithPlatformStarted(string mode, Action<PlatformManager, string> body)
         {
             var instanceField = typeof(PlatformManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
             var previousInstance = instanceField.GetValue(null);
             var previousMode = Environment.GetEnvironmentVariable(ModeVariable);
-            var previousRoot = UnityEngine.Engine.ResourcesRoot;
             var previousData = UnityEngine.Engine.PersistentDataPath;
             var root = Path.Combine(Path.GetTempPath(), "legends-platform-" + Guid.NewGuid().ToString("N"));
             var data = Path.Combine(root, "data");
-            Directory.CreateDirectory(Path.Combine(root, "Resources"));
-            File.WriteAllText(Path.Combine(root, "Resources", "activeBuildFlavor.json"),
-                "{ // the store build\n \"id\": \"steam\", \"analytics\": { \"enabled\": false }, \"cloud\": { \"container\": \"slots\" }, \"drm\": { \"afp\": false } }");
-            UnityEngine.Engine.ResourcesRoot = Path.Combine(root, "Resources");
+            Directory.CreateDirectory(data);
             UnityEngine.Engine.PersistentDataPath = data;
             Environment.SetEnvironmentVariable(ModeVariable, mode);
             instanceField.SetValue(null, null);
@@ -43,7 +39,6 @@ namespace Legends.Tests
             {
                 instanceField.SetValue(null, previousInstance);
                 Environment.SetEnvironmentVariable(ModeVariable, previousMode);
-                UnityEngine.Engine.ResourcesRoot = previousRoot;
                 UnityEngine.Engine.PersistentDataPath = previousData;
                 Storage.InvalidateCache();
                 Directory.Delete(root, true);

@@ -15,50 +15,18 @@ namespace Legends.Tests
     [Collection("Engine resources")]
     public class Saves
     {
-        // The smallest data the metagame managers load, as Resources path -> text.
-        private static readonly (string path, string text)[] gameData =
-        {
-            ("Balance/HeroRoster/HeroRoster.json", "{ \"legends\": [], \"companions\": [] }"),
-            ("Balance/Upgrades/UpgradesConfig.json", "{ \"categories\": [] }"),
-            ("Balance/Achievements/AchievementsConfig.json", "{ \"achievements\": [] }"),
-            ("Balance/Adventures/AdventuresConfig.json", "{ // the tutorial is required\n \"adventures\": [ { \"id\": \"tutorial\", \"isTutorial\": true } ] }"),
-            ("Balance/Arena/ArenaDiversifiers.json", "{ }"),
-            ("Balance/Configs/Config.txt", "return { }"),
-        };
-
-        // Runs the body on a fresh game: Resources and persistentDataPath in a temp folder, no metagame loaded yet;
-        // afterwards the folders, the singletons, the slot cache and the active slot are put back.
+        // Runs the body on the game with the shipped data and a fresh save folder (Metagame.Run); afterwards the
+        // active slot is put back.
         private static void WithGame(Action<string> body)
         {
-            var previousRoot = UnityEngine.Engine.ResourcesRoot;
-            var previousData = UnityEngine.Engine.PersistentDataPath;
             var previousSlot = SaveGameManager.GetActiveSlot();
-            var root = Path.Combine(Path.GetTempPath(), "legends-saves-" + Guid.NewGuid().ToString("N"));
-            foreach (var (path, text) in gameData)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, "Resources", path)));
-                File.WriteAllText(Path.Combine(root, "Resources", path), text);
-            }
-            var data = Path.Combine(root, "data");
-            Directory.CreateDirectory(data);
-            UnityEngine.Engine.ResourcesRoot = Path.Combine(root, "Resources");
-            UnityEngine.Engine.PersistentDataPath = data;
-            Storage.InvalidateCache();
-            MetagameManager.instance = null;
-            UnityDefinitionsParser.instance = null;
             try
             {
-                body(data);
+                Metagame.Run(metagame => body(UnityEngine.Engine.PersistentDataPath));
             }
             finally
             {
-                MetagameManager.instance = null;
-                UnityDefinitionsParser.instance = null;
-                UnityEngine.Engine.ResourcesRoot = previousRoot;
-                UnityEngine.Engine.PersistentDataPath = previousData;
-                Storage.InvalidateCache();
                 SaveGameManager.SetActiveSlot(previousSlot);
-                Directory.Delete(root, true);
             }
         }
 
