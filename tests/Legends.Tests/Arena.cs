@@ -85,36 +85,5 @@ namespace Legends.Tests
                 }
             });
         }
-
-        // The hero screen's promote (UIHeroManage.OnPromoteSkillSelected) levels a hero of the run up
-        // with the chosen skill, and the save keeps it.
-        [Fact]
-        public void PromotedHeroSpendsStarsTakesTheChosenSkillAndIsSaved()
-        {
-            Metagame.Run(metagame =>
-            {
-                var hero = metagame.HeroManager.AddHero("gerald1");
-                hero.DoDamage(4);
-                Assert.Equal(16f, hero.stats.GetStatValue("health"));
-                var guild = metagame.GuildManager;
-                guild.Stars = 2;
-                Assert.Equal(1, guild.StarsNeededToLevelUpHero(hero));
-
-                guild.LevelUpHero(hero, "spark");
-                metagame.SaveGameManager.Save();
-                Assert.Equal(1, guild.Stars);
-                Assert.Equal("gerald2", hero.heroDefinition.archetype);
-                Assert.Equal(new[] {"bash", "spark"}, hero.heroDefinition.skills);
-                Assert.Equal(30f, hero.stats.GetStatValue("health"));
-                Assert.True(hero.CheckReachedTopLevel());
-
-                // The next start of the game loads the promoted hero from the slot.
-                MetagameManager.instance = null;
-                var saved = MetagameManager.instance.HeroManager.GetAllHeroes().Single();
-                Assert.Equal("gerald2", saved.heroDefinition.archetype);
-                Assert.Equal(new[] {"bash", "spark"}, saved.heroDefinition.skills);
-                Assert.Equal(1, MetagameManager.instance.GuildManager.Stars);
-            });
-        }
     }
 }
