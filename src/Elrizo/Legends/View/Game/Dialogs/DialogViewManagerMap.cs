@@ -138,10 +138,10 @@ namespace Elrizo.Legends.View.Game.Dialogs
         /// <summary>
         /// Rebuilds the book for the current node, in the shape of the in-game view: a description
         /// balloon with the node's icon and narrator opens the balloon stack, the event description
-        /// types the lines of the page shown so far, and below come either one button per response
-        /// or one button that goes on through the pages. A response that is not enabled answers
-        /// only when forced; while the dice of a challenge roll, the continue button waits hidden
-        /// until the dice spawner shows it with the result.
+        /// types the lines of the page shown so far, and below come either one button that goes on
+        /// through the pages or, under the last line, one button per response. A response that is
+        /// not enabled answers only when forced; while the dice of a challenge roll, the continue
+        /// button waits hidden until the dice spawner shows it with the result.
         /// </summary>
         public override void RefreshText()
         {
@@ -183,9 +183,16 @@ namespace Elrizo.Legends.View.Game.Dialogs
                 this.kRLTextConsoleSimulator.Init();
             }
 
-            if (info.responses.Count > 0)
+            // The responses come under the node's last line; before it, the button goes on through
+            // the pages.
+            if (info.responses.Count > 0 && this.pageIndex == this.linesPerPages.Count - 1
+                && this.lineIndex == this.linesPerPages[this.pageIndex].Length - 1)
             {
                 this.mustClearBallonsStack = true;
+                // A response leads to another node, whose text starts again on its first page.
+                this.linesPerPages.Clear();
+                this.pageIndex = 0;
+                this.lineIndex = 0;
                 for (int i = 0; i < info.responses.Count; i++)
                 {
                     DialogDisplayInfoResponse responseInfo = info.responses[i];
