@@ -2,14 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Dialogs;
 using Elrizo.Legends.Model.Metagame.Dialogs.Challenges;
 using Elrizo.Legends.Model.Metagame.Encounters;
 using Elrizo.Legends.Model.Metagame.Map.Quests.Lua;
 using Elrizo.Legends.Model.Metagame.Scripts;
+using Elrizo.Legends.Model.Metagame.Map;
+using Elrizo.Legends.Model.Metagame.Map.Quests;
+using Elrizo.Legends.View.Game.Dialogs;
+using Elrizo.Legends.View.Map;
+using Elrizo.Localization;
 using MoonSharp.Interpreter;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Path = System.IO.Path;
+using Kind = Elrizo.Legends.Model.Metagame.Dialogs.Challenges.DiceChallenge.DiceResult.DiceKind;
 
 namespace Legends.Tests
 {
@@ -166,6 +176,160 @@ return { dialogs:CreateDialog('camp', {
             challenge = thrown("sF");
             challenge.Calc();
             Assert.Equal("success", challenge.Result);
+        }
+
+        // The map scene's part that shows a quest's dialog: the map's windows, the map manager (its own start,
+        // which lays the board out of the asset bundles, is left out) with the party token and the input
+        // blocker, the dialog book and the dice table. The party stands on the shrine's node, as the map
+        // leaves it on reaching a node.
+        private static (NewMapManagerComponent map, DialogViewManagerMap book, DiceSpawner dice) ShrineScene(MetagameManager metagame)
+        {
+            foreach (var hero in new[] {"gerald1", "ranger1", "arcanemage1"})
+            {
+                metagame.HeroManager.AddHero(hero);
+            }
+            // The map as its save holds it once the quests are laid on its nodes.
+            ((MapManager)metagame.MapManager).Load(new MapManager.MapSave
+            {
+                questStatuses = new List<MapQuestStatus> { MapQuestStatus.Create("shrine", "altar") },
+                questsInAdventure = new List<string>(), questsInGame = new List<string>(), ephemeralQuests = new List<string>(),
+            });
+            metagame.MapManager.LastNodeVisited = "altar";
+
+            MapHud.HeroScreen();
+            MapHud.Build<FadeScreen>();
+            MapHud.Build<MapLogicComponentNew>(depth: 0);
+            var map = MapHud.Build<NewMapManagerComponent>(manager =>
+            {
+                manager.enabled = false;
+                manager.partyToken = MapHud.Child<PartyTokenComponent>(manager, 0);
+                manager.blockAllInputCanvas = new GameObject("BlockAllInputCanvas");
+                manager.blockAllInputCanvas.transform.SetParent(manager.transform);
+            }, 0);
+            var book = MapHud.Build<DialogViewManagerMap>(view =>
+            {
+                foreach (var button in new[] {view.responsePrefab, view.clickToContinuePrefab, view.clickToEndPrefab})
+                {
+                    MapHud.Add<DialogViewResponseButton>(button.transform);
+                }
+                // The event description is the book's typed text; the description balloon holds an icon and a text.
+                MapHud.Add<TextMeshProUGUI>(view.mapConfig.eventDescription.transform);
+                MapHud.Add<TweenTextConsoleSimulator>(view.mapConfig.eventDescription.transform);
+                MapHud.Child<Image>(view.descriptionBallon.transform);
+                MapHud.Child<TextMeshProUGUI>(view.descriptionBallon.transform);
+            });
+            // The dice table: a die is a cube whose six faces look out along its axes.
+            var dice = MapHud.Build<DiceSpawner>(spawner =>
+            {
+                var die = MapHud.Add<DiceController>(spawner.diceTemplate.transform);
+                die.body = MapHud.Add<Rigidbody>(die);
+                MapHud.Add<BoxCollider>(die).material = new PhysicMaterial();
+                var sides = new[] {Vector3.up, Vector3.down, Vector3.left, Vector3.right, Vector3.forward, Vector3.back};
+                die.faces = sides.Select(side =>
+                {
+                    var face = MapHud.Child<MeshFilter>(die);
+                    MapHud.Add<MeshRenderer>(face);
+                    face.transform.rotation = Quaternion.LookRotation(-side);
+                    face.mesh.vertices = new Vector3[4];
+                    face.mesh.uv = new Vector2[4];
+                    return face;
+                }).ToList();
+                var outline = MapHud.Child<MeshRenderer>(die);
+                outline.material = new Material(Shader.Find("Outline"));
+                die.outlinesRenderer = new List<MeshRenderer> { outline };
+                die.kindAsset.diceKindConfig = Enum.GetValues(typeof(DiceChallenge.DiceResult.DiceKind)).Cast<DiceChallenge.DiceResult.DiceKind>()
+                    .Select(kind => new DiceKindConfig
+                    {
+                        kind = kind,
+                        trueTextureSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero),
+                        falseTextureSprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero),
+                    }).ToList();
+                // The dice fall on the table, not on themselves.
+                die.ground = spawner.transform;
+            });
+            UnityEngine.Engine.RunFrames(1);
+            return (map, book, dice);
+        }
+
+        private static string Text(Component label) => label.GetComponent<TextMeshProUGUI>().text;
+
+        private static string[] Answers(DialogViewManagerMap book) =>
+            book.responses.Select(button => MapHud.Get<TextMeshProUGUI>(button, "description").text).ToArray();
+
+        // The shrine's quest opens its dialog on the map through its cinematic (cinematicMapHelper's
+        // ShowDialogInstance): the book shows the Spanish text and answers; walking on ends the dialog, and
+        // its end callback lets the cinematic finish and gives the map its input back.
+        [Fact]
+        public void MapDialogIsShownInTheBookAndAnsweredToItsEnd()
+        {
+            Metagame.Run(metagame =>
+            {
+                try
+                {
+                    LocalizationManager.instance.Load(LocalizationManager.LanguageCode.ES);
+                    var (map, book, _) = ShrineScene(metagame);
+                    var ended = false;
+                    map.RunCinematic(metagame.MapManager.LastQuestStatus.quest.cinematics["onReach"], () => ended = true);
+                    UnityEngine.Engine.RunFrames(30);
+                    Assert.True(book.IsWindowOpen());
+                    Assert.False(map.blockAllInputCanvas.activeSelf);
+                    Assert.Equal("Un viejo santuario se alza junto al camino.", Text(book.mapConfig.eventDescription.transform));
+                    Assert.Equal(new[] {"Rezar en el santuario.", "Seguir adelante."}, Answers(book));
+
+                    book.responses[1].Click();
+                    UnityEngine.Engine.RunFrames(30);
+                    Assert.True(ended);
+                    Assert.False(map.IsCinematicRunning);
+                    Assert.False(book.IsWindowOpen());
+                    Assert.True(map.blockAllInputCanvas.activeSelf);
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
+            });
+        }
+
+        // The shrine's prayer is a dice challenge: each hero throws a regular die with the shrine's three
+        // success faces, and the Arcane Mage's stats add a Doom die with two faces. The dice are thrown on the
+        // table and read from the face that lands up; with this seed one hero die and the Doom die succeed, so
+        // the Doom die dooms the only success, the prayer fails and the shrine stays silent.
+        [Fact]
+        public void DiceChallengeIsThrownWithTheHeroesDoomDice()
+        {
+            Metagame.Run(metagame =>
+            {
+                try
+                {
+                    var (map, book, _) = ShrineScene(metagame);
+                    UnityEngine.Random.InitState(5);
+                    map.RunCinematic(metagame.MapManager.LastQuestStatus.quest.cinematics["onReach"], () => { });
+                    UnityEngine.Engine.RunFrames(30);
+                    var pray = (DiceChallenge)metagame.DialogManager.CurrentDialog.info.responses[0].challenge;
+                    Assert.Equal(new[] {Kind.Hero, Kind.Hero, Kind.Hero, Kind.Doom}, pray.diceResults.Select(die => die.kind));
+                    Assert.Equal(new[] {3, 3, 3, 2}, pray.diceResults.Select(die => die.successFaces));
+                    // The answer is framed as one with Doom dice.
+                    Assert.Same(book.doomFrame, book.responses[0].whoPortrait.sprite);
+
+                    book.responses[0].Click();
+                    Assert.Equal("Throw the dice", Text(book.mapConfig.eventDescription.transform));
+                    // The book waits for the dice to settle before it goes on.
+                    Assert.False(book.responses.Single().gameObject.activeSelf);
+                    UnityEngine.Engine.RunFrames(1000);
+                    Assert.True(book.responses.Single().gameObject.activeSelf);
+                    Assert.Equal(1, pray.diceResults.Count(die => die.kind == Kind.Hero && die.success));
+                    Assert.True(pray.diceResults.Single(die => die.kind == Kind.Hero && die.success).doomed);
+                    Assert.True(pray.diceResults.Single(die => die.kind == Kind.Doom).success);
+                    Assert.Equal("failure", pray.Result);
+
+                    book.responses.Single().Click();
+                    Assert.Equal("The shrine stays silent.", Text(book.mapConfig.eventDescription.transform));
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
+            });
         }
     }
 }

@@ -34,20 +34,23 @@ namespace Legends.Tests
             }
         }
 
-        public static T Build<T>(Action<T> wire = null) where T : Component
+        // depth 0: a component whose references the test sets itself.
+        public static T Build<T>(Action<T> wire = null, int depth = 4) where T : Component
         {
             var root = new GameObject(typeof(T).Name, typeof(RectTransform));
             root.SetActive(false);
             built.Add(root);
-            var component = (T)Fill(root.AddComponent(typeof(T)), 4);
+            var component = (T)Fill(root.AddComponent(typeof(T)), depth);
             wire?.Invoke(component);
             root.SetActive(true);
             return component;
         }
 
-        public static T Child<T>(Component owner) where T : Component
+        public static T Child<T>(Component owner, int depth = 3) where T : Component
         {
-            return (T)Make(typeof(T), owner.transform, 3);
+            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+            go.transform.SetParent(owner.transform, false);
+            return (T)Fill(go.GetComponent(typeof(T)) ?? go.AddComponent(typeof(T)), depth);
         }
 
         public static List<T> Children<T>(Component owner, int count) where T : Component
@@ -156,6 +159,71 @@ namespace Legends.Tests
             return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
         }
 
+        // The map's windows that the hero and dialog screens' visibility rules name (the heroes bar, the
+        // inventory and the hero screen), with the event system, the window manager and the tooltip panel
+        // they use. The hero screen shows its hero in the room-style panel.
+        public static UIHeroManage HeroScreen()
+        {
+            // The default portraits that the mod folder holds for a hero without its own.
+            var portraits = System.IO.Path.Combine(ModManager.GetPortraitsPath(), "DEFAULT");
+            System.IO.Directory.CreateDirectory(portraits);
+            foreach (var kind in new[] {"BIG", "BANNER"})
+            {
+                System.IO.File.WriteAllBytes(System.IO.Path.Combine(portraits, "DEFAULT_" + kind + ".png"), new Texture2D(1, 1).EncodeToPNG());
+            }
+            Build<UnityEngine.EventSystems.EventSystem>(events => Add<InputModule>(events));
+            Build<UIManager>();
+            // The map's one tooltip panel: its content and the handler that shows and hides it.
+            Build<TooltipManager>(tooltips =>
+            {
+                var panel = tooltips.tooltipBase;
+                Object.DestroyImmediate(panel.tooltipContent.gameObject);
+                panel.tooltipContent = Add<TooltipContent>(panel);
+                Add<CanvasGroup>(panel.tooltipContent.rootContent.transform);
+            });
+            Build<MapHeroBarComponent>();
+            Build<Elrizo.Legends.View.Map.Screens.Inventory.UIInventoryPanel>();
+            return Build<UIHeroManage>(manage =>
+            {
+                // The hero panel's rows: health, armour, damage and speed; the default skill and the
+                // three levels of skills, three slots each; a shield per level.
+                var data = manage.heroData;
+                Set(data, "stats", Children<UIHeroManageStat>(data, 4));
+                // The chooser marks the skill to confirm on the slot's ConfirmMark.
+                var mark = Child<RectTransform>(Get<UIHeroManageSkill>(manage.skillChooser, "skillPrefab"));
+                mark.name = "ConfirmMark";
+                Set(data, "skillLevels", Enumerable.Range(0, 4).Select(_ => new UIMapHeroRoomHeroData.UIHeroRoomHeroDataSkillLevel
+                {
+                    variants = Children<UIHeroManageSkill>(data, 3),
+                    decos = Children<RectTransform>(data, 3),
+                }).ToList());
+                data.shieldsImagesCompanion = Enumerable.Range(0, 3).Select(_ => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero)).ToList();
+                data.shieldsImagesLegend = data.shieldsImagesCompanion.ToList();
+                Add<CanvasGroup>(manage);
+                // This screen shows its hero in the room-style panel, not in the older left and right panels.
+                Object.DestroyImmediate(manage.leftPanelData.gameObject);
+                Object.DestroyImmediate(manage.rightPanelData.gameObject);
+                Add<UIHeroPromoteButton>(manage.promoteButton);
+                Add<Coffee.UIEffects.UIShiny>(manage.promoteButton);
+                Add<Animator>(data);
+                Child<Coffee.UIEffects.UIShiny>(data.bigPortrait);
+                // Every skill slot reads its cost badge from the shared button asset.
+                var costs = ScriptableObject.CreateInstance<SkillButtonAsset>();
+                costs.buttonConfig = Enum.GetValues(typeof(ConfirmButtonCostType)).Cast<ConfirmButtonCostType>()
+                    .Select(cost => new SkillButtonCostConfig { cost = cost }).ToList();
+                var variantSlot = Get<UIHeroManageSkillVariant>(data, "skillVariantPrefab");
+                var chooserSlot = Get<UIHeroManageSkill>(manage.skillChooser, "skillPrefab");
+                foreach (var skill in manage.GetComponentsInChildren<UIHeroManageSkill>(true)
+                    .Concat(variantSlot.GetComponentsInChildren<UIHeroManageSkill>(true)).Append(chooserSlot))
+                {
+                    skill.skillButtonAsset = costs;
+                    // A slot's tooltip is made on the map's tooltip panel when it is first set up.
+                    Object.DestroyImmediate(skill.tooltip.gameObject);
+                    skill.tooltip = null;
+                }
+            });
+        }
+
         public static void Clear()
         {
             built.ForEach(Object.DestroyImmediate);
@@ -182,64 +250,7 @@ namespace Legends.Tests
                     var guild = metagame.GuildManager;
                     guild.Stars = 2;
 
-                    // The default portraits that the mod folder holds for a hero without its own.
-                    var portraits = System.IO.Path.Combine(ModManager.GetPortraitsPath(), "DEFAULT");
-                    System.IO.Directory.CreateDirectory(portraits);
-                    foreach (var kind in new[] {"BIG", "BANNER"})
-                    {
-                        System.IO.File.WriteAllBytes(System.IO.Path.Combine(portraits, "DEFAULT_" + kind + ".png"), new Texture2D(1, 1).EncodeToPNG());
-                    }
-                    MapHud.Build<UnityEngine.EventSystems.EventSystem>(events => MapHud.Add<MapHud.InputModule>(events));
-                    MapHud.Build<UIManager>();
-                    // The map's one tooltip panel: its content and the handler that shows and hides it.
-                    MapHud.Build<TooltipManager>(tooltips =>
-                    {
-                        var panel = tooltips.tooltipBase;
-                        Object.DestroyImmediate(panel.tooltipContent.gameObject);
-                        panel.tooltipContent = MapHud.Add<TooltipContent>(panel);
-                        MapHud.Add<CanvasGroup>(panel.tooltipContent.rootContent.transform);
-                    });
-                    MapHud.Build<MapHeroBarComponent>();
-                    MapHud.Build<Elrizo.Legends.View.Map.Screens.Inventory.UIInventoryPanel>();
-                    var screen = MapHud.Build<UIHeroManage>(manage =>
-                    {
-                        // The hero panel's rows: health, armour, damage and speed; the default skill and the
-                        // three levels of skills, three slots each; a shield per level.
-                        var data = manage.heroData;
-                        MapHud.Set(data, "stats", MapHud.Children<UIHeroManageStat>(data, 4));
-                        // The chooser marks the skill to confirm on the slot's ConfirmMark.
-                        var mark = MapHud.Child<RectTransform>(MapHud.Get<UIHeroManageSkill>(manage.skillChooser, "skillPrefab"));
-                        mark.name = "ConfirmMark";
-                        MapHud.Set(data, "skillLevels", Enumerable.Range(0, 4).Select(_ => new UIMapHeroRoomHeroData.UIHeroRoomHeroDataSkillLevel
-                        {
-                            variants = MapHud.Children<UIHeroManageSkill>(data, 3),
-                            decos = MapHud.Children<RectTransform>(data, 3),
-                        }).ToList());
-                        data.shieldsImagesCompanion = Enumerable.Range(0, 3).Select(_ => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero)).ToList();
-                        data.shieldsImagesLegend = data.shieldsImagesCompanion.ToList();
-                        MapHud.Add<CanvasGroup>(manage);
-                        // This screen shows its hero in the room-style panel, not in the older left and right panels.
-                        Object.DestroyImmediate(manage.leftPanelData.gameObject);
-                        Object.DestroyImmediate(manage.rightPanelData.gameObject);
-                        MapHud.Add<UIHeroPromoteButton>(manage.promoteButton);
-                        MapHud.Add<Coffee.UIEffects.UIShiny>(manage.promoteButton);
-                        MapHud.Add<Animator>(data);
-                        MapHud.Child<Coffee.UIEffects.UIShiny>(data.bigPortrait);
-                        // Every skill slot reads its cost badge from the shared button asset.
-                        var costs = ScriptableObject.CreateInstance<SkillButtonAsset>();
-                        costs.buttonConfig = Enum.GetValues(typeof(ConfirmButtonCostType)).Cast<ConfirmButtonCostType>()
-                            .Select(cost => new SkillButtonCostConfig { cost = cost }).ToList();
-                        var variantSlot = MapHud.Get<UIHeroManageSkillVariant>(data, "skillVariantPrefab");
-                        var chooserSlot = MapHud.Get<UIHeroManageSkill>(manage.skillChooser, "skillPrefab");
-                        foreach (var skill in manage.GetComponentsInChildren<UIHeroManageSkill>(true)
-                            .Concat(variantSlot.GetComponentsInChildren<UIHeroManageSkill>(true)).Append(chooserSlot))
-                        {
-                            skill.skillButtonAsset = costs;
-                            // A slot's tooltip is made on the map's tooltip panel when it is first set up.
-                            Object.DestroyImmediate(skill.tooltip.gameObject);
-                            skill.tooltip = null;
-                        }
-                    });
+                    var screen = MapHud.HeroScreen();
                     UnityEngine.Engine.RunFrames(1);
                     screen.SetupHeroData(hero, null);
                     screen.OpenWindow();

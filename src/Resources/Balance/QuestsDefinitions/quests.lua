@@ -41,7 +41,9 @@ local shrineDialog = dialogs:CreateDialog('shrine', {
       children = {
         { type = DialogType.Custom, subtype = 'diceChallenge', id = 'pray',
           text = function() return __D(2, 'Pray at the shrine.') end,
-          challenge = { requirements = function(matches) return true end },
+          -- Success faces of a regular, a Glorious and a Doom die; the heroes' stats give how many.
+          challenge = { requirements = function(matches) return true end,
+                        regularSides = 3, gloriousSides = 5, doomSides = 2 },
           children = {
             { type = DialogType.Dialog, id = 'answered',
               condition = function(d) return d.challenge.Result == 'success' end,
