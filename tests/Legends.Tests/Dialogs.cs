@@ -216,6 +216,9 @@ return { dialogs:CreateDialog('camp', {
                 MapHud.Add<TextMeshProUGUI>(view.mapConfig.eventDescription.transform);
                 MapHud.Add<TweenTextConsoleSimulator>(view.mapConfig.eventDescription.transform);
                 MapHud.Child<Image>(view.descriptionBallon.transform);
+                var potion = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+                potion.name = "potion";
+                view.itemIconsDB.sprites.Add(potion);
                 MapHud.Child<TextMeshProUGUI>(view.descriptionBallon.transform);
             });
             // The dice table: a die is a cube whose six faces look out along its axes.
@@ -274,6 +277,10 @@ return { dialogs:CreateDialog('camp', {
                     Assert.True(book.IsWindowOpen());
                     Assert.False(map.blockAllInputCanvas.activeSelf);
                     Assert.Equal("Un viejo santuario se alza junto al camino.", Text(book.mapConfig.eventDescription.transform));
+                    // The description balloon holds the node's narrator and the icon it names.
+                    var balloon = book.mapConfig.ballons.Single();
+                    Assert.Equal("Aún arden velas ante él.", balloon.GetComponentInChildren<TextMeshProUGUI>().text);
+                    Assert.Equal("potion", balloon.GetComponentInChildren<Image>().sprite.name);
                     Assert.Equal(new[] {"Rezar en el santuario.", "Seguir adelante."}, Answers(book));
 
                     book.responses[1].Click();

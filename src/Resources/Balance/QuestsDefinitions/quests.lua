@@ -38,6 +38,8 @@ helper:AddQuest(merchant)
 local shrineDialog = dialogs:CreateDialog('shrine', {
     { type = DialogType.Dialog, id = 'intro',
       text = function() return __D(1, 'An old shrine stands by the road.') end,
+      narrator = function() return __D(6, 'Candles still burn before it.') end,
+      icon = function() return 'potion' end,
       children = {
         { type = DialogType.Custom, subtype = 'diceChallenge', id = 'pray',
           text = function() return __D(2, 'Pray at the shrine.') end,
