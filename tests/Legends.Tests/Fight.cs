@@ -8,6 +8,7 @@ using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.Activities;
 using Elrizo.Legends.Model.Metagame;
+using Elrizo.Legends.Model.Metagame.Encounters;
 using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Localization;
@@ -152,6 +153,123 @@ namespace Legends.Tests
                     Strike(second, gerald);
                 }
                 Assert.Equal(UnitGroup.BadSide, FightEnd(stage));
+            });
+        }
+
+        // The goblin camp's fight on the shipped data: the goblin's turn is played by the game's AI. The stage's
+        // driver waits for the turn controller to see the board settle, the unit controller hands the AI unit's
+        // turn to AIExperiment, which scores the goblin's strike on Gerald beside it and plays it; with no action
+        // left the goblin's turn ends and Gerald's begins.
+        [Fact]
+        public void GoblinsTurnIsPlayedByTheGameAI()
+        {
+            WithFight((stage, spawn) =>
+            {
+                try
+                {
+                    MetagameManager.instance.EncounterManager.LoadEncounterLogic("goblin_camp");
+                    var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
+                    var goblin = spawn("goblin", UnitGroup.BadSide, 2);
+                    goblin.isAI = true;
+                    // Each view knows its unit, as the unit view manager binds them.
+                    gerald.unitView.SetUnit(gerald);
+                    goblin.unitView.SetUnit(goblin);
+                    // The fight scene's parts that play a turn: the touch input and the power bars that an
+                    // action switches off, the influence map the AI reads, the unit controller that hands an
+                    // AI unit's turn to the AI, and the stage's driver.
+                    MapHud.Build<Lean.Touch.LeanTouch>(depth: 0);
+                    MapHud.Build<PowerBarsVisibility>();
+                    MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();
+                    MapHud.Build<Elrizo.Legends.Controller.Game.UnitController>();
+                    MapHud.Build<Elrizo.Legends.Controller.Game.StageControllerComponent>();
+                    Unit ended = null;
+                    Action<FightEndTurn> listener = e => ended = stage.initiative.ActiveUnit;
+                    Events.instance.AddListener(listener);
+                    stage.StartFight();
+                    if (stage.initiative.ActiveUnit == gerald)
+                    {
+                        EndTurn(stage);
+                    }
+                    Assert.Same(goblin, stage.initiative.ActiveUnit);
+
+                    for (var i = 0; i < 300 && ended == null; i++)
+                    {
+                        UnityEngine.Engine.RunFrames(1);
+                    }
+                    Events.instance.RemoveListener(listener);
+                    Assert.Equal(17f, gerald.stats.GetStatValue(Unit.HEALTH));
+                    Assert.Equal(0f, goblin.stats.GetStatValue(Unit.ACTIONSAVAILABLE));
+                    Assert.Same(goblin, ended);
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
+            });
+        }
+
+        // The goblin camp's encounter script adds its OnStart cinematic through cinematicHelper. The fight
+        // scene's cinematic manager runs it as the level runs an encounter's cinematic: the camera frames all
+        // the units, a second passes, the cinematic exits and hands the camera and the HUD back.
+        [Fact]
+        public void EncounterCinematicRunsToItsEnd()
+        {
+            WithFight((stage, spawn) =>
+            {
+                try
+                {
+                    MetagameManager.instance.EncounterManager.LoadEncounterLogic("goblin_camp");
+                    var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
+                    var goblin = spawn("goblin", UnitGroup.BadSide, 3);
+                    // The fight scene's parts that a cinematic uses: the level (its own start, which builds
+                    // the rooms out of the asset bundles, is left out), the camera, the HUD bars and the
+                    // initiative bar that the cinematic waits for.
+                    MapHud.Build<LevelManager>(level =>
+                    {
+                        level.enabled = false;
+                        level.runCinematics = true;
+                    }, 0);
+                    MapHud.Build<FadeScreen>();
+                    MapHud.Build<PowerBarsVisibility>();
+                    MapHud.Build<Elrizo.Legends.Controller.Game.UnitController>();
+                    MapHud.Build<InitiativeBar>(initiative =>
+                    {
+                        initiative.name = "Initiative";
+                        MapHud.Child<RectTransform>(initiative).name = "InitiativeLockBar";
+                    });
+                    // The main camera carries the gameplay and the cinematic camera beside the camera base.
+                    var camera = MapHud.Build<CameraBase>(cameraBase =>
+                    {
+                        cameraBase.gameObject.tag = "MainCamera";
+                        MapHud.Add<Camera>(cameraBase, 0);
+                        // The gameplay camera's own framing, which follows the targeting view, is left out.
+                        var gameplay = MapHud.Add<GameplayCamera>(cameraBase, 0);
+                        gameplay.cameraBase = cameraBase;
+                        gameplay.enabled = false;
+                        MapHud.Add<CinematicCamera>(cameraBase, 0).cameraBase = cameraBase;
+                    }, 0);
+                    var cinematics = MapHud.Build<CinematicManagerComponent>(manager =>
+                        MapHud.Child<RectTransform>(manager.skipCinematicButton.transform).name = "BkgImage");
+                    UnityEngine.Engine.RunFrames(1);
+
+                    var onStart = MetagameManager.instance.EncounterManager.EncounterLogic.GetCinematic(EncounterLogic.ON_START);
+                    var level = LevelManager.Instance;
+                    level.StartCoroutine(level.RunCinematicCoroutine(onStart));
+                    UnityEngine.Engine.RunFrames(10);
+                    Assert.True(cinematics.isCinematicRunning);
+                    Assert.True(camera.cinematicCamera.CameraAdjust);
+                    Assert.False(camera.gameplayCamera.CameraAdjust);
+                    Assert.Equal(new[] {gerald.unitView, goblin.unitView}, MapHud.Get<List<UnitViewComponent>>(camera.cinematicCamera, "cinematicUnits"));
+                    UnityEngine.Engine.RunFrames(120);
+                    Assert.False(cinematics.isCinematicRunning);
+                    Assert.Equal(EncounterLogic.ON_START, cinematics.lastCinematicName);
+                    Assert.False(camera.cinematicCamera.CameraAdjust);
+                    Assert.True(camera.gameplayCamera.CameraAdjust);
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
             });
         }
     }

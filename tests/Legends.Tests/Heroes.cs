@@ -59,9 +59,9 @@ namespace Legends.Tests
         }
 
         // A component that the prefab holds on the same object as another.
-        public static T Add<T>(Component beside) where T : Component
+        public static T Add<T>(Component beside, int depth = 3) where T : Component
         {
-            return (T)Fill(beside.gameObject.AddComponent(typeof(T)), 3);
+            return (T)Fill(beside.gameObject.AddComponent(typeof(T)), depth);
         }
 
         // A serialized field that the component keeps private, set as the scene's prefab sets it.
@@ -83,7 +83,7 @@ namespace Legends.Tests
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     // A field hidden from the inspector is set at run time, not by the prefab.
-                    var serialized = (field.IsPublic ? !field.IsNotSerialized : field.IsDefined(typeof(SerializeField)))
+                    var serialized = (field.IsPublic ? !field.IsDefined(typeof(NonSerializedAttribute)) : field.IsDefined(typeof(SerializeField)))
                         && !field.IsDefined(typeof(HideInInspector));
                     var current = field.GetValue(target);
                     if (!serialized || field.IsInitOnly || current != null && !(current is Object unityObject && unityObject == null))
@@ -120,7 +120,7 @@ namespace Legends.Tests
                 }
                 return array;
             }
-            if (type.IsClass && type.IsSerializable && !typeof(Object).IsAssignableFrom(type) && type != typeof(string)
+            if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type) && type != typeof(string)
                 && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 var instance = Activator.CreateInstance(type);
