@@ -4,6 +4,7 @@ using DarkTonic.MasterAudio;
 using DG.Tweening;
 using Elrizo.Legends;
 using Elrizo.Legends.Model.Metagame;
+using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
 using Elrizo.Legends.View;
@@ -1082,6 +1083,8 @@ public class UIOptions : MonoBehaviour, IUIWindow
         // set above.
         System.Enum.TryParse(selectedLanguage, out languageCode);
 
+        // Saved, so the next start loads the language chosen.
+        UserSettings.Language = languageCode;
         LocalizationManager.instance.Load(languageCode);
 
         // Without a fade screen, the reload waits only one frame instead of one second.
