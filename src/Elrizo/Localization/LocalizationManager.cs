@@ -104,9 +104,15 @@ namespace Elrizo.Localization
             
             // OutputErrorInResult places format errors inside the returned text instead of
             // throwing.
-            abilityTextsFormatter = new SmartFormatter(new SmartSettings { Formatter = { ErrorAction = FormatErrorAction.OutputErrorInResult }, Parser = { ErrorAction = ParseErrorAction.OutputErrorInResult } });
-            abilityTextsFormatter.AddExtensions(new AbilitiesIFormatter());
+            var abilityTextsSettings = new SmartSettings { Formatter = { ErrorAction = FormatErrorAction.OutputErrorInResult }, Parser = { ErrorAction = ParseErrorAction.OutputErrorInResult } };
+            // '#' is a selector character for the "{icon#name}" placeholders; the parser reads it
+            // when the formatter is built.
+            abilityTextsSettings.Parser.AddCustomSelectorChars(new[] { '#' });
+            abilityTextsFormatter = new SmartFormatter(abilityTextsSettings);
+            // Sources are asked in the order added, and AbilitiesIFormatter takes every selector of
+            // a skill or modifier, so the icons go first.
             abilityTextsFormatter.AddExtensions(new EmbeddedIconFormatter());
+            abilityTextsFormatter.AddExtensions(new AbilitiesIFormatter());
             abilityTextsFormatter.AddExtensions(new DefaultFormatter());
             
             defaultFormatter = new SmartFormatter();
