@@ -1,5 +1,6 @@
 using DG.Tweening;
 using Elrizo.AssetBundles;
+using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Heroes;
 using Elrizo.Legends.Tutorial;
 using Elrizo.Legends.View.Map;
@@ -41,11 +42,6 @@ public class MapHeroBarPortraitComponent : MonoBehaviour
     private Vector2 arrowRestPosition;
     private Tween arrowTween;
     private Tween flashTween;
-
-    /// <summary>
-    /// The orbs tutorial is shown once per session.
-    /// </summary>
-    private static bool mapTutorialShown;
 
     public Hero Hero => hero;
 
@@ -248,13 +244,16 @@ public class MapHeroBarPortraitComponent : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The orbs tutorial is shown only in the tutorial run, until the tutorial is completed.
+    /// </summary>
     public void ShowMapTutorial()
     {
-        if (mapTutorialShown || portraitContent == null)
+        var adventureManager = MetagameManager.instance.Player.AdventureManager;
+        if (!adventureManager.IsCurrentRunTutorial() || !adventureManager.NeedsToPlayTutorial() || portraitContent == null)
         {
             return;
         }
-        mapTutorialShown = true;
         GameObject obj = AssetBundleManager.LoadAsset<GameObject>("scenario", "TutorialHighlightMap");
         Instantiate(obj).GetComponent<TutorialGuidedMap>().ShowOrbsBar(portraitContent);
     }
