@@ -1,13 +1,16 @@
 using System.Collections.Generic;
+using Elrizo.Legends.SRDebuggerOptions;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
 /// The developer panel: a button that opens it and, inside, one tab per debug script, each with
 /// a grid of buttons and custom views. There is one panel for the whole run, made on first use
-/// and kept across scenes; scripts add their tabs when their scene starts and remove them when
-/// it goes. The panel also hosts coroutines that must outlive a scene. Its button shows only in
-/// builds with the debug panel enabled; the panel starts closed.
+/// and kept across scenes; scripts add their tabs when their scene starts, and when a scene goes
+/// its tabs go with it and MAIN starts again without its buttons. The panel also hosts coroutines
+/// that must outlive a scene. Its button shows only in builds with the debug panel enabled; the
+/// panel starts closed.
 /// </summary>
 public class DebugPanelController : MonoBehaviour
 {
@@ -44,6 +47,26 @@ public class DebugPanelController : MonoBehaviour
         content.transform.SetParent(transform, false);
         content.SetActive(false);
 
+        defaultTab = AddTab("MAIN");
+        SceneManager.sceneUnloaded += OnSceneUnloaded;
+
+        // The debugger's build and game rows (read by the user reports) and the default option
+        // container's options.
+        SRDebuggerInfoAdder.Setup();
+        if (!SROptions.Current.DefaultContainer.registeredInSROptions)
+        {
+            SRDebug.Instance.AddOptionContainer(SROptions.Current.DefaultContainer);
+            SROptions.Current.DefaultContainer.registeredInSROptions = true;
+        }
+    }
+
+    private void OnSceneUnloaded(Scene scene)
+    {
+        foreach (DebugPanelTab tab in tabs)
+        {
+            Destroy(tab.gameObject);
+        }
+        tabs.Clear();
         defaultTab = AddTab("MAIN");
     }
 
@@ -110,5 +133,6 @@ public class DebugPanelController : MonoBehaviour
         {
             panel = null;
         }
+        SceneManager.sceneUnloaded -= OnSceneUnloaded;
     }
 }

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The debug panel's list picker: a list of texts and the index of the chosen one, -1 while
-/// nothing is chosen. Setting new options clears the choice. Choosing an entry calls
-/// onSelectItem with its index.
+/// The debug panel's list picker: a list of texts and the index of the chosen one, the first
+/// until another is chosen and -1 while there are no options, so callers can read
+/// options[value]. New options keep the choice, moved onto the last entry when the list is
+/// shorter. Choosing an entry calls onSelectItem with its index.
 /// </summary>
 public class DebugPanelDropdown : MonoBehaviour
 {
@@ -20,7 +21,7 @@ public class DebugPanelDropdown : MonoBehaviour
         set
         {
             optionList = value ?? new List<string>();
-            this.value = -1;
+            this.value = Math.Min(Math.Max(this.value, 0), optionList.Count - 1);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for SRDebugger: the debug panel's visibility, the system information report and the console log it collects.
+// Stand-in for SRDebugger: the debug panel's visibility and option containers, the system information report and the console log it collects.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -18,6 +18,9 @@ namespace SRDebugger
 
     public sealed class DebugService
     {
+        // Objects whose options the panel's options tab lists.
+        readonly List<object> optionContainers = new List<object>();
+
         public bool IsDebugPanelVisible { get; private set; }
 
         public event VisibilityChangedDelegate PanelVisibilityChanged;
@@ -34,6 +37,11 @@ namespace SRDebugger
             if (!IsDebugPanelVisible) return;
             IsDebugPanelVisible = false;
             PanelVisibilityChanged?.Invoke(false);
+        }
+
+        public void AddOptionContainer(object container)
+        {
+            if (!optionContainers.Contains(container)) optionContainers.Add(container);
         }
 
         public void AddSystemInfo(InfoEntry entry, string category = "Default")
