@@ -182,7 +182,7 @@ return { dialogs:CreateDialog('camp', {
         // which lays the board out of the asset bundles, is left out) with the party token and the input
         // blocker, the dialog book and the dice table. The party stands on the shrine's node, as the map
         // leaves it on reaching a node.
-        private static (NewMapManagerComponent map, DialogViewManagerMap book, DiceSpawner dice) ShrineScene(MetagameManager metagame)
+        private static (NewMapManagerComponent map, DialogViewManagerMap book) ShrineScene(MetagameManager metagame)
         {
             foreach (var hero in new[] {"gerald1", "ranger1", "arcanemage1"})
             {
@@ -216,13 +216,14 @@ return { dialogs:CreateDialog('camp', {
                 MapHud.Add<TextMeshProUGUI>(view.mapConfig.eventDescription.transform);
                 MapHud.Add<TweenTextConsoleSimulator>(view.mapConfig.eventDescription.transform);
                 MapHud.Child<Image>(view.descriptionBallon.transform);
+                MapHud.Child<TextMeshProUGUI>(view.descriptionBallon.transform);
+                // The item icons hold the potion's.
                 var potion = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
                 potion.name = "potion";
                 view.itemIconsDB.sprites.Add(potion);
-                MapHud.Child<TextMeshProUGUI>(view.descriptionBallon.transform);
             });
             // The dice table: a die is a cube whose six faces look out along its axes.
-            var dice = MapHud.Build<DiceSpawner>(spawner =>
+            MapHud.Build<DiceSpawner>(spawner =>
             {
                 var die = MapHud.Add<DiceController>(spawner.diceTemplate.transform);
                 die.body = MapHud.Add<Rigidbody>(die);
@@ -251,7 +252,7 @@ return { dialogs:CreateDialog('camp', {
                 die.ground = spawner.transform;
             });
             UnityEngine.Engine.RunFrames(1);
-            return (map, book, dice);
+            return (map, book);
         }
 
         private static string Text(Component label) => label.GetComponent<TextMeshProUGUI>().text;
@@ -270,7 +271,7 @@ return { dialogs:CreateDialog('camp', {
                 try
                 {
                     LocalizationManager.instance.Load(LocalizationManager.LanguageCode.ES);
-                    var (map, book, _) = ShrineScene(metagame);
+                    var (map, book) = ShrineScene(metagame);
                     var ended = false;
                     map.RunCinematic(metagame.MapManager.LastQuestStatus.quest.cinematics["onReach"], () => ended = true);
                     UnityEngine.Engine.RunFrames(30);
@@ -308,7 +309,7 @@ return { dialogs:CreateDialog('camp', {
             {
                 try
                 {
-                    var (map, book, _) = ShrineScene(metagame);
+                    var (map, book) = ShrineScene(metagame);
                     UnityEngine.Random.InitState(5);
                     map.RunCinematic(metagame.MapManager.LastQuestStatus.quest.cinematics["onReach"], () => { });
                     UnityEngine.Engine.RunFrames(30);
