@@ -208,6 +208,40 @@ namespace Legends.Tests
             });
         }
 
+        // The fight scene's parts that a cinematic uses: the level (its own start, which builds the rooms out
+        // of the asset bundles, is left out), the camera, the HUD bars and the initiative bar that the
+        // cinematic waits for.
+        private static (CameraBase, CinematicManagerComponent) BuildCinematicScene()
+        {
+            MapHud.Build<LevelManager>(level =>
+            {
+                level.enabled = false;
+                level.runCinematics = true;
+            }, 0);
+            MapHud.Build<FadeScreen>();
+            MapHud.Build<PowerBarsVisibility>();
+            MapHud.Build<Elrizo.Legends.Controller.Game.UnitController>();
+            MapHud.Build<InitiativeBar>(initiative =>
+            {
+                initiative.name = "Initiative";
+                MapHud.Child<RectTransform>(initiative).name = "InitiativeLockBar";
+            });
+            // The main camera carries the gameplay and the cinematic camera beside the camera base.
+            var camera = MapHud.Build<CameraBase>(cameraBase =>
+            {
+                cameraBase.gameObject.tag = "MainCamera";
+                MapHud.Add<Camera>(cameraBase, 0);
+                // The gameplay camera's own framing, which follows the targeting view, is left out.
+                var gameplay = MapHud.Add<GameplayCamera>(cameraBase, 0);
+                gameplay.cameraBase = cameraBase;
+                gameplay.enabled = false;
+                MapHud.Add<CinematicCamera>(cameraBase, 0).cameraBase = cameraBase;
+            }, 0);
+            var cinematics = MapHud.Build<CinematicManagerComponent>(manager =>
+                MapHud.Child<RectTransform>(manager.skipCinematicButton.transform).name = "BkgImage");
+            return (camera, cinematics);
+        }
+
         // The goblin camp's encounter script adds its OnStart cinematic through cinematicHelper. The fight
         // scene's cinematic manager runs it as the level runs an encounter's cinematic: the camera frames all
         // the units, a second passes, the cinematic exits and hands the camera and the HUD back.
@@ -221,35 +255,7 @@ namespace Legends.Tests
                     MetagameManager.instance.EncounterManager.LoadEncounterLogic("goblin_camp");
                     var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
                     var goblin = spawn("goblin", UnitGroup.BadSide, 3);
-                    // The fight scene's parts that a cinematic uses: the level (its own start, which builds
-                    // the rooms out of the asset bundles, is left out), the camera, the HUD bars and the
-                    // initiative bar that the cinematic waits for.
-                    MapHud.Build<LevelManager>(level =>
-                    {
-                        level.enabled = false;
-                        level.runCinematics = true;
-                    }, 0);
-                    MapHud.Build<FadeScreen>();
-                    MapHud.Build<PowerBarsVisibility>();
-                    MapHud.Build<Elrizo.Legends.Controller.Game.UnitController>();
-                    MapHud.Build<InitiativeBar>(initiative =>
-                    {
-                        initiative.name = "Initiative";
-                        MapHud.Child<RectTransform>(initiative).name = "InitiativeLockBar";
-                    });
-                    // The main camera carries the gameplay and the cinematic camera beside the camera base.
-                    var camera = MapHud.Build<CameraBase>(cameraBase =>
-                    {
-                        cameraBase.gameObject.tag = "MainCamera";
-                        MapHud.Add<Camera>(cameraBase, 0);
-                        // The gameplay camera's own framing, which follows the targeting view, is left out.
-                        var gameplay = MapHud.Add<GameplayCamera>(cameraBase, 0);
-                        gameplay.cameraBase = cameraBase;
-                        gameplay.enabled = false;
-                        MapHud.Add<CinematicCamera>(cameraBase, 0).cameraBase = cameraBase;
-                    }, 0);
-                    var cinematics = MapHud.Build<CinematicManagerComponent>(manager =>
-                        MapHud.Child<RectTransform>(manager.skipCinematicButton.transform).name = "BkgImage");
+                    var (camera, cinematics) = BuildCinematicScene();
                     UnityEngine.Engine.RunFrames(1);
 
                     var onStart = MetagameManager.instance.EncounterManager.EncounterLogic.GetCinematic(EncounterLogic.ON_START);
@@ -265,6 +271,65 @@ namespace Legends.Tests
                     Assert.Equal(EncounterLogic.ON_START, cinematics.lastCinematicName);
                     Assert.False(camera.cinematicCamera.CameraAdjust);
                     Assert.True(camera.gameplayCamera.CameraAdjust);
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
+            });
+        }
+
+        // The goblin camp's cinematic at the end of the second turn hides the in-game HUD and leaves it hidden
+        // for a turn. The stage's own end-turn step (as the end-turn button starts it) still starts the next
+        // turn once the cinematic is over, and the level has counted the turn number up for it.
+        [Fact]
+        public void TurnAfterAnEndTurnCinematicThatHidesTheHudStarts()
+        {
+            WithFight((stage, spawn) =>
+            {
+                try
+                {
+                    var encounter = MetagameManager.instance.EncounterManager;
+                    encounter.LoadEncounterLogic("goblin_camp");
+                    // As the level writes it when it loads the encounter's logic.
+                    encounter.EncounterLogic.encounterContext.SetInt("turnNumber", 1);
+                    var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
+                    var goblin = spawn("goblin", UnitGroup.BadSide, 3);
+                    gerald.unitView.SetUnit(gerald);
+                    goblin.unitView.SetUnit(goblin);
+                    var (camera, cinematics) = BuildCinematicScene();
+                    // The stage's driver, and the influence map that the unit controller rebuilds for a new turn.
+                    MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();
+                    MapHud.Build<Elrizo.Legends.Controller.Game.StageControllerComponent>();
+                    // The initiative bar's portraits, as it makes them from its prefab when a unit's view is added.
+                    var bar = UnityEngine.Object.FindObjectOfType<InitiativeBar>();
+                    foreach (var unit in new[] {gerald, goblin})
+                    {
+                        // Its refresh of the bars from the unit's stats is left out.
+                        var portrait = MapHud.Child<PortraitInitiative>(bar, 0);
+                        portrait.enabled = false;
+                        portrait.unit = unit.unitView;
+                        var content = MapHud.Child<RectTransform>(portrait);
+                        content.name = "Content";
+                        MapHud.Child<UnityEngine.UI.Image>(content).name = "FrameBackground";
+                        bar.portraits.Add(portrait);
+                    }
+                    UnityEngine.Engine.RunFrames(1);
+                    stage.StartFight();
+
+                    for (var turn = 1; turn <= 2; turn++)
+                    {
+                        var ending = stage.initiative.ActiveUnit;
+                        stage.EndTurnByUser();
+                        UnityEngine.Engine.RunFrames(240);
+                        Assert.NotSame(ending, stage.initiative.ActiveUnit);
+                        // The next unit's turn has started: its actions are back.
+                        Assert.Equal(1f, stage.initiative.ActiveUnit.stats.GetStatValue(Unit.ACTIONSAVAILABLE));
+                    }
+                    Assert.False(cinematics.isCinematicRunning);
+                    Assert.False(PowerBarsVisibility.Instance.isActive);
+                    Assert.False(PowerBarsVisibility.Instance.IsDoingStuff);
+                    Assert.Equal(2, encounter.EncounterLogic.encounterContext.GetInt("turnNumber"));
                 }
                 finally
                 {

@@ -7,10 +7,13 @@ logic:AddCinematic('OnStart', cinematicHelper:Cinematic({
     cinematicHelper:ExitCinematic(),
 }))
 
--- At the end of the second turn the HUD stays hidden for a moment, then comes back.
+-- At the end of the second turn the HUD is hidden for a turn; it comes back at the end of the third.
 logic:AddCinematic('OnEndTurn2', cinematicHelper:Cinematic({
     cinematicHelper:SetIngameHudVisibility(false),
     cinematicHelper:Sleep(1),
+}))
+
+logic:AddCinematic('OnEndTurn3', cinematicHelper:Cinematic({
     cinematicHelper:SetIngameHudVisibility(true),
 }))
 
