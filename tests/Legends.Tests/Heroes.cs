@@ -291,7 +291,7 @@ namespace Legends.Tests
             });
         }
 
-        // The hub's brief starts a new adventure through FullMetagameSessionData.AdventureStartNew: the
+        // The hub starts, and its brief starts a new adventure through FullMetagameSessionData.AdventureStartNew: the
         // tutorial starts with Gerald alone, as its brief shows; an adventure after it starts with the roster's
         // party, as its brief shows.
         [Fact]
@@ -303,7 +303,15 @@ namespace Legends.Tests
                 {
                     MapHud.Build<FadeScreen>();
                     MapHud.Build<Elrizo.Legends.View.Achievements.AchievementNotificationTicker>();
+                    // A player who has seen the roster's unlocks comes to the hub, whose start counts the
+                    // unlocked heroes into their achievement.
+                    foreach (var hero in metagame.Player.HeroRosterManager.Party)
+                    {
+                        metagame.Player.HeroRosterManager.SetSeenHeroUnlocked(hero);
+                    }
                     var session = MapHud.Build<FullMetagameSessionData>();
+                    UnityEngine.Engine.RunFrames(2);
+                    Assert.True(metagame.Player.AchievementManager.IsCompleted("many_heroes_unlocked"));
 
                     session.AdventureStartNew("tutorial");
                     Assert.True(metagame.SaveGameManager.HasRunInProgress());
