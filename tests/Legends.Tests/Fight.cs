@@ -22,7 +22,7 @@ namespace Legends.Tests
     public class Fight
     {
         // The fight scene's part before Stage.StartFight: the encounter's random source, the board,
-        // the scene's obstacle keeper, and each unit on its hex with a view, as the encounter's spawn does.
+        // the scene's obstacle keeper, and each unit on its hex with a view bound to it, as the encounter's spawn does.
         private static void WithFight(Action<Stage, Func<string, UnitGroup, int, Unit>> test)
         {
             var views = new List<GameObject>();
@@ -46,6 +46,8 @@ namespace Legends.Tests
                         views.Add(view);
                         unit.unitView = view.AddComponent<UnitViewComponent>();
                         unit.unitView.enabled = false;
+                        // The view knows its unit, as the unit view manager binds them.
+                        unit.unitView.SetUnit(unit);
                         stage.AddUnit(unit);
                         return unit;
                     });
@@ -171,9 +173,6 @@ namespace Legends.Tests
                     var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
                     var goblin = spawn("goblin", UnitGroup.BadSide, 2);
                     goblin.isAI = true;
-                    // Each view knows its unit, as the unit view manager binds them.
-                    gerald.unitView.SetUnit(gerald);
-                    goblin.unitView.SetUnit(goblin);
                     // The fight scene's parts that play a turn: the touch input and the power bars that an
                     // action switches off, the influence map the AI reads, the unit controller that hands an
                     // AI unit's turn to the AI, and the stage's driver.
@@ -295,8 +294,6 @@ namespace Legends.Tests
                     encounter.EncounterLogic.encounterContext.SetInt("turnNumber", 1);
                     var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
                     var goblin = spawn("goblin", UnitGroup.BadSide, 3);
-                    gerald.unitView.SetUnit(gerald);
-                    goblin.unitView.SetUnit(goblin);
                     var (camera, cinematics) = BuildCinematicScene();
                     // The stage's driver, and the influence map that the unit controller rebuilds for a new turn.
                     MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();

@@ -28,17 +28,7 @@ namespace Elrizo.Legends.Utils
             }
         }
 
-        public static bool IsInstanceValid
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = FindObjectOfType<T>();
-                }
-                return instance != null;
-            }
-        }
+        public static bool IsInstanceValid => Instance != null;
 
         protected void Awake()
         {
