@@ -108,7 +108,8 @@ public class FullMetagameSessionData : MonoBehaviour
         var achievementsToShow = new List<string>();
         MetagameManager.instance.Player.AchievementManager.CheckPendingNotification(
             achievementTicker.location,
-            achievementsToShow
+            achievementsToShow,
+            useCache: false
         );
 
         var hasUnseenAchievements = achievementsToShow.Count > 0;

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Elrizo.Legends.Builds;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Achievements;
 using Elrizo.Legends.Services.Platform;
+using Elrizo.Legends.View.Achievements;
+using TMPro;
 using Xunit;
 
 namespace Legends.Tests
@@ -119,6 +122,35 @@ namespace Legends.Tests
                 Assert.True(achievements.IncrementProgress("slayer", 7, 1));
                 Assert.True(achievements.IsCompleted("slayer"));
                 Assert.Contains("UnlockAchievement(slayer", logs);
+            });
+        }
+
+        // The hub's start counts the unlocked heroes into their achievement; the hub's ticker then shows it in the
+        // notification manager's toast, with its name, and marks it notified.
+        [Fact]
+        public void AchievementGrantedAtTheHubsStartIsShownByItsTicker()
+        {
+            Metagame.Run(metagame =>
+            {
+                try
+                {
+                    MapHud.Build<FadeScreen>();
+                    var notices = MapHud.Build<AchievementNotificationManager>();
+                    MapHud.Build<AchievementNotificationTicker>();
+                    foreach (var hero in metagame.Player.HeroRosterManager.Party)
+                    {
+                        metagame.Player.HeroRosterManager.SetSeenHeroUnlocked(hero);
+                    }
+                    MapHud.Build<FullMetagameSessionData>();
+                    UnityEngine.Engine.RunFrames(3);
+
+                    Assert.True(metagame.Player.AchievementManager.IsNotified("many_heroes_unlocked"));
+                    Assert.Contains("Full Roster", notices.GetComponentsInChildren<TextMeshProUGUI>(true).Select(text => text.text));
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
             });
         }
     }
