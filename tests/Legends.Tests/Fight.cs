@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends;
 using Elrizo.Legends.Model.Game;
@@ -10,9 +11,14 @@ using Elrizo.Legends.Model.Game.Units.Activities;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Encounters;
 using Elrizo.Legends.Services.Persistence;
+using Elrizo.Legends.View.Game.CinematicIds;
+using Elrizo.Legends.View.Game.Dialogs;
+using Elrizo.Legends.View.Game.FX;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Localization;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Path = System.IO.Path;
 
@@ -327,6 +333,67 @@ namespace Legends.Tests
                     Assert.False(PowerBarsVisibility.Instance.isActive);
                     Assert.False(PowerBarsVisibility.Instance.IsDoingStuff);
                     Assert.Equal(2, encounter.EncounterLogic.encounterContext.GetInt("turnNumber"));
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
+            });
+        }
+
+        // The goblin camp's cinematic at the end of the third turn shows its dialog (goblin_camp_Dialogs) in the
+        // fight's dialog view: the goblin's line in its balloon with two answers; the second answer brings the
+        // goblin's next line with a continue button, which ends the dialog and lets the cinematic finish.
+        [Fact]
+        public void EncounterCinematicShowsItsDialogToItsEnd()
+        {
+            WithFight((stage, spawn) =>
+            {
+                try
+                {
+                    MetagameManager.instance.EncounterManager.LoadEncounterLogic("goblin_camp");
+                    var (camera, cinematics) = BuildCinematicScene();
+                    var view = MapHud.Build<DialogViewManagerInGame>(manager =>
+                    {
+                        // An answer button is an image, with the speaker's portrait in a frame.
+                        MapHud.Add<Image>(manager.responsePrefab.transform);
+                        var answer = MapHud.Add<DialogViewResponseButton>(manager.responsePrefab.transform);
+                        answer.whoPortrait = MapHud.Child<Image>(MapHud.Child<RectTransform>(answer));
+                        MapHud.Add<DialogViewResponseButton>(manager.clickToContinuePrefab.transform);
+                        MapHud.Add<Canvas>(manager.balloonPrefab);
+                    });
+                    // The encounter's spawn gives each foe the id EnemyUnit; the unit's prefab holds the dialog's
+                    // attach point.
+                    MapHud.Build<CinematicIdsManagerComponent>();
+                    spawn("gerald1", UnitGroup.GoodSide, 1);
+                    var goblin = spawn("goblin", UnitGroup.BadSide, 3);
+                    MapHud.Add<CinematicIdsUnitComponent>(goblin.unitView).AddId("EnemyUnit");
+                    var attach = MapHud.Add<AttachPointContainerSimple>(goblin.unitView, 0);
+                    MapHud.Set(attach, "referenceTransform", goblin.unitView.transform);
+                    MapHud.Set(attach, "attachPoints", new List<AttachPointContainerSimple.AttachPoint> { new AttachPointContainerSimple.AttachPoint { name = "dialog", pos = Vector2.up } });
+                    MapHud.Add<DialogViewConfigComponent>(goblin.unitView, 0).attachName = "dialog";
+                    UnityEngine.Engine.RunFrames(1);
+
+                    var cinematic = MetagameManager.instance.EncounterManager.EncounterLogic.GetCinematic("OnEndTurn3");
+                    LevelManager.Instance.StartCoroutine(LevelManager.Instance.RunCinematicCoroutine(cinematic));
+                    UnityEngine.Engine.RunFrames(10);
+                    var balloon = MapHud.Get<DialogBalloonComponent>(view, "balloon");
+                    Assert.Equal("This camp is ours. Turn back!", balloon.text.text.Replace("\n", " ").Trim());
+                    Assert.Same(goblin.unitView.GetComponent<DialogViewConfigComponent>(), balloon.tracking);
+                    Assert.Equal(new[] {"Not before you fall.", "Who guards it?"},
+                        view.responses.Where(button => button.gameObject.activeSelf).Select(button => MapHud.Get<TextMeshProUGUI>(button, "description").text));
+
+                    view.responses[1].Click();
+                    Assert.Equal("Every goblin in the woods.", balloon.text.text.Replace("\n", " ").Trim());
+                    Assert.Equal(-1, view.responses.Single().index);
+                    Assert.True(cinematics.isCinematicRunning);
+
+                    view.responses[0].Click();
+                    UnityEngine.Engine.RunFrames(10);
+                    Assert.True(MetagameManager.instance.DialogManager.CurrentDialog.Exit);
+                    Assert.Empty(view.responses);
+                    Assert.False(cinematics.isCinematicRunning);
+                    Assert.Equal("OnEndTurn3", cinematics.lastCinematicName);
                 }
                 finally
                 {

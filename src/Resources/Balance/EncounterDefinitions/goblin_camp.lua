@@ -13,8 +13,10 @@ logic:AddCinematic('OnEndTurn2', cinematicHelper:Cinematic({
     cinematicHelper:Sleep(1),
 }))
 
+-- The goblins warn the heroes off (goblin_camp_Dialogs).
 logic:AddCinematic('OnEndTurn3', cinematicHelper:Cinematic({
     cinematicHelper:SetIngameHudVisibility(true),
+    cinematicHelper:ShowDialog('goblin_warning'),
 }))
 
 logic:AddCinematic('OnEnd', cinematicHelper:Cinematic({}))
