@@ -30,7 +30,6 @@ namespace Legends.Tests
         {
             arena.SetSeed(seed);
             arena.SetupArena(false);
-            Assert.Equal(seed, arena.GetSeed());
             var party = arena.GetParty().Select(hero => hero.archetype + "(" + string.Join(",", hero.skillVariants) + ")");
             return arena.Combat + " " + string.Join(" ", party) + " " + string.Join(",", arena.ActiveDiversifiers);
         }

@@ -15,9 +15,8 @@ namespace Legends.Tests
 {
     // The metagame as the game builds it on first use, on the shipped data (src/Resources, copied beside
     // the tests), with a temp save folder; the data singletons are dropped before and after. The home
-    // folder is a temp one too, so the mod folder (Documents/My Games/LOKR) that the loaders read and
-    // write is never the user's; it holds a Documents folder and no mod folder, as for a player without
-    // mods.
+    // folder is a temp one too, so the mod folder that the loaders read and write is never the user's;
+    // it holds a Documents folder and no mod folder, as for a player without mods.
     internal static class Metagame
     {
         public static readonly string Shipped = UnityEngine.Engine.ResourcesRoot;

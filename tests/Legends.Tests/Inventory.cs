@@ -157,24 +157,24 @@ return {
                 var inventory = metagame.InventoryManager;
                 var guild = metagame.GuildManager;
                 guild.AddLoot(50);
-                // As the merchant's store is generated (CinematicMapHelper.StoreContentFromLootTable): the
-                // shipped 'store' table rolled, each item priced at its base cost.
-                int generated = 0;
-                Func<StoreContent> generator = () =>
-                {
-                    generated++;
-                    return new StoreContent
-                    {
-                        content = inventory.GetLootTable("store").Get().GetItems().Select(rolled => new StoreContent.StoreItem
-                        {
-                            item = inventory.GetItemDefinition(rolled.itemId),
-                            price = inventory.GetItemDefinition(rolled.itemId).baseCost,
-                            quantity = rolled.quantity,
-                        }).ToList()
-                    };
-                };
+                // The merchant's store, as its quest's ShowStoreNew makes it: the provider of the node's context
+                // for the shipped 'store' table, each item priced at its base cost. Its generator is counted.
+                var helper = new CinematicMapHelper();
+                var lootTable = new MoonSharp.Interpreter.Script().DoString("return { { type = 'itemList', id = 'store' } }").Table;
                 var node = new AbilityContext();
-                var store = new PersistentStoreContentProvider { key = "store", context = node, generator = generator };
+                int generated = 0;
+                Func<PersistentStoreContentProvider> open = () =>
+                {
+                    var provider = (PersistentStoreContentProvider)helper.StoreContentProvider(node, "store", lootTable);
+                    var generate = provider.generator;
+                    provider.generator = () =>
+                    {
+                        generated++;
+                        return generate();
+                    };
+                    return provider;
+                };
+                var store = open();
 
                 // Buying, as UIStorePanel.BuyItem does once its button is enabled.
                 var offer = store.GetContent().content[0];
@@ -187,7 +187,7 @@ return {
 
                 // Leaving the node keeps the stock; coming back finds it bought out.
                 store.Done();
-                var back = new PersistentStoreContentProvider { key = "store", context = node, generator = generator };
+                var back = open();
                 var stock = back.GetContent().content;
                 Assert.Equal(1, generated);
                 Assert.Equal(new[] { "potion" }, stock.Select(item => item.item.id));
