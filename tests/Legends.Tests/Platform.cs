@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using Elrizo.Legends.Model.Metagame;
+using Elrizo.Legends.Model.Metagame.Arena;
 using Elrizo.Legends.Services.Persistence;
 using Elrizo.Legends.Services.Platform;
 using Elrizo.Legends.Utils;
@@ -102,6 +105,37 @@ namespace Legends.Tests
                 Assert.Equal(SaveGameStatus.EMPTY, new SaveGameMetadata(cloud.GetCachedSlot(3)).status);
                 Assert.NotEqual("", cloud.GetCachedETag(2));
             });
+        }
+
+        // The arena screen's daily slot on the dummy services, polled as the platform's behaviour polls them: the
+        // leaderboard info and the daily config arrive once the dummy's two-second delay has passed, the daily
+        // challenge is played on today's seed, and its score goes to the daily and weekly boards as the arena's
+        // victory window submits it.
+        [Fact]
+        public void DummyServicesAnswerTheArenasDailyLeaderboard()
+        {
+            WithPlatformStarted("dummy", (platform, data) => Metagame.Run(metagame =>
+            {
+                var arena = metagame.ArenaManager;
+                arena.RefreshLeaderboardInfo();
+                for (var i = 0; i < 50 && arena.DailyPlayableStatus == DailyPlayableStatus.PENDING; i++)
+                {
+                    Thread.Sleep(100);
+                    platform.Update();
+                }
+                Assert.Equal(DailyPlayableStatus.PLAYABLE, arena.DailyPlayableStatus);
+                arena.SetupArenaDaily();
+                Assert.True(arena.IsDailyChallenge());
+                var today = Util.UnixEpochTodaySeconds();
+                Assert.Equal(today, arena.GetSeed());
+
+                var logs = new List<string>();
+                UnityEngine.Application.LogCallback log = (text, stack, type) => logs.Add(text);
+                UnityEngine.Application.logMessageReceived += log;
+                arena.SubmitScore(1234);
+                UnityEngine.Application.logMessageReceived -= log;
+                Assert.Equal(2, logs.FindAll(text => text.EndsWith($" - score:1234 - context:{today} - startDate:{today}")).Count);
+            }));
         }
     }
 }

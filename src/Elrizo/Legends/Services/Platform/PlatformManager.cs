@@ -72,6 +72,7 @@ namespace Elrizo.Legends.Services.Platform
             {
                 Debug.Log("!!!!! PLATFORM SERVICES: forecd to dummy via envvar");
 
+                platformUtils = new DummyPlatformUtils();
                 services.Add(ServiceType.ACHIEVEMENTS, new DummyAchievements());
                 services.Add(ServiceType.CLOUD_SAVE, new DummyCloudSave());
             }
