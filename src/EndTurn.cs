@@ -70,6 +70,7 @@ public class EndTurn : MonoBehaviour
 
     private void FightEndTurnHandler(FightEndTurn theEvent)
     {
+        Reset();
     }
 
 
