@@ -241,6 +241,29 @@ namespace Legends.Tests
             return (camera, cinematics);
         }
 
+        // The cinematic's parts and those that play the turns between them: the stage's driver, the influence map
+        // that the unit controller rebuilds for a new turn, and the initiative bar's portraits, as it makes them
+        // from its prefab when a unit's view is added.
+        private static CinematicManagerComponent BuildTurnScene(params Unit[] units)
+        {
+            var (_, cinematics) = BuildCinematicScene();
+            MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();
+            MapHud.Build<Elrizo.Legends.Controller.Game.StageControllerComponent>();
+            var bar = UnityEngine.Object.FindObjectOfType<InitiativeBar>();
+            foreach (var unit in units)
+            {
+                // Its refresh of the bars from the unit's stats is left out.
+                var portrait = MapHud.Child<PortraitInitiative>(bar, 0);
+                portrait.enabled = false;
+                portrait.unit = unit.unitView;
+                var content = MapHud.Child<RectTransform>(portrait);
+                content.name = "Content";
+                MapHud.Child<UnityEngine.UI.Image>(content).name = "FrameBackground";
+                bar.portraits.Add(portrait);
+            }
+            return cinematics;
+        }
+
         // The goblin camp's encounter script adds its OnStart cinematic through cinematicHelper. The fight
         // scene's cinematic manager runs it as the level runs an encounter's cinematic: the camera frames all
         // the units, a second passes, the cinematic exits and hands the camera and the HUD back.
@@ -294,23 +317,7 @@ namespace Legends.Tests
                     encounter.EncounterLogic.encounterContext.SetInt("turnNumber", 1);
                     var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
                     var goblin = spawn("goblin", UnitGroup.BadSide, 3);
-                    var (camera, cinematics) = BuildCinematicScene();
-                    // The stage's driver, and the influence map that the unit controller rebuilds for a new turn.
-                    MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();
-                    MapHud.Build<Elrizo.Legends.Controller.Game.StageControllerComponent>();
-                    // The initiative bar's portraits, as it makes them from its prefab when a unit's view is added.
-                    var bar = UnityEngine.Object.FindObjectOfType<InitiativeBar>();
-                    foreach (var unit in new[] {gerald, goblin})
-                    {
-                        // Its refresh of the bars from the unit's stats is left out.
-                        var portrait = MapHud.Child<PortraitInitiative>(bar, 0);
-                        portrait.enabled = false;
-                        portrait.unit = unit.unitView;
-                        var content = MapHud.Child<RectTransform>(portrait);
-                        content.name = "Content";
-                        MapHud.Child<UnityEngine.UI.Image>(content).name = "FrameBackground";
-                        bar.portraits.Add(portrait);
-                    }
+                    var cinematics = BuildTurnScene(gerald, goblin);
                     UnityEngine.Engine.RunFrames(1);
                     stage.StartFight();
 
