@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends;
 using Elrizo.Legends.Model.Game;
@@ -158,6 +159,35 @@ namespace Legends.Tests
             });
         }
 
+        // The fight HUD's skills bar with the five skill slots that its prefabs hold, each with its cost frames,
+        // and the action points bar, whose portrait comes from the asset bundles, which the tests don't have. A
+        // unit's turn tells both bars whose it is.
+        private static SkillsBar BuildBars()
+        {
+            MapHud.Build<ActionPointsBar>(points => points.name = "ActionPoints");
+            return MapHud.Build<SkillsBar>(bar =>
+            {
+                var parent = MapHud.Child<RectTransform>(bar);
+                MapHud.Set(bar, "skillsBarParent", parent.gameObject);
+                var costs = ScriptableObject.CreateInstance<SkillButtonAsset>();
+                costs.buttonConfig = Enum.GetValues(typeof(ConfirmButtonCostType)).Cast<ConfirmButtonCostType>()
+                    .Select(cost => new SkillButtonCostConfig { cost = cost }).ToList();
+                for (var i = 0; i < 5; i++)
+                {
+                    // The prefab's slot holds no unit: the bar binds it.
+                    var slot = MapHud.Child<PortraitSkill>(parent);
+                    slot.unit = null;
+                    slot.skillButtonAsset = costs;
+                    MapHud.Child<UnityEngine.UI.Image>(slot).name = "Frame";
+                    MapHud.Child<UnityEngine.UI.Image>(slot).name = "HighLight";
+                    var mask = MapHud.Child<RectTransform>(slot);
+                    mask.name = "Mask";
+                    MapHud.Child<UnityEngine.UI.Image>(mask).name = "Icon";
+                    bar.skillsList.Add(slot.transform);
+                }
+            });
+        }
+
         // The goblin camp's fight on the shipped data: the goblin's turn is played by the game's AI. The stage's
         // driver waits for the turn controller to see the board settle, the unit controller hands the AI unit's
         // turn to AIExperiment, which scores the goblin's strike on Gerald beside it and plays it; with no action
@@ -175,11 +205,12 @@ namespace Legends.Tests
                     goblin.isAI = true;
                     // The fight scene's parts that play a turn: the touch input and the power bars that an
                     // action switches off, the influence map the AI reads, the unit controller that hands an
-                    // AI unit's turn to the AI, and the stage's driver.
+                    // AI unit's turn to the AI, the HUD's bars and the stage's driver.
                     MapHud.Build<Lean.Touch.LeanTouch>(depth: 0);
                     MapHud.Build<PowerBarsVisibility>();
                     MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();
                     MapHud.Build<Elrizo.Legends.Controller.Game.UnitController>();
+                    BuildBars();
                     MapHud.Build<Elrizo.Legends.Controller.Game.StageControllerComponent>();
                     Unit ended = null;
                     Action<FightEndTurn> listener = e => ended = stage.initiative.ActiveUnit;
@@ -334,6 +365,78 @@ namespace Legends.Tests
                     Assert.False(PowerBarsVisibility.Instance.isActive);
                     Assert.False(PowerBarsVisibility.Instance.IsDoingStuff);
                     Assert.Equal(2, encounter.EncounterLogic.encounterContext.GetInt("turnNumber"));
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
+            });
+        }
+
+        // Gerald's turns on the goblin camp as the player plays them, the goblin's played by the AI between
+        // them. The end-turn button's two steps end his first turn, and on his next one it is on its first step
+        // again. There the skills bar's button (the bar told of his turn) chooses his strike, the unit controller
+        // confirms it on the goblin, and with his action spent the button refuses a second strike. (A strike ends
+        // his walk too, so the stage ends that turn itself.)
+        [Fact]
+        public void HerosTurnIsPlayedThroughTheSkillsBarAndTheEndTurnButton()
+        {
+            WithFight((stage, spawn) =>
+            {
+                try
+                {
+                    var encounter = MetagameManager.instance.EncounterManager;
+                    encounter.LoadEncounterLogic("goblin_camp");
+                    encounter.EncounterLogic.encounterContext.SetInt("turnNumber", 1);
+                    var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
+                    var goblin = spawn("goblin", UnitGroup.BadSide, 2);
+                    goblin.isAI = true;
+                    BuildTurnScene(gerald, goblin);
+                    MapHud.Build<Lean.Touch.LeanTouch>(depth: 0);
+                    var bar = BuildBars();
+                    // The button's icons are its children; its Selectable is beside it.
+                    var endTurn = MapHud.Build<EndTurn>(button => MapHud.Add<UnityEngine.UI.Button>(button));
+                    var controller = UnityEngine.Object.FindObjectOfType<Elrizo.Legends.Controller.Game.UnitController>();
+                    UnityEngine.Engine.RunFrames(1);
+                    // As the stage's controller adds a hero's view to the HUD.
+                    bar.AddSkillsBar(gerald.unitView);
+                    stage.StartFight();
+                    // The goblin plays the first turn, so that Gerald's are the second and fourth: the camp hides
+                    // the HUD for the third.
+                    if (stage.initiative.ActiveUnit == gerald)
+                    {
+                        EndTurn(stage);
+                    }
+                    // The player acts once the HUD's bars have settled.
+                    Action geraldsTurn = () =>
+                    {
+                        for (var i = 0; i < 600 && !(stage.initiative.ActiveUnit == gerald && controller.CanAcceptInput
+                            && !PowerBarsVisibility.Instance.IsDoingStuff); i++)
+                        {
+                            UnityEngine.Engine.RunFrames(1);
+                        }
+                        Assert.True(controller.CanAcceptInput);
+                    };
+
+                    geraldsTurn();
+                    endTurn.OnEndTurnClick();
+                    Assert.True(endTurn.secondIcon.gameObject.activeSelf);
+                    endTurn.OnEndTurnClick();
+                    geraldsTurn();
+                    // The goblin has struck him on each of its turns.
+                    Assert.Equal(14f, gerald.stats.GetStatValue(Unit.HEALTH));
+                    Assert.True(endTurn.firstIcon.gameObject.activeSelf);
+
+                    var strike = bar.skillsList[0].GetComponent<PortraitSkill>();
+                    Assert.Same(gerald.unitView, strike.unit);
+                    strike.OnSelected();
+                    Assert.Equal("strike", controller.CurrentActivity);
+                    controller.SelectUnit(goblin.unitView);
+                    controller.SelectUnit(goblin.unitView, true);
+                    Assert.Equal(7f, goblin.stats.GetStatValue(Unit.HEALTH));
+                    Assert.Equal(0f, gerald.stats.GetStatValue(Unit.ACTIONSAVAILABLE));
+                    strike.OnSelected();
+                    Assert.False(strike.skillPointer.CanExecute);
                 }
                 finally
                 {

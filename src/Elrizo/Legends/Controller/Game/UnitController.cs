@@ -575,6 +575,8 @@ namespace Elrizo.Legends.Controller.Game
             var activeUnit = Stage.instance.initiative.ActiveUnit;
             var unitView = activeUnit.unitView;
 
+            SkillsBar.InstSkill.SetSelectedUnit(activeUnit);
+            ActionPointsBar.Inst.SetSelectedUnit(activeUnit);
             activeUnit.moveController.Calculate();
             MonoSingleton<InfluenceMapManager>.Instance.Regenerate();
 
