@@ -164,6 +164,35 @@ namespace Legends.Tests
             });
         }
 
+        // The fight HUD's skills bar with the five skill slots that its prefabs hold, each with its cost frames,
+        // and the action points bar, whose portrait comes from the asset bundles, which the tests don't have. A
+        // unit's turn tells both bars whose it is.
+        private static SkillsBar BuildBars()
+        {
+            MapHud.Build<ActionPointsBar>(points => points.name = "ActionPoints");
+            return MapHud.Build<SkillsBar>(bar =>
+            {
+                var parent = MapHud.Child<RectTransform>(bar);
+                MapHud.Set(bar, "skillsBarParent", parent.gameObject);
+                var costs = ScriptableObject.CreateInstance<SkillButtonAsset>();
+                costs.buttonConfig = Enum.GetValues(typeof(ConfirmButtonCostType)).Cast<ConfirmButtonCostType>()
+                    .Select(cost => new SkillButtonCostConfig { cost = cost }).ToList();
+                for (var i = 0; i < 5; i++)
+                {
+                    // The prefab's slot holds no unit: the bar binds it.
+                    var slot = MapHud.Child<PortraitSkill>(parent);
+                    slot.unit = null;
+                    slot.skillButtonAsset = costs;
+                    MapHud.Child<UnityEngine.UI.Image>(slot).name = "Frame";
+                    MapHud.Child<UnityEngine.UI.Image>(slot).name = "HighLight";
+                    var mask = MapHud.Child<RectTransform>(slot);
+                    mask.name = "Mask";
+                    MapHud.Child<UnityEngine.UI.Image>(mask).name = "Icon";
+                    bar.skillsList.Add(slot.transform);
+                }
+            });
+        }
+
         // The goblin camp's fight on the shipped data: the goblin's turn is played by the game's AI. The stage's
         // driver waits for the turn controller to see the board settle, the unit controller hands the AI unit's
         // turn to AIExperiment, which scores the goblin's strike on Gerald beside it and plays it; with no action
@@ -181,11 +210,12 @@ namespace Legends.Tests
                     goblin.isAI = true;
                     // The fight scene's parts that play a turn: the touch input and the power bars that an
                     // action switches off, the influence map the AI reads, the unit controller that hands an
-                    // AI unit's turn to the AI, and the stage's driver.
+                    // AI unit's turn to the AI, the HUD's bars and the stage's driver.
                     MapHud.Build<Lean.Touch.LeanTouch>(depth: 0);
                     MapHud.Build<PowerBarsVisibility>();
                     MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();
                     MapHud.Build<Elrizo.Legends.Controller.Game.UnitController>();
+                    BuildBars();
                     MapHud.Build<Elrizo.Legends.Controller.Game.StageControllerComponent>();
                     Unit ended = null;
                     Action<FightEndTurn> listener = e => ended = stage.initiative.ActiveUnit;
@@ -247,20 +277,62 @@ namespace Legends.Tests
             return (camera, cinematics);
         }
 
+        // The cinematic's parts and those that play the turns between them: the stage's driver, the influence map
+        // that the unit controller rebuilds for a new turn, and the initiative bar's portraits, as it makes them
+        // from its prefab when a unit's view is added.
+        private static CinematicManagerComponent BuildTurnScene(params Unit[] units)
+        {
+            var (_, cinematics) = BuildCinematicScene();
+            MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();
+            MapHud.Build<Elrizo.Legends.Controller.Game.StageControllerComponent>();
+            var bar = UnityEngine.Object.FindObjectOfType<InitiativeBar>();
+            foreach (var unit in units)
+            {
+                // Its refresh of the bars from the unit's stats is left out.
+                var portrait = MapHud.Child<PortraitInitiative>(bar, 0);
+                portrait.enabled = false;
+                portrait.unit = unit.unitView;
+                var content = MapHud.Child<RectTransform>(portrait);
+                content.name = "Content";
+                MapHud.Child<UnityEngine.UI.Image>(content).name = "FrameBackground";
+                bar.portraits.Add(portrait);
+            }
+            return cinematics;
+        }
+
         // The goblin camp's encounter script adds its OnStart cinematic through cinematicHelper. The fight
         // scene's cinematic manager runs it as the level runs an encounter's cinematic: the camera frames all
-        // the units, a second passes, the cinematic exits and hands the camera and the HUD back.
+        // the units; a second later the goblin's dialog (goblin_camp_Dialogs) is shown in the fight's dialog
+        // view, its line in its balloon with two answers; the second answer brings its next line with a
+        // continue button, which ends the dialog; the cinematic exits and hands the camera and the HUD back.
         [Fact]
-        public void EncounterCinematicRunsToItsEnd()
+        public void EncounterCinematicShowsItsDialogAndRunsToItsEnd()
         {
             WithFight((stage, spawn) =>
             {
                 try
                 {
                     MetagameManager.instance.EncounterManager.LoadEncounterLogic("goblin_camp");
+                    var (camera, cinematics) = BuildCinematicScene();
+                    var view = MapHud.Build<DialogViewManagerInGame>(manager =>
+                    {
+                        // An answer button is an image, with the speaker's portrait in a frame.
+                        MapHud.Add<Image>(manager.responsePrefab.transform);
+                        var answer = MapHud.Add<DialogViewResponseButton>(manager.responsePrefab.transform);
+                        answer.whoPortrait = MapHud.Child<Image>(MapHud.Child<RectTransform>(answer));
+                        MapHud.Add<DialogViewResponseButton>(manager.clickToContinuePrefab.transform);
+                        MapHud.Add<Canvas>(manager.balloonPrefab);
+                    });
+                    // The encounter's spawn gives each foe the id EnemyUnit; the unit's prefab holds the dialog's
+                    // attach point.
+                    MapHud.Build<CinematicIdsManagerComponent>();
                     var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
                     var goblin = spawn("goblin", UnitGroup.BadSide, 3);
-                    var (camera, cinematics) = BuildCinematicScene();
+                    MapHud.Add<CinematicIdsUnitComponent>(goblin.unitView).AddId("EnemyUnit");
+                    var attach = MapHud.Add<AttachPointContainerSimple>(goblin.unitView, 0);
+                    MapHud.Set(attach, "referenceTransform", goblin.unitView.transform);
+                    MapHud.Set(attach, "attachPoints", new List<AttachPointContainerSimple.AttachPoint> { new AttachPointContainerSimple.AttachPoint { name = "dialog", pos = Vector2.up } });
+                    MapHud.Add<DialogViewConfigComponent>(goblin.unitView, 0).attachName = "dialog";
                     UnityEngine.Engine.RunFrames(1);
 
                     var onStart = MetagameManager.instance.EncounterManager.EncounterLogic.GetCinematic(EncounterLogic.ON_START);
@@ -271,7 +343,22 @@ namespace Legends.Tests
                     Assert.True(camera.cinematicCamera.CameraAdjust);
                     Assert.False(camera.gameplayCamera.CameraAdjust);
                     Assert.Equal(new[] {gerald.unitView, goblin.unitView}, MapHud.Get<List<UnitViewComponent>>(camera.cinematicCamera, "cinematicUnits"));
+
                     UnityEngine.Engine.RunFrames(120);
+                    var balloon = MapHud.Get<DialogBalloonComponent>(view, "balloon");
+                    Assert.Equal("This camp is ours. Turn back!", balloon.text.text.Replace("\n", " ").Trim());
+                    Assert.Same(goblin.unitView.GetComponent<DialogViewConfigComponent>(), balloon.tracking);
+                    Assert.Equal(new[] {"Not before you fall.", "Who guards it?"},
+                        view.responses.Where(button => button.gameObject.activeSelf).Select(button => MapHud.Get<TextMeshProUGUI>(button, "description").text));
+                    view.responses[1].Click();
+                    Assert.Equal("Every goblin in the woods.", balloon.text.text.Replace("\n", " ").Trim());
+                    Assert.Equal(-1, view.responses.Single().index);
+                    Assert.True(cinematics.isCinematicRunning);
+
+                    view.responses[0].Click();
+                    UnityEngine.Engine.RunFrames(10);
+                    Assert.True(MetagameManager.instance.DialogManager.CurrentDialog.Exit);
+                    Assert.Empty(view.responses);
                     Assert.False(cinematics.isCinematicRunning);
                     Assert.Equal(EncounterLogic.ON_START, cinematics.lastCinematicName);
                     Assert.False(camera.cinematicCamera.CameraAdjust);
@@ -300,23 +387,7 @@ namespace Legends.Tests
                     encounter.EncounterLogic.encounterContext.SetInt("turnNumber", 1);
                     var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
                     var goblin = spawn("goblin", UnitGroup.BadSide, 3);
-                    var (camera, cinematics) = BuildCinematicScene();
-                    // The stage's driver, and the influence map that the unit controller rebuilds for a new turn.
-                    MapHud.Build<Elrizo.Legends.HexaGrid.Common.InfluenceMaps.InfluenceMapManager>();
-                    MapHud.Build<Elrizo.Legends.Controller.Game.StageControllerComponent>();
-                    // The initiative bar's portraits, as it makes them from its prefab when a unit's view is added.
-                    var bar = UnityEngine.Object.FindObjectOfType<InitiativeBar>();
-                    foreach (var unit in new[] {gerald, goblin})
-                    {
-                        // Its refresh of the bars from the unit's stats is left out.
-                        var portrait = MapHud.Child<PortraitInitiative>(bar, 0);
-                        portrait.enabled = false;
-                        portrait.unit = unit.unitView;
-                        var content = MapHud.Child<RectTransform>(portrait);
-                        content.name = "Content";
-                        MapHud.Child<UnityEngine.UI.Image>(content).name = "FrameBackground";
-                        bar.portraits.Add(portrait);
-                    }
+                    var cinematics = BuildTurnScene(gerald, goblin);
                     UnityEngine.Engine.RunFrames(1);
                     stage.StartFight();
 
@@ -341,59 +412,70 @@ namespace Legends.Tests
             });
         }
 
-        // The goblin camp's cinematic at the end of the third turn shows its dialog (goblin_camp_Dialogs) in the
-        // fight's dialog view: the goblin's line in its balloon with two answers; the second answer brings the
-        // goblin's next line with a continue button, which ends the dialog and lets the cinematic finish.
+        // Gerald's turns on the goblin camp as the player plays them, the goblin's played by the AI between
+        // them. The end-turn button's two steps end his first turn, and on his next one it is on its first step
+        // again. There the skills bar's button (the bar told of his turn) chooses his strike, the unit controller
+        // confirms it on the goblin, and with his action spent the button refuses a second strike. (A strike ends
+        // his walk too, so the stage ends that turn itself.)
         [Fact]
-        public void EncounterCinematicShowsItsDialogToItsEnd()
+        public void HerosTurnIsPlayedThroughTheSkillsBarAndTheEndTurnButton()
         {
             WithFight((stage, spawn) =>
             {
                 try
                 {
-                    MetagameManager.instance.EncounterManager.LoadEncounterLogic("goblin_camp");
-                    var (camera, cinematics) = BuildCinematicScene();
-                    var view = MapHud.Build<DialogViewManagerInGame>(manager =>
-                    {
-                        // An answer button is an image, with the speaker's portrait in a frame.
-                        MapHud.Add<Image>(manager.responsePrefab.transform);
-                        var answer = MapHud.Add<DialogViewResponseButton>(manager.responsePrefab.transform);
-                        answer.whoPortrait = MapHud.Child<Image>(MapHud.Child<RectTransform>(answer));
-                        MapHud.Add<DialogViewResponseButton>(manager.clickToContinuePrefab.transform);
-                        MapHud.Add<Canvas>(manager.balloonPrefab);
-                    });
-                    // The encounter's spawn gives each foe the id EnemyUnit; the unit's prefab holds the dialog's
-                    // attach point.
-                    MapHud.Build<CinematicIdsManagerComponent>();
-                    spawn("gerald1", UnitGroup.GoodSide, 1);
-                    var goblin = spawn("goblin", UnitGroup.BadSide, 3);
-                    MapHud.Add<CinematicIdsUnitComponent>(goblin.unitView).AddId("EnemyUnit");
-                    var attach = MapHud.Add<AttachPointContainerSimple>(goblin.unitView, 0);
-                    MapHud.Set(attach, "referenceTransform", goblin.unitView.transform);
-                    MapHud.Set(attach, "attachPoints", new List<AttachPointContainerSimple.AttachPoint> { new AttachPointContainerSimple.AttachPoint { name = "dialog", pos = Vector2.up } });
-                    MapHud.Add<DialogViewConfigComponent>(goblin.unitView, 0).attachName = "dialog";
+                    var encounter = MetagameManager.instance.EncounterManager;
+                    encounter.LoadEncounterLogic("goblin_camp");
+                    encounter.EncounterLogic.encounterContext.SetInt("turnNumber", 1);
+                    var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
+                    var goblin = spawn("goblin", UnitGroup.BadSide, 2);
+                    goblin.isAI = true;
+                    BuildTurnScene(gerald, goblin);
+                    MapHud.Build<Lean.Touch.LeanTouch>(depth: 0);
+                    var bar = BuildBars();
+                    // The button's icons are its children; its Selectable is beside it.
+                    var endTurn = MapHud.Build<EndTurn>(button => MapHud.Add<UnityEngine.UI.Button>(button));
+                    var controller = UnityEngine.Object.FindObjectOfType<Elrizo.Legends.Controller.Game.UnitController>();
                     UnityEngine.Engine.RunFrames(1);
+                    // As the stage's controller adds a hero's view to the HUD.
+                    bar.AddSkillsBar(gerald.unitView);
+                    stage.StartFight();
+                    // The goblin plays the first turn, so that Gerald's are the second and fourth: the camp hides
+                    // the HUD for the third.
+                    if (stage.initiative.ActiveUnit == gerald)
+                    {
+                        EndTurn(stage);
+                    }
+                    // The player acts once the HUD's bars have settled.
+                    Action geraldsTurn = () =>
+                    {
+                        for (var i = 0; i < 600 && !(stage.initiative.ActiveUnit == gerald && controller.CanAcceptInput
+                            && !PowerBarsVisibility.Instance.IsDoingStuff); i++)
+                        {
+                            UnityEngine.Engine.RunFrames(1);
+                        }
+                        Assert.True(controller.CanAcceptInput);
+                    };
 
-                    var cinematic = MetagameManager.instance.EncounterManager.EncounterLogic.GetCinematic("OnEndTurn3");
-                    LevelManager.Instance.StartCoroutine(LevelManager.Instance.RunCinematicCoroutine(cinematic));
-                    UnityEngine.Engine.RunFrames(10);
-                    var balloon = MapHud.Get<DialogBalloonComponent>(view, "balloon");
-                    Assert.Equal("This camp is ours. Turn back!", balloon.text.text.Replace("\n", " ").Trim());
-                    Assert.Same(goblin.unitView.GetComponent<DialogViewConfigComponent>(), balloon.tracking);
-                    Assert.Equal(new[] {"Not before you fall.", "Who guards it?"},
-                        view.responses.Where(button => button.gameObject.activeSelf).Select(button => MapHud.Get<TextMeshProUGUI>(button, "description").text));
+                    geraldsTurn();
+                    endTurn.OnEndTurnClick();
+                    Assert.True(endTurn.secondIcon.gameObject.activeSelf);
+                    endTurn.OnEndTurnClick();
+                    geraldsTurn();
+                    // The goblin has struck him on each of its turns.
+                    Assert.Equal(14f, gerald.stats.GetStatValue(Unit.HEALTH));
+                    Assert.True(endTurn.firstIcon.gameObject.activeSelf);
 
-                    view.responses[1].Click();
-                    Assert.Equal("Every goblin in the woods.", balloon.text.text.Replace("\n", " ").Trim());
-                    Assert.Equal(-1, view.responses.Single().index);
-                    Assert.True(cinematics.isCinematicRunning);
-
-                    view.responses[0].Click();
-                    UnityEngine.Engine.RunFrames(10);
-                    Assert.True(MetagameManager.instance.DialogManager.CurrentDialog.Exit);
-                    Assert.Empty(view.responses);
-                    Assert.False(cinematics.isCinematicRunning);
-                    Assert.Equal("OnEndTurn3", cinematics.lastCinematicName);
+                    var strike = bar.skillsList[0].GetComponent<PortraitSkill>();
+                    Assert.Same(gerald.unitView, strike.unit);
+                    strike.OnSelected();
+                    Assert.Equal("strike", controller.CurrentActivity);
+                    controller.SelectUnit(goblin.unitView);
+                    controller.SelectUnit(goblin.unitView, true);
+                    Assert.Equal(7f, goblin.stats.GetStatValue(Unit.HEALTH));
+                    Assert.Equal(0f, gerald.stats.GetStatValue(Unit.ACTIONSAVAILABLE));
+                    strike.OnSelected();
+                    Assert.False(strike.skillPointer.CanExecute);
                 }
                 finally
                 {

@@ -4,6 +4,8 @@ local logic = encounterHelper:CreateEncounterLogic()
 logic:AddCinematic('OnStart', cinematicHelper:Cinematic({
     cinematicHelper:CameraLooksAtAllUnits(),
     cinematicHelper:Sleep(1),
+    -- The goblins warn the heroes off (goblin_camp_Dialogs).
+    cinematicHelper:ShowDialog('goblin_warning'),
     cinematicHelper:ExitCinematic(),
 }))
 
@@ -13,10 +15,8 @@ logic:AddCinematic('OnEndTurn2', cinematicHelper:Cinematic({
     cinematicHelper:Sleep(1),
 }))
 
--- The goblins warn the heroes off (goblin_camp_Dialogs).
 logic:AddCinematic('OnEndTurn3', cinematicHelper:Cinematic({
     cinematicHelper:SetIngameHudVisibility(true),
-    cinematicHelper:ShowDialog('goblin_warning'),
 }))
 
 logic:AddCinematic('OnEnd', cinematicHelper:Cinematic({}))
