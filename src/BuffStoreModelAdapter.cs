@@ -38,7 +38,7 @@ public class BuffStoreModelAdapter
 
     public bool IsActionAvailable(BuffStoreItemBehavior itemBehavior)
     {
-        return itemBehavior.actionCost <= MetagameManager.instance.GuildManager.GetLoot();
+        return itemBehavior.actionType != AttributeActionType.MaxedOut && itemBehavior.actionCost <= MetagameManager.instance.GuildManager.GetLoot();
     }
 
     public void ExecuteAction(BuffStoreItemBehavior itemBehavior)
@@ -92,7 +92,7 @@ public class BuffStoreModelAdapter
         else
         {
             // Maxed out keeps actionCost at -1, which IsActionAvailable always treats as
-            // affordable.
+            // unavailable.
             actionType = AttributeActionType.MaxedOut;
         }
 
