@@ -387,14 +387,11 @@ public class ButtonStatesBehavior : MonoBehaviour, IPointerUpHandler, IEventSyst
 		// Uses the object's own RectTransform and current scale, not buttonRectVisual and
 		// buttonScale.
 		RectTransform buttonRectVisual = GetComponent<RectTransform>();
-		Vector3 buttonScale = buttonRectVisual.localScale;
-		// Completing running tweens first stops a half-shrunk scale from being taken as the rest
-		// scale on rapid submits.
+		// Shrink and return are one yoyo tween, so completing it first puts the button back at its
+		// rest scale on rapid submits, even mid-shrink.
 		buttonRectVisual.DOKill(complete: true);
-		return buttonRectVisual.DOScale(buttonScale / 1.1f, 0.07f).SetUpdate(UpdateType.Normal, isIndependentUpdate: true).OnComplete(delegate
-		{
-			buttonRectVisual.DOScale(buttonScale, 0.1f).SetUpdate(UpdateType.Normal, isIndependentUpdate: true);
-		});
+		Vector3 buttonScale = buttonRectVisual.localScale;
+		return buttonRectVisual.DOScale(buttonScale / 1.1f, 0.07f).SetLoops(2, LoopType.Yoyo).SetUpdate(UpdateType.Normal, isIndependentUpdate: true);
 	}
 
 	public void OnSelect(BaseEventData eventData)
@@ -406,7 +403,7 @@ public class ButtonStatesBehavior : MonoBehaviour, IPointerUpHandler, IEventSyst
 			// later, to the next selectable.
 			if (eventData is AxisEventData axisEventData && component != null && !component.interactable)
 			{
-				Selectable selectable = component.FindSelectable(axisEventData.moveVector *= -1f);
+				Selectable selectable = component.FindSelectable(axisEventData.moveVector);
 				if (selectable != null)
 				{
 					StartCoroutine(DelaySelect(selectable));
