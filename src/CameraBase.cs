@@ -28,6 +28,8 @@ public class CameraBase : MonoSingleton<CameraBase> {
 
     public Boolean unitZoomed = false;
 
+    float preZoomOrthoSize;
+
     public float inGameMinOrthoSize;
     public float cinematicOrthoSize;
     public float inGameZoomOrthoSize;
@@ -424,6 +426,9 @@ public class CameraBase : MonoSingleton<CameraBase> {
     /// Frames the active unit together with any selected point or unit.
     /// </summary>
     public void ZoomOnAction() {
+        if (!unitZoomed) {
+            preZoomOrthoSize = camera.orthographicSize;
+        }
         unitZoomed = true;
         FadeColorBackground(new Color(0.7f, 0.7f, 0.7f));
 
@@ -448,6 +453,7 @@ public class CameraBase : MonoSingleton<CameraBase> {
 
         // Kills running tweens on the transform and camera first so they don't fight the zoom.
         DOTween.Kill(transform);
+        shaking = false;
         transform.DOMove(ClampTargetCameraPosition(_bouding_zoom.center), VERY_FAST_SPEED).OnUpdate(delegate {
             camera.transform.position = MonoSingleton<CameraBase>.Instance.ClampTargetCameraPosition(camera.transform.position);
         });
@@ -459,7 +465,7 @@ public class CameraBase : MonoSingleton<CameraBase> {
         if (unitZoomed) {
             FadeColorBackground(Color.white);
             // unitZoomed stays true until delayTime plus the tween have elapsed.
-            camera.DOOrthoSize(inGameZoomOrthoSize, VERY_FAST_SPEED * 0.7f).SetDelay(delayTime).OnComplete(
+            camera.DOOrthoSize(preZoomOrthoSize, VERY_FAST_SPEED * 0.7f).SetDelay(delayTime).OnComplete(
                 delegate {
                     unitZoomed = false;
                 }
@@ -478,7 +484,9 @@ public class CameraBase : MonoSingleton<CameraBase> {
     public void FightEndedHandler(FightEnded theEvent) {
         if (theEvent.group != Elrizo.Legends.Model.Game.Units.UnitGroup.BadSide) {
             checkEncounterLimits = false;
-            cinematicCamera.CameraAdjust = false;
+            if (cinematicCamera != null) {
+                cinematicCamera.CameraAdjust = false;
+            }
             gameplayCamera.CameraAdjust = false;
         }
     }
@@ -529,8 +537,10 @@ public class CameraBase : MonoSingleton<CameraBase> {
     public bool AdjustDraggingCamera() {
         var oldPosition = transform.localPosition;
 
-        if (DOTween.IsTweening(transform))
+        if (DOTween.IsTweening(transform)) {
             transform.DOKill();
+            shaking = false;
+        }
 
         var _realDelta = LeanGesture.GetWorldDelta(LeanTouch.GetFingers(true, true, 1), 100f, camera);
 

@@ -37,6 +37,7 @@ public class CinematicCamera : MonoBehaviour
             if (!cameraAdjust)
             {
                 cameraBase.transform.DOKill();
+                cameraBase.shaking = false;
             }
         }
     }
@@ -137,6 +138,7 @@ public class CinematicCamera : MonoBehaviour
         if (positions.Count > 0)
         {
             cameraBase.transform.DOKill();
+            cameraBase.shaking = false;
             cameraBase.KeepTargetsOnCamera(positions, window, time);
             return cameraBase.reusableTween;
         }
