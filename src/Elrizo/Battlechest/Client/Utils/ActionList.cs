@@ -49,15 +49,15 @@ namespace Elrizo.Battlechest.Client.Utils {
         private bool blocking;
         private uint lanes;
         /// <summary>
-        /// Each pass works on the current head only. A paused head adds dt to its delay, and a
-        /// finished head is ended and removed so the next node runs in the same call. The call
-        /// returns only when the list is empty or the head is blocking and unfinished.
+        /// Walks the list once from the head. A paused node adds dt to its delay, and a finished
+        /// node is ended and removed. The walk stops at the first blocking node that is paused or
+        /// unfinished, so non-blocking nodes let the nodes after them run in the same call.
         /// </summary>
         public void Update (float dt) {
-            LinkedListNode<T> it;
+            LinkedListNode<T> it = actions.First;
 
-            while ((it = actions.First) != null) {
-
+            while (it != null) {
+                LinkedListNode<T> next = it.Next;
                 T s = it.Value;
                 if (!s.isPaused) {
 
@@ -76,7 +76,11 @@ namespace Elrizo.Battlechest.Client.Utils {
                     }
                 } else {
                     s.DelayBeforePlay (dt);
+                    if (s.isBlocking) {
+                        return;
+                    }
                 }
+                it = next;
             }
         }
 
