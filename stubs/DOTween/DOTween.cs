@@ -119,7 +119,7 @@ namespace DG.Tweening
 
         static bool Matches(Tween t, object targetOrId)
         {
-            return ReferenceEquals(t, targetOrId) || Equals(t.target, targetOrId);
+            return ReferenceEquals(t, targetOrId) || Equals(t.target, targetOrId) || Equals(t.id, targetOrId);
         }
     }
 

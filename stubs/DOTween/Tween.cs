@@ -9,6 +9,7 @@ namespace DG.Tweening
     public abstract class Tween
     {
         public object target;
+        public object id;
 
         internal float delay;
         internal float duration;

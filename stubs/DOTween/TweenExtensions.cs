@@ -107,6 +107,12 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            t.id = id;
+            return t;
+        }
+
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onStart = action;

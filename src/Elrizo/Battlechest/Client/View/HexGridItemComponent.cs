@@ -43,9 +43,13 @@ namespace Elrizo.Battlechest.Client.View {
         /// </summary>
         public void SetState (HexGridItemComponentState state, float delay = 0f, float hideWithDelay = 0f) {
             // Only the hideWithDelay fade sets hasTween, so only then are the renderer's tweens
-            // killed; scale tweens on the transform keep running.
+            // killed. A pending delayed state change (id this) is always killed and its shrink
+            // undone; other scale tweens on the transform keep running.
             if (hasTween) {
                 this.spriteRenderer.DOKill ();
+            }
+            if (DOTween.Kill (this) > 0) {
+                this.spriteRenderer.transform.localScale = oriScale;
             }
 
             {
@@ -54,7 +58,7 @@ namespace Elrizo.Battlechest.Client.View {
                     // Example: scale 1 drops to about 0.714 and grows back to 1 over 0.2 s, once
                     // the delay has passed.
                     this.spriteRenderer.transform.localScale = oriScale / 1.4f;
-                    this.spriteRenderer.transform.DOScale (oriScale, .2f).SetDelay (delay).OnStart (() => {
+                    this.spriteRenderer.transform.DOScale (oriScale, .2f).SetDelay (delay).SetId (this).OnStart (() => {
                         this.state = state;
                         this.spriteRenderer.sprite = gridItemAsset.GetSpriteState (this.state);
                         this.spriteRenderer.color = Color.white;
