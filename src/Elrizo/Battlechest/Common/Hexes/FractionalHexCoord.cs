@@ -37,7 +37,7 @@ namespace Elrizo.Battlechest.Common.Hexes {
             return new HexCoord(q, r, s);
         }
 
-        public static FractionalHexCoord HexLerp(HexCoord a, HexCoord b, double t)
+        public static FractionalHexCoord HexLerp(FractionalHexCoord a, FractionalHexCoord b, double t)
             => new FractionalHexCoord(a.q + (b.q - a.q) * t,
                 a.r + (b.r - a.r) * t,
                 a.s + (b.s - a.s) * t);
