@@ -27,6 +27,7 @@ namespace Elrizo.ExoSkeleton {
             renderOrder.CopyTo(frame.renderOrder, 0);
 
             frame.events = new List<string>(events);
+            frame.alphas = alphas == null ? null : new List<float>(alphas);
 
             frame.attachPoints = new List<AttachPointDef>(attachPoints.Count);
             foreach (var attachPoint in attachPoints) {
