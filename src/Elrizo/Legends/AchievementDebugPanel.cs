@@ -142,6 +142,7 @@ namespace Elrizo.Legends
 		}
 
 		private UIAchievements uiAchievements;
+		private readonly HashSet<UIAchievementItem> toggleItems = new HashSet<UIAchievementItem>();
 
 		/// <summary>
 		/// Flips a clicked achievement between complete and reset; the zero increment makes the
@@ -168,8 +169,7 @@ namespace Elrizo.Legends
 			}
 			
 			Debug.Log("ClickedON: " + id);
-			// Re-adds listeners after each click; every pass adds another, so one click can toggle
-			// several times.
+			// Re-adds listeners after each click, only to items that do not have one yet.
 			StartCoroutine(IterateToggle());
 		}
 
@@ -182,6 +182,7 @@ namespace Elrizo.Legends
 			for (var index = 0; index < achievementItems.Length; index++)
 			{
 				var achievementItem = achievementItems[index];
+				if (!toggleItems.Add(achievementItem)) continue;
 				achievementItem.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => IteractClick(achievementItem));
 			}
 
