@@ -245,7 +245,7 @@ namespace Elrizo.Legends.Content.Abilities
 				var crystalHexa = Stage.instance.board.HexGrid.mapData[candidateIndex];
 
 				// A zero maximum means no valid cell remains, so this pick is skipped.
-				if (!Mathf.Approximately(freeHexasInfluenceMap.values[crystalHexa.index], 0))
+				if (!Mathf.Approximately(candidatesCrystalInfluenceMap.values[crystalHexa.index], 0))
 				{
 					selectedHexas.Add(crystalHexa);
 				}

@@ -130,7 +130,7 @@ namespace Elrizo.Legends.Content.Abilities
 				var chosenHex = Stage.instance.board.HexGrid.mapData[chosen];
 
 				// No ring is blocked after this pick because no later pick follows.
-				if(!Mathf.Approximately(freeHexs.values[chosenHex.index], 0))
+				if(!Mathf.Approximately(combinedAffectedInfluences.values[chosenHex.index], 0))
 				{
 					chosenHexs.Add(chosenHex);
 				}
