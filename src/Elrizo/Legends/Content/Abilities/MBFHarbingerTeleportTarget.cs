@@ -60,6 +60,8 @@ namespace Elrizo.Legends.Content.Abilities
 				// nonzero score.
 				combinedAffectedInfluences.Multiply(freeHexs);
 				var max = combinedAffectedInfluences.values.Max();
+				if (max <= 0f)
+					return;
 				var indexes = new List<int>();
 				// Ties at the top score are all kept and one is picked at random, so equal
 				// candidates vary between casts.
