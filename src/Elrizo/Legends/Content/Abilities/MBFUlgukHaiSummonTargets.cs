@@ -62,7 +62,7 @@ namespace Elrizo.Legends.Content.Abilities
 													GroupBy(item => HexCoord.Distance(item.coord, mainHexa.coord)).
 													Where(items => items.Key > 1 && items.Any()).
 													OrderBy(items => items.Count()).
-													First().Random();
+													FirstOrDefault()?.Random();
 				if(crystaloppositeSideOfHero != null)
 				{
 					// Zeroes the chosen tile and its neighbours in the free map, so the later
