@@ -65,7 +65,7 @@ namespace Elrizo.Legends.Content.Abilities
                 map.Normalize();
                 // The cutoff is compared after normalization, so it applies to the normalized
                 // values rather than raw tension.
-                newHexInfluenceSpot = InfluenceMapHelpers.SelectBestHexaFromMap(map.WithFunc((i,f)=> f < tensionCutoff ? 0 : 1));
+                newHexInfluenceSpot = InfluenceMapHelpers.SelectBestHexaFromMap(map.WithFunc((i,f)=> (f <= 0 || f < tensionCutoff) ? 0 : 1));
                 if (newHexInfluenceSpot != null)
                 {
                     break;
