@@ -83,15 +83,14 @@ namespace Elrizo.Legends.Content.Abilities
                     if (Mathf.Approximately(maxValue, maxHexaValues))
                     {
                         var hexasToTeleport = new List<int>();
-                        // If every score is 0, every zero cell, occupied ones included, matches
-                        // and joins the pool.
-                        influenceMaps[i].Filter(hexasToTeleport, (i, f) => { return Mathf.Approximately(f, maxValue); });
+                        // Only free cells can match and join the pool, even when every score is 0.
+                        influenceMaps[i].Filter(hexasToTeleport, (i, f) => { return influenceMap.values[i] > 0 && Mathf.Approximately(f, maxValue); });
                         bestHexas.AddRange(hexasToTeleport.Select(i => new Tuple<bool, int>(flip, i)));
                     }
                 }
 
-                // An empty pool here would leave nothing to pick; the maps are board-sized, so at
-                // least one cell always matches the maximum.
+                // An empty pool here would leave nothing to pick; while any cell is free, at least
+                // one free cell matches the maximum.
                 var randomHex = bestHexas.Random();
                 var randomHexaIndex = randomHex.Item2;
 
