@@ -118,9 +118,13 @@ namespace Elrizo.Legends.Content.Abilities
                 {
                     var hexasToTeleport = new List<int>();
                     // Fallback: among scored hexes, keeps the group farthest from MainHexa and
-                    // picks one at random. If no hex scores, the list is empty and indexing [0]
-                    // throws.
+                    // picks one at random. If no hex scores, the list is empty and no teleport
+                    // happens.
                     hardToReachExplosivityMap.Filter(hexasToTeleport, (i, f) => { return f > 0.1f; });
+                    if (hexasToTeleport.Count == 0)
+                    {
+                        return;
+                    }
                     var randomHexaId = hexasToTeleport.GroupBy(
                         i => HexCoord.Distance(Model.Game.Stage.instance.board.HexGrid.mapData[i].coord, mainHexa.coord)
                     ).OrderByDescending(

@@ -111,9 +111,11 @@ namespace Elrizo.Legends.Content.Abilities
                         return f > 0.1f;
                     });
 
+                    if (result.Count == 0)
+                        return;
                     // Fallback: among hexes near heroes that score above 0.1, take those farthest
                     // from MainHexa. Groups are keyed by distance and sorted descending, so index
-                    // 0 holds the farthest ring. With no candidates, index 0 throws.
+                    // 0 holds the farthest ring. With no candidates, no teleport happens.
                     var farthestHexas = result.GroupBy(i => HexCoord.Distance(Stage.instance.board.HexGrid.mapData[i].coord, mainHexa.coord)).OrderByDescending(hexas => hexas.Key).ToList()[0];
                     var idx = farthestHexas.Random();
                     target = Stage.instance.board.HexGrid.mapData[idx];

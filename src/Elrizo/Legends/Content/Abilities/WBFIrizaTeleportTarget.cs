@@ -83,8 +83,10 @@ namespace Elrizo.Legends.Content.Abilities
                         return f > 0.1f;
                     });
 
+                    if (result.Count == 0)
+                        return;
                     // Fallback picks randomly among the candidate hexes at the greatest distance
-                    // from MainHexa; an empty candidate list makes index 0 throw.
+                    // from MainHexa; with an empty candidate list no teleport happens.
                     var farthestHexas = result.GroupBy(i => HexCoord.Distance(Stage.instance.board.HexGrid.mapData[i].coord, mainHexa.coord)).OrderByDescending(hexas => hexas.Key).ToList()[0];
                     var idx = farthestHexas.Random();
 
