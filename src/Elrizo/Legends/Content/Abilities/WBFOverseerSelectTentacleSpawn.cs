@@ -83,10 +83,10 @@ namespace Elrizo.Legends.Content.Abilities {
 				markers.RemoveAll(unit => unit.HexGridItem == closestSpawn.HexGridItem);
 			}
 			while (selectedMarkers.Count < tentacles && markers.Count > 0) {
-				// Each marker's score is its largest distance to any picked marker, and the
+				// Each marker's score is its distance to the nearest picked marker, and the
 				// highest score wins. Markers keep being added until the count is reached or none
 				// are left.
-				var prioritizedMarkers = markers.GroupBy(unit => selectedMarkers.Max(unit1 => HexCoord.Distance(unit1.HexGridItem.coord, unit.HexGridItem.coord)))
+				var prioritizedMarkers = markers.GroupBy(unit => selectedMarkers.Min(unit1 => HexCoord.Distance(unit1.HexGridItem.coord, unit.HexGridItem.coord)))
 					.OrderByDescending(units => units.Key)
 					.ToList();
 
