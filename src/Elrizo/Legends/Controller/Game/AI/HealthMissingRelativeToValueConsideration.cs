@@ -23,6 +23,9 @@ namespace Elrizo.Legends.Controller.Game.AI
 			// Owner set to nonzero scores the acting unit; the default 0 scores the target.
 			var unit = attributes["Owner"].GetFloat(context).FloatToBool() ? actionCandidate.activityInterface.Owner : actionCandidate.target;
 
+			if (unit == null)
+				return 0;
+
 			var value = attributes.GetValueOrDefault("Value");
 			
 			float valueToCompareTo;

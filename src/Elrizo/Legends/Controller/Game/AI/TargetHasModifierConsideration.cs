@@ -23,6 +23,9 @@ namespace Elrizo.Legends.Controller.Game.AI
 		{
 			var unit = attributes["Owner"].GetFloat(context).FloatToBool() ? actionCandidate.activityInterface.Owner : actionCandidate.target;
 
+			if (unit == null)
+				return 0;
+
 			var modifierName = (string) attributes.GetObject("ModifierName", context);
 			var modifierTag = (string) attributes.GetObject("ModifierTag", context);
 

@@ -33,6 +33,10 @@ namespace Elrizo.Legends.Controller.Game.AI {
             // configured.
             IExpression exactValue = attributes.GetValueOrDefault("ExactValue");
 
+            if(unit == null) {
+                return 0;
+            }
+
             float stat = unit.stats.GetStatValue(statId);
 
             if(exactValue != null) {
@@ -137,6 +141,9 @@ namespace Elrizo.Legends.Controller.Game.AI {
             string statId = (string) attributes["State"].GetObject(context);
             Unit unit = Util.FloatToBool(attributes["Owner"].GetFloat(context)) ? actionCandidate.activityInterface.Owner : actionCandidate.target;
 
+            if(unit == null) {
+                return 0;
+            }
             bool checkVal = unit.states.IsOn(statId);
             float floatVal = Util.BoolToFloat(checkVal);
             // Reuses the stat debug shape, recording the check as an exact match against 1.
