@@ -83,18 +83,19 @@ namespace Elrizo.Legends.Controller.Game
         public float ellipseHeight = 1.0f;
         
         /// <summary>
-        /// This captures Stage.instance when the component is created. MapSceneReset sets
-        /// Stage.instance to null but does not update this field.
+        /// This holds Stage.instance and is refreshed in Update while a Stage exists, since
+        /// MapSceneReset sets Stage.instance to null.
         /// </summary>
         Stage stage = Stage.instance;
 
         public void Update()
         {
-            // stage.Update runs before the validity check. Input is then handled only when Stage
-            // is valid.
-            stage.Update();
             if (!Stage.IsInstanceValid)
                 return;
+            // stage is refreshed and updated only when Stage is valid, so a reset Stage is not
+            // rebuilt here. Input is then handled.
+            stage = Stage.instance;
+            stage.Update();
 
             if (Stage.instance.unitController != null && Stage.instance.unitController.CanAcceptInput)
             {
