@@ -359,6 +359,7 @@ namespace Elrizo.Legends.Controller.Game
 
                         
                         RaycastHit2D raycastHit2D = new RaycastHit2D();
+                        raycastHit2D.point = ray.origin + dragOffset;
 
                         UnitViewComponent UnitHit = null;
 
