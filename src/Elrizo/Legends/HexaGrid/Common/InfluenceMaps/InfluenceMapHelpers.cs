@@ -56,9 +56,9 @@ namespace Elrizo.Legends.HexaGrid.Common.InfluenceMaps
             {
                 foreach (var unit in units)
                 {
-                    // With startRange 0 this zeroes every cell within minRange, the unit's own
+                    // With startRange 0 this zeroes every cell closer than minRange, the unit's own
                     // cell included.
-                    InfluenceMapLogic.SetConstantInfluenceAroundHex(Stage.instance.board.HexGrid, unit.HexGridItem, map, 0, minRange, 0);
+                    InfluenceMapLogic.SetConstantInfluenceAroundHex(Stage.instance.board.HexGrid, unit.HexGridItem, map, 0, minRange - 1, 0);
                 }
             }
             return map;
