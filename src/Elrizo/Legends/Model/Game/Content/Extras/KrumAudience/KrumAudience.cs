@@ -57,8 +57,11 @@ namespace Elrizo.Legends.Model.Game.Content.Extras.KrumAudience
         private void StopSound()
         {
             // Only the latest cheer fades out, over one second, and further repeats are cancelled.
-            soundPlaying.ActingVariation.FadeToVolume(0, 1);
             CancelInvoke();
+            if (soundPlaying != null)
+            {
+                soundPlaying.ActingVariation.FadeToVolume(0, 1);
+            }
         }
 
         private void PlayAudience(string configId = "default")
