@@ -471,21 +471,21 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities {
                 targetFilter.Source = (Vector2)sourcePos;
             }
 
-            // The value read from "WillHit" goes into canMiss unchanged. With the default of 1,
-            // canMiss is true and the endpoint is left as computed. Only a WillHit that converts
-            // to false lets the snap below run.
-            canMiss = Util.FloatToBool(attributes.GetFloat("WillHit", context, 1));
+            // canMiss is the negation of the value read from "WillHit". With the default of 1,
+            // canMiss is false and the snap below may run. Only a WillHit that converts to false
+            // leaves the endpoint as computed.
+            canMiss = !Util.FloatToBool(attributes.GetFloat("WillHit", context, 1));
             // This snap runs only when there is a Target. It moves the endpoint onto the centre of
             // the target's current hex and overrides both TargetPos and any DistanceToTravel
             // result.
             if (!canMiss && target != null) {
                 endPos = (Vector3)target.HexGridItem.data.position;
             }
-            // The final argument is !canMiss, so it is true exactly when the endpoint was eligible
-            // for snapping above, and it does not depend on whether a Target was given.
+            // The final argument is canMiss, so the projectile is marked missed exactly when
+            // WillHit converts to false, and it does not depend on whether a Target was given.
             project = new Projectile(
                 sourcePos, endPos, ability, modifier, target,
-                targetFilter, targetAttach, writableContext, model, initialVelocity, !canMiss
+                targetFilter, targetAttach, writableContext, model, initialVelocity, canMiss
             );
             Stage.instance.AddEntity(project);
             return;
