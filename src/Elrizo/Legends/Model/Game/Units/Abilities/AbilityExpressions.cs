@@ -80,9 +80,8 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
             }
             else
             {
-                // Throws a null reference exception when the variable is absent, because a null
-                // value reaches ToString here.
-                valueFloat = objVal.ToString();
+                // An absent variable has a null value and prints as "null" here.
+                valueFloat = objVal == null ? "null" : objVal.ToString();
                 type = this.GetFloat(context).ToString();
             }
             return string.Format("([{0}, {1}] = {2})", this.variableName, valueFloat, type);
