@@ -317,12 +317,11 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
                 var distance = (float)HexCoord.Distance(this.owner.HexGridItem.coord, target.HexGridItem.coord);
                 var distanceFreePenalty = this.owner.stats.GetStatValue("hitChanceRangedPerDistancePenaltyFreeDistance");
                 var distancePenalty = this.owner.stats.GetStatValue("hitChanceRangedPerDistancePenalty");
-                // Distance inside the penalty-free range goes negative here and so gives a bonus
-                // rather than zero. Example: distance 2, free distance 4, penalty 5 gives -2 * 5 =
-                // -10, which raises the chance by 10.
+                // Distance inside the penalty-free range is clamped to zero, so it gives no penalty
+                // and no bonus. Example: distance 2, free distance 4, penalty 5 gives 0 * 5 = 0.
                 distance -= distanceFreePenalty;
 
-                if (distance == -0)
+                if (distance < 0)
                 {
                     distance = 0;
                 }
