@@ -43,7 +43,7 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
 			return Stage.instance.board.GetHexItem(targetCoord);
 		}
 		public string DebugAsFloat(IAbilityContext context){
-			return string.Format("([HexNeighbour({0}, {1}, {2})] = {1})", expressions[0].DebugAsFloat(context), GetInt(context));
+			return string.Format("([HexNeighbour({0}, {1}, {2})] = {3})", expressions[0].DebugAsFloat(context), expressions[1].DebugAsFloat(context), expressions[2].DebugAsFloat(context), GetObject(context));
 		}
 	}
 }
