@@ -61,7 +61,7 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
 			return targetHexItem;
 		}
 		public string DebugAsFloat(IAbilityContext context){
-			return string.Format("([HexNeighbourOrNextFree({0}, {1}, {2})] = {1})", expressions[0].DebugAsFloat(context), GetInt(context));
+			return string.Format("([HexNeighbourOrNextFree({0}, {1}, {2})] = {3})", expressions[0].DebugAsFloat(context), expressions[1].DebugAsFloat(context), expressions[2].DebugAsFloat(context), GetObject(context));
 		}
 	}
 }
