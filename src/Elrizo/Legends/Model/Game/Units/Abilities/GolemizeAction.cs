@@ -22,10 +22,13 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
         public override void Execute(AbilityContext context)
         {
             ExoSkeletonData data = ((Unit)attributes["Target"].GetObject(context)).unitView.GetComponentInChildren<ExoSkeletonData>();
-            List<Part> baseParts = data.parts;
+            List<Part> baseParts = data.parts.FindAll(p => p.name != "Asst_Shadow");
+            if (baseParts.Count == 0)
+            {
+                return; // only the shadow part, nothing to replace
+            }
 
-            // One part is chosen for the whole unit, so every replaced part shares its look; the
-            // list must not be empty.
+            // One non-shadow part is chosen for the whole unit, so every replaced part shares its look.
             Part randomPart = baseParts[UnityEngine.Random.Range(0, baseParts.Count)];
 
             foreach (Part part in data.parts)
