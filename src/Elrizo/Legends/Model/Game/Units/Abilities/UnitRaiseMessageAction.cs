@@ -80,7 +80,10 @@ namespace Elrizo.Legends.Model.Game.Units.Abilities
                 // Reached only when Text is null; validation then guarantees Icon was written in
                 // the script.
                 Sprite iconSprite = DataHelper.LoadSkillIcon(icon);
-                unit.unitView.RaiseIconMessage(iconSprite);
+                if (unit != null)
+                {
+                    unit.unitView.RaiseIconMessage(iconSprite);
+                }
             }
         }
 
