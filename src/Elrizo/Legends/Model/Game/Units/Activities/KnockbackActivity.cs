@@ -192,6 +192,11 @@ namespace Elrizo.Legends.Model.Game.Units.Activities
         public override void Interrupt()
         {
             End();
+            // A unit still between two hexes frees the hex it was moving to.
+            if (owner.position != owner.HexGridItem.data.position && targetNodeIndex < nodes.Count)
+            {
+                nodes[targetNodeIndex].data.isPassable = true;
+            }
             // Snaps the unit back to the centre of the hex it last fully entered.
             owner.position = owner.HexGridItem.data.position;
             Events.instance.Raise(new UnitEndedActivity(owner, "TakeDamage"));
