@@ -62,11 +62,13 @@ namespace Elrizo.Legends.Model.Game.Units.Activities
 
             Events.instance.Raise(new UnitStartedActivity(owner, animId));
 
-            // An empty path still raises the started event but leaves the activity executing with
+            // An empty path still raises the started event, then ends the activity at once with
             // no step charged.
             if (path.steps.Count == 0)
             {
                 Debug.LogFormat("MoveAction with empty waypoints");
+                End();
+                Events.instance.Raise(new UnitEndedActivity(owner, animId));
                 return;
             }
 
@@ -99,7 +101,7 @@ namespace Elrizo.Legends.Model.Game.Units.Activities
                 {
                     owner.isFlipped = Mathf.Sign(xDelta) == -1;
                 }
-                PlayMovingSound();
+                if (isExecuting) PlayMovingSound();
             }
             else
             {
@@ -221,6 +223,7 @@ namespace Elrizo.Legends.Model.Game.Units.Activities
         public override void Interrupt()
         {
             StopMovingSound();
+            DynamicGridObstacle2D.Instance.UpdateUnitObstacleStatus(owner, false);
             owner.position = PathfindingUtil.Inst.GetCenterOfNode(owner.position);
             owner.HexGridItem = Stage.instance.board.PointToHexItem(owner.position);
             End();
