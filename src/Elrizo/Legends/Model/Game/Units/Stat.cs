@@ -411,7 +411,7 @@ namespace Elrizo.Legends.Model.Game.Units
 		/// </summary>
 		public float IncreseStatValue(string stat, float increment)
 		{
-			var value = GetStatValue(stat);
+			var value = GetBaseStatValue(stat);
 			value += increment;
 			SetStatValue(stat, value);
 			return GetStatValue(stat);
