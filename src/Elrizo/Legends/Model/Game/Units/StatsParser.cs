@@ -99,6 +99,7 @@ namespace Elrizo.Legends.Model.Game.Units
             ITokenStream tokens = new CommonTokenStream(lexer);
 
             ExpressionsParser parser = new ExpressionsParser(tokens);
+            parser.ErrorHandler = new BailErrorStrategy();
 
             var parsedTree = parser.start();
 
