@@ -1063,7 +1063,7 @@ namespace Elrizo.Legends.Model.Game.Units
 
         /// <summary>
         /// This works on a copy because ModifierRemoved runs while modifiers is being changed. This
-        /// path does not bump ModifiersVersion.
+        /// path bumps ModifiersVersion for each removal.
         /// </summary>
         private void RemoveAllModifiers(bool includePassive, bool includeStayOnDeath)
         {
@@ -1078,6 +1078,7 @@ namespace Elrizo.Legends.Model.Game.Units
                 CombatLog.instance.ReportModifierRemoved(this, modifierInstance.ModifierId);
                 modifierInstance.ModifierRemoved();
                 modifiers.Remove(modifierInstance);
+                ModifiersVersion++;
             }
         }
 
