@@ -451,7 +451,9 @@ namespace Elrizo.Legends.Model.Game.Units
                         unitDefinition.soundConfig.assetId = assetIdKV.GetString();
 
                     // Clips are keyed by sound name. A repeated name keeps the last value.
-                    foreach (var keyVal in keyValue_soundConfig["sounds"].Children)
+                    var soundsKV = keyValue_soundConfig["sounds"];
+                    if (soundsKV != null)
+                    foreach (var keyVal in soundsKV.Children)
                     {
                         parseDebugContext.Enter(keyVal.Key);
                         unitDefinition.soundConfig.soundClips[keyVal.Key] = keyVal.Value;
@@ -536,9 +538,10 @@ namespace Elrizo.Legends.Model.Game.Units
                 {
                     unitDefinition.skillProgression = new Dictionary<int, List<string>>();
 
+                    if (unitDefinition.skills == null) unitDefinition.skills = new List<string>();
                     unitDefinition.skills.Add(unitDefinition.skillPool[0]);
-                    unitDefinition.skillProgression.Add(2, new List<string> { unitDefinition.skillPool[1] });
-                    unitDefinition.skillProgression.Add(3, new List<string> { unitDefinition.skillPool[2] });
+                    if (unitDefinition.skillPool.Count > 1) unitDefinition.skillProgression.Add(2, new List<string> { unitDefinition.skillPool[1] });
+                    if (unitDefinition.skillPool.Count > 2) unitDefinition.skillProgression.Add(3, new List<string> { unitDefinition.skillPool[2] });
 
                     Debug.LogWarning($"UNITDEFINITION: Migrating to skillProgression unit: {unitDefinition.id}");
                 }
