@@ -97,7 +97,7 @@ namespace Elrizo.Legends.Model.Metagame.Achievements {
         public AchievementState GetStateForRun() {
             return new AchievementState {
                     id       = achievementDefinition.id,
-                    currents = currents,
+                    currents = currents.ToArray(),
                     status   = AchievementStateStatus.Ignore,
                     seen     = false
             };
