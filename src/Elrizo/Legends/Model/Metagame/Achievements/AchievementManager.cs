@@ -103,13 +103,13 @@ namespace Elrizo.Legends.Model.Metagame.Achievements {
         }
 
         public void MarkSeen(String id) {
-            // Throws for an id that has no instance yet, unlike the lookups that create one.
-            achievementInstances[id].seen = true;
+            // Creates the instance on first use, like the other lookups.
+            GetAchievementInstance(id).seen = true;
         }
 
         public void MarkComplete(String achievementId) {
-            // Throws when no instance exists yet for this id.
-            AchievementInstance achievementInstance = achievementInstances[achievementId];
+            // Creates the instance on first use, like the other lookups.
+            AchievementInstance achievementInstance = GetAchievementInstance(achievementId);
             // Filling every slot to its total first makes the following increment of one complete
             // the achievement; an already completed one stays unchanged.
             achievementInstance.currents = achievementInstance.achievementDefinition.totals.ToArray();
@@ -225,6 +225,7 @@ namespace Elrizo.Legends.Model.Metagame.Achievements {
                 return;
             }
             
+            achievementInstances = new Dictionary<string, AchievementInstance>();
             if(stowawayStates == null) {
                 stowawayStates = new List<AchievementState>();
             } else {
@@ -278,10 +279,9 @@ namespace Elrizo.Legends.Model.Metagame.Achievements {
             }
             
             foreach (AchievementState state in save.states) {
-                // Assumes every saved run id already has an instance; an unknown id throws on the
-                // next line.
-                AchievementInstance instance = achievementInstances.GetValueOrDefault(state.id);
-                instance.LoadCurrents(state.currents);
+                // Instances are created on demand; ids no longer configured are skipped.
+                AchievementInstance instance = GetAchievementInstance(state.id);
+                instance?.LoadCurrents(state.currents);
             }
         }
        
