@@ -234,9 +234,8 @@ namespace Elrizo.Legends.Model.Metagame.Arena
             dailyConfigInfo = null;
 
             IServiceAchievements serviceAchievements = PlatformManager.Instance.GetService<IServiceAchievements>();
-            // serviceAchievements is dereferenced here before the later null checks, so a missing
-            // service throws at this point.
-            if (!serviceAchievements.IsReady())
+            // A missing service skips this check and is handled by the later null checks.
+            if (serviceAchievements != null && !serviceAchievements.IsReady())
             {
                 leaderboardConfig.NeedsLoginGamecenter = true;
             }
