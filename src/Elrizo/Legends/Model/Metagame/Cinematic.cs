@@ -268,8 +268,8 @@ namespace Elrizo.Legends.Model.Metagame
 
         public bool IsDone()
         {
-            // A loop whose condition was false at the start never reports done.
-            if (runningItem == null) return false;
+            // A loop whose condition was false at the start is done at once.
+            if (runningItem == null) return true;
             if (!runningItem.IsDone()) return false;
             // When the body finishes, the condition is checked again and the body restarts. The
             // loop ends only when Run finds the condition false.
