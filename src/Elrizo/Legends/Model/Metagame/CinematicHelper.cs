@@ -1298,12 +1298,19 @@ namespace Elrizo.Legends.Model.Metagame
 
                 if (unit.unitView != null)
                 {
-                    AddCinematicTagsI(unit.unitView, tags);
+                    if (tags != null)
+                    {
+                        AddCinematicTagsI(unit.unitView, tags);
+                    }
                     var animationController = unit.unitView.masterAnimationController.GetAnimationController(animId);
 
                     // Looping clips are restarted directly on the controller. Non-looping clips
                     // run as a unit activity instead.
-                    if (animationController.looping)
+                    if (animationController == null)
+                    {
+                        Debug.LogError($"CinematicHelper.SpawnCinematicUnit missing animation {animId} in {unit.unitView}");
+                    }
+                    else if (animationController.looping)
                     {
                         animationController.StopAnimation();
                         animationController.StartAnimation();
