@@ -30,7 +30,9 @@ namespace Elrizo.Legends.Model.Metagame {
 		/// </summary>
 		public void FinishedAsDone() {
 			item.isDone = true;
-			component.StopCoroutine(coroutine);
+			if(coroutine != null) {
+				component.StopCoroutine(coroutine);
+			}
 			coroutine = null;
 		}
 
