@@ -550,8 +550,11 @@ namespace Elrizo.Legends.Model.Metagame.Heroes
 		{
 			var ability = AbilitiesDefinitions.instance.abilities.GetValueOrDefault(s);
 			if (ability == null)
+			{
 				Debug.LogErrorFormat("HERO: Can't find skill: {0} in hero: {1}", s, Name);
-			// After logging a missing skill, this line still dereferences null and throws.
+				return false;
+			}
+			// A missing skill is logged and not counted as a pick.
 			return !ability.AbilityBehavior.HasFlag(AbilityBehavior.PASSIVE);
 		}
 
@@ -559,7 +562,10 @@ namespace Elrizo.Legends.Model.Metagame.Heroes
 		{
 			var ability = AbilitiesDefinitions.instance.abilities.GetValueOrDefault(s);
 			if (ability == null)
+			{
 				Debug.LogErrorFormat("HERO: Can't find skill: {0} in hero: {1}", s, Name);
+				return false;
+			}
 			return !ability.AbilityBehavior.HasFlag(AbilityBehavior.PASSIVE);
 		}
 	}
