@@ -226,16 +226,15 @@ namespace Elrizo.Legends.Model.Metagame.Map.Assigners
                                                node.name);
                             }
 
-                            // An unknown id with no extra limits yields null, which the next
-                            // filter then dereferences.
-                            if (info.Length == 1)
+                            // An unknown id yields null, which the next filter drops.
+                            if (quest == null || info.Length == 1)
                             {
                                 return quest;
                             }
 
                             return quest.WithExtraLimits(info.SubArray(1, info.Length - 1));
                         })
-                        .Where(data => !usedQuests.Contains(data.questId));
+                        .Where(data => data != null && !usedQuests.Contains(data.questId));
 
                         assignedQuest = GetFilteredQuest(typeName, candidatesData, null,
                             dataTool.currentLimitValues, dataTool.limits);
@@ -255,7 +254,7 @@ namespace Elrizo.Legends.Model.Metagame.Map.Assigners
 
                 // Forced quests are not recorded, so they neither use up a quest nor count towards
                 // limits.
-                if (validateLimits)
+                if (validateLimits && assignedQuest != null)
                 {
                     usedQuests.Add(assignedQuest.questId);
                     
@@ -272,9 +271,10 @@ namespace Elrizo.Legends.Model.Metagame.Map.Assigners
                 if (node == null || assignedQuest == null)
                 {
                     Debug.LogError("Error trying to assign quest: "+assignedQuest?.questId+" to node: "+node?.nodeId);
+                    continue;
                 }
                 
-                // Both calls dereference node and assignedQuest, so a null one still throws after
+                // Both calls dereference node and assignedQuest; a null one skips the node after
                 // the error above is logged.
                 logger.AssignQuest(node.nodeId, assignedQuest.questId);
 
