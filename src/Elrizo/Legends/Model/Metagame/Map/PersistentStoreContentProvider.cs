@@ -39,7 +39,7 @@ namespace Elrizo.Legends.Model.Metagame.Map
         {
             // Ids must not contain @ or |. An entry without @ makes query[1] throw, and a
             // non-numeric quantity makes int.Parse throw.
-            var content = data.Split('|').Select(s =>
+            var content = data.Split(new[] {'|'}, StringSplitOptions.RemoveEmptyEntries).Select(s =>
             {
                 var query = s.Split('@');
                 var id = query[0];
