@@ -91,6 +91,7 @@ namespace Elrizo.Legends.Model.Metagame.Map
         public void Init()
         {
             questDefinitions = questDefinitionLoaderCustomParser.LoadData();
+            questStatuses = questStatuses ?? new Dictionary<string, MapQuestStatus>();
         }
 
         public List<string> GetAllQuestDefinitionIds()
