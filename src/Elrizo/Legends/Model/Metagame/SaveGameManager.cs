@@ -459,11 +459,10 @@ namespace Elrizo.Legends.Model.Metagame
                 Save(saveGame);
                 SaveHistory(saveGame.saveId);
                 saveGame.saveId = sid;
-                // History file names come from the clock. The 50 ms pause is meant to keep the
-                // spliced steps from sharing a name. Because the name is whole seconds times 1000,
-                // for example 1700000000 becomes 1700000000000.json, steps written within the same
-                // second can still land on one file name.
-                Thread.Sleep(50);
+                // History file names come from the clock. The name is whole seconds times 1000,
+                // for example 1700000000 becomes 1700000000000.json, so the one second pause
+                // keeps the spliced steps from sharing a name.
+                Thread.Sleep(1000);
             }
 
             SaveHistoryMetadata metadata = new SaveHistoryMetadata
