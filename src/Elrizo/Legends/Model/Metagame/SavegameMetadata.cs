@@ -702,12 +702,12 @@ namespace Elrizo.Legends.Model.Metagame
 
                     found.seen = found.seen || otherItem.seen;
 
-                    // When b has more steps the array is replaced with zeros, which drops a's
-                    // progress, and the loop then copies b's values. When a has more steps, its
-                    // extra entries are kept.
+                    // When b has more steps the array is padded with zeros, keeping a's
+                    // progress, and the loop then takes the higher value per step. When a has
+                    // more steps, its extra entries are kept.
                     if (otherItem.currents.Length > found.currents.Length)
                     {
-                        found.currents = new int[otherItem.currents.Length];
+                        found.currents = found.currents.Concat(new int[otherItem.currents.Length - found.currents.Length]).ToArray();
                     }
 
                     for (int index = 0; index < found.currents.Length; index++)
@@ -751,10 +751,14 @@ namespace Elrizo.Legends.Model.Metagame
         /// </summary>
         public static SaveGameSyncStatus GetSyncStatus(SaveGameMetadata loc, SaveGameMetadata rem)
         {
-            // Only the case where both are null is handled. When one side alone is null its status
-            // is still read.
+            // When both are null the status is unknown. When one side alone is null it is treated
+            // as an empty save.
             if (loc == null && rem == null)
                 return SaveGameSyncStatus.UNKNOWN;
+            if (loc == null)
+                loc = new SaveGameMetadata((SaveGame)null) { status = SaveGameStatus.EMPTY };
+            if (rem == null)
+                rem = new SaveGameMetadata((SaveGame)null) { status = SaveGameStatus.EMPTY };
 
             // deal with any empty, invalid or deleted
             switch (loc.status)
