@@ -108,8 +108,7 @@ namespace Elrizo.Legends.Model.Metagame.Scripts
             public override DynValue Index(Script script, object obj, DynValue index, bool isDirectIndexing)
             {
                 // With dot or colon access, a leading underscore selects a dictionary element. For
-                // example, d._gold reads key "gold". Any other name is resolved as an indexer
-                // lookup rather than a member.
+                // example, d._gold reads key "gold". Any other name is resolved as a member.
                 if (isDirectIndexing)
                 {
                     // Assumes the index is a string whenever direct indexing is used.
@@ -118,9 +117,6 @@ namespace Elrizo.Legends.Model.Metagame.Scripts
                     {
                         // it's an element access
                         index = DynValue.NewString(key.Substring(1));
-                    }
-                    else
-                    {
                         isDirectIndexing = false;
                     }
                 }
@@ -138,9 +134,6 @@ namespace Elrizo.Legends.Model.Metagame.Scripts
                     {
                         // it's an element access
                         index = DynValue.NewString(key.Substring(1));
-                    }
-                    else
-                    {
                         isDirectIndexing = false;
                     }
                 }
