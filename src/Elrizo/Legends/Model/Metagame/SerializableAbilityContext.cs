@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Elrizo.Legends.Model.Game.Units.Abilities;
@@ -245,7 +246,7 @@ namespace Elrizo.Legends.Model.Metagame
                     default:
                         if (this.data == null)
                             return 0;
-                        return float.Parse(this.data);
+                        return float.Parse(this.data.Replace(',', '.'), CultureInfo.InvariantCulture);
                 }
             }
 
@@ -290,8 +291,8 @@ namespace Elrizo.Legends.Model.Metagame
                     case ItemType.Int:
                         return dataInt.ToString();
                     case ItemType.Float:
-                        // Uses the current culture. Deserialize parses with the same culture, so a
-                        // save read under another culture can fail or misread.
+                        // Uses the current culture. Deserialize accepts either decimal separator, so a
+                        // save written under another culture still reads the same.
                         return dataFloat.ToString();
                     case ItemType.Object:
                     default:
@@ -324,7 +325,7 @@ namespace Elrizo.Legends.Model.Metagame
                         item.dataInt = int.Parse(data);
                         break;
                     case ItemType.Float:
-                        item.dataFloat = float.Parse(data);
+                        item.dataFloat = float.Parse(data.Replace(',', '.'), CultureInfo.InvariantCulture);
                         break;
                     case ItemType.Object:
                     default:
