@@ -211,10 +211,12 @@ namespace Elrizo.Legends.SRDebuggerOptions
 
         public void OnOffShadow()
         {
-            // The list is filled once and reused. FindGameObjectsWithTag does not return inactive
-            // objects, so searching again after hiding them would miss them and they could not be
-            // turned back on. Objects tagged after the first call are never included.
-            if (shadows == null)
+            // The list is filled once and reused until all its objects are destroyed.
+            // FindGameObjectsWithTag does not return inactive objects, so searching again after
+            // hiding them would miss them and they could not be turned back on. Objects tagged
+            // after the first call are never included.
+            shadows?.RemoveAll(o => o == null);
+            if (shadows == null || shadows.Count == 0)
             {
                 shadows = GameObject.FindGameObjectsWithTag("ShadowGO").ToList();
             }
@@ -587,6 +589,7 @@ namespace Elrizo.Legends.SRDebuggerOptions
                     // back from there, so every texture, whatever its source format, is copied
                     // into a new ARGB32 texture before PNG encoding.
                     RenderTexture renderTexture = RenderTexture.GetTemporary(targetTexture.width, targetTexture.height, 0, RenderTextureFormat.ARGB32);
+                    Texture2D readableText = null;
                     
                     try
                     {
@@ -599,7 +602,7 @@ namespace Elrizo.Legends.SRDebuggerOptions
                         GL.Clear(true, true, new Color(0,0,0,0));
                         Graphics.Blit(targetTexture, renderTexture);
         
-                        Texture2D readableText = new Texture2D(targetTexture.width, targetTexture.height, TextureFormat.ARGB32, false);
+                        readableText = new Texture2D(targetTexture.width, targetTexture.height, TextureFormat.ARGB32, false);
                         readableText.ReadPixels(new Rect(0, 0, targetTexture.width, targetTexture.height), 0, 0);
                         readableText.Apply();
 
@@ -636,6 +639,10 @@ namespace Elrizo.Legends.SRDebuggerOptions
                         if (renderTexture != null)
                         {
                             RenderTexture.ReleaseTemporary(renderTexture);
+                        }
+                        if (readableText != null)
+                        {
+                            UnityEngine.Object.DestroyImmediate(readableText);
                         }
                     }
                 }
