@@ -78,7 +78,7 @@ namespace Elrizo.Legends.Services.Platform
                     if (req.GetStatus() == RequestStatus.SUCCESS)
                     {
                         // Only names Steam reports are accepted by UnlockAchievement. An unlock
-                        // asked for before this list fills is logged as unknown and dropped.
+                        // asked for before this list fills is queued and checked once it loads.
                         knownAchievements.Clear();
 
                         uint numAchievements = SteamUserStats.GetNumAchievements();
@@ -221,12 +221,12 @@ namespace Elrizo.Legends.Services.Platform
         }
 
         /// <summary>
-        /// A known name always sets storeStatsPending. If stats aren't loaded or SetAchievement
-        /// fails, the name is queued once for Update to retry.
+        /// A known name, or any name before stats load, always sets storeStatsPending. If stats
+        /// aren't loaded or SetAchievement fails, the name is queued once for Update to retry.
         /// </summary>
         public override void UnlockAchievement(string achId)
         {
-            if (knownAchievements.Contains(achId))
+            if (!requestCurrentStatsSuccesful || knownAchievements.Contains(achId))
             {
                 bool setSuccesful = requestCurrentStatsSuccesful && SteamUserStats.SetAchievement(achId);
                 storeStatsPending = true;
@@ -374,7 +374,7 @@ namespace Elrizo.Legends.Services.Platform
 
             // Both dates come from Steam server time, not the local clock. startDate truncates
             // that time to its date before converting back to seconds.
-            int startDate = (int)new DateTimeOffset(GetToday()).ToUnixTimeSeconds();
+            int startDate = (int)new DateTimeOffset(GetToday(), TimeSpan.Zero).ToUnixTimeSeconds();
             int date = (int)GetNow();
 
             int rid = CreateRequestId();
