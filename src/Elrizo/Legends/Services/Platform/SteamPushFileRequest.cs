@@ -37,7 +37,7 @@ namespace Elrizo.Legends.Services.Platform {
         /// checkEtag is the etag the caller believes is on the cloud, and the literal "overwrite"
         /// skips the comparison. Work starts now only if the service is ready.
         /// </summary>
-        public SteamPushFileRequest(int id, ServiceType srv, string tag, Action<IRequest> f, string name, string data, string checkEtag) : base(id, srv, checkEtag, f) {
+        public SteamPushFileRequest(int id, ServiceType srv, string tag, Action<IRequest> f, string name, string data, string checkEtag) : base(id, srv, tag, f) {
             this.fileName = name;
             this.fileData = data;
             this.checkEtag = checkEtag;
