@@ -38,6 +38,10 @@ namespace Elrizo.Legends.Services.Platform
 					requestFactory.AddRequest(request);
 					pendingRequest.Add(request);
 				}
+				if (fileNames.Count == 0)
+				{
+					UpdateStatusInternal(RequestError.KREQ_ERR_SUCCESS);
+				}
 			}
 		}
 
