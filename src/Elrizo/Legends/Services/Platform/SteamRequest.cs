@@ -76,8 +76,9 @@ namespace Elrizo.Legends.Services.Platform
 			// resume action.
 			if (writeBatchResumeAction != null)
 			{
-				writeBatchResumeAction.Invoke();
+				Action resume = writeBatchResumeAction;
 				writeBatchResumeAction = null;
+				resume.Invoke();
 			}
 
 			if (nextFrameError != RequestError.KREQ_ERR_NONE)
