@@ -170,11 +170,9 @@ namespace Elrizo.Legends.Tutorial
         // Only the unit's own hex and the hexes next to it (distance 0 or 1) can be picked.
         return HexCoord.Distance(Stage.instance.board.PointToHexItem(pos).coord, hexItem.coord) < 2;
       };
-      Vector2 position = RectTransformUtility.WorldToScreenPoint(worldCamera, worldPos);
-      Vector2 sizeDelta = canvas.GetComponent<RectTransform>().sizeDelta;
-      // Screen point minus half the canvas size turns it into a position measured from the canvas
-      // centre.
-      moveMeleeRangeContent.anchoredPosition = position - sizeDelta/2;
+      // Converted into the parent's own units, as ShowMovementSingle does.
+      Vector2 canvasPos = Util.ConvertPositionFromWorldToCanvas(worldCamera, worldPos, moveMeleeRangeContent.parent.GetComponent<RectTransform>(), canvas.worldCamera);
+      moveMeleeRangeContent.anchoredPosition = canvasPos;
       Show();
       moveMeleeRangeContent.gameObject.SetActive(true);
       activeContent = moveMeleeRangeContent.gameObject;
@@ -188,6 +186,7 @@ namespace Elrizo.Legends.Tutorial
       {
         unitController.unitHitFilter = null;
         unitController.pointHitFilter = null;
+        canvasGroup.DOKill();
         canvasGroup.DOFade(0, .2f).OnComplete(Hidden);
         // Camera control goes back right away, without waiting for the fade to finish.
         CameraBase.Instance.gameplayCamera.TakenOver = false;
@@ -203,6 +202,7 @@ namespace Elrizo.Legends.Tutorial
       canvas.enabled = false;
       activeContent.gameObject.SetActive(false);
       movementSimpleConfirmContent.SetActive(false);
+      movementSimpleConfirmUnitContent.SetActive(false);
       activeContent = null;
     }
 
