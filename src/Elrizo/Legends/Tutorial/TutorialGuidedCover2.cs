@@ -146,6 +146,7 @@ namespace Elrizo.Legends.Tutorial {
 					}
 				}
 			} else if (endTurnTVOSPhase >= 0 && endTurnTVOSPhase < endTurnTVOSGateEnd) {
+				endTurnButton.Interactable = true;
 				var before = endTurnTVOSPhase;
 				// Phase machine for the gamepad end-turn prompt: -1 is idle and 0..4 are active.
 				// Phase 0 shows the HUD-mode prompt. Phase 1 waits for the nav to enter HUD. Phase
@@ -257,11 +258,12 @@ namespace Elrizo.Legends.Tutorial {
 		}
 
 		private void Hide() {
-			// Hide runs only while a step is active. Hidden then clears activeContent, so repeated
+			// Hide runs only while a step is active and no fade-out is pending, so repeated
 			// events do not fade twice.
-			if (activeContent != null) {
+			if (activeContent != null && canvasTween == null) {
 				unitController.unitHitFilter = null;
 				unitController.pointHitFilter = null;
+				hidingContent = activeContent;
 				// The canvas stays enabled until the fade ends. Hidden then disables it and
 				// removes the mask.
 				canvasTween = canvasGroup.DOFade(0f, 0.2f).OnComplete(Hidden);
@@ -271,8 +273,9 @@ namespace Elrizo.Legends.Tutorial {
 
 		private void Hidden() {
 			canvas.enabled = false;
-			activeContent.gameObject.SetActive(false);
-			activeContent = null;
+			hidingContent.gameObject.SetActive(false);
+			if (activeContent == hidingContent)
+				activeContent = null;
 			mask.gameObject.SetActive(false);
 			canvasTween = null;
 		}
@@ -493,6 +496,7 @@ namespace Elrizo.Legends.Tutorial {
 		const int endTurnTVOSGateEnd = 5;
 		int endTurnTVOSPhase = -1;
 		private Tween canvasTween;
+		private TutorialGuidedCoverStep hidingContent;
 
 		public void ShowMeleeAttackSimple(string cinematicId) {
 			if (currentStyle == TutorialStyle.TVOS) {

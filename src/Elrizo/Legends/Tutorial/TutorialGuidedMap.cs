@@ -236,6 +236,9 @@ namespace Elrizo.Legends.Tutorial
 
         void Hidden()
         {
+            // Update may call Hide on several frames; only the first fade-out to end hides.
+            if (activeContent == null)
+                return;
             canvas.enabled = false;
             activeContent.gameObject.SetActive(false);
             activeContent = null;
