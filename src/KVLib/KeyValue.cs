@@ -324,7 +324,7 @@ namespace KVLib
                 Indent(sb, depth);
                 // A leaf prints as its key, a tab, then its value with a type tag, such as "hp"
                 // followed by "(int)5".
-                sb.AppendFormat("\"{0}\"\t\"{1}\"\n", key, value.ToString());
+                sb.AppendFormat("\"{0}\"\t\"{1}\"\n", key, value?.ToString());
             }
         }
 
