@@ -41,7 +41,7 @@ namespace Elrizo.Legends.View.Game.Dialogs
                 var newString = "";
                 for (int i = 0; i < words.Length; i++)
                 {
-                    newString = newString + words[i] + (i % 4 == 0 ? "\n" : " ");
+                    newString = newString + words[i] + (i == words.Length - 1 ? "" : ((i + 1) % 4 == 0 ? "\n" : " "));
                 }
                 text = newString;
             }
