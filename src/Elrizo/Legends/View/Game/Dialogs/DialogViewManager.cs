@@ -86,7 +86,7 @@ namespace Elrizo.Legends.View.Game.Dialogs {
             dialogCanvasGroup.DOFade(1f, 0.2f);
             dialogCanvasGroup.interactable = true;
             dialogCanvasGroup.blocksRaycasts = true;
-            // Stored here and invoked once by DialogFinished, which then clears it.
+            // Stored here and invoked once by DialogFinished, which clears it before invoking.
             this.onComplete = onComplete;
         }
 
@@ -247,11 +247,11 @@ namespace Elrizo.Legends.View.Game.Dialogs {
             }
 
             HideDialog(true);
-            if (onComplete != null) {
-                onComplete();
-            }
-
+            Action callback = onComplete;
             onComplete = null;
+            if (callback != null) {
+                callback();
+            }
         }
 
         /// <summary>
