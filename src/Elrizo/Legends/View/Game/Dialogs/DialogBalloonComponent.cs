@@ -96,6 +96,9 @@ namespace Elrizo.Legends.View.Game.Dialogs
 
             this.tracking = tracking;
             LocalizationComponent.SetFinalText(this.text, AddReturnCharacter(text));
+            // Without a speaker's attach point the line is shown where the balloon stands.
+            if (tracking == null)
+                return;
             var rootPosition = (Vector3) tracking.DialogRootPosition;
             if (!initialized)
             {

@@ -37,7 +37,7 @@ namespace Elrizo.Legends.View.Game.Dialogs
                     Elrizo.Legends.View.Game.CinematicIds.CinematicIdsManagerComponent>.Instance.Find(info.mainWhoId);
             
             Elrizo.Legends.View.Game.Dialogs.DialogViewConfig config = 
-                unit.GetComponent<Elrizo.Legends.View.Game.Dialogs.DialogViewConfig>();
+                unit != null ? unit.GetComponent<Elrizo.Legends.View.Game.Dialogs.DialogViewConfig>() : null;
             
             // The flag is set when the last node offered responses, so the balloon stack is
             // cleared only after a choice was made; plain continue steps keep stacking balloons.
