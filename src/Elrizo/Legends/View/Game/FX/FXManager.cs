@@ -258,7 +258,7 @@ namespace Elrizo.Legends.View.Game.FX
             }
             
             // Removing EventSounds before activation stops the warm-up copies from playing sounds.
-            container.GetComponentsInChildren<EventSounds> ().ForEach (es => Destroy (es));
+            container.GetComponentsInChildren<EventSounds> (true).ForEach (es => DestroyImmediate (es));
             container.SetActive (true);
             // Kept alive one second so the copies run briefly before being destroyed.
             Destroy (container, 1);
