@@ -127,12 +127,12 @@ namespace Elrizo.Legends.View.Game.FX
                     Debug.LogFormat ("attachpointnull");
                 }
 
-                if (attachPointContainer.ReferenceTransform == null)
+                else if (attachPointContainer.ReferenceTransform == null)
                 {
                     Debug.LogFormat ("referenceTransform==null");
                 }
                 
-                newInstance.transform.SetParent(attachPointContainer.ReferenceTransform, false);
+                newInstance.transform.SetParent(attachPointContainer != null ? attachPointContainer.ReferenceTransform : null, false);
                 // z of -1 keeps the effect in front.
                 newInstance.transform.localPosition = new Vector3(pos.x, pos.y, -1);
 
@@ -154,7 +154,7 @@ namespace Elrizo.Legends.View.Game.FX
                 }
                 else
                 {
-                    newInstance.transform.SetParent(attachPointContainer.ReferenceTransform, true);
+                    newInstance.transform.SetParent(attachPointContainer != null ? attachPointContainer.ReferenceTransform : null, true);
                 }
 
                 fxInstances.Add(newInstance);
