@@ -23,6 +23,7 @@ namespace Elrizo.Legends.View.Game.Units
         public Vector2 angleSourceOffset;
 
         private int animationId;
+        private int baseAnimationId;
 
         void Awake()
         {
@@ -38,6 +39,7 @@ namespace Elrizo.Legends.View.Game.Units
         public void PreloadAnimationIds()
         {
             animationId = animator.FindAnimationIndex(sequenceName);
+            baseAnimationId = animationId;
             for (int i = 0; i < angledAnimations.Length; i++)
             {
                 var animation = angledAnimations[i];
@@ -76,13 +78,14 @@ namespace Elrizo.Legends.View.Game.Units
                 startTime = UnityEngine.Random.Range(0f, 1f);
             }
 
+            animationId = baseAnimationId;
             if (extraData != null)
             {
                 var selfPos = unitView != null ? unitView.GetUnit().position : (Vector2) transform.position;
                 var angle = Util.CalcAngle(extraData.Value.targetPosition.Value, angleSourceOffset + selfPos);
                 // angledAnimations must be sorted by ascending endAngle, since the first one with
-                // endAngle at or above the angle wins. When none matches, the previous animationId
-                // is kept.
+                // endAngle at or above the angle wins. When none matches, the base animationId
+                // is used.
                 if (angledAnimations.Length != 0)
                 {
                     var selectedId = -1;
@@ -96,7 +99,7 @@ namespace Elrizo.Legends.View.Game.Units
                     }
                     if (selectedId != -1)
                     {
-                        // The chosen angled id stays in place for later plays, IsPlaying and
+                        // The chosen angled id stays in place for this play, IsPlaying and
                         // GetDuration.
                         this.animationId = selectedId;
                     }
