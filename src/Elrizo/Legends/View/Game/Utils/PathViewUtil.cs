@@ -288,6 +288,21 @@ namespace Elrizo.Legends.View.Game.Utils
                     // 1.0 segment places dots at 0, 0.25, 0.5 and 0.75, and elapsed is left at 0.
                     elapsed -= distance; // let's keep the overflow (but with negative distance)
                 }
+                else
+                {
+                    // Straight line between the two waypoints, same spacing as the spline nodes
+                    var startPos = waypoints[wayPIdx];
+                    var endPos = waypoints[wayPIdx + 1];
+                    float distance = Vector3.Distance(startPos, endPos);
+
+                    while (elapsed < distance)
+                    {
+                        curPos = Vector3.Lerp(startPos, endPos, elapsed / distance);
+                        DrawNode(curPos, currentColor, tweenPointsPosition);
+                        elapsed += distBetweenNodes;
+                    }
+                    elapsed -= distance;
+                }
             }
 
             curPos = waypoints[waypoints.Count - 1];
