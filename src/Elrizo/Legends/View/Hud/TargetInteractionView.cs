@@ -204,6 +204,9 @@ namespace Elrizo.Legends.View.Hud {
 
 
 			if(currentData.selectedUnit != null || currentData.hasPointSelected) {
+				if(goConfirmButtonDisabled != null) {
+					DoAnimateButtonShow(goConfirmButtonDisabled);
+				}
 				if(goConfirmButton != null) {
 					// While a tween is carrying the button to its target, the tween owns the
 					// position and it is not overwritten here.
@@ -449,7 +452,9 @@ namespace Elrizo.Legends.View.Hud {
 				// under the finger is impassable or is in the unreachable path.
 				if(ctx.foundPath.Count > 0 && !currHexItem.data.isPassable ||
 					ctx.nonReachablePath.Count > 0 && ctx.nonReachablePath.Contains(currHexItem)) {
-					SnapConfirmButtonPosition(ctx.foundPath[ctx.foundPath.Count - 1].data.position);
+					if(ctx.foundPath.Count > 0) {
+						SnapConfirmButtonPosition(ctx.foundPath[ctx.foundPath.Count - 1].data.position);
+					}
 				} else {
 					goConfirmButton.transform.position = fingerPosition;
 				}
