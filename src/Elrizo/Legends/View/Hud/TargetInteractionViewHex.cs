@@ -266,7 +266,7 @@ namespace Elrizo.Legends.View.Hud
             {
                 // A cast range above 0 is needed for the ring outline, since a ring of 0 gives no
                 // edges. The value is rounded to whole hexes; for example 2.6 gives 3.
-                if(dataRepository.castRange > 0)
+                if(Mathf.RoundToInt(dataRepository.castRange) > 0)
                 {
                     PaintRingEdges(Stage.instance.initiative.ActiveUnit.HexGridItem.coord, Mathf.RoundToInt(dataRepository.castRange));
                     lineRenderer.enabled = true;
