@@ -92,9 +92,9 @@ namespace Elrizo.Legends.View.Hud.VictoryWindow.HeroProgress
                 
                 heroBars.Add(bar);
 
-                // Each bar starts at 0.7 scale and tweens up to 1.3 with an overshoot ease.
+                // Each bar starts at 0.7 scale and tweens up to 1 with an overshoot ease.
                 bar.GetComponent<RectTransform>().localScale = new Vector3(0.7f, 0.7f, 0.7f);
-                bar.GetComponent<RectTransform>().DOScale(new Vector3(1.3f, 1.3f, 1f), 0.35f)
+                bar.GetComponent<RectTransform>().DOScale(Vector3.one, 0.35f)
                     .SetEase(Ease.OutBack);
             }
         }
