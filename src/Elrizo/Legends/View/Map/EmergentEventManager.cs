@@ -158,6 +158,10 @@ namespace Elrizo.Legends.View.Map
                         result.discardedByData = true;
                     }
                 }
+                else if (!result.discardedByInstances)
+                {
+                    result.discardedByData = true;
+                }
 
                 return result;
             }).OrderBy(result => result.discardedByInstances).ThenBy(result => result.discardedByData).ThenByDescending(result => result.data != null ? result.data.priority : -1);
@@ -176,8 +180,8 @@ namespace Elrizo.Legends.View.Map
 
             Debug.LogFormat("EMERGENT: \n{0}", debugOutput);
 
-            // Valid results always have data, because the instance check passed, so the priority
-            // access below is valid.
+            // Valid results always have data, because quests without data are discarded, so the
+            // priority access below is valid.
             var validQuests = results.Where(
                 result => !result.discardedByData && !result.discardedByInstances
             );
