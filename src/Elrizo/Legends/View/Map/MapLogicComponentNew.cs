@@ -784,14 +784,13 @@ namespace Elrizo.Legends.View.Map
                 if (neighbourNode.runtime.questDefinition.autoRevealWhenClose(neighbourNode.runtime.questStatus))
                     neighbourNode.RevealNode();
             }
-            float minDistance = float.MaxValue;
             foreach (var theNode in manager.map.nodes)
             {
                 float distance = DistanceBetweenNodes(currentNode, theNode);
                 var revealDistance = theNode.isIntermediate ? theNode.runtime.questDefinition.revealDistanceIntermediate : theNode.runtime.questDefinition.revealDistance;
-                // minDistance never changes from float.MaxValue, so this holds for every node with
-                // a finite distance, and autoRevealWhenClose alone decides the reveal.
-                if (distance - revealDistance < minDistance)
+                // Only nodes within their reveal distance of the current node are considered, and
+                // autoRevealWhenClose then decides the reveal.
+                if (distance <= revealDistance)
                 {
                     if (theNode.runtime.questDefinition.autoRevealWhenClose(theNode.runtime.questStatus))
                         theNode.RevealNode();
