@@ -67,8 +67,8 @@ namespace Elrizo.Legends.View.Map
                 var indicies = new List<int>();
                 indicies.Add(0);
                 // A fraction maps to an index into the full path, e.g. 0.5 on a 20-point path
-                // gives index 10. A fraction of 1 gives the path length, one past the end.
-                indicies.AddRange(currentIntermediates.Select(info => Mathf.RoundToInt(info.position * connectionPath.Length)));
+                // gives index 10. A fraction of 1 is held to the last point of the path.
+                indicies.AddRange(currentIntermediates.Select(info => Mathf.Min(Mathf.RoundToInt(info.position * connectionPath.Length), connectionPath.Length - 1)));
                 indicies.Add(connectionPath.Length - 1);
 
                 for (int i = 0; i < currentIntermediates.Count; i++)
