@@ -786,6 +786,8 @@ namespace Elrizo.Legends.View.Map
             }
             foreach (var theNode in manager.map.nodes)
             {
+                if (theNode.runtime.questDefinition == null)
+                    continue;
                 float distance = DistanceBetweenNodes(currentNode, theNode);
                 var revealDistance = theNode.isIntermediate ? theNode.runtime.questDefinition.revealDistanceIntermediate : theNode.runtime.questDefinition.revealDistance;
                 // Only nodes within their reveal distance of the current node are considered, and

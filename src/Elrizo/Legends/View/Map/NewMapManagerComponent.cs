@@ -262,10 +262,10 @@ namespace Elrizo.Legends.View.Map
         if (questDef == null)
           {
           Debug.LogErrorFormat ("Map: Node {0} - questDefinition {1} does not exist", node.nodeId, name);
+          continue;
           }
 
-        // If the lookup above failed, questDef is null and dereferencing questDef.visual below
-        // throws, after only the error has been logged.
+        // If the lookup above failed, the error is logged and the node is left without a definition.
         node.runtime.questDefinition = questDef;
         node.runtime.questStatus     = questStatus;
 
@@ -290,10 +290,13 @@ namespace Elrizo.Legends.View.Map
         }
 
       // Every map node is initialised here, including any that got no quest status above, so each
-      // node needs a status and a definition by now.
+      // node needs a status by now. Nodes left without a definition are skipped.
       foreach (var node in nodes)
         {
-        node.runtime.questDefinition.init (node.runtime.questStatus);
+        if (node.runtime.questDefinition != null)
+          {
+          node.runtime.questDefinition.init (node.runtime.questStatus);
+          }
         }
       }
 
@@ -407,7 +410,10 @@ namespace Elrizo.Legends.View.Map
 
     private void Update ()
       {
-      debugToolbar.gameObject.SetActive (SROptions.Current.DefaultContainer.ChallengeCheats);
+      if (debugToolbar != null)
+        {
+        debugToolbar.gameObject.SetActive (SROptions.Current.DefaultContainer.ChallengeCheats);
+        }
       }
 
     public MapNodeDataComponent FindNodeById (string nodeId)
@@ -417,7 +423,7 @@ namespace Elrizo.Legends.View.Map
 
     public MapNodeDataComponent FindNodeByQuestId (string questId)
       {
-      return map.nodes.FirstOrDefault (node => node.runtime.questDefinition.id == questId);
+      return map.nodes.FirstOrDefault (node => node.runtime.questDefinition?.id == questId);
       }
 
     public MapNodeDataComponent FindNodeByQuestInstanceId (string questInstanceId)
@@ -521,7 +527,7 @@ namespace Elrizo.Legends.View.Map
         }
 
       // This local hides the field; it is copied to the field only at the end. When the prefab is
-      // missing, the field stays null and Update throws.
+      // missing, the field stays null.
       var debugToolbar = Instantiate (toolbarPrefab, heroBar.transform.parent).GetComponent<ButtonToolbar> ();
       debugToolbar.AddButton ("CleanStart", () =>
       {
@@ -749,11 +755,10 @@ namespace Elrizo.Legends.View.Map
       {
       string nodeId = oldQuest.nodeId;
 
-      // theNode is null when nodeId is null or matches no node, and the visual instantiation below
-      // would then throw.
+      // theNode is null when nodeId is null or matches no node, and no visual is then created.
       MapNodeDataComponent theNode = FindNodeById (nodeId);
 
-      if (oldQuest.nodeId != null)
+      if (theNode != null)
         {
         theNode.runtime.questDefinition = newQuestDefinition;
 
@@ -772,7 +777,7 @@ namespace Elrizo.Legends.View.Map
       oldQuest.Reset ();
       oldQuest.visited = visited;
 
-      if (newQuestDefinition.visual != null)
+      if (theNode != null && newQuestDefinition.visual != null)
         {
         var visual = Instantiate (AssetBundleManager.LoadAsset<GameObject> ("scenario", newQuestDefinition.visual), theNode.transform).GetComponent<MapNodeVisual> ();
         theNode.visual = visual;
