@@ -36,10 +36,10 @@ namespace Elrizo.Legends.View.Map
             float delay = 0f;
             for (int i = 0; i < unitsOnMap.Count; ++i)
             {
-                // The lambda captures the loop variable i, which keeps changing after the tweens
-                // are created.
+                // The lambda captures a per-iteration copy of i, so each tween sees its own index.
+                int index = i;
                 unitsOnMap[i].DOPath(path, time).SetEase(Ease.Linear).SetDelay(delay).OnComplete(() => {
-                    if (i == 1) {
+                    if (index == Mathf.Min(1, unitsOnMap.Count - 1)) {
                         SetToNode(node);
                         reachedNode.Invoke(node);
                     }
