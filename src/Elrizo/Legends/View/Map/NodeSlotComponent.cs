@@ -277,8 +277,8 @@ namespace Elrizo.Legends.View.Map
         }
 
         /// <summary>
-        /// Stops the looping pulse before fading out and growing to 1.4, then resets scale so the
-        /// next ShowTargeted starts from 1.
+        /// Stops the looping pulse before fading out and growing to 1.4, then resets scale and
+        /// alpha so the next ShowTargeted starts from 1 and is visible.
         /// </summary>
         public void ShowTeamReachedTarget()
         {
@@ -289,6 +289,8 @@ namespace Elrizo.Legends.View.Map
             targetedSprite.transform.DOScale(1.4f, 1f).OnComplete(() => {
                       targetedSprite.SetActive(false);
                       targetedSprite.transform.localScale = Vector3.one;
+                      SpriteRenderer targetedRenderer = targetedSprite.GetComponent<SpriteRenderer>();
+                      targetedRenderer.color = new Color(targetedRenderer.color.r, targetedRenderer.color.g, targetedRenderer.color.b, 1f);
                   });
         }
 
