@@ -94,8 +94,8 @@ namespace Elrizo.Legends.View.Map.Screens.Darkness
 
 		private void OpenPanel()
 		{
-			// Opening sets content inactive, the same as closing.
-			content.gameObject.SetActive(false);
+			// Opening sets content active, the opposite of closing.
+			content.gameObject.SetActive(true);
 		}
 
 		public void CloseWindow(bool justCloseThisWindow = false)
