@@ -169,7 +169,7 @@ namespace Elrizo.Legends.View.Map.Screens.Inventory
 			UIInventoryItem visualItem = items[visualIndex];
 			while (visualItem != null && visualItem.itemInstance != null)
 			{
-				ItemInstance logicItem = logicIndex < existing ? inventoryManager.Inventory[logicIndex] : null;
+				ItemInstance logicItem = logicIndex < existing && logicIndex < inventoryManager.Inventory.Count ? inventoryManager.Inventory[logicIndex] : null;
 				
 				// Logic and visual are different. That item got deleted
 				if (logicItem == null || logicItem != visualItem.itemInstance)
