@@ -236,6 +236,7 @@ namespace Elrizo.Legends.View.Map.Screens.Rewards {
 			}
 		}
 		public void SetTargetPortrait( Hero hero ) {
+			targetPortraitExo.gameObject.SetActive( true );
 			targetPortraitExo.UpdateAsset( hero.exoSkeletonDataAsset );
 			targetPortraitExo.SetAnimFrame( "Portrait", "StandStatic", 0 );
 
