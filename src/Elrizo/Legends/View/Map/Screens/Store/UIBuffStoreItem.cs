@@ -138,7 +138,9 @@ public class UIBuffStoreItem : MonoBehaviour {
             // heroPosition indexes straight into the full hero list, so it must be within its
             // bounds.
             Hero hero = MetagameManager.instance.HeroManager.GetAllHeroes()[heroIndex];
-            if (hero != null)
+            // Once a portrait file has replaced the skeleton, portraitData is destroyed; the row
+            // keeps that image on later calls.
+            if (hero != null && portraitData != null)
             {
                 portraitData.UpdateAsset(hero.exoSkeletonDataAsset);
                 
@@ -174,7 +176,7 @@ public class UIBuffStoreItem : MonoBehaviour {
                     parentPortraitData.transform.SetParent(parentPortraitData.transform);
                 }
             }
-            else
+            else if (portraitData != null)
             {
                 portraitData.UpdateAsset(null);
             }
