@@ -168,7 +168,7 @@ namespace Elrizo.Legends.View.Map.Screens.Store
             this.isEmpty = isEmpty;
             // States behaviour is turned off for empty cells. SetAvailability turns it back on
             // only when called with true.
-            statesBehavior.enabled = false;
+            if (isEmpty) statesBehavior.enabled = false;
         }
 
         public void SetAvailability(bool isAvailable)
