@@ -28,7 +28,7 @@ namespace Elrizo.Legends.View.Map.Visuals
         public void Awake()
         {
             // The property block is created only on this path. UpdateGlobalAlpha relies on it, so
-            // Hide needs the default path as well.
+            // Hide runs initCustoReveal instead on the other path.
             if (revealEvent.GetPersistentEventCount() == 0 && initCustoReveal.GetPersistentEventCount() == 0)
             {
                 cachedPropertyBlock = new MaterialPropertyBlock();
@@ -83,6 +83,13 @@ namespace Elrizo.Legends.View.Map.Visuals
         public void Hide()
         {
             revealed = false;
+            // Hidden the way Awake hides it: a node with a custom reveal runs its init event,
+            // which its revealEvent undoes; a zero alpha would stay after that reveal.
+            if (cachedPropertyBlock == null)
+            {
+                initCustoReveal.Invoke();
+                return;
+            }
             UpdateGlobalAlpha(0);
         }
 
