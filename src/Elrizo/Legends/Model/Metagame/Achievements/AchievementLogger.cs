@@ -3,8 +3,13 @@ using UnityEngine;
 namespace Elrizo.Legends.Model.Metagame.Achievements {
     public class AchievementLogger : MonoBehaviour {
         void Start() {
-            // Subscribes for the whole lifetime and never unsubscribes.
+            // Subscribes for the logger's lifetime; OnDestroy unsubscribes.
             AchievementListener.Instance.IncrementProgressEvent += InstanceOnIncrementProgressEvent;
+        }
+
+        void OnDestroy() {
+            if (AchievementListener.IsInstanceValid)
+                AchievementListener.Instance.IncrementProgressEvent -= InstanceOnIncrementProgressEvent;
         }
 
         private void InstanceOnIncrementProgressEvent(string id, int index, int progress, bool changed, AchievementInstance instance) {

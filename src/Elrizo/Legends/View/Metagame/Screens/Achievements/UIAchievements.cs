@@ -97,6 +97,13 @@ namespace Elrizo.Legends.View.Metagame.Screens.Achievements
             Invoke("Init", 0);
         }
 
+        private void OnDestroy()
+        {
+            // The listener may already be gone when its scene unloads first.
+            if (MonoSingleton<AchievementListener>.IsInstanceValid)
+                MonoSingleton<AchievementListener>.Instance.IncrementProgressEvent -= AchievementChanged;
+        }
+
         private void AchievementChanged(string id, int index, int progress, bool changed, AchievementInstance instance)
         {
             // The flag is set even while closed, so the next RegenerateWindow call rebuilds;
