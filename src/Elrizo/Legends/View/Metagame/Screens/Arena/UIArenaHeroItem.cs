@@ -51,12 +51,14 @@ namespace Elrizo.Legends.View.Metagame.Screens.Arena
                 for (int i = 1; i < lvl; i++)
                 {
                     // Only the skill this hero actually owns is picked from the choices at that
-                    // level; if none matches, the id is the default and the lookup below gets no
-                    // ability.
+                    // level; if none matches, the id is null and, like an id with no ability, the
+                    // level is skipped.
                     var skillBtnId = hero.unitDefinition.skillProgression[i + 1]
                         .FirstOrDefault(skill => hero.heroDefinition.skills.Contains(skill));
 
-                    Ability skillAbility = AbilitiesDefinitions.instance.abilities.GetValueOrDefault(skillBtnId);
+                    Ability skillAbility = skillBtnId == null ? null : AbilitiesDefinitions.instance.abilities.GetValueOrDefault(skillBtnId);
+                    if (skillAbility == null)
+                        continue;
                     var abilityInstance = new AbilityInstance(skillAbility, hero.dummyUnit);
                     var skillActivityPointer =
                         new SkillActivityPointer(skillAbility.abilityId, null, abilityInstance);
