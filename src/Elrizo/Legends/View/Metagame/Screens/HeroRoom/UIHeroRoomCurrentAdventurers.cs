@@ -31,6 +31,7 @@ public class UIHeroRoomCurrentAdventurers : MonoBehaviour {
         var portrait = portraits[index];
         // A null heroId hides the slot instead of showing an empty portrait.
         if(heroId == null) {
+            portrait.SetHero(heroId, image, isLocked);
             portrait.gameObject.SetActive(false);
         } else {
             portrait.gameObject.SetActive(true);

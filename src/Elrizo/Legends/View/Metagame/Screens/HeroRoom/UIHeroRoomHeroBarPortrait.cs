@@ -67,6 +67,8 @@ public class UIHeroRoomHeroBarPortrait : MonoBehaviour {
         SetAsLocked(isLocked);
 
         this.heroId = heroId;
+        // A null id only empties the slot; the parts below need a hero.
+        if (heroId == null) return;
 
         image.sprite = portrait;
 
