@@ -80,9 +80,10 @@ public class UIHeroRoomHeroBarPortrait : MonoBehaviour {
             Sprite banner = DataHelper.LoadHeroBanner(heroId);
             if (banner != null) {
                 bannerImage.sprite = banner;
+                bannerImage.gameObject.SetActive(true);
             } else {
                 // Without a banner for this hero the banner image is hidden rather than left
-                // showing a stale sprite; it is never reactivated here.
+                // showing a stale sprite; a later hero with a banner shows it again.
                 bannerImage.gameObject.SetActive(false);
             }
         }

@@ -130,9 +130,10 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom {
 			Sprite banner = DataHelper.LoadHeroBanner(heroId);
 			if (banner != null) {
 				bannerImage.sprite = banner;
+				bannerImage.gameObject.SetActive(true);
 			} else {
-				// A hero without a banner hides the image, and no branch here turns it back on for
-				// a later hero that has one.
+				// A hero without a banner hides the image, and a later hero that has one turns it
+				// back on.
 				bannerImage.gameObject.SetActive(false);
 			}
 			
