@@ -188,11 +188,12 @@ namespace  Elrizo.Legends.View.Metagame.Screens.HeroRoom
 			if (banner != null)
 			{
 				bannerImage.sprite = banner;
+				bannerImage.gameObject.SetActive(true);
 			}
 			else
 			{
-				// A hero without a banner hides the image, and nothing here turns it back on. The
-				// banner stays hidden for any hero shown later in this panel.
+				// A hero without a banner hides the image. It is shown again when a hero with a
+				// banner is shown later in this panel.
 				bannerImage.gameObject.SetActive(false);
 			}
 
