@@ -76,7 +76,10 @@ namespace Elrizo.Legends.View.Metagame.Screens.UnlockReward
             };
             adventureReward.closedAction = () =>
             {
-                showNext = true;
+                if (currentItem == adventureReward)
+                {
+                    showNext = true;
+                }
             };
         }
 
