@@ -15,13 +15,13 @@ namespace Elrizo.Legends.View {
         public AdventureSummaryTotal summary;
 
         /// <summary>
-        /// The label is reset to 0 and then the component destroys its own object on Awake.
+        /// The label is reset to 0 and then, outside the arena, the component destroys its own object on Awake.
         /// </summary>
         protected override void OnAwake() {
             scoreLabel.text = 0.ToString();
-            _ = MetagameManager.instance.Player.AdventureManager.IsPlayingArena;
-
-            Destroy(gameObject);
+            if (!MetagameManager.instance.Player.AdventureManager.IsPlayingArena) {
+                Destroy(gameObject);
+            }
         }
 
         public void UpdateSummary(AdventureSummaryTotal summary) {
