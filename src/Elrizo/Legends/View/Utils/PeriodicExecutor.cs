@@ -53,6 +53,7 @@ namespace Elrizo.Legends.View.Utils
 		public void Restart ()
 		{
 			disabled=false;
+			StopAllCoroutines();
 			StartCoroutine( Start() );
 		}
 
