@@ -19,6 +19,7 @@ namespace Elrizo.Legends.View.Utils
 			safeParent = safeArea.parent.GetComponent<RectTransform>();
 
 			rectTransform = GetComponent<RectTransform>();
+			sizeDeltaOrig = rectTransform.sizeDelta;
 
 			if ( layoutGroup != null )
 			{
