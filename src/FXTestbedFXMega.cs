@@ -52,8 +52,8 @@ public class FXTestbedFXMega : MonoBehaviour {
 
   /// <summary>
   /// With no attach point container, the full effect is placed at this object's position. The
-  /// simple effect always goes to the container and hooks into the animator events under
-  /// attachPointContainerGO.
+  /// simple effect only goes to the container and hooks into the animator events under
+  /// attachPointContainerGO; without that object it is not spawned.
   /// </summary>
   public void Spawn() {
     if (fxMega != null) {
@@ -65,7 +65,7 @@ public class FXTestbedFXMega : MonoBehaviour {
       }
     }
     
-    if (fxMegaSimple != null) {
+    if (fxMegaSimple != null && attachPointContainerGO != null) {
       var simpleController = FXManager.Instance.AddDependingFXMegaToAttachPointContainer(fxMegaSimple.name, attachPointContainer);
       // The lambda forwards animation events to the simple effect. It is never unsubscribed, so
       // each Spawn adds one more handler.
