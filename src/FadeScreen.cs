@@ -78,7 +78,7 @@ public class FadeScreen : MonoSingleton<FadeScreen>
         var camera = Camera.main;
         if (camera != null)
         {
-            camera.cullingMask &= LayerMask.NameToLayer("UI");
+            camera.cullingMask &= LayerMask.GetMask("UI");
         }
         return canvasGroup.DOFade(1f, 0.75f).OnComplete(() =>
         {
