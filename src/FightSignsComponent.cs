@@ -35,7 +35,7 @@ public class FightSignsComponent : MonoBehaviour
         if (sequenceName != "Fight")
         {
             var lang = LocalizationManager.instance.currLanguageCode;
-            var image = this.localizedText.GetComponentInChildren<Image>();
+            var image = this.localizedText.GetComponentInChildren<Image>(true);
             var isVictory = sequenceName == "Victory";
             var txtDefOrVict = isVictory ? "VICTORY" : "DEFEAT";
             this.localizedText.partName = $"TITLE_ENCOUNTER_{txtDefOrVict}";
