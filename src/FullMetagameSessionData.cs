@@ -102,7 +102,7 @@ public class FullMetagameSessionData : MonoBehaviour
         }
 
         // Grant achievements before showing metagame
-        CheckAchievements();
+        needsSave |= CheckAchievements();
 
         achievementTicker.gameObject.SetActive(true);
         var achievementsToShow = new List<string>();
