@@ -282,6 +282,11 @@ public class HexGridTestController : MonoBehaviour
             
             this.PaintEdges(changedPositions);
         }
+        else
+        {
+            var lineRenderer = this.gameObject.GetComponent<LineRenderer>();
+            if (lineRenderer != null) lineRenderer.positionCount = 0;
+        }
     }
 
     public Color c1 = Color.yellow;
