@@ -45,8 +45,9 @@ public class HighlightAnimationPulse : MonoBehaviour
     {
         if (tween != null)
         {
-            // Killing with completion restores the start value, not a mid-pulse scale.
-            tween.Kill(true);
+            // Rewinding before the kill restores the start value, not a mid-pulse scale.
+            tween.Rewind();
+            tween.Kill();
             tween = null;
         }
     }

@@ -47,6 +47,11 @@ namespace DG.Tweening
             t.playing = true;
         }
 
+        public static void Rewind(this Tween t)
+        {
+            if (t != null && t.active) t.Rewind();
+        }
+
         public static bool IsActive(this Tween t)
         {
             return t != null && t.active;
