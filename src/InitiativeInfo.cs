@@ -55,8 +55,11 @@ public class InitiativeInfo : MonoBehaviour
 		List<ModifierInstance> modifiers = unit.modifiers;
 
 		InitiativeInfoData infoData = infoDatas[unit];
-		// Needs one prepared row per modifier; rows left from a unit with more modifiers stay
-		// active.
+		// Needs one prepared row per modifier; rows left from an earlier display are hidden first.
+		foreach (Transform oldRow in infoData.rowsInfo)
+		{
+			oldRow.gameObject.SetActive(false);
+		}
 		for (int i = 0; i < modifiers.Count; i++)
 		{
 			Transform row = infoData.rowsInfo[i];
