@@ -71,10 +71,12 @@ public class LabelPopUp : MonoBehaviour
 		if (animator != null)
 		{
 			animator.Play("LabelPopUpPopClip");
+			animator.Update(0f);
+			duration = animator.GetCurrentAnimatorStateInfo(0).length;
 		}
 
 		// With a delay, the manager drops this popup after that delay and again at the end; with
-		// none, the manager is never told.
+		// none, only at the end.
 		if (delay > 0)
 			Invoke("RemovePopUpDelay", delay);
 
@@ -91,11 +93,10 @@ public class LabelPopUp : MonoBehaviour
 
 	private void EndOfAnimation()
 	{
-		if (delay > 0)
-			if (manager != null)
-			{
-				manager.RemovePopUp(unitView);
-			}
+		if (manager != null)
+		{
+			manager.RemovePopUp(unitView);
+		}
 		Destroy(gameObject);
 	}
 
