@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using _LevelEditorStuff.Code;
 using Elrizo.Legends.View.Game.Order;
@@ -357,8 +358,8 @@ public class LevelPieceConfig
 
     public void SetFloat(string key, float value)
     {
-        // Uses the current culture's ToString, and GetFloat parses with the current culture too. A
-        // value written as "1,5" under one culture may not read back under another.
+        // Written with the current culture; GetFloat accepts either decimal separator, so the
+        // text reads back the same under any culture.
         SetConfig(key, value.ToString());
     }
 
@@ -406,7 +407,7 @@ public class LevelPieceConfig
             return null;
         }
 
-        if (float.TryParse(str, out float retVal))
+        if (float.TryParse(str.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out float retVal))
         {
             return retVal;
         }
