@@ -18,6 +18,8 @@ public class MainMenuCamera : MonoBehaviour
 
     private void Awake()
     {
+        mainCamera = Camera.main;
+
         constrainToBox2D = Camera.main.GetComponent<LeanConstrainToBox2D>();
 
         moveSmooth = Camera.main.GetComponent<LeanCameraMoveSmooth>();
