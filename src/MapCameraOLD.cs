@@ -183,6 +183,7 @@ public class MapCameraOLD : MonoBehaviour
 
 
                 float newSize = camera.orthographicSize * pinchScale;
+                camera.DOKill();
                 camera.DOOrthoSize(Mathf.Clamp(newSize, orthoSizeMin, orthoSizeMax), 0.05f).SetEase(Ease.InOutSine).OnUpdate(() => {
                     
                     Vector3 mousePositionAfter = Camera.main.ScreenToWorldPoint(finalCenter);
@@ -238,7 +239,7 @@ public class MapCameraOLD : MonoBehaviour
         {
             PinchZoom();
         }
-        else if (heroMovingToQuest && NeedToCenterCamera(heroIcon.position, new CameraWindow(0.4f, 0.4f, 0.6f, 0.6f)))
+        else if (heroMovingToQuest && !DOTween.IsTweening(transform) && NeedToCenterCamera(heroIcon.position, new CameraWindow(0.4f, 0.4f, 0.6f, 0.6f)))
         {
             var delay = 0.3f;
             var speed = 1.3f;
@@ -302,8 +303,8 @@ public class MapCameraOLD : MonoBehaviour
         float screenRatio = width/height;
         Bounds spriteBound = mapCollider2d.bounds;
 
-        float mapWidth = spriteBound.size.x * mapImageTransform.localScale.x;
-        float mapHeight = spriteBound.size.y * mapImageTransform.localScale.y;
+        float mapWidth = spriteBound.size.x;
+        float mapHeight = spriteBound.size.y;
 
         if (mapWidth < mapHeight)
         {

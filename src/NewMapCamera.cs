@@ -120,7 +120,7 @@ public class NewMapCamera : MonoBehaviour
     {
         if (heroMovingToQuest)
         {
-            if (NeedToCenterCamera(heroIcon.position, new CameraWindow(0.4f, 0.4f, 0.6f, 0.6f)))
+            if (!DOTween.IsTweening(transform) && NeedToCenterCamera(heroIcon.position, new CameraWindow(0.4f, 0.4f, 0.6f, 0.6f)))
             {
                 var delay = 0.3f;
                 var speed = 1.3f;
@@ -181,8 +181,8 @@ public class NewMapCamera : MonoBehaviour
         float screenRatio = width/height;
         Bounds spriteBound = mapCollider2d.bounds;
 
-        float mapWidth = spriteBound.size.x * mapImageTransform.localScale.x;
-        float mapHeight = spriteBound.size.y * mapImageTransform.localScale.y;
+        float mapWidth = spriteBound.size.x;
+        float mapHeight = spriteBound.size.y;
 
         if (mapWidth < mapHeight)
         {
