@@ -432,9 +432,14 @@ public class MapDebugPanel : MonoBehaviour
                 {
                     EmergentResult emergentInterruptResult = instanceMapManager.EmergentInterruptResult;
                     // The first check against the cached null passes whenever a result is present.
-                    // If EmergentInterruptResult is null while the cache holds an older result,
-                    // the node lookup below throws.
-                    if (emergentInterruptResult != resultCache[0])
+                    // When EmergentInterruptResult is null, the label goes back to "NONE" and the
+                    // cache is cleared.
+                    if (emergentInterruptResult == null)
+                    {
+                        label.text.text = "NONE";
+                        resultCache[0] = null;
+                    }
+                    else if (emergentInterruptResult != resultCache[0])
                     {
                         System.Text.StringBuilder builder = new System.Text.StringBuilder();
                         builder.AppendFormat("Node: {0}\n", emergentInterruptResult.node.nodeId);
