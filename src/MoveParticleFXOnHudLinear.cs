@@ -75,7 +75,7 @@ public class MoveParticleFXOnHudLinear : MoveParticleFXOnHud{
 
           Sequence s = DOTween.Sequence();
           // The end effect stays active for its particle system's main duration, after which
-          // onComplete fires; without an end effect onComplete is never called.
+          // onComplete fires; without an end effect onComplete is called at once.
           s.PrependInterval(end.GetComponent<ParticleSystem>().main.duration);
 
           s.OnComplete(() => {
@@ -84,6 +84,8 @@ public class MoveParticleFXOnHudLinear : MoveParticleFXOnHud{
                 onComplete();
           });
       }
+      else if (onComplete != null)
+          onComplete();
 
     }
 
