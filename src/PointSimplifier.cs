@@ -36,7 +36,7 @@ public class PointSimplifier
 
         // The farthest point splits the range when its distance is at least precision. Both halves
         // are then simplified recursively.
-        if (highest_distance >= precision)
+        if (highestdist_index > startPosition && highest_distance >= precision)
         {
             List<Vector3> recResults1;
             List<Vector3> recResults2;
