@@ -136,8 +136,8 @@ public class PopulateQuestAssignerSelector : MonoBehaviour
         // Disabled only after cloning, so the copies start active.
         template.SetActive(false);
         // Normalized scroll position, e.g. index 2 of 5 entries gives 2/4 = 0.5. With a single
-        // entry this divides by zero and gives NaN.
-        var position = (float)selectedAssignerIndex / ((float)(assignersInList.Count - 1));
+        // entry the position is 0.
+        var position = assignersInList.Count > 1 ? (float)selectedAssignerIndex / ((float)(assignersInList.Count - 1)) : 0f;
         scroll.horizontalNormalizedPosition = position;
         SetupButtons();
 
