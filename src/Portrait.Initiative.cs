@@ -127,7 +127,7 @@ public class PortraitInitiative : Portrait
     }
     // The pulse only runs while the focus frame is visible, which Update ties to focus-mode
     // navigation.
-    if (frameSelected.enabled)
+    if (frameSelected != null && frameSelected.enabled)
     {
       _heartbeat = AppleTVFocusModeUtils.HeartbeatImage(frameSelected) as DG.Tweening.Core.TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions>;
     }

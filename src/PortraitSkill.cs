@@ -332,7 +332,7 @@ public class PortraitSkill : Portrait
     {
       _heartbeat.Kill();
     }
-    if (frameSelected.enabled)
+    if (frameSelected != null && frameSelected.enabled)
     {
       _heartbeat = AppleTVFocusModeUtils.HeartbeatImage(frameSelected) as DG.Tweening.Core.TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions>;
     }
