@@ -90,9 +90,9 @@ public class RandomPeriodicSpawner : MonoBehaviour
             // Center is the mean position; radius is the distance to the farthest unit with
             // perspective removed, never below minRadius. Units at (0,0) and (4,0) give center
             // (2,0) and radius 2, raised to minRadius 10.
-            var center = units.Aggregate(UnityEngine.Vector2.zero, (arg1, arg2) => arg1 + arg2.position)
-                        * 1f/units.Count();
-            var radius = units.Max(arg => (arg.position - center).UndoGamePerspective().magnitude);
+            var center = units.Any() ? units.Aggregate(UnityEngine.Vector2.zero, (arg1, arg2) => arg1 + arg2.position)
+                        * 1f/units.Count() : UnityEngine.Vector2.zero;
+            var radius = units.Select(arg => (arg.position - center).UndoGamePerspective().magnitude).DefaultIfEmpty(0f).Max();
             radius = Mathf.Max(minRadius, radius);
 
             if (LogEnabled)
