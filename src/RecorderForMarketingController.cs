@@ -136,7 +136,9 @@ public class RecorderForMarketingController : MonoBehaviour
       theCamera.Render();
       var imageFileName = Path.Combine(imagesFolder, id + ".png");
       Debug.Log("Saving Image: " + imageFileName);
-      File.WriteAllBytes(imageFileName, ToTexture2D(tempRT).EncodeToPNG());
+      var tex = ToTexture2D(tempRT);
+      File.WriteAllBytes(imageFileName, tex.EncodeToPNG());
+      Destroy(tex);
       theCamera.targetTexture = null;
       RenderTexture.ReleaseTemporary(tempRT);
    }
