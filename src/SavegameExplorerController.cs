@@ -400,14 +400,15 @@ public class SavegameExplorerController : MonoBehaviour
 		// The first step stays up twice as long before playback starts.
 		yield return new WaitForSeconds(playDelay * 2);
 		stepToUse = 1;
-		// The loop ends with stepToUse equal to steps.Count, one past the last index, so a later
-		// Load without setting it throws.
+		// The loop ends with stepToUse equal to steps.Count, one past the last index, so it is set
+		// back to the last step afterwards.
 		while(stepToUse < steps.Count)
 		{
 			Load();
 			yield return new WaitForSeconds(playDelay);
 			stepToUse++;
 		}
+		stepToUse = steps.Count - 1;
 		yield return new WaitForSeconds(playDelay*3);
 		debugGUI.SetActive(true);
 	}
