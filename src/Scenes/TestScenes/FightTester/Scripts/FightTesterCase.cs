@@ -56,7 +56,7 @@ namespace Scenes.TestScenes.FightTester.Scripts
                     return new SpawnUnitData()
                     {
                         spawnPos = spawnPos.transform.position,
-                        flipped = spawnPos.transform.localScale.y < 0,
+                        flipped = spawnPos.transform.localScale.x < 0,
                         config = newConfig
                     };
                 }).ToList();
