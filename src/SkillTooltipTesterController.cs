@@ -36,6 +36,7 @@ public class SkillTooltipTesterController : MonoBehaviour
     private bool perLang = false;
 
     private List<SkillTooltipScreenshotBounds> screenshotItems = new List<SkillTooltipScreenshotBounds>();
+    private List<GameObject> extraContainers = new List<GameObject>();
 
     private const string UNITS_CATEGORY = "units";
     private const string MODIFIERS_CATEGORY = "modifiers";
@@ -264,6 +265,14 @@ public class SkillTooltipTesterController : MonoBehaviour
         }
 
         unitContainers.Clear();
+
+        foreach (var extraContainer in extraContainers)
+        {
+            Destroy(extraContainer);
+        }
+
+        extraContainers.Clear();
+        screenshotItems.Clear();
     }
 
     public void AddAchievements()
@@ -291,6 +300,7 @@ public class SkillTooltipTesterController : MonoBehaviour
             // Bounds are registered only after setup succeeds, so a failed achievement leaves no
             // entry to photograph.
             screenshotItems.Add(achievementContainer.bounds);
+            extraContainers.Add(achievementContainer.gameObject);
         }
         catch (Exception e)
         {
@@ -326,6 +336,7 @@ public class SkillTooltipTesterController : MonoBehaviour
             adventureBrief.adventureBrief.polaroidImage.sprite = DataHelper.LoadMapPreview(adventureId);
 
             screenshotItems.Add(adventureBrief.bounds);
+            extraContainers.Add(adventureBrief.gameObject);
         }
         catch (Exception e)
         {
@@ -666,7 +677,9 @@ public class SkillTooltipTesterController : MonoBehaviour
         theCamera.Render();
         var filePath = Path.Combine(imagesFolder, id + ".png");
         Debug.Log("Saving Image: " + filePath);
-        File.WriteAllBytes(filePath, ToTexture2D(renderTexture).EncodeToPNG());
+        var texture = ToTexture2D(renderTexture);
+        File.WriteAllBytes(filePath, texture.EncodeToPNG());
+        Destroy(texture);
         theCamera.targetTexture = null;
         RenderTexture.ReleaseTemporary(renderTexture);
     }
