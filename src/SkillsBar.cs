@@ -218,7 +218,7 @@ public class SkillsBar : MonoBehaviour {
     /// </summary>
     public Sprite GetSelectedSkillIcon(UnitViewComponent unitView) {
         var matchInfo = skillPerUnits[unitView];
-        for (int i = 0; i < matchInfo.skills.Count; i++) {
+        for (int i = 0; i < matchInfo.skills.Count && i < skillsList.Count; i++) {
             var skill = skillsList[i].GetComponent<Portrait>();
             if (skill.isSelected) {
                 return skill.IconSprite;
@@ -243,7 +243,7 @@ public class SkillsBar : MonoBehaviour {
         MatchSkillsBarUnit matchInfo = skillPerUnits[unitView];
 
         int i = 0;
-        for (; i < matchInfo.skills.Count; i++) {
+        for (; i < matchInfo.skills.Count && i < skillsList.Count; i++) {
             if (i == 0) {
                 SetVisibility(skillsList[i], true);
             } else {
@@ -277,7 +277,7 @@ public class SkillsBar : MonoBehaviour {
         MatchSkillsBarUnit matchInfo;
         if (skillPerUnits.TryGetValue(unitView, out matchInfo)) {
             bool hasSelectedSkill = false;
-            for (int i = 0; i < matchInfo.skills.Count; i++) {
+            for (int i = 0; i < matchInfo.skills.Count && i < skillsList.Count; i++) {
                 if (matchInfo.skills[i].skillPointer.activity == skill) {
                     if (!matchInfo.skills[i].isSelected) {
                         matchInfo.skills[i].isSelected = true;
@@ -362,7 +362,7 @@ public class SkillsBar : MonoBehaviour {
     /// </summary>
     public bool NotDefaultSkillSelected(Unit unit) {
         MatchSkillsBarUnit matchInfo = skillPerUnits[unit.unitView];
-        for (int i = 0; i < matchInfo.skills.Count; i++) {
+        for (int i = 0; i < matchInfo.skills.Count && i < skillsList.Count; i++) {
             if (skillsList[i].GetComponent<Portrait>().isSelected) {
 	            return i != 0;
             }
