@@ -87,7 +87,8 @@ public class TexturedAnimatedCircleRenderer : MonoBehaviour {
             return color;
         }
         set {
-            // Before the arrays exist the color is not stored, so a color set then is lost.
+            color = value;
+            // Before the arrays exist the color is only stored and applied when the mesh is built.
             if (colors != null) {
                 Color32 newColor = value;
                 for (int i = 0; i < colors.Length; i++) {
