@@ -61,7 +61,7 @@ public class TexturedCircleRenderer : MonoBehaviour {
         }
         fadeIn = true;
         float f = Color.a;
-        DOTween.To(()=> f,
+        myTween = DOTween.To(()=> f,
             x => f = x,
             .7f,
             fadeTime).OnUpdate(()=> {
@@ -120,6 +120,7 @@ public class TexturedCircleRenderer : MonoBehaviour {
             return color;
         }
         set {
+            color = value;
             if (colors != null) {
                 Color32 newColor = value;
                 for (int i = 0; i < colors.Length; i++) {
