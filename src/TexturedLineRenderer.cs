@@ -94,6 +94,11 @@ public class TexturedLineRenderer : MonoBehaviour
         {
             // Writes one color to every vertex, which replaces the per-row fade alphas set in
             // CreateMesh.
+            if (colors == null || mesh == null)
+            {
+                return;
+            }
+
             var col32 = (Color32)value;
             for (var i = 0; i < colors.Length; i++)
             {
