@@ -21,8 +21,10 @@ public class TilemapToMesh : MonoBehaviour
     [ContextMenu("Generate")]
     public void Generate()
     {
-        // Generate must run after Awake, since the mesh filter and renderer are only fetched
-        // there.
+        // The mesh filter and renderer are fetched here too when Awake has not run, as in edit
+        // mode.
+        if (meshFilter == null) meshFilter = GetComponent<MeshFilter>();
+        if (meshRenderer == null) meshRenderer = GetComponent<MeshRenderer>();
         mesh = new Mesh();
 
         // the tilemap layout (ie iso)
