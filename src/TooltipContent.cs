@@ -26,6 +26,8 @@ public class TooltipContent : MonoBehaviour
     
     public RectTransform clickeableArea;
 
+    private readonly List<GameObject> tipClones = new List<GameObject>();
+
     public TextMeshProUGUI ContentTitle
     {
         get => contentTitle;
@@ -59,8 +61,16 @@ public class TooltipContent : MonoBehaviour
         if (tipsTemplate != null)
         {
             tipsTemplate.SetActive(false);
-            // A null tips list adds no entries; each call adds clones without removing earlier
-            // ones.
+            // A null tips list adds no entries; each call removes the clones added by earlier
+            // calls before adding new ones.
+            foreach (var oldClone in tipClones)
+            {
+                if (oldClone != null)
+                {
+                    Destroy(oldClone);
+                }
+            }
+            tipClones.Clear();
             tips?.ForEach(tuple =>
             {
                 // Clones sit beside the hidden template under the same parent, and need children
@@ -70,6 +80,7 @@ public class TooltipContent : MonoBehaviour
                 newContentObj.transform.Find("Text").GetComponent<TextMeshProUGUI>().SetFinalText(tuple.Item2);
 
                 newContentObj.SetActive(true);
+                tipClones.Add(newContentObj);
             });
         }
 

@@ -45,8 +45,7 @@ public class TooltipContentAndVisibilityController : MonoBehaviour
 
     public void SetupTooltipContentVisual()
     {
-        // tooltipContent must be assigned; each call adds tip entries again on top of existing
-        // ones.
+        // tooltipContent must be assigned; each call replaces the tip entries of the previous one.
         tooltipContent.SetupTooltipContent(title, description, tips, extraData, config);
     }
 }
