@@ -183,7 +183,7 @@ public class TooltipManager : MonoSingleton<TooltipManager>
         EventTrigger eventTrigger = parent.gameObject.AddComponent<EventTrigger>();
         EventTrigger.Entry entry = new EventTrigger.Entry();
         entry.eventID = EventTriggerType.PointerEnter;
-        entry.callback.AddListener((data) => { MonoSingleton<TooltipManager>.Instance.OpenTooltip(tooltipContentAndVisibility); });
+        entry.callback.AddListener((data) => { MonoSingleton<TooltipManager>.Instance.OnMouseOver(tooltipContentAndVisibility); });
         eventTrigger.triggers.Add(entry);
 
         content.rootContent.GetComponent<CanvasGroup>().alpha = 0f;
@@ -255,6 +255,7 @@ public class TooltipManager : MonoSingleton<TooltipManager>
     {
         var _ = tooltipContent.GetComponent<TooltipHandler>();
         TooltipContentAndVisibilityController tooltipContentAndVisibility = parent.gameObject.AddComponent<TooltipContentAndVisibilityController>();
+        tooltipContentAndVisibility.tooltipContent = tooltipContent;
         // The controller is added before this check, so a parent that already has an EventTrigger
         // still gets a controller but no open-on-hover entry.
         if (parent.gameObject.GetComponent<EventTrigger>() != null)
