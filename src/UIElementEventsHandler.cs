@@ -185,9 +185,15 @@ public class UIElementEventsHandler : MonoBehaviour, ISubmitHandler, ISelectHand
 
 		Selectable next = jumpToIfNotInteractable;
 		// Follows the jumpToIfNotInteractable chain past inactive or non-interactable targets. A
-		// chain that loops back on itself never ends.
+		// chain that loops back on itself ends with no target.
+		HashSet<Selectable> visited = new HashSet<Selectable>();
 		while (next != null && (!next.gameObject.activeInHierarchy || !next.interactable))
 		{
+			if (!visited.Add(next))
+			{
+				next = null;
+				break;
+			}
 			next = next.gameObject.GetComponent<UIElementEventsHandler>()?.jumpToIfNotInteractable;
 		}
 
