@@ -77,8 +77,9 @@ public class UIFightNavController : UINavController
 		// While focus mode is off, only Cancel is handled, so it can still open options.
 		if( lastState == NavState.DISABLED )
         {
-            if( !Input.GetButtonDown("Cancel") )
-                return;
+            if( Input.GetButtonDown("Cancel") )
+                SelectForState( NavState.OPTIONS );
+            return;
 		}
 		
 		UpdateState();
