@@ -112,11 +112,12 @@ public class UIHeroManageLeftPanel : MonoBehaviour
         old.tooltip.SetupTooltipContent(titleText, descText);
 
         var bannerSprite = DataHelper.LoadHeroBanner(hero.unitDefinition.uniqueId);
-        // Without a banner sprite the banner object is deactivated, and nothing here activates it
-        // again when a later hero has a banner.
+        // Without a banner sprite the banner object is deactivated; it is activated again when a
+        // later hero has a banner.
         if (bannerSprite != null)
         {
             this.bannerImage.sprite = bannerSprite;
+            this.bannerImage.gameObject.SetActive(true);
         }
         else
         {
