@@ -95,22 +95,22 @@ public class UIHeroManageSkillChooser : MonoBehaviour, ICancelHandler {
 
 	/// <summary>
 	/// The first click on a slot moves the confirm mark to it. A second click on the same slot
-	/// removes its tooltip and reports the config at that slot's index.
+	/// removes its tooltip and reports the config shown in that slot.
 	/// </summary>
 	private void SkillClicked(UIHeroManageSkill skillSlot) {
 		bool convertIndexToCoopCharacterIndexAppTV = false;
 		if (selectedSkill == skillSlot || convertIndexToCoopCharacterIndexAppTV) {
 			skillSlot.GetComponentInChildren<TooltipContentAndVisibilityController>().tooltipContent.GetComponent<TooltipHandler>().HideTooltip();
 			skillSlot.RemoveTooltip();
-			// The slot index is used for data, so this relies on skills and data staying aligned.
-			var index = skills.IndexOf(skillSlot);
+			// The slot index is mapped to its data index, skipping locked entries that have no slot.
+			var index = DataIndexForSlot(skillSlot);
 			var options = data[index];
             skillSelectedAction?.Invoke(options);
 			DarkTonic.MasterAudio.MasterAudio.StopAllOfSound("krl_sfx_mapGeneric_skillPulsePH");
 
 		} else {
 			SetAsConfirm(selectedSkill, false);
-			var index = skills.IndexOf(skillSlot);
+			var index = DataIndexForSlot(skillSlot);
 			if (!data[index].locked) {
 				selectedSkill = skillSlot;
 				SetAsConfirm(selectedSkill, true);
@@ -118,6 +118,20 @@ public class UIHeroManageSkillChooser : MonoBehaviour, ICancelHandler {
 				selectedSkill = null;
 			}
 		}
+	}
+
+	private int DataIndexForSlot(UIHeroManageSkill skillSlot) {
+		int slotIndex = skills.IndexOf(skillSlot);
+		for (int i = 0; i < data.Count; i++) {
+			if (data[i].locked) {
+				continue;
+			}
+			if (slotIndex == 0) {
+				return i;
+			}
+			slotIndex--;
+		}
+		return -1;
 	}
 
 	/// <summary>
