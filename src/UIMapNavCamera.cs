@@ -45,6 +45,7 @@ public class UIMapNavCamera : MonoBehaviour
 
     private void Update()
     {
+        gamepadZoomFlag = false;
         if (newMapCamera == null || !newMapCamera.draggingAllowed || newMapCamera.heroMovingToQuest
             || navController == null || navController.State != UIMapNavController.NavState.POINTER
             || gameControllerInput == null)
