@@ -126,7 +126,7 @@ public class UIMapNavController : UINavController
             InitFocusMode(focusModeActive);
         }
         
-        UpdateState();
+        if (focusModeActive) UpdateState();
     }
 
     private void InitFocusMode(bool active)
