@@ -431,12 +431,18 @@ public class UIOptions : MonoBehaviour, IUIWindow
             Time.timeScale = 0; 
         }
 
-        // Remember the volumes on every open, so a mute toggle on this screen can always return to
-        // the level the player had when it opened.
-        SROptions.Current.DefaultContainer.LastKnownMusicVolume =
-            SROptions.Current.DefaultContainer.MusicVolume;
-        SROptions.Current.DefaultContainer.LastKnownSoundFxVolume =
-            SROptions.Current.DefaultContainer.SoundFXVolume;
+        // Remember the volumes that are on when the window opens, so a mute toggle on this screen can
+        // return to the level the player had; a muted volume keeps its earlier remembered level.
+        if (SROptions.Current.DefaultContainer.IsMusicOn)
+        {
+            SROptions.Current.DefaultContainer.LastKnownMusicVolume =
+                SROptions.Current.DefaultContainer.MusicVolume;
+        }
+        if (SROptions.Current.DefaultContainer.IsSoundFXOn)
+        {
+            SROptions.Current.DefaultContainer.LastKnownSoundFxVolume =
+                SROptions.Current.DefaultContainer.SoundFXVolume;
+        }
     }
 
     private void ClosePanel()
