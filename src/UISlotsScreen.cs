@@ -139,6 +139,7 @@ public class UISlotsScreen : MonoBehaviour, IUIWindow
             return;
         }
 
+        bool completed = false;
         System.Action<IRequest> callback = ((IRequest req) =>
         {
             if (req.GetStatus() == RequestStatus.SUCCESS)
@@ -205,13 +206,16 @@ public class UISlotsScreen : MonoBehaviour, IUIWindow
             lastCacheEpoch = cloudSrv.GetLastCacheChangeEpoch();
             UpdateSlotButtons();
             cloudSyncRequest = null;
+            completed = true;
         });
 
-        // The callback can run before this returns, in which case cloudSyncRequest would be set
-        // again after being cleared; the sync views are switched after the request is made.
-        cloudSyncRequest = cloudSrv.CacheSlots(callback);
+        // The callback can run before this returns, so the sync views are switched before the
+        // request is made and the request is only kept if it has not completed yet.
         slots.transform.parent.gameObject.SetActive(false);
         syncInProgressView.SetActive(true);
+        IRequest request = cloudSrv.CacheSlots(callback);
+        if (!completed)
+            cloudSyncRequest = request;
     }
 
     public void OnCancelSync()
