@@ -222,7 +222,7 @@ public class VictoryWindow : MonoBehaviour
 
         List<Tuple<string, int, int>> calculatedGainedXP = pairs
             .Select(tuple => new Tuple<string, int, int>(tuple.Item1, tuple.Item2,
-                Mathf.RoundToInt(tuple.Item2 / totalSteps * globalGainedXP))).ToList();
+                totalSteps > 0 ? Mathf.RoundToInt(tuple.Item2 / totalSteps * globalGainedXP) : 0)).ToList();
 
         foreach (Tuple<string, int, int> pair in
                  calculatedGainedXP)
