@@ -104,6 +104,19 @@ namespace Legends.Tests
             });
         }
 
+        // Loading another slot's achievements replaces the progress of the slot loaded before.
+        [Fact]
+        public void LoadingAnotherSlotDropsThePreviousSlotsProgress()
+        {
+            WithDummyPlatform(new Dictionary<string, string>(), (achievements, logs) =>
+            {
+                Assert.True(achievements.IncrementProgress("first_victory", 1));
+                ((AchievementManager)achievements).Load(new AchievementManager.AchievementsSave { states = new List<AchievementState>() });
+                Assert.False(achievements.IsCompleted("first_victory"));
+                Assert.Equal(0, achievements.GetCurrent("first_victory"));
+            });
+        }
+
         [Fact]
         public void AchievementInPartsCountsEachPartToItsTotal()
         {

@@ -298,6 +298,38 @@ return { dialogs:CreateDialog('camp', {
             });
         }
 
+        // A dialog that the end of another opens, from that one's end callback, keeps its own callback.
+        [Fact]
+        public void DialogOpenedByTheEndOfAnotherKeepsItsCallback()
+        {
+            Metagame.Run(metagame =>
+            {
+                try
+                {
+                    var (map, book) = ShrineScene(metagame);
+                    map.RunCinematic(metagame.MapManager.LastQuestStatus.quest.cinematics["onReach"], () => { });
+                    UnityEngine.Engine.RunFrames(30);
+                    var dialog = metagame.DialogManager.CurrentDialog;
+                    var secondEnded = false;
+                    book.ShowDialog(() =>
+                    {
+                        dialog.Start();
+                        book.ShowDialog(() => secondEnded = true);
+                    });
+                    book.responses[1].Click();
+                    UnityEngine.Engine.RunFrames(30);
+                    Assert.True(book.IsWindowOpen());
+                    book.responses[1].Click();
+                    UnityEngine.Engine.RunFrames(30);
+                    Assert.True(secondEnded);
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
+            });
+        }
+
         // The shrine's prayer is a dice challenge: each hero throws a regular die with the shrine's three
         // success faces, and the Arcane Mage's stats add a Doom die with two faces. The dice are thrown on the
         // table and read from the face that lands up; with this seed one hero die and the Doom die succeed, so

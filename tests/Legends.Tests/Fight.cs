@@ -243,6 +243,79 @@ namespace Legends.Tests
             });
         }
 
+        // A tracking projectile that will hit snaps onto its target's hex and reaches it as a hit; one
+        // that will miss keeps its aimed end point and is marked missed.
+        [Theory]
+        [InlineData(1f, false)]
+        [InlineData(0f, true)]
+        public void TrackingProjectileSnapsOntoItsTargetOnlyWhenItWillHit(float willHit, bool missed)
+        {
+            WithFight((stage, spawn) =>
+            {
+                var goblin = spawn("goblin", UnitGroup.BadSide, 3);
+                var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
+                var aimed = (Vector3)goblin.position + new Vector3(0f, 0.3f, 0f);
+                Elrizo.Legends.Model.Game.Units.Projectiles.Projectile shot = null;
+                Action<EntityAddedEvent> listener = e => shot = e.entity as Elrizo.Legends.Model.Game.Units.Projectiles.Projectile;
+                Events.instance.AddListener(listener);
+                try
+                {
+                    new TrackingProjectileAction(new Dictionary<string, IExpression>
+                    {
+                        { "SourcePos", new ConstantObjectExpression((Vector3)gerald.position) },
+                        { "TargetPos", new ConstantObjectExpression(aimed) },
+                        { "Target", new ConstantObjectExpression(goblin) },
+                        { "WillHit", new ConstantFloatExpression(willHit) },
+                        { "Model", new ConstantObjectExpression("arrow") },
+                        { "Ability", new ConstantObjectExpression(null) },
+                        { "Modifier", new ConstantObjectExpression(null) },
+                        { "Params", new ConstantObjectExpression(new ParamTypesDefinitions(new Dictionary<string, ParamTypesDefinitions.ParamType>())) },
+                    }).Execute(new AbilityContext());
+                }
+                finally
+                {
+                    Events.instance.RemoveListener(listener);
+                }
+                Assert.NotNull(shot);
+                Assert.Equal(missed, shot.missed);
+                Assert.Equal(missed ? aimed : (Vector3)goblin.HexGridItem.data.position, shot.targetPosition);
+            });
+        }
+
+        // A cinematic's while loop whose condition is already false is done at once, so the cinematic
+        // goes on past it.
+        [Fact]
+        public void CinematicWhileWhoseConditionIsFalseFinishesAtOnce()
+        {
+            var helper = new CinematicHelperBase();
+            var cinematic = helper.Cinematic(new List<CinematicItem> {
+                helper.While(() => false, new CinematicItemWithDelegate((m, i) => i.isDone = true)) });
+            Assert.False(cinematic.run(null).MoveNext());
+        }
+
+        // A fight won while the camera shakes (as after a killing blow) stops the cinematic camera's
+        // framing, and with it the shake; the camera can shake again afterwards.
+        [Fact]
+        public void FightWonDuringAShakeLetsTheCameraShakeAgain()
+        {
+            WithFight((stage, spawn) =>
+            {
+                try
+                {
+                    var (camera, _) = BuildCinematicScene();
+                    UnityEngine.Engine.RunFrames(1);
+                    camera.ShakeCamera();
+                    camera.FightEndedHandler(new FightEnded(stage, UnitGroup.GoodSide));
+                    UnityEngine.Engine.RunFrames(60);
+                    Assert.False(camera.IsShaking);
+                }
+                finally
+                {
+                    MapHud.Clear();
+                }
+            });
+        }
+
         // The fight scene's parts that a cinematic uses: the level (its own start, which builds the rooms out
         // of the asset bundles, is left out), the camera, the HUD bars and the initiative bar that the
         // cinematic waits for.

@@ -149,6 +149,23 @@ return {
             });
         }
 
+        // A store whose loot table gives nothing keeps its empty stock: the next visit reads it back from the
+        // node instead of failing.
+        [Fact]
+        public void EmptyStoreStockIsReadBackOnTheNextVisit()
+        {
+            Metagame.Run(metagame =>
+            {
+                var helper = new CinematicMapHelper();
+                var lootTable = new MoonSharp.Interpreter.Script().DoString("return { }").Table;
+                var node = new AbilityContext();
+                var store = helper.StoreContentProvider(node, "store", lootTable);
+                Assert.Empty(store.GetContent().content);
+                store.Done();
+                Assert.Empty(helper.StoreContentProvider(node, "store", lootTable).GetContent().content);
+            });
+        }
+
         [Fact]
         public void StoreSpendsLootAndKeepsItsStockUntilRerolled()
         {

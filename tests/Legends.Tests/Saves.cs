@@ -179,5 +179,16 @@ namespace Legends.Tests
             merged.run = local.run.Clone();
             Assert.Equal(SaveGameSyncStatus.LOCAL_NEWER, SaveGameMetadata.GetSyncStatus(Valid(merged), Valid(cloud)));
         }
+
+        // A copy whose achievement has more steps than the other's keeps the other's progress on the steps they share.
+        [Fact]
+        public void MergeKeepsTheProgressOfTheCopyWithFewerAchievementSteps()
+        {
+            var local = NewSave(1700000100);
+            local.achievementData.states.Add(new AchievementState { id = "x", status = AchievementStateStatus.Completed, currents = new[] { 1, 3 } });
+            var cloud = NewSave(1700000200);
+            cloud.achievementData.states.Add(new AchievementState { id = "x", status = AchievementStateStatus.Completed, currents = new[] { 2, 0, 5 } });
+            Assert.Equal(new[] { 2, 3, 5 }, SaveGameMetadata.MergeMetagame(local, cloud).achievementData.states[0].currents);
+        }
     }
 }
