@@ -47,6 +47,11 @@ namespace DG.Tweening
             t.playing = true;
         }
 
+        public static void Rewind(this Tween t)
+        {
+            if (t != null && t.active) t.Rewind();
+        }
+
         public static bool IsActive(this Tween t)
         {
             return t != null && t.active;
@@ -104,6 +109,12 @@ namespace DG.Tweening
         public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween
         {
             t.isIndependentUpdate = isIndependentUpdate;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            t.id = id;
             return t;
         }
 

@@ -41,7 +41,7 @@ namespace Elrizo.Legends.View.Game.Dialogs
                 var newString = "";
                 for (int i = 0; i < words.Length; i++)
                 {
-                    newString = newString + words[i] + (i % 4 == 0 ? "\n" : " ");
+                    newString = newString + words[i] + (i == words.Length - 1 ? "" : ((i + 1) % 4 == 0 ? "\n" : " "));
                 }
                 text = newString;
             }
@@ -96,6 +96,9 @@ namespace Elrizo.Legends.View.Game.Dialogs
 
             this.tracking = tracking;
             LocalizationComponent.SetFinalText(this.text, AddReturnCharacter(text));
+            // Without a speaker's attach point the line is shown where the balloon stands.
+            if (tracking == null)
+                return;
             var rootPosition = (Vector3) tracking.DialogRootPosition;
             if (!initialized)
             {
