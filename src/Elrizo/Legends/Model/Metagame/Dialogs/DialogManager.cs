@@ -1,39 +1,25 @@
-    using System.Collections.Generic;
-    using Elrizo.Legends.Model.Metagame.Encounters;
-    using Elrizo.Legends.Model.Metagame.Heroes;
-    using Elrizo.Legends.Services;
-    using Elrizo.Legends.View.Map;
-    using Elrizo.Legends.View.Utils.Random;
-    using UnityEngine;
-    using Elrizo.Legends.View.Utils;
-    using Elrizo.Legends.Model.Metagame.Game;
-    using Elrizo.Legends.Model.Metagame.Arena;
+using System.Collections.Generic;
 
-    namespace Elrizo.Legends.Model.Metagame.Dialogs
+namespace Elrizo.Legends.Model.Metagame.Dialogs
+{
+    /// <summary>
+    /// Holds the dialog being shown and loads dialog sets through its loader, which the metagame
+    /// sets before use.
+    /// </summary>
+    public class DialogManager : IDialogManager
     {
-        /// <summary>
-        /// Loads one set of dialogs by id.
-        /// </summary>
-        public interface
-            IDialogHelperLoader
+        public IDialogHelperLoader loader;
+
+        public Dialog CurrentDialog { get; set; }
+
+        public void Init()
         {
-            List<Dialog> LoadDialogs(string setId);
+            CurrentDialog = null;
         }
 
-        /// <summary>
-        /// The dialog manager holds the dialog currently shown and can also load dialog sets.
-        /// </summary>
-        public interface
-        IDialogManager
+        public List<Dialog> LoadDialogs(string setId)
         {
-            /// <summary>
-            /// Settable, so the flow can swap the active dialog. It may be null when no dialog is
-            /// active.
-            /// </summary>
-            Dialog CurrentDialog {
-                get; set;
-            }
-
-            List<Dialog> LoadDialogs(string setId);
+            return loader.LoadDialogs(setId);
         }
     }
+}
