@@ -92,7 +92,7 @@ namespace Elrizo.Legends.View.Game.Dialogs
                     
                     // A pivot y of 5 puts the rect far below its usual position; tweening the
                     // pivot back to 0.5 slides the button up into place.
-                    rectTransform.pivot = new Vector2(0.5f, (float)5);
+                    rectTransform.pivot = new Vector2(0.5f, 5f);
                     Image image = rectTransform.GetComponent<Image>();
                     // Fully transparent to start, so the fade below runs from 0 to 1 alpha.
                     image.color = Colors.WithA(Color.white, 0);
