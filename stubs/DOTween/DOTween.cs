@@ -119,7 +119,7 @@ namespace DG.Tweening
 
         static bool Matches(Tween t, object targetOrId)
         {
-            return ReferenceEquals(t, targetOrId) || Equals(t.target, targetOrId) || Equals(t.id, targetOrId);
+            return ReferenceEquals(t, targetOrId) || Equals(t.target, targetOrId) || (t.id != null && Equals(t.id, targetOrId));
         }
     }
 
