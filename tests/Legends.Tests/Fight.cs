@@ -4,10 +4,13 @@ using System.IO;
 using System.Linq;
 using Elrizo.Battlechest.Common.Hexes;
 using Elrizo.Legends;
+using Elrizo.Legends.Controller.Game;
+using Elrizo.Legends.Controller.Game.Activities;
 using Elrizo.Legends.Model.Game;
 using Elrizo.Legends.Model.Game.Units;
 using Elrizo.Legends.Model.Game.Units.Abilities;
 using Elrizo.Legends.Model.Game.Units.Activities;
+using Elrizo.Legends.Model.Game.Units.ActivityInterfaces;
 using Elrizo.Legends.Model.Metagame;
 using Elrizo.Legends.Model.Metagame.Encounters;
 using Elrizo.Legends.Services.Persistence;
@@ -16,6 +19,7 @@ using Elrizo.Legends.View.Game.Dialogs;
 using Elrizo.Legends.View.Game.FX;
 using Elrizo.Legends.View.Game.Units;
 using Elrizo.Localization;
+using KVLib;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -554,6 +558,79 @@ namespace Legends.Tests
                 {
                     MapHud.Clear();
                 }
+            });
+        }
+
+        // A brain's OnThink that offers Gerald every hex he can walk to this turn scores each hex by
+        // that hex: here by its distance from him, with nearer hexes scoring less.
+        [Fact]
+        public void HexCandidatesOfTheAIAreScoredByTheirOwnHex()
+        {
+            WithFight((stage, spawn) =>
+            {
+                var gerald = spawn("gerald1", UnitGroup.GoodSide, 2);
+                var root = KVParser.KV1.ParseAll(@"""Abilities"" { ""probe"" {
+                    ""AbilityBehavior"" ""UNIT_TARGET | MELEE"" ""AbilityTeamFilter"" ""TEAM_ENEMY"" ""AbilityCastRange"" ""1""
+                    ""AbilityCooldown"" ""0"" ""AbilityAPCost"" ""1"" ""AnimationID"" ""NOANIMATION""
+                    ""OnThink"" { ""GetInRangeAI"" { ""BrainId"" ""#near"" } }
+                    ""AIBrainnear"" { ""Selection"" { ""Weight"" ""1"" ""Considerations"" { ""Far"" {
+                        ""Curve"" ""Linear|1|1|0|0"" ""Consideration"" ""DistanceToTarget""
+                        ""Params"" { ""MinRange"" ""0"" ""MaxRange"" ""4"" } } } } } } }")[0];
+                gerald.AddSkill("probe", new AbilityParser().ParseAbility(root.Children.Single()), false);
+                gerald.TurnStarted();
+                gerald.moveController.Calculate();
+
+                var candidates = new List<AIActionCandidate>();
+                var context = new AbilityContext();
+                context.SetObject("UNIT", gerald);
+                context.SetObject("POSSIBLEACTIONS", candidates);
+                gerald.skills["probe"].abilityInstance.OnEvent("OnThink", context);
+
+                Assert.Equal(InterfaceDataRepository.instance.reachableHexes.walkables.Count, candidates.Count);
+                Assert.All(candidates, candidate => Assert.Equal(
+                    HexCoord.Distance(gerald.HexGridItem.coord, candidate.pathNew.steps.Last().node.coord) / 4f, candidate.utility));
+                Assert.True(candidates.Select(candidate => candidate.utility).Distinct().Count() > 1);
+            });
+        }
+
+        // Gerald's strike finds its way to the goblin that has walked up to him; walled in on his hex, he
+        // no longer reaches it, and the walk found before is not left to be taken.
+        [Fact]
+        public void TargetThatCanNoLongerBeReachedLeavesNoPathBehind()
+        {
+            WithFight((stage, spawn) =>
+            {
+                var gerald = spawn("gerald1", UnitGroup.GoodSide, 1);
+                var goblin = spawn("goblin", UnitGroup.BadSide, 4);
+                goblin.Move(stage.board.GetHexItem(new OffsetCoord(3, 1)).data.position);
+                gerald.TurnStarted();
+                var strike = (MoveAndSkillInterface)gerald.skills["strike"].activity.GetInterfaceInstance();
+                gerald.moveController.Calculate();
+                strike.FindPathToUnit(goblin);
+                Assert.True(strike.willReachTarget);
+                Assert.NotEmpty(InterfaceDataRepository.instance.path.steps);
+
+                gerald.HexGridItem.neighbours.ForEach(hex => hex.data.isPassable = false);
+                gerald.moveController.Calculate();
+                strike.FindPathToUnit(goblin);
+                Assert.False(strike.willReachTarget);
+                Assert.Empty(InterfaceDataRepository.instance.path.steps);
+            });
+        }
+
+        // A placeholder unit of a test scene, left at its defaults, keeps the initiative its definition gives.
+        [Fact]
+        public void PlaceholderUnitLeftAtItsDefaultsKeepsItsDefinitionsInitiative()
+        {
+            WithFight((stage, spawn) =>
+            {
+                var placeholder = new GameObject("Placeholder").AddComponent<UnitSpawnerPlaceholder>();
+                placeholder.units[0] = new StatsData { UnitId = "goblin", unitGroup = UnitGroup.BadSide };
+                UnityEngine.Engine.RunFrames(1);
+
+                var definition = UnityDefinitionsParser.instance.GetDefinition("goblin");
+                var unspawned = new Unit(Vector2.zero, false, "", UnitClass.Generic, UnitGroup.BadSide, definition);
+                Assert.Equal(unspawned.stats.GetOptionalStatValue(Unit.INITIATIVE), stage.units.Single().stats.GetOptionalStatValue(Unit.INITIATIVE));
             });
         }
     }

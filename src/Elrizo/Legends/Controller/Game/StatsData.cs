@@ -23,7 +23,7 @@ namespace Elrizo.Legends.Controller.Game
 
         public bool flipped;
 
-        public int initiativeOrder = -1;
+        public int initiativeOrder = 999;
     }
 
     /// <summary>
@@ -55,8 +55,7 @@ namespace Elrizo.Legends.Controller.Game
 
                 }
 
-                // A value of 999 leaves the definition's initiative unchanged. The default of -1
-                // is still written to the stats.
+                // A value of 999, the default, leaves the definition's initiative unchanged.
                 if (u.initiativeOrder != 999)
                 {
                     unit.stats.SetStatValue("initiative", u.initiativeOrder);

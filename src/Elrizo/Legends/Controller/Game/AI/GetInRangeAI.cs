@@ -54,6 +54,7 @@ namespace Elrizo.Legends.Controller.Game.AI {
                     candidate.activityController = aiActivityController;
                     // Without a target unit, considerations fall back to targetPosition where they
                     // read the target.
+                    candidate.targetPosition = testItem.data.position;
                     candidate.pathNew = path;
                     candidate.rank = 10;
                     candidate.comment = $"HexCandidate: {testItem.coord}";

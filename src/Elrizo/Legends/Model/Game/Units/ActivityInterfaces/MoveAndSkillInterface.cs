@@ -63,10 +63,10 @@ namespace Elrizo.Legends.Model.Game.Units.ActivityInterfaces
             {
                 bool c = false;
                 List<HexGridItem<GameHexGridItemData>> waypoints = FindPathToFightSockestHex(target, out c);
+                willReachTarget = c;
+                GetAPCostAndSetWalkablePath(abilityInstance.Owner, waypoints);
                 if (waypoints != null && waypoints.Count > 0)
                 {
-                    GetAPCostAndSetWalkablePath(abilityInstance.Owner, waypoints);
-                    willReachTarget = c;
                     return false;
                 }
             }
@@ -119,7 +119,7 @@ namespace Elrizo.Legends.Model.Game.Units.ActivityInterfaces
         private void GetAPCostAndSetWalkablePath(Unit unit, List<HexGridItem<GameHexGridItemData>> waypoints)
         {
             // Shared results are cleared before the empty check, so an empty path leaves no stale
-            // highlight. It also leaves path unchanged in that case.
+            // highlight, and path becomes the empty path.
             InterfaceDataRepository.instance.foundPath.Clear();
             InterfaceDataRepository.instance.nonReachablePath.Clear();
 
@@ -129,6 +129,7 @@ namespace Elrizo.Legends.Model.Game.Units.ActivityInterfaces
 
             if (waypoints == null || waypoints.Count == 0)
             {
+                InterfaceDataRepository.instance.path = path;
                 return;
             }
 
