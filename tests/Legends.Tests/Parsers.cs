@@ -63,6 +63,12 @@ namespace Legends.Tests
             var execution = new AbilityContext(configuration);
             Assert.Equal(0, ability.OnEvent(AbilityEvents.ON_ABILITY_START, execution));
             Assert.Equal(20f, execution.GetFloat("struck"));
+
+            // A point's length is one of the script's functions.
+            var measure = ParseAbility(StrikeWithAction("SetToContext").Replace("%damage * 2", "pointMagnitude(newPoint(3, 4, 0))"));
+            var measured = new AbilityContext(measure.GetConfigurationContext());
+            measure.OnEvent(AbilityEvents.ON_ABILITY_START, measured);
+            Assert.Equal(5f, measured.GetFloat("struck"));
         }
 
         [Fact]

@@ -42,7 +42,7 @@ namespace Elrizo.Legends.Model.Common.Parsers {
             {"pointSub", typeof(FunctionPointSub)},
             {"pointMult", typeof(FunctionPointMult)},
             {"pointMultElements", typeof(FunctionPointMultElements)},
-            {"pointMagnitude", typeof(FunctionPointMult)},
+            {"pointMagnitude", typeof(FunctionPointMagnitude)},
             {"pointsInCircunferenceP", typeof(FunctionPointsInCircunference)},
             {"safeEquals", typeof(FunctionFloatSafeEquals)},
             {"power", typeof(FunctionPower)},
