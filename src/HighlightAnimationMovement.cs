@@ -17,14 +17,13 @@ public class HighlightAnimationMovement : MonoBehaviour
     private void Awake()
     {
         rect = transform.GetComponent<RectTransform>();
+        // The rest position is read here, before the first OnEnable moves the element.
+        oriPos = rect.anchoredPosition;
     }
 
     private void Start()
     {
         tween.Complete();
-        // The rest position is read in Start, which runs after the first OnEnable; that first
-        // enable snaps the element to the default zero vector.
-        oriPos = rect.anchoredPosition;
     }
 
     public void OnEnable()

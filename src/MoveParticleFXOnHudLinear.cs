@@ -6,14 +6,14 @@ public class MoveParticleFXOnHudLinear : MoveParticleFXOnHud{
     public float middleDuration = 1f;
 
     /// <summary>
-    /// These members hide the base methods rather than override them, so calls made through a
-    /// MoveParticleFXOnHud reference run the empty base versions.
+    /// These members override the base methods, so calls made through a MoveParticleFXOnHud
+    /// reference run them too.
     /// </summary>
-    public void Init(){
+    public override void Init(){
         PlayStart();
     }
 
-    private void PlayStart()
+    public override void PlayStart()
     {
 
         if (particleFXStart != null) {
@@ -43,7 +43,7 @@ public class MoveParticleFXOnHudLinear : MoveParticleFXOnHud{
 
     }
 
-    private void PlayMovement()
+    public override void PlayMovement()
     {
         if (particleFXMiddle != null) {
             var middle = particleFXMiddle;
@@ -63,7 +63,7 @@ public class MoveParticleFXOnHudLinear : MoveParticleFXOnHud{
 
     }
 
-    private void PlayEnd()
+    public override void PlayEnd()
     {
 
       if (particleFXEnd != null)
