@@ -113,9 +113,9 @@ public class LocalizationComponent : MonoBehaviour {
             // alignment the label already had as Right stays Right when leaving Arabic.
             if (wasFlippedForRTL == false)
             {
-                wasFlippedForRTL = true;
                 if (label.horizontalAlignment == HorizontalAlignmentOptions.Left)
                 {
+                    wasFlippedForRTL = true;
                     label.horizontalAlignment = HorizontalAlignmentOptions.Right;
                 }
             }

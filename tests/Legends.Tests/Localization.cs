@@ -35,5 +35,31 @@ namespace Legends.Tests
                 sprites.Remove(magic);
             }
         }
+
+        // A label shown in Arabic is aligned to the right; back in a left-to-right language it has the
+        // alignment it was made with again, whether that was left or right.
+        [Theory]
+        [InlineData(HorizontalAlignmentOptions.Left)]
+        [InlineData(HorizontalAlignmentOptions.Right)]
+        public void LabelGetsItsOwnAlignmentBackAfterArabic(HorizontalAlignmentOptions authored)
+        {
+            var label = new UnityEngine.GameObject("Label").AddComponent<TextMeshProUGUI>();
+            try
+            {
+                label.horizontalAlignment = authored;
+                var localization = label.gameObject.AddComponent<LocalizationComponent>();
+                localization.forcedLanguage = LocalizationManager.LanguageCode.AR;
+                localization.SetFinalText("Gerald");
+                Assert.Equal(HorizontalAlignmentOptions.Right, label.horizontalAlignment);
+
+                localization.forcedLanguage = LocalizationManager.LanguageCode.EN;
+                localization.SetFinalText("Gerald");
+                Assert.Equal(authored, label.horizontalAlignment);
+            }
+            finally
+            {
+                UnityEngine.Object.DestroyImmediate(label.gameObject);
+            }
+        }
     }
 }

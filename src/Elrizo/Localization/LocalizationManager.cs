@@ -308,6 +308,8 @@ namespace Elrizo.Localization
             {SystemLanguage.Japanese, LanguageCode.JA},
             {SystemLanguage.Dutch, LanguageCode.NL},
             {SystemLanguage.Korean, LanguageCode.KO},
+            {SystemLanguage.ChineseSimplified, LanguageCode.ZH_HANS},
+            {SystemLanguage.ChineseTraditional, LanguageCode.ZH_HANT},
         };
 
         public static readonly Dictionary<string, LanguageCode> cultureInfoMapping = new Dictionary<string, LanguageCode>()
