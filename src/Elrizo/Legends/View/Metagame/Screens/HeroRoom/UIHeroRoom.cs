@@ -107,8 +107,7 @@ namespace Elrizo.Legends.View.Metagame.Screens.HeroRoom
 			foreach (string heroId in this.legends.Union(companions))
 			{
 				Sprite avatar = DataHelper.LoadBigPortrait (heroId);
-				// Note that the companion flag is true for ids found in the legends list, so
-				// legends are added as companions and companions are not.
+				// Ids found in the legends list get the legend border, the others the companion one.
 				this.heroBar.AdHero (heroId, avatar, isLegend: this.legends.Contains(heroId));
 			}
 			this.heroData.Init ();

@@ -43,14 +43,14 @@ namespace Elrizo.Legends.View.Metagame.Screens.UnlockReward
     }
 
     /// <summary>
-    /// The callback runs before hiding, so the owner may load and show the next entry in that same
+    /// The callback runs after hiding, so the owner may load and show the next entry in that same
     /// call.
     /// </summary>
     public void Closed()
     {
       animator.ResetTrigger("Close");
-      closedAction?.Invoke();
       canvasGroup.alpha = 0;
+      closedAction?.Invoke();
     }
 
     public void PlayUnlockVFX()
