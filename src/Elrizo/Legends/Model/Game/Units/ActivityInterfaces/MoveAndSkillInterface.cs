@@ -65,10 +65,6 @@ namespace Elrizo.Legends.Model.Game.Units.ActivityInterfaces
                 List<HexGridItem<GameHexGridItemData>> waypoints = FindPathToFightSockestHex(target, out c);
                 willReachTarget = c;
                 GetAPCostAndSetWalkablePath(abilityInstance.Owner, waypoints);
-                if (waypoints != null && waypoints.Count > 0)
-                {
-                    return false;
-                }
             }
 
             return false;
